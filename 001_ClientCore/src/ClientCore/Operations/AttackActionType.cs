@@ -1,0 +1,8 @@
+namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations {
+    public enum AttackActionType {
+        None,
+        Aoe,
+        Attack,
+        KillMonster,
+    }
+}

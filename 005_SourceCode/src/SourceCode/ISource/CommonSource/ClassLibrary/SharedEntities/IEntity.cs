@@ -1,0 +1,7 @@
+namespace Dalnolio.Pokemon.ServerClientShared.Entities
+{
+    public interface IEntity
+    {
+        bool IsClientEntity { get; }
+    }
+}
