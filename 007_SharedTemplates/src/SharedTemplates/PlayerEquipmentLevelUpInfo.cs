@@ -1,4 +1,4 @@
-namespace Dalnolio.Daldedor.ServerClientShared.Templates
+namespace Dalnolio.Pokemon.ServerClientShared.Templates
 {
     public class PlayerEquipmentLevelUpInfo
     {

@@ -1,4 +1,4 @@
-namespace Dalnolio.Daldedor.ClientLibrary.Core.Events
+namespace Dalnolio.Pokemon.ClientLibrary.Core.Events
 {
     using Utilities;
     public static class EventSenders

@@ -1,10 +1,10 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using Dalnolio.Daldedor.ClientLibrary.Core.DebugTools;
+using Dalnolio.Pokemon.ClientLibrary.Core.DebugTools;
 
 
-namespace Dalnolio.Daldedor.ClientLibrary.Core.Extensions
+namespace Dalnolio.Pokemon.ClientLibrary.Core.Extensions
 {
     /// <summary>
     /// The Coroutine class.
@@ -95,7 +95,7 @@ namespace Dalnolio.Daldedor.ClientLibrary.Core.Extensions
     }
 }
 
-namespace Dalnolio.Daldedor.ClientLibrary.Core.Extensions
+namespace Dalnolio.Pokemon.ClientLibrary.Core.Extensions
 {
     public abstract class SingletonMonoBehaviourBase<TMonoBehaviour> : ExtendedMonoBehaviour where TMonoBehaviour : ExtendedMonoBehaviour
     {

@@ -1,7 +1,7 @@
 using System;
 using System.Reflection;
 
-namespace Dalnolio.Daldedor.ClientLibrary.Core.Extensions
+namespace Dalnolio.Pokemon.ClientLibrary.Core.Extensions
 {
     /// <summary>基类单例</summary>
     /// <typeparam name="T">单实例类</typeparam>

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using Dalnolio.Daldedor.ClientLibrary.Core.Extensions;
+using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using UnityEngine;
 
-namespace Dalnolio.Daldedor.ClientLibrary.Core.Resource {
+namespace Dalnolio.Pokemon.ClientLibrary.Core.Resource {
     public class ResourceCache : SingletonMonoBehaviourBase<ResourceCache> {
         public List<Object> Cache;
         private readonly Dictionary<int, int> _hashToIndex = new Dictionary<int, int>();

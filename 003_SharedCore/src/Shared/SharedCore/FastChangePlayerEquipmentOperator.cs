@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Common.Utilities;
-using Common.Utilities.Extension;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Entities;
 using Dalnolio.Pokemon.ServerClientShared.Templates;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Common.Utilities;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 
 namespace Dalnolio.Pokemon.ServerClientShared.Core

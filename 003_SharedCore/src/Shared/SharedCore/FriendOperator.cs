@@ -1,7 +1,6 @@
 using System.Linq.Expressions;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Entities;
-using Dalnolio.Pokemon.ServerClientShared.Messages;
 using Dalnolio.Pokemon.ServerClientShared.Templates;
 
 namespace Dalnolio.Pokemon.ServerClientShared.Core

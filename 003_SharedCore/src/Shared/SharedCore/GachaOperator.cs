@@ -1,10 +1,7 @@
 using System.Linq.Expressions;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Entities;
-using Dalnolio.Pokemon.ServerClientShared.Messages;
 using Dalnolio.Pokemon.ServerClientShared.Templates;
-using Common.Utilities;
-using Dalnolio.Pokemon.ServerClientShared.Logics;
 
 namespace Dalnolio.Pokemon.ServerClientShared.Core
 {

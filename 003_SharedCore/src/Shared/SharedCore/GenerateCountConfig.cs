@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using Common.Utilities;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Entities;
-using Dalnolio.Pokemon.ServerClientShared.Utilities;
 using Dalnolio.Pokemon.ServerClientShared.Templates;
 
 namespace Dalnolio.Pokemon.ServerClientShared.Core

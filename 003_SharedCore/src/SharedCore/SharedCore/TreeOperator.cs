@@ -154,7 +154,7 @@ namespace Dalnolio.Pokemon.ServerClientShared.Core
             _selfEntity.IsRipe = false;
             _selfEntity.ClearBeWateredHistory();
             _selfEntity.ClearBeStolenHistory();
-            Logger.LogTreeEvent(_selfEntity, LogEventTypes.TreeEventType.Gather);
+            Logger.LogTreeEvent(_selfEntity, LogEventTypes.TreeEventType.GatherBerry);
         }
 
         /// <summary>

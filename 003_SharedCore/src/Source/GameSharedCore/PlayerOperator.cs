@@ -309,7 +309,7 @@ namespace Dalnolio.Pokemon.ServerClientShared.Core
 
         public uint QuickFightMoney()
         {
-            return 20 * _playerEntity.UseQuickFightCount;
+            return (uint)(20 * _playerEntity.UseQuickFightCount);
         }
 
         public GameErrorCode CanSweepStageBoss(byte num, VipTemplate vipTemplate, out uint useRealMoney,

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-namespace Dalnolio.Daldedor.ClientLibrary.Core.Events.EventArgs
+namespace Dalnolio.Pokemon.ClientLibrary.Core.Events.EventArgs
 {
     public class UpLoadFileArgs : System.EventArgs
     {

@@ -1,6 +1,6 @@
 using System;
 
-namespace Dalnolio.Daldedor.ClientLibrary.Core.Events.EventArgs
+namespace Dalnolio.Pokemon.ClientLibrary.Core.Events.EventArgs
 {
     public class UpdateInfoEventArgs : System.EventArgs
     {

@@ -1,11 +1,11 @@
 using System.Collections;
 using UnityEngine;
-using Dalnolio.Daldedor.ClientLibrary.Core.Bases;
-using Dalnolio.Daldedor.ClientLibrary.Core.Components;
-using Dalnolio.Daldedor.ClientLibrary.Core.DependencyInject;
-using Dalnolio.Daldedor.ClientLibrary.Core.Loaders;
+using Dalnolio.Pokemon.ClientLibrary.Core.Bases;
+using Dalnolio.Pokemon.ClientLibrary.Core.Components;
+using Dalnolio.Pokemon.ClientLibrary.Core.DependencyInject;
+using Dalnolio.Pokemon.ClientLibrary.Core.Loaders;
 
-namespace Dalnolio.Daldedor.ClientLibrary.Core.Scenes
+namespace Dalnolio.Pokemon.ClientLibrary.Core.Scenes
 {
     public class MainScene : SceneBase
     {

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-namespace Dalnolio.Daldedor.ClientLibrary.Core.Utilities
+namespace Dalnolio.Pokemon.ClientLibrary.Core.Utilities
 {
     public static class ExtensionMethods
     {

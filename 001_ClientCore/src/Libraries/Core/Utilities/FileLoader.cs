@@ -4,10 +4,10 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using UnityEngine;
-using Dalnolio.Daldedor.ClientLibrary.Core.DebugTools;
-using Dalnolio.Daldedor.ClientLibrary.Core.Extensions;
+using Dalnolio.Pokemon.ClientLibrary.Core.DebugTools;
+using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 
-namespace Dalnolio.Daldedor.ClientLibrary.Core.Utilities
+namespace Dalnolio.Pokemon.ClientLibrary.Core.Utilities
 {
     public sealed class FileLoader : SingletonMonoBehaviourBase<FileLoader>
     {

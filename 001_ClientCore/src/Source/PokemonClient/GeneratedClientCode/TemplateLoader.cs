@@ -827,7 +827,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Generated
             NanoXMLNode randomAttributesNode = node.SubNodes.SingleOrDefault(x=>x.Name=="RandomAttributes");
             template.RandomAttributes=ReadRandomAttributeInfoListFromXml(randomAttributesNode);
             NanoXMLNode levelUpInfosNode = node.SubNodes.SingleOrDefault(x=>x.Name=="levelUpInfos");
-            template.levelUpInfos=ReadPlayerEquipmentLevelUpInfoListFromXml(levelUpInfosNode);
+            template.LevelUpInfos=ReadPlayerEquipmentLevelUpInfoListFromXml(levelUpInfosNode);
             NanoXMLNode fixedAttributesNode = node.SubNodes.SingleOrDefault(x=>x.Name=="FixedAttributes");
             template.FixedAttributes=ReadPokemonAttributeFromXml(fixedAttributesNode);
             return template;

@@ -1,17 +1,17 @@
 using System.Collections;
 using System.Collections.Generic;
-using Dalnolio.Daldedor.ClientLibrary.Core.Access.Network;
-using Dalnolio.Daldedor.ClientLibrary.Core.Definations;
-using Dalnolio.Daldedor.ClientLibrary.Core.Extensions;
-using Dalnolio.Daldedor.ClientLibrary.Core.Managers;
-using Dalnolio.Daldedor.ClientLibrary.Core.Templates;
-using Dalnolio.Daldedor.ServerClientShared.Definations;
-using Dalnolio.Daldedor.ServerClientShared.Net;
-using Dalnolio.Daldedor.ServerClientShared.Net.Request;
-using Dalnolio.Daldedor.ServerClientShared.Net.Response;
-using Dalnolio.Daldedor.ServerClientShared.Templates;
+using Dalnolio.Pokemon.ClientLibrary.Core.Access.Network;
+using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
+using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
+using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
+using Dalnolio.Pokemon.ClientLibrary.Core.Templates;
+using Dalnolio.Pokemon.ServerClientShared.Definations;
+using Dalnolio.Pokemon.ServerClientShared.Net;
+using Dalnolio.Pokemon.ServerClientShared.Net.Request;
+using Dalnolio.Pokemon.ServerClientShared.Net.Response;
+using Dalnolio.Pokemon.ServerClientShared.Templates;
 
-namespace Dalnolio.Daldedor.ClientLibrary.Core.Networking
+namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
 {
   public class MailNetworking : NetworkingBase
   {

@@ -4,7 +4,7 @@ using Dalnolio.Pokemon.ServerClientShared.Definations;
 
 namespace Dalnolio.Pokemon.ServerClientShared.Entities.Entity
 {
-    public class PlayerEntity : IEquatable<IBasePlayerEntity>, IPlayerEntity
+    public class PlayerEntity : IEquatable<IBasePlayerEntity>, IPlayerEntity, IBasePlayerEntity
     {
         private BasePlayerEntity _basePlayerEntity;
 

@@ -156,7 +156,22 @@ namespace Dalnolio.Pokemon.ServerClientShared.Definations.LogEventTypes
         GatherBerry,
         RedEnvelope,
 
-        #endregion
-
+        #endregion,
+        SMSExchange,
+        DaShangHarvest,
+        GachaNormal,
+        BuyShopItem,
+        FastReplaceDrillMoneyCost,
+        EquipmentLevelUp,
+        RefreshEquipmentChange,
+        RelicLevelUp,
+        RelicInherit,
+        EquipmentDrill,
+        EquipmentJewelLevelUp,
+        LevelUpSkill,
+        SellItemIncrese,
+        UseItemIncrese,
+        LevelUpAssetConsume,
+        JewelDisassembleConsume,
     }
 }

@@ -51,6 +51,15 @@ namespace Dalnolio.Pokemon.ServerClientShared.Definations.LogEventTypes
 
         FirstQuickFight,
         PlayerInit,
-
+        MailAward,
+        CauseFusion,
+        CauseNone,
+        CauseForge,
+        SellPlayerEquipment,
+        FastReplace,
+        LevelUpRelicConsume,
+        PlayerEquipmentRemove,
+        PlayerEquipmentAdd,
+        PlayerEquipmentChange,
     }
 }

@@ -20,5 +20,6 @@ namespace Dalnolio.Pokemon.ServerClientShared.Definations.LogEventTypes
 
         PlayerInit,
         OpenPokemonEgg,
+        WonderTrade,
     }
 }

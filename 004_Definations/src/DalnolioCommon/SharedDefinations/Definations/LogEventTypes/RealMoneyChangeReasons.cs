@@ -195,6 +195,26 @@ namespace Dalnolio.Pokemon.ServerClientShared.Definations.LogEventTypes
         /// </summary>
         FeedPokemonAward,
         #endregion
-        #endregion
+        #endregion,
+        SMSExchange,
+        ExecuteQuickFight,
+        GroupPveInvincibled,
+        GroupPveRevenge,
+        GotFromCash,
+        RareGacha,
+        RefreshPlayerEquipmentTemplate,
+        BuyFlushDestinyTower,
+        SpendOnArena,
+        GachaRare,
+        RefreshShop,
+        BuyShopItem,
+        FastReplaceDrillMoneyCost,
+        RefreshEquipmentChange,
+        BuyDrillProduct,
+        ExpandPackage,
+        SellItemIncrese,
+        UseItemIncrese,
+        RealMoneyOpenTreasureBox,
+        JewelDisassembleConsume,
     }
 }

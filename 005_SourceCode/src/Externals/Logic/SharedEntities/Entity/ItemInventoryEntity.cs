@@ -39,7 +39,7 @@ namespace Dalnolio.Pokemon.ServerClientShared.Entities.Entity
     /// <summary>
     /// Add specified item to the player's inventory
     /// </summary>
-    public void AddItem(string templateId, int count, LogEventTypes.ItemChangeReason reason)
+    public void AddItem(string templateId, int count, LogEventTypes.ItemChangeReason reason = default(LogEventTypes.ItemChangeReason))
     {
       if (Items.ContainsKey(templateId))
       {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Dalnolio.Pokemon.ServerClientShared.Defination.Other;
 
 
 namespace Dalnolio.Pokemon.ServerClientShared.Entities.Entity

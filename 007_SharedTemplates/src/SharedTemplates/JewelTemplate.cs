@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+using Dalnolio.Pokemon.ServerClientShared.Definations;
+
+namespace Dalnolio.Pokemon.ServerClientShared.Templates
+{
+    public class JewelTemplate : ITemplate
+    {
+        public string Id { get; internal set; }
+        public string ItemId { get; internal set; }
+        public byte Level { get; internal set; }
+        public JewelType Type { get; internal set; }
+        public string LevelUpTargetItemId { get; internal set; }
+        public string LevelUpConsumeItemId { get; internal set; }
+        public int LevelUpConsumeItemCount { get; internal set; }
+        public uint LevelUpFailureLuckPoint { get; internal set; }
+        public int BaseLevelUpRate { get; internal set; }
+        public int MaxLuckPoint { get; internal set; }
+        public ulong LevelUpConsumeGameMoney { get; internal set; }
+        public string DisassembleReturnItemId { get; internal set; }
+        public int DisassembleReturnItemCount { get; internal set; }
+        public uint DisassembleConsumeRealMoney { get; internal set; }
+        public ulong DisassembleConsumeGameMoney { get; internal set; }
+        public PokemonAttribute Attributes { get; internal set; }
+
+        public Dictionary<FightAttributeTypes, uint> AttributeDictionary
+        {
+            get { return Attributes.ToFightAttributeDictionary(); }
+        }
+    }
+}

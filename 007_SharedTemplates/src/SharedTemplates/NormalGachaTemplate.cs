@@ -1,0 +1,12 @@
+using Dalnolio.Pokemon.ServerClientShared.Definations;
+
+namespace Dalnolio.Pokemon.ServerClientShared.Templates
+{
+    public class NormalGachaTemplate : ITemplate
+    {
+        public string Id { get; internal set; }
+        public string ItemId { get; internal set; }
+        public int Weight { get; internal set; }
+        public int WeightPosition { get; internal set; }
+    }
+}
