@@ -1,0 +1,11 @@
+using Dalnolio.Pokemon.ServerClientShared.Definations;
+
+namespace Dalnolio.Pokemon.ClientLibrary.Templates
+{
+    public class PlayerNamePostfixTemplate : ITemplate
+    {
+        public string Id { get; internal set; }
+        public string Name { get; internal set; }
+        public GenderTypes Gender { get; internal set; }
+    }
+}

@@ -1,0 +1,313 @@
+// Part of the engine stand-in (a stand-in for Unity's UnityEngine assembly).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// Prefabs and art are not written (DESIGN "The engine stand-in"):
+    /// 1. A prefab the game loads by name is DataPath/Resources/PATH.prefab, one line naming its root
+    ///    component types by full name, comma separated ("Assets.Scripts.UI.UILogin, UIPanel").
+    ///    A line naming one non-component type (e.g. "UnityEngine.Texture2D") is a blank asset of that type.
+    /// 2. On an object built from it (and its clones and descendants), Transform.Find makes missing children
+    ///    blank; GetComponent on such a blank child adds a blank component; a component's public or
+    ///    [SerializeField] field of a UnityEngine.Object type is filled, before Awake, with a blank child
+    ///    named after the field carrying that type (a GameObject field gets the child, a Transform field
+    ///    its transform, an asset type a blank asset).
+    /// </summary>
+    internal static class Placeholders
+    {
+        /// <summary>Field filling stops this many levels below the placeholder root.</summary>
+        private const int MaxDepth = 6;
+
+        private static readonly Dictionary<string, Object> Cache = new Dictionary<string, Object>();
+        private static readonly Dictionary<string, Type> TypesByName = new Dictionary<string, Type>();
+        private static readonly Dictionary<Type, Type> ConcreteTypes = new Dictionary<Type, Type>();
+        private static int _assembliesScanned;
+        private static readonly Dictionary<Type, List<FieldInfo>> FieldsByType = new Dictionary<Type, List<FieldInfo>>();
+
+        private static string ResourcesDirectory
+        {
+            get { return Path.Combine(Engine.DataPath, "Resources"); }
+        }
+
+        internal static void ClearCache()
+        {
+            Cache.Clear();
+        }
+
+        /// <summary>Resources.Load: the asset at DataPath/Resources/PATH.prefab (the same object on every load), or null.</summary>
+        internal static Object Load(string path, Type type)
+        {
+            if (string.IsNullOrEmpty(path)) return null;
+            var key = path.Replace('\\', '/').Trim('/');
+            var assetName = key.Substring(key.LastIndexOf('/') + 1);
+            Object asset;
+            if (!Cache.TryGetValue(key, out asset) || !Object.IsAlive(asset))
+            {
+                asset = null;
+                var file = Path.Combine(ResourcesDirectory, key + ".prefab");
+                if (File.Exists(file))
+                    asset = Build(assetName, ReadLine(file), file);
+                if (Object.IsAlive(asset)) Cache[key] = asset;
+                else Cache.Remove(key);
+            }
+            if (!Object.IsAlive(asset) && type != null)
+                asset = CreateBlankAsset(type, assetName);
+            if (Object.IsAlive(asset) && type != null && !type.IsInstanceOfType(asset))
+                return null;
+            return asset;
+        }
+
+        /// <summary>An asset bundle's asset: the placeholder NAME.prefab found anywhere under DataPath/Resources.</summary>
+        internal static Object LoadByName(string assetName, Type type)
+        {
+            if (string.IsNullOrEmpty(assetName)) return null;
+            if (assetName.IndexOf('/') < 0 && Directory.Exists(ResourcesDirectory))
+            {
+                var files = Directory.GetFiles(ResourcesDirectory, assetName + ".prefab", SearchOption.AllDirectories);
+                Array.Sort(files, StringComparer.Ordinal);
+                if (files.Length > 0)
+                {
+                    var relative = Path.GetRelativePath(ResourcesDirectory, files[0]).Replace('\\', '/');
+                    return Load(relative.Substring(0, relative.Length - ".prefab".Length), type);
+                }
+            }
+            return Load(assetName, type);
+        }
+
+        private static string ReadLine(string file)
+        {
+            foreach (var line in File.ReadAllLines(file))
+                if (line.Trim().Length > 0)
+                    return line.Trim();
+            return string.Empty;
+        }
+
+        private static Object Build(string assetName, string line, string file)
+        {
+            var types = new List<Type>();
+            foreach (var part in line.Split(','))
+            {
+                var typeName = part.Trim();
+                if (typeName.Length == 0) continue;
+                var t = FindType(typeName);
+                if (t == null) Debug.LogError("Placeholder " + file + " names an unknown type: " + typeName);
+                else types.Add(t);
+            }
+            if (types.Count == 1 && typeof(Object).IsAssignableFrom(types[0]) &&
+                !typeof(Component).IsAssignableFrom(types[0]) && types[0] != typeof(GameObject))
+                return CreateBlankAsset(types[0], assetName);
+
+            var go = new GameObject(assetName, false) { IsPlaceholder = true };
+            var added = new List<Component>();
+            foreach (var t in types)
+            {
+                if (t == typeof(GameObject) || t == typeof(Transform)) continue;
+                var c = Engine.AddComponent(go, t, false);
+                if (!ReferenceEquals(c, null)) added.Add(c);
+            }
+            foreach (var c in added)
+                FillFields(c);
+            return go;
+        }
+
+        /// <summary>A blank asset of an art type (Texture2D, ...), or null for types that are not assets.</summary>
+        internal static Object CreateBlankAsset(Type type, string assetName)
+        {
+            if (!typeof(Object).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Object) ||
+                typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject) || type == typeof(AssetBundle))
+                return null;
+            try
+            {
+                var asset = (Object)Activator.CreateInstance(type, true);
+                asset.name = assetName;
+                Engine.RegisterAsset(asset);
+                return asset;
+            }
+            catch (Exception e)
+            {
+                Debug.LogError("Cannot make a blank " + type.FullName + ": " + e.Message);
+                return null;
+            }
+        }
+
+        internal static GameObject CreateBlankChild(GameObject parent, string childName)
+        {
+            var child = new GameObject(childName, parent.InScene)
+            {
+                IsPlaceholder = true,
+                IsBlank = true,
+                PlaceholderDepth = parent.PlaceholderDepth + 1,
+                layer = parent.layer
+            };
+            child.TransformRef.AttachTo(parent.TransformRef);
+            return child;
+        }
+
+        /// <summary>GetComponent on a blank child: adds the component (for an interface or abstract type, its one concrete component type).</summary>
+        internal static Component AddBlankComponent(GameObject go, Type type)
+        {
+            var concrete = ResolveConcrete(type);
+            return concrete == null ? null : Engine.AddComponent(go, concrete, true);
+        }
+
+        /// <summary>Fills the component's unset serialized UnityEngine.Object fields with blank children (rule 2).</summary>
+        internal static void FillFields(Component c)
+        {
+            var go = c.GameObjectRef;
+            if (ReferenceEquals(go, null) || !go.IsPlaceholder || go.PlaceholderDepth >= MaxDepth) return;
+            foreach (var field in SerializedFields(c.GetType()))
+            {
+                var fieldType = field.FieldType;
+                if (!typeof(Object).IsAssignableFrom(fieldType)) continue;
+                if (Object.IsAlive(field.GetValue(c) as Object)) continue;
+                var value = MakeFieldValue(go, field.Name, fieldType);
+                if (!ReferenceEquals(value, null))
+                    field.SetValue(c, value);
+            }
+        }
+
+        private static Object MakeFieldValue(GameObject go, string fieldName, Type fieldType)
+        {
+            if (fieldType == typeof(GameObject))
+                return ChildFor(go, fieldName);
+            if (fieldType == typeof(Transform))
+                return ChildFor(go, fieldName).TransformRef;
+            if (typeof(Component).IsAssignableFrom(fieldType))
+            {
+                var concrete = ResolveConcrete(fieldType);
+                if (concrete == null) return null;
+                var child = ChildFor(go, fieldName);
+                foreach (var existing in child.Components)
+                    if (!existing.IsDestroyed && fieldType.IsInstanceOfType(existing))
+                        return existing;
+                return Engine.AddComponent(child, concrete, true);
+            }
+            return CreateBlankAsset(fieldType, fieldName);
+        }
+
+        private static GameObject ChildFor(GameObject go, string childName)
+        {
+            var existing = go.TransformRef.FindDirectChild(childName);
+            return ReferenceEquals(existing, null) ? CreateBlankChild(go, childName) : existing.GameObjectRef;
+        }
+
+        /// <summary>The fields Unity serializes: public ones not [NonSerialized], and [SerializeField] ones, of the script's own classes.</summary>
+        internal static List<FieldInfo> SerializedFields(Type type)
+        {
+            List<FieldInfo> fields;
+            if (FieldsByType.TryGetValue(type, out fields)) return fields;
+            fields = new List<FieldInfo>();
+            var engineAssembly = typeof(Object).Assembly;
+            for (var t = type; t != null && t.Assembly != engineAssembly; t = t.BaseType)
+            {
+                foreach (var f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (f.IsInitOnly || f.IsLiteral) continue;
+                    if ((f.IsPublic && !f.IsDefined(typeof(NonSerializedAttribute), false)) || f.IsDefined(typeof(SerializeField), false))
+                        fields.Add(f);
+                }
+            }
+            FieldsByType[type] = fields;
+            return fields;
+        }
+
+        private static Type ResolveConcrete(Type type)
+        {
+            if (type == null || type == typeof(Component) || type == typeof(Behaviour) ||
+                type == typeof(MonoBehaviour) || type == typeof(Transform))
+                return null;
+            if (!type.IsInterface && !typeof(Component).IsAssignableFrom(type)) return null;
+            if (!type.IsAbstract && !type.IsInterface && !type.ContainsGenericParameters) return type;
+            var assemblies = AppDomain.CurrentDomain.GetAssemblies();
+            if (assemblies.Length != _assembliesScanned)
+            {
+                ConcreteTypes.Clear();
+                _assembliesScanned = assemblies.Length;
+            }
+            Type found;
+            if (ConcreteTypes.TryGetValue(type, out found)) return found;
+            found = null;
+            var count = 0;
+            foreach (var asm in assemblies)
+            {
+                foreach (var t in LoadableTypes(asm))
+                {
+                    if (t.IsAbstract || t.IsInterface || t.ContainsGenericParameters) continue;
+                    if (!typeof(Component).IsAssignableFrom(t) || !type.IsAssignableFrom(t)) continue;
+                    found = t;
+                    count++;
+                }
+            }
+            if (count != 1) found = null;
+            ConcreteTypes[type] = found;
+            return found;
+        }
+
+        private static IEnumerable<Type> LoadableTypes(Assembly asm)
+        {
+            try
+            {
+                return asm.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                var list = new List<Type>();
+                foreach (var t in e.Types)
+                    if (t != null) list.Add(t);
+                return list;
+            }
+        }
+
+        /// <summary>A type by full name in the loaded assemblies, loading the assemblies they reference if needed.</summary>
+        private static Type FindType(string fullName)
+        {
+            Type found;
+            if (TypesByName.TryGetValue(fullName, out found)) return found;
+            found = Type.GetType(fullName, false) ?? SearchLoaded(fullName);
+            if (found == null && LoadReferencedAssemblies())
+                found = SearchLoaded(fullName);
+            if (found != null) TypesByName[fullName] = found;
+            return found;
+        }
+
+        private static Type SearchLoaded(string fullName)
+        {
+            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                var t = asm.GetType(fullName, false);
+                if (t != null) return t;
+            }
+            return null;
+        }
+
+        private static bool LoadReferencedAssemblies()
+        {
+            var loadedAny = false;
+            var known = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+                known.Add(asm.GetName().Name);
+            var queue = new Queue<Assembly>(AppDomain.CurrentDomain.GetAssemblies());
+            while (queue.Count > 0)
+            {
+                foreach (var reference in queue.Dequeue().GetReferencedAssemblies())
+                {
+                    if (!known.Add(reference.Name)) continue;
+                    try
+                    {
+                        queue.Enqueue(Assembly.Load(reference));
+                        loadedAny = true;
+                    }
+                    catch (Exception)
+                    {
+                        // Not loadable here: it cannot hold a script type.
+                    }
+                }
+            }
+            return loadedAny;
+        }
+    }
+}

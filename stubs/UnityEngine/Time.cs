@@ -1,0 +1,27 @@
+// Part of the engine stand-in (a stand-in for Unity's UnityEngine assembly).
+namespace UnityEngine
+{
+    /// <summary>Game time: every value advances by Engine.FrameStep per frame, so runs repeat.</summary>
+    public static class Time
+    {
+        public static float time
+        {
+            get { return (float)Engine.GameTime; }
+        }
+
+        public static float deltaTime
+        {
+            get { return Engine.FrameStep; }
+        }
+
+        public static float realtimeSinceStartup
+        {
+            get { return (float)Engine.GameTime; }
+        }
+
+        public static float timeSinceLevelLoad
+        {
+            get { return (float)Engine.GameTime; }
+        }
+    }
+}
