@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using System.Collections.Generic;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 
@@ -11,5 +13,13 @@ namespace Dalnolio.Pokemon.ServerClientShared.Templates
         public uint RealMoney { get; internal set; }
         public uint Honor { get; internal set; }
         public List<AwardsWeekDay> AwardsByWeekDay { get; internal set; }
+
+        /// <summary>
+        /// The award of each day of the week (WeekDay 0 is Sunday).
+        /// </summary>
+        public Dictionary<DayOfWeek, AwardsWeekDay> DailyAwardDictionary
+        {
+            get { return AwardsByWeekDay.ToDictionary(award => (DayOfWeek)award.WeekDay); }
+        }
     }
 }

@@ -22,7 +22,7 @@ namespace Dalnolio.Pokemon.ServerClientShared.Templates
         public ulong DisassembleConsumeGameMoney { get; internal set; }
         public PokemonAttribute Attributes { get; internal set; }
 
-        public Dictionary<FightAttributeTypes, uint> AttributeDictionary
+        public Dictionary<FightAttributeTypes, ushort> AttributeDictionary
         {
             get { return Attributes.ToFightAttributeDictionary(); }
         }

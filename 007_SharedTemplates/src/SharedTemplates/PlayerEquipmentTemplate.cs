@@ -29,7 +29,7 @@ namespace Dalnolio.Pokemon.ServerClientShared.Templates
         public List<PlayerEquipmentLevelUpInfo> LevelUpInfos { get; internal set; }
         public PokemonAttribute FixedAttributes { get; internal set; }
 
-        public Dictionary<FightAttributeTypes, uint> FixedAttributeDictionary
+        public Dictionary<FightAttributeTypes, ushort> FixedAttributeDictionary
         {
             get { return FixedAttributes.ToFightAttributeDictionary(); }
         }

@@ -1,6 +1,6 @@
 using System;
 using Dalnolio.Pokemon.ServerClientShared.Entities;
-using Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
+using static Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
 using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
 
 namespace Dalnolio.Pokemon.ClientLibrary.Core.Entities

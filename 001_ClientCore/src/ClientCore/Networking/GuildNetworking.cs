@@ -32,7 +32,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
         public IEnumerator CoBuy(string itemId)
         {
            
-            yield return StartCoroutine(CoSendRequest(CommandCodes.BuyGuildShop,
+            yield return StartCoroutine(CoSendRequest<BuyGuildShop>(CommandCodes.BuyGuildShop,
                 new SimpleStringRequest { Name = itemId },
                 BuyCallback));
 
@@ -75,7 +75,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
         public IEnumerator CoEditAnnouncement(string text)
         {
            
-            yield return StartCoroutine(CoSendRequest(CommandCodes.EditGuildAnnouncement,
+            yield return StartCoroutine(CoSendRequest<ErrorCodeResponse>(CommandCodes.EditGuildAnnouncement,
                 new SimpleStringRequest { Name = text },
                 EditAnnouncementCallback));
 
@@ -109,7 +109,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
         public IEnumerator CoSetFightPointLimit(uint limit)
         {
             
-            yield return StartCoroutine(CoSendRequest(CommandCodes.SetFightPointLimit,
+            yield return StartCoroutine(CoSendRequest<ErrorCodeResponse>(CommandCodes.SetFightPointLimit,
                 new SimpleUInt32Request { Number = limit },
                 SetFightPointLimitCallback));
 
@@ -146,7 +146,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
         public IEnumerator CoQuit()
         {
 
-            yield return StartCoroutine(CoSendRequest(CommandCodes.QuitGuild,
+            yield return StartCoroutine(CoSendRequest<ErrorCodeResponse>(CommandCodes.QuitGuild,
                 new EmptyRequest(),
                 QuitCallback));
 
@@ -181,7 +181,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
         public IEnumerator CoChangePresident(Guid newPresidentId)
         {
             
-            yield return StartCoroutine(CoSendRequest(CommandCodes.ChangePresident,
+            yield return StartCoroutine(CoSendRequest<ErrorCodeResponse>(CommandCodes.ChangePresident,
                 new SimpleGuidRequest { Id = newPresidentId },
                 ManagePrivilegeCallback));
 
@@ -196,7 +196,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
         public IEnumerator CoManagePrivilege(Guid id, ChangeTitleOfGuildMember op)
         {
           
-            yield return StartCoroutine(CoSendRequest(CommandCodes.ManagePrivilege,
+            yield return StartCoroutine(CoSendRequest<ErrorCodeResponse>(CommandCodes.ManagePrivilege,
                 new ChangePostTitleRequest{ Id=id, PostOperation = op},
                 ManagePrivilegeCallback));
 
@@ -232,7 +232,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
         public IEnumerator CoKickMember(List<Guid> ids)
         {
             
-            yield return StartCoroutine(CoSendRequest(CommandCodes.KickMember,
+            yield return StartCoroutine(CoSendRequest<ErrorCodeResponse>(CommandCodes.KickMember,
                 new SimpleGuidListRequest { Ids = ids },
                 KickMemberCallback));
 
@@ -265,7 +265,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
         public IEnumerator CoGetMemberList()
         {
             
-            yield return StartCoroutine(CoSendRequest(CommandCodes.GetMemberList,
+            yield return StartCoroutine(CoSendRequest<ViewGuildMembersResponse>(CommandCodes.GetMemberList,
                 new EmptyRequest(),
                 GetMemberListCallback));
 
@@ -299,7 +299,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
         /// <returns>Coroutine</returns>
         public IEnumerator CoDonate()
         {
-            yield return StartCoroutine(CoSendRequest(CommandCodes.GuildDonation,
+            yield return StartCoroutine(CoSendRequest<GuildDonationResponse>(CommandCodes.GuildDonation,
                 new EmptyRequest(),
                 DonateCallback));
 
@@ -339,7 +339,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
         /// <returns>Coroutine</returns>
         public IEnumerator CoCheckIn()
         {
-            yield return StartCoroutine(CoSendRequest(CommandCodes.GuildCheckIn,
+            yield return StartCoroutine(CoSendRequest<GuildCheckInResponse>(CommandCodes.GuildCheckIn,
                 new EmptyRequest(),
                 CheckInCallback));
 
@@ -382,7 +382,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
         /// <returns>Coroutine</returns>
         public IEnumerator CoJoinGuild(Guid id)
         {
-            yield return StartCoroutine(CoSendRequest(CommandCodes.JoinGuild,
+            yield return StartCoroutine(CoSendRequest<SimpleGuildResponse>(CommandCodes.JoinGuild,
                 new SimpleGuidRequest { Id = id },
                 JoinGuildCallback));
 
@@ -399,7 +399,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
         {
             
 
-            yield return StartCoroutine(CoSendRequest(CommandCodes.EnterGuild,
+            yield return StartCoroutine(CoSendRequest<EnterGuildResponse>(CommandCodes.EnterGuild,
                 new EmptyRequest(),
                 EnterGuildCallback));
 
@@ -433,7 +433,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
         /// <returns>Coroutine</returns>
         public IEnumerator CoSearchAndJoinGuild(ulong id)
         {
-            yield return StartCoroutine(CoSendRequest(CommandCodes.IdSearchGuild,
+            yield return StartCoroutine(CoSendRequest<SimpleGuildResponse>(CommandCodes.IdSearchGuild,
                 new SimpleUlongIdRequest { Id = id },
                 JoinGuildCallback));
 
@@ -465,7 +465,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
         public IEnumerator CoCreateGuild(string guildName)
         {
 
-            yield return StartCoroutine(CoSendRequest(CommandCodes.CreateGuild,
+            yield return StartCoroutine(CoSendRequest<CreateGuildResponse>(CommandCodes.CreateGuild,
                 new SimpleStringRequest { Name = guildName },
                 CreateGuildCallback));
 
@@ -495,7 +495,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
         /// <returns>Coroutine</returns>
         public IEnumerator CoGetRecommendGuilds()
         {
-            yield return StartCoroutine(CoSendRequest(CommandCodes.GetRecommendGuilds,
+            yield return StartCoroutine(CoSendRequest<GetRecommendGuildsResponse>(CommandCodes.GetRecommendGuilds,
                 new EmptyRequest(),
                 GetRecommendGuildsCallback));
 

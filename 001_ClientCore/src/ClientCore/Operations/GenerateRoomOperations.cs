@@ -4,13 +4,11 @@ using System.Collections;
 using System.Linq;
 using UnityEngine;
 
-using Dalnolio.Commons.Core;
 using Dalnolio.Pokemon.ClientLibrary;
 using Dalnolio.Pokemon.ClientLibrary.Core;
 using Dalnolio.Pokemon.ClientLibrary.Core.DebugTools;
 using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
-using Dalnolio.Pokemon.ClientLibrary.Core.Network;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
@@ -211,7 +209,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
             #region 处理：有可能在进入滴千房间后，服务器才到账
             if (ClientApplication.Instance.CurrentPlayer.ItemInventory.GetItemCount(OperatorBase.CoreSetting.MaleGenerateItem) != response.MaleGenerateItemCount)
             {
-                ClientApplication.Instance.CurrentPlayer.ItemInventory.AddItem(OperatorBase.CoreSetting.MaleGenerateItem, (uint)Math.Abs(response.MaleGenerateItemCount - ClientApplication.Instance.CurrentPlayer.ItemInventory.GetItemCount(OperatorBase.CoreSetting.MaleGenerateItem)), LogEventTypes.ItemChangeReason.ADD_OTHER);
+                ClientApplication.Instance.CurrentPlayer.ItemInventory.AddItem(OperatorBase.CoreSetting.MaleGenerateItem, (int)Math.Abs(response.MaleGenerateItemCount - ClientApplication.Instance.CurrentPlayer.ItemInventory.GetItemCount(OperatorBase.CoreSetting.MaleGenerateItem)), LogEventTypes.ItemChangeReason.ADD_OTHER);
             }
             #endregion
             if (response.IsKickOff)

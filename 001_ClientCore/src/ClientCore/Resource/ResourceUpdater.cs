@@ -917,7 +917,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Resource
 
                 foreach (ResourceListTemplate template in templates)
                 {
-                    if (template.BundleStage == ClientAssets.BundleStages.Template || GetDownloadedFileSize(template) == template.Size)
+                    if (template.BundleStage == ClientLibrary.Definations.ClientAssets.BundleStages.Template || GetDownloadedFileSize(template) == template.Size)
                     {
                         result.AddFileInfo(template.Id, template.LastUpdate, template.Size, template.FileVersion, false);
                     }
@@ -1018,7 +1018,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Resource
 
                 //以下Case处理LastUpdate相等的情况
                 uint localSize = _list[template.Id].Size;
-                if (template.BundleStage == ClientAssets.BundleStages.Template && localSize == template.Size)
+                if (template.BundleStage == ClientLibrary.Definations.ClientAssets.BundleStages.Template && localSize == template.Size)
                 {
                     //模板文件更新时间相等则认为没有必要下载
                     return false;

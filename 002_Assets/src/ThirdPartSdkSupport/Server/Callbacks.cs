@@ -2,7 +2,7 @@ using Assets.Scripts.UI.Login;
 using SimpleJSON;
 using UnityEngine;
 using Dalnolio.Pokemon.ClientLibrary.Core.DebugTools;
-using Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
+using static Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 
 namespace Assets.Scripts.ThirdPartySDK

@@ -2,7 +2,7 @@
 
 using System;
 using System.Collections.Generic;
-using Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
+using static Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Entities;
 using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;

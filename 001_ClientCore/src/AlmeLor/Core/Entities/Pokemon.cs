@@ -9,7 +9,7 @@ using Dalnolio.Pokemon.ServerClientShared.Entities;
 using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
 using Dalnolio.Pokemon.ServerClientShared.Templates;
 using UnityEngine;
-using Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
+using static Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
 #endregion
 
 namespace Dalnolio.Pokemon.ClientLibrary.Core.Entities

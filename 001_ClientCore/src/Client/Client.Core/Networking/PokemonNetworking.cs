@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
-using Dalnolio.Pokemon.ServerClientShared.Core.OperatorBase;
+using static Dalnolio.Pokemon.ServerClientShared.Core.OperatorBase;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Definations.LogEventTypes;
 using Dalnolio.Pokemon.ServerClientShared.Entities;

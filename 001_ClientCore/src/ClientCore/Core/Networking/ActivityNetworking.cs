@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
-using Dalnolio.Pokemon.ClientLibrary.Core.Models.Players;
 using Dalnolio.Pokemon.ServerClientShared.Net;
 using Dalnolio.Pokemon.ServerClientShared.Net.Request;
 using Dalnolio.Pokemon.ServerClientShared.Net.Response;

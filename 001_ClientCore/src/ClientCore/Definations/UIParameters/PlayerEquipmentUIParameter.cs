@@ -1,5 +1,5 @@
 using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
-using Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
+using static Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
 using Dalnolio.Pokemon.ClientLibrary.Core.Operations.Filters;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 

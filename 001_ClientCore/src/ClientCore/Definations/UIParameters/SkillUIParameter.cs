@@ -1,6 +1,6 @@
 using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
 using Dalnolio.Pokemon.ClientLibrary.Core.Operations.Filters;
-using Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
+using static Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
 
 namespace Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters
 {

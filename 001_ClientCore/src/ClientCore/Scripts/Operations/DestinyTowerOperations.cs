@@ -7,19 +7,13 @@ using Dalnolio.Pokemon.ServerClientShared.Definations;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using ServerDefinations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
-using ServerClientShared.Entities;
 using Dalnolio.Pokemon.ServerClientShared.Net.Response;
 using Dalnolio.Pokemon.ServerClientShared.Templates;
-using ServerClientShared.Definations;
-using ServerClientShared.Core;
-using ServerClientShared.Templates;
 using Dalnolio.Pokemon.ServerClientShared.Entities;
 using UnityEngine;
 namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations {
 using Entity = Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
-using IPlayerEntity = Dalnolio.Pokemon.ClientLibrary.Core.Entities.IPlayerEntity;
     public class DestinyTowerOperations : OperationsBase {
         public List<string> FightWithTowerAwardItems = new List<string>();
 
@@ -57,7 +51,7 @@ using IPlayerEntity = Dalnolio.Pokemon.ClientLibrary.Core.Entities.IPlayerEntity
         /// 进入命运之塔
         /// </summary>
         public IEnumerator CoSendEnterDestinyTowerToServer(Action<DestinyTower> callback) {
-            var retObj = this.StartCoroutine(this.Network.DestinyTower.CoEnterDestinyTower());
+            var retObj = this.StartCoroutine<GameErrorCode>(this.Network.DestinyTower.CoEnterDestinyTower());
             yield return retObj.ActualCoroutine;
 
             var ret = retObj.ReturnValue;
@@ -151,7 +145,7 @@ using IPlayerEntity = Dalnolio.Pokemon.ClientLibrary.Core.Entities.IPlayerEntity
         /// </summary>
         public IEnumerator CoSendFightWithTowerBossToServer() {
             this.IsPassCurrentlayer = false;
-            var retObj = this.StartCoroutine(this.Network.DestinyTower.CoFightWithTowerBoss());
+            var retObj = this.StartCoroutine<GameErrorCode>(this.Network.DestinyTower.CoFightWithTowerBoss());
             yield return retObj.ActualCoroutine;
 
             var ret = retObj.ReturnValue;
@@ -207,7 +201,7 @@ using IPlayerEntity = Dalnolio.Pokemon.ClientLibrary.Core.Entities.IPlayerEntity
         /// 自动挑战命运之塔Boss
         /// </summary>
         public IEnumerator CoSendAutoFightWithTowerBossToServer() {
-            var retObj = this.StartCoroutine(this.Network.DestinyTower.CoAutoFightWithTowerBoss());
+            var retObj = this.StartCoroutine<GameErrorCode>(this.Network.DestinyTower.CoAutoFightWithTowerBoss());
             yield return retObj.ActualCoroutine;
 
             var ret = retObj.ReturnValue;
@@ -284,7 +278,7 @@ using IPlayerEntity = Dalnolio.Pokemon.ClientLibrary.Core.Entities.IPlayerEntity
         /// 扫荡命运之塔
         /// </summary>
         public IEnumerator CoSweepDestinyTowerToServer(Action<Dictionary<string, TemplateWithCount>> callback) {
-            var retObj = this.StartCoroutine(this.Network.DestinyTower.CoSweepDestinyTower());
+            var retObj = this.StartCoroutine<GameErrorCode>(this.Network.DestinyTower.CoSweepDestinyTower());
             yield return retObj.ActualCoroutine;
 
             var ret = retObj.ReturnValue;

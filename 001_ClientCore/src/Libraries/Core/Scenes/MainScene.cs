@@ -1,9 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using Dalnolio.Pokemon.ClientLibrary.Core.Bases;
-using Dalnolio.Pokemon.ClientLibrary.Core.Components;
-using Dalnolio.Pokemon.ClientLibrary.Core.DependencyInject;
-using Dalnolio.Pokemon.ClientLibrary.Core.Loaders;
 
 namespace Dalnolio.Pokemon.ClientLibrary.Core.Scenes
 {

@@ -92,7 +92,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         private IEnumerator CoSendMessage(Guid recevierId, ChatChannel channel, string message,
             Action<GameErrorCode> callback)
         {
-                var co = StartCoroutine(Network.Chat.CoSendChatMessage(Client.CurrentPlayer.Id,
+                var co = StartCoroutine<GameErrorCode>(Network.Chat.CoSendChatMessage(Client.CurrentPlayer.Id,
                     recevierId, channel, message));
                 yield return co.ActualCoroutine;
 
@@ -299,7 +299,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         {
             _requesting = true;
 
-            var co = StartCoroutine(Network.Chat.CoGetChatMessageList(
+            var co = StartCoroutine<GameErrorCode>(Network.Chat.CoGetChatMessageList(
                 ChatChannel.StandardChannel));
             yield return co.ActualCoroutine;
 

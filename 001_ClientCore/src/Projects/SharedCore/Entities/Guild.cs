@@ -2,11 +2,10 @@ using System;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Entities;
 using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
-using Dalnolio.Pokemon.ServerClientShared.Core.OperatorBase;
-using Dalnolio.Pokemon.ServerClientShared.Events;
+using static Dalnolio.Pokemon.ServerClientShared.Core.OperatorBase;
 using Dalnolio.Pokemon.ClientLibrary.Core;
 using Dalnolio.Pokemon.ClientLibrary.Core.DebugTools;
-using Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
+using static Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 

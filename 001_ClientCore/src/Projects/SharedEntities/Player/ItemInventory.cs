@@ -4,12 +4,11 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Entities
     using ServerClientShared.Entities;
     using ServerClientShared.Entities.Entity;
     using ServerClientShared.Definations;
-    using ClientLibrary.Core.Events.EventSenders;
+    using static ClientLibrary.Core.Events.EventSenders;
 using ClientLibrary.Core.Managers;
 using ClientLibrary.Core.DebugTools;
-using ServerClientShared.Core.OperatorBase;
+using static ServerClientShared.Core.OperatorBase;
 using ClientLibrary.Core.Extensions;
-using ServerClientShared.Events;
 
     public  class ItemInventory : IEntity, IItemInventoryEntity
     {

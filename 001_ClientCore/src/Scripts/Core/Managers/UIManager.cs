@@ -5,7 +5,7 @@ using UnityEngine;
 using Dalnolio.Pokemon.ClientLibrary.Core.DebugTools;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Events;
-using Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
+using static Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Resource;
 using Dalnolio.Pokemon.ClientLibrary.Core.Utilities;
@@ -50,7 +50,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Managers
 
                     o.name = o.name.Replace("(Clone)", "");
                     _uiParent = o;
-                }));
+                }, false));
 
             if (_uiParent == null)
                 throw new Exception("UIManager load failed.");

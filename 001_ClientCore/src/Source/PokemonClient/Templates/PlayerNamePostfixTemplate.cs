@@ -1,4 +1,6 @@
 using Dalnolio.Pokemon.ServerClientShared.Definations;
+using Dalnolio.Pokemon.ClientLibrary.Definations.Templates;
+using Dalnolio.Pokemon.ClientLibrary.Definations.ClientAssets;
 
 namespace Dalnolio.Pokemon.ClientLibrary.Templates
 {

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
+using Dalnolio.Pokemon.ClientLibrary.Definations.Templates;
+using Dalnolio.Pokemon.ClientLibrary.Definations.ClientAssets;
 
 namespace Dalnolio.Pokemon.ClientLibrary.Templates
 {

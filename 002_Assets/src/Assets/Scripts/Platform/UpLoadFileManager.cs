@@ -12,7 +12,7 @@ using Dalnolio.Pokemon.ClientLibrary.Core.Resource;
 using Dalnolio.Pokemon.ClientLibrary.Core.Utilities;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.DebugTools;
-using Dalnolio.Pokemon.ServerClientShared.Core.OperatorBase;
+using static Dalnolio.Pokemon.ServerClientShared.Core.OperatorBase;
 
 namespace Assets.Scripts.Platform
 {

@@ -1,12 +1,11 @@
 namespace Dalnolio.Pokemon.ServerClientShared.Definations
 {
     /// <summary>
-    /// 装备部位
+    /// 装备部位: the ten slots of a player; the other names callers use stand as aliases.
     /// </summary>
     public enum PlayerEquipmentPart : byte
     {
-        None,
-        Cloth,
+        None = 0,
         Head,
         Hands,
         Armor,
@@ -17,14 +16,16 @@ namespace Dalnolio.Pokemon.ServerClientShared.Definations
         Finger,
         Weapon,
         OffHandWeapon,
-        Braceblet,
-        MainWeapon,
-        Chest,
-        Shoulder,
-        Belt,
-        SubWeapon,
-        Foot,
-        Hand,
-        Trinket,
+
+        Hand = Hands,
+        Cloth = Armor,
+        Chest = Armor,
+        Braceblet = Wrist,
+        Belt = Legs,
+        Foot = Feet,
+        Shoulder = Neck,
+        Trinket = Finger,
+        MainWeapon = Weapon,
+        SubWeapon = OffHandWeapon,
     }
 }

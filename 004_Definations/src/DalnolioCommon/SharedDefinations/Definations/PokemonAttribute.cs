@@ -26,14 +26,14 @@ namespace Dalnolio.Pokemon.ServerClientShared.Definations
         /// <summary>
         /// The attributes that are not zero, by fight attribute type.
         /// </summary>
-        internal Dictionary<FightAttributeTypes, uint> ToFightAttributeDictionary()
+        internal Dictionary<FightAttributeTypes, ushort> ToFightAttributeDictionary()
         {
-            var attributes = new Dictionary<FightAttributeTypes, uint>();
+            var attributes = new Dictionary<FightAttributeTypes, ushort>();
             var values = new[] { Hp, Attack, Defense, SpAtk, SpDef, Speed, Critical, AvoidCritical };
             for (var i = 0; i < values.Length; i++)
             {
                 if (values[i] != 0)
-                    attributes.Add((FightAttributeTypes)(1 << i), values[i]);
+                    attributes.Add((FightAttributeTypes)(1 << i), (ushort)values[i]);
             }
             return attributes;
         }

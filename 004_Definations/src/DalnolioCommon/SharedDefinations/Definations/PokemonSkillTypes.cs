@@ -27,5 +27,7 @@ namespace Dalnolio.Pokemon.ServerClientShared.Definations
         /// 被动技能
         /// </summary>
         PassiveMove = 5,
+
+        Special = SpecialMove,
     }
 }

@@ -31,5 +31,9 @@ namespace Dalnolio.Pokemon.ServerClientShared.Definations
         /// 敌方 全体
         /// </summary>
         EnemyAll = 6,
+
+        MySelf = Self,
+        MySelfSingle = SelfSingle,
+        MySelfAll = SelfAll,
     }
 }

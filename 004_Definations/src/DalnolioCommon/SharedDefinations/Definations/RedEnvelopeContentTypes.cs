@@ -11,5 +11,9 @@ namespace Dalnolio.Pokemon.ServerClientShared.Definations
         /// 礼金
         /// </summary>
         Ricedumpling = 1,
+
+        Money = RealMoney,
+        ItemForDragonBoat = Ricedumpling,
+        RiceDumplings = Ricedumpling,
     }
 }

@@ -33,7 +33,25 @@ namespace Dalnolio.Pokemon.ServerClientShared.Entities.Entity
         Freeze = 1048576,
         Poison = 2097152,
         Afraid = 4194304,
-        AddSelfPokemonBuff = 8388608
+        AddSelfPokemonBuff = 8388608,
+
+        Normal = Hit,
+        ReleaseSelfFreezed = RemoveSelfFreeze,
+        ReleaseSelfBurn = RemoveSelfBurn,
+        ReleaseSelfPoison = RemoveSelfPosion,
+        ImproveAttribute = AddSelfBuff,
+        RecoverHp = SkillHpChange,
+        ReleaseFreezed = RemoveEnemyFreeze,
+        ReleaseBurn = RemoveEnemyBurn,
+        TargetAttribute = AddEnemyBuff,
+        AddEffect = AddEnemyEffect,
+        Drain = SelfDrain,
+        Recoil = SelfRecoil,
+        RemoveEffect = RemoveEnemyEffects,
+        Paralysed = Paralysis,
+        Sleeping = Sleep,
+        Freezed = Freeze,
+        Scared = Afraid,
     }
 
     public enum GroupTypes : byte
@@ -42,7 +60,15 @@ namespace Dalnolio.Pokemon.ServerClientShared.Entities.Entity
         Boss,
         Minion,
         GuildBoss,
-        DestinyBoss
+        DestinyBoss,
+        DestinyTowerAi,
+        Robot,
+
+        NormalType = Player,
+        BossType = Boss,
+        GuildExerciseType = Minion,
+        GuildExerciseBossType = GuildBoss,
+        StageBossType = DestinyBoss,
     }
 
     [Flags]
@@ -66,7 +92,17 @@ namespace Dalnolio.Pokemon.ServerClientShared.Entities.Entity
         AllEnemy = 32768,
         SelfAllBuff = 65536,
         SelfBuff = 131072,
-        Berserk = 262144
+        Berserk = 262144,
+
+        UnableSkill = SelfEffectActive,
+        EscapeAfterInjure = Dead,
+        Normal = ReleaseSkill,
+        NoEffectCast = NoCd,
+        Sleeping = Sleep,
+        Paralysed = Paralysis,
+        Freezed = Freeze,
+        Scared = Afraid,
+        RageDamage = Berserk,
     }
 
     public enum EffectLevels : byte
@@ -74,6 +110,8 @@ namespace Dalnolio.Pokemon.ServerClientShared.Entities.Entity
         None = 0,
         Normal,
         Good,
-        Bad
+        Bad,
+
+        NormalEffect = Normal,
     }
 }

@@ -44,6 +44,23 @@ namespace Dalnolio.Pokemon.ServerClientShared.Net
         UnknownCommand = 501,
         ServiceDown = 503,
         VersionError = 505,
+
+        // ---- Aliases: the names the client's callers (001_ClientCore, 002_Assets) use ----
+        // HTTP meaning of the member each equals. No switch lists an alias with its target.
+        OK = Ok,
+        Success = Ok,
+        NoError = Ok,
+        Normal = Ok,
+        Unauthorized = NotAuthorized,
+        MethodNotAllowed = CommandNotAllowed,
+        InternalServerError = ServerError,
+        NotImplemented = UnknownCommand,
+        ServiceUnavailable = ServiceDown,
+        HttpVersionNotSupported = VersionError,
+
+        // ---- New values (HTTP numbers) the callers name and the enum had no member for ----
+        BadGateway = 502,
+        GatewayTimeout = 504,
     }
 
 }

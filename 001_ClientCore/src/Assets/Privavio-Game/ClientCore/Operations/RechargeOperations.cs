@@ -126,7 +126,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations {
             foreach (var item in failedOrders) {
                 str += string.Format("订单{0}充值失败，错误码：{1}，请联系客服解决。\n".@_(), item.OrderId, (int)item.Status);
             }
-            UIManager.Instance.ShowMessageBox("充值失败".@_(), str, "确定".@_());
+            UIManager.Instance.ShowMessageBox("充值失败".@_(), str, "确定".@_(), "", true);
 
 
         }
@@ -140,7 +140,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations {
             StartCoroutine(CoGetPayParamsFromServer(productId, callback));
         }
         IEnumerator CoGetPayParamsFromServer(string productId, Action<GameErrorCode> callback) {
-            var result = StartCoroutine(Network.Recharge.CoGetPayOrderIdAndPaySecret(productId));
+            var result = StartCoroutine<GameErrorCode>(Network.Recharge.CoGetPayOrderIdAndPaySecret(productId));
             yield return result.ActualCoroutine;
             callback(result.ReturnValue);
         }
@@ -209,7 +209,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations {
         }
 
         public IEnumerator CoSendBuyVipBoxMsg(string vipBoxId, Action<GameErrorCode,string> callback) {
-            var result = StartCoroutine(Network.Recharge.CoSendBuyVipBox(vipBoxId));
+            var result = StartCoroutine<GameErrorCode>(Network.Recharge.CoSendBuyVipBox(vipBoxId));
             yield return result.ActualCoroutine;
             callback(result.ReturnValue,vipBoxId);
         }
@@ -248,14 +248,14 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations {
         public IEnumerator CoSendGetCardValidPeriodMsg(Action<GameErrorCode, Dictionary<string, uint>> callback, bool forceRefresh = false) {
             //打开暂存的充值界面
             if (forceRefresh) {
-                var result = StartCoroutine(Network.Recharge.CoSendGetCardValidPeriod());
+                var result = StartCoroutine<GameErrorCode>(Network.Recharge.CoSendGetCardValidPeriod());
                 yield return result.ActualCoroutine;
                 callback(result.ReturnValue, _cardValidDays);
                 yield break;
             }
             //打开新的充值界面
             if (_RequestCardValidDaysFinished == false) {
-                var result = StartCoroutine(Network.Recharge.CoSendGetCardValidPeriod());
+                var result = StartCoroutine<GameErrorCode>(Network.Recharge.CoSendGetCardValidPeriod());
                 yield return result.ActualCoroutine;
                 callback(result.ReturnValue, _cardValidDays);
             }

@@ -37,7 +37,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations {
             };
         }
         public IEnumerator CoGetRedEnvelope(RedEnvelope redEnvelope) {
-            var result = StartCoroutine(NetworkManager.Instance.RedEnvelope.CoGetRedEnvelope(redEnvelope.EnvelopeId));
+            var result = StartCoroutine<GameErrorCode>(NetworkManager.Instance.RedEnvelope.CoGetRedEnvelope(redEnvelope.EnvelopeId));
             yield return result.ActualCoroutine;
             if (result.ReturnValue == GameErrorCode.OK) {
                 if (RedEnvelopeList != null && RedEnvelopeList.Contains(redEnvelope)) {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
-using Dalnolio.Pokemon.ClientTemplates.Resources;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Net;
 using Dalnolio.Pokemon.ServerClientShared.Net.Request;

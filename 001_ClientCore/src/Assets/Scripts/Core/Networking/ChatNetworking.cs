@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.DebugTools;
-using Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
+using static Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
@@ -10,7 +10,6 @@ using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
 using Dalnolio.Pokemon.ServerClientShared.Net;
 using Dalnolio.Pokemon.ServerClientShared.Net.Request;
 using Dalnolio.Pokemon.ServerClientShared.Net.Response;
-using Dalnolio.Pokemon.ServerClientShared.Utilities;
 
 namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
 {

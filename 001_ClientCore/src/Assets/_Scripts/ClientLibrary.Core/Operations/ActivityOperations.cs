@@ -5,22 +5,14 @@ using UnityEngine;
 using Dalnolio.Pokemon.ClientLibrary.Core.DebugTools;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
-using Dalnolio.Pokemon.ClientLibrary.Core.Network;
 using Dalnolio.Pokemon.ClientLibrary.Core.Utilities;
-using Dalnolio.Pokemon.ClientLibrary.Model;
 using Dalnolio.Pokemon.ClientLibrary.Templates;
 using System;
 using System.Collections.Generic;
 using Dalnolio.Pokemon.ClientLibrary.Core;
-using Dalnolio.Pokemon.ClientLibrary.Entities;
-using Dalnolio.Pokemon.ClientLibrary.Model.Entities;
-using Dalnolio.Pokemon.ClientLibrary.Network.ServerSession;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Entities;
-using Dalnolio.Pokemon.ServerClientShared.Json;
-using Dalnolio.Pokemon.ServerClientShared.Properties;
 using Dalnolio.Pokemon.ServerClientShared.Templates;
-using Dalnolio.Pokemon.ServerClientShared.Utilities;
 
 namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
 {
@@ -59,7 +51,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         /// <returns></returns>
         public IEnumerator CoSendGetActivitiesInfoRequest(Action<GameErrorCode> callback)
         {
-            var coroutine = StartCoroutine(Network.Activity.CoGetActivitiesInfoMation());
+            var coroutine = StartCoroutine<GameErrorCode>(Network.Activity.CoGetActivitiesInfoMation());
             yield return coroutine.ActualCoroutine;
             yield break;
         }
@@ -106,7 +98,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         /// <returns></returns>
         public IEnumerator CoSendGetLoginAwardRequest(byte type, int id, string imei, Action<GameErrorCode> callback)
         {
-            var coroutine = StartCoroutine(Network.Activity.CoGetAward(type, id, imei));
+            var coroutine = StartCoroutine<GameErrorCode>(Network.Activity.CoGetAward(type, id, imei));
             yield return coroutine.ActualCoroutine;
 
             callback(coroutine.ReturnValue);
@@ -136,7 +128,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         /// <returns></returns>
         public IEnumerator CoSendGetDragonBoatAwardRequest(byte type, int id, string imei, Action<GameErrorCode> callback)
         {
-            var coroutine = StartCoroutine(Network.Activity.CoGetDragonBoatAward(type, id, imei));
+            var coroutine = StartCoroutine<GameErrorCode>(Network.Activity.CoGetDragonBoatAward(type, id, imei));
             yield return coroutine.ActualCoroutine;
 
             callback(coroutine.ReturnValue);
@@ -176,7 +168,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         public IEnumerator CoGetCountdwonGift()
         {
             var template = GetCountdownGiftTemplate();
-            var coroutine = StartCoroutine(Network.Activity.CoGetCountdwonGift(10, template.SerialNumber, template.ActivityUniqueId));
+            var coroutine = StartCoroutine<GameErrorCode>(Network.Activity.CoGetCountdwonGift(10, template.SerialNumber, template.ActivityUniqueId));
             yield return coroutine.ActualCoroutine;
             if (coroutine.ReturnValue == GameErrorCode.Success) {
             } else {
@@ -266,7 +258,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         {
             var template = GetSecondDayGiftTemplate();
             Coroutine<GameErrorCode> coroutine = null;
-            coroutine = StartCoroutine(Network.Activity.CoGetLoginPokemonGift(11, template.SerialNumber, template.ActivityUniqueId));
+            coroutine = StartCoroutine<GameErrorCode>(Network.Activity.CoGetLoginPokemonGift(11, template.SerialNumber, template.ActivityUniqueId));
 
             yield return coroutine.ActualCoroutine;
             if (coroutine.ReturnValue == GameErrorCode.Success) {

@@ -11,10 +11,9 @@ using Dalnolio.Pokemon.ClientLibrary.Core.Operations.Filters;
 using Dalnolio.Pokemon.ServerClientShared.Core;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Templates;
-using Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
+using static Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
 using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
 using Dalnolio.Pokemon.ServerClientShared.Net.Response;
-using Dalnolio.Pokemon.ClientLibrary.Core.Sdk;
 
 namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
 {
@@ -73,7 +72,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
 
         private IEnumerator CoEquipLevelUp(PlayerEquipment playerEquipment, Action<int, Dictionary<FightAttributeTypes, uint>,GameErrorCode> callback)
         {
-            var coroutine = StartCoroutine(Network.PlayerEquipment.CoLevelUpEquipment(playerEquipment.Id));
+            var coroutine = StartCoroutine<GameErrorCode>(Network.PlayerEquipment.CoLevelUpEquipment(playerEquipment.Id));
             yield return coroutine.ActualCoroutine;
             var level = 0;
             var expandAttrs = new Dictionary<FightAttributeTypes, uint>();
@@ -121,7 +120,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         public IEnumerator CoRefreshPlayerEquipment(PlayerEquipment playerEquipment, Dictionary<FightAttributeTypes, PlayerEquipmentAttribute> selectRandomAttr)
         {
             _refreshedEquipment = playerEquipment;
-            var coroutine = StartCoroutine(Network.PlayerEquipment.CoRefreshPlayerEquipment(playerEquipment.Id, GetLockedAttributeTag(selectRandomAttr)));
+            var coroutine = StartCoroutine<GameErrorCode>(Network.PlayerEquipment.CoRefreshPlayerEquipment(playerEquipment.Id, GetLockedAttributeTag(selectRandomAttr)));
             yield return coroutine.ActualCoroutine;
             if (coroutine.ReturnValue == GameErrorCode.Success)
             {
@@ -149,7 +148,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
                 }
                 
                 var gameManager = SingletonMonoBehaviourBase<GameManager>.Instance;
-                uint battlePointChanged;
+                int battlePointChanged;
                 gameManager.PlayerLogic.SharedPlayerOperator.ChangePlayerAttribute(attrChanges, out battlePointChanged);
             }
             
@@ -251,7 +250,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
 
         public IEnumerator CoFusionEquipment(Action<uint, List<PlayerEquipment>, GameErrorCode> callback)
         {
-            var coroutine = StartCoroutine(Network.PlayerEquipment.CoFusionEquipment(_equipListExceptNull));
+            var coroutine = StartCoroutine<GameErrorCode>(Network.PlayerEquipment.CoFusionEquipment(_equipListExceptNull));
             yield return coroutine.ActualCoroutine;
             if (coroutine.ReturnValue == GameErrorCode.Success)
             {
@@ -280,7 +279,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         #region 装备铭刻
         public IEnumerator CoGetForgePlayerEquipmentInfo(Action<PlayerEquipment, GameErrorCode> callback)
         {
-            var coroutine = StartCoroutine(Network.PlayerEquipment.CoGetForgePlayerEquipment());
+            var coroutine = StartCoroutine<GameErrorCode>(Network.PlayerEquipment.CoGetForgePlayerEquipment());
             yield return coroutine.ActualCoroutine;
             callback(_currentCanForgeEquipment, coroutine.ReturnValue);
         }
@@ -322,7 +321,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
 
         private IEnumerator CoRefreshForgePlayerEquipmentInfo(uint realMoneyCost, Action<PlayerEquipment, GameErrorCode> callback)
         {
-            var coroutine = StartCoroutine(Network.PlayerEquipment.CoRefreshForgePlayerEquipment());
+            var coroutine = StartCoroutine<GameErrorCode>(Network.PlayerEquipment.CoRefreshForgePlayerEquipment());
             yield return coroutine.ActualCoroutine;
             if (coroutine.ReturnValue == GameErrorCode.Success)
             {
@@ -340,7 +339,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
 
         public IEnumerator CoForgePlayerEquipment(Action<PlayerEquipment, GameErrorCode> callback)
         {
-            var coroutine = StartCoroutine(Network.PlayerEquipment.CoForgePlayerEquipment());
+            var coroutine = StartCoroutine<GameErrorCode>(Network.PlayerEquipment.CoForgePlayerEquipment());
             yield return coroutine.ActualCoroutine;
             callback(_currentCanForgeEquipment, coroutine.ReturnValue);
         }
@@ -367,7 +366,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
 
         public IEnumerator CoGetArenaInfoForHonor(Action<GameErrorCode> callback)
         {
-            var coroutine = StartCoroutine(Network.PlayerEquipment.CoGetArenaInfoForHonor());
+            var coroutine = StartCoroutine<GameErrorCode>(Network.PlayerEquipment.CoGetArenaInfoForHonor());
             yield return coroutine.ActualCoroutine;
             callback(coroutine.ReturnValue);
         }
@@ -409,7 +408,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         }
         public IEnumerator CoHonorForgePlayerEquipment(string tempId, Action<GameErrorCode> callback)
         {
-            var coroutine = StartCoroutine(Network.PlayerEquipment.CoHonorForgePlayerEquipment(tempId));
+            var coroutine = StartCoroutine<GameErrorCode>(Network.PlayerEquipment.CoHonorForgePlayerEquipment(tempId));
             yield return coroutine.ActualCoroutine;
             callback(coroutine.ReturnValue);
         }
@@ -449,7 +448,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
 
         public IEnumerator CoSendReplacePlayerEquipment(PlayerEquipmentPart part,Guid equipGuid, Action<GameErrorCode> callback)
         {
-            var coroutine = StartCoroutine(Network.PlayerEquipment.CoReplacePlayerEquipment(part, equipGuid));
+            var coroutine = StartCoroutine<GameErrorCode>(Network.PlayerEquipment.CoReplacePlayerEquipment(part, equipGuid));
             yield return coroutine.ActualCoroutine;
             callback(coroutine.ReturnValue);
         }
@@ -468,7 +467,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
 
         public IEnumerator CoSendRemovePlayerEquipment(PlayerEquipmentPart part, Guid equipGuid, Action<GameErrorCode> callback)
         {
-            var coroutine = StartCoroutine(Network.PlayerEquipment.CoRemovePlayerEquipment(part));
+            var coroutine = StartCoroutine<GameErrorCode>(Network.PlayerEquipment.CoRemovePlayerEquipment(part));
             yield return coroutine.ActualCoroutine;
             callback(coroutine.ReturnValue);
         }
@@ -487,7 +486,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
 
         public IEnumerator CoSendAddPlayerEquipment(PlayerEquipmentPart part, Guid equipGuid, Action<GameErrorCode> callback)
         {
-            var coroutine = StartCoroutine(Network.PlayerEquipment.CoAddPlayerEquipment(part, equipGuid));
+            var coroutine = StartCoroutine<GameErrorCode>(Network.PlayerEquipment.CoAddPlayerEquipment(part, equipGuid));
             yield return coroutine.ActualCoroutine;
             callback(coroutine.ReturnValue);
         }
@@ -556,7 +555,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         /// <returns></returns>
         public IEnumerator CoDrillPlayerEquipment(PlayerEquipment playerEquipment, byte position)
         {
-            var coroutine = StartCoroutine(Network.PlayerEquipment.CoDrillPlayerEquipment(playerEquipment.Id, position));
+            var coroutine = StartCoroutine<GameErrorCode>(Network.PlayerEquipment.CoDrillPlayerEquipment(playerEquipment.Id, position));
             yield return coroutine.ActualCoroutine;
             if (coroutine.ReturnValue == GameErrorCode.Success)
             {
@@ -604,7 +603,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         /// <returns></returns>
         public IEnumerator CoInlayJewel(PlayerEquipment playerEquipment, string jewelId, byte position)
         {
-            var coroutine = StartCoroutine(Network.PlayerEquipment.CoInlayJewel(playerEquipment.Id, position, jewelId));
+            var coroutine = StartCoroutine<GameErrorCode>(Network.PlayerEquipment.CoInlayJewel(playerEquipment.Id, position, jewelId));
             yield return coroutine.ActualCoroutine;
             if (coroutine.ReturnValue == GameErrorCode.Success)
             {
@@ -674,7 +673,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         /// <returns></returns>
         public IEnumerator CoDigoutJewel(PlayerEquipment playerEquipment, List<byte> positions)
         {
-            var coroutine = StartCoroutine(Network.PlayerEquipment.CoDigoutJewel(playerEquipment.Id, positions));
+            var coroutine = StartCoroutine<GameErrorCode>(Network.PlayerEquipment.CoDigoutJewel(playerEquipment.Id, positions));
             yield return coroutine.ActualCoroutine;
             
             if (coroutine.ReturnValue == GameErrorCode.Success)
@@ -768,7 +767,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
             _position = position;
             _levelupSuccessAction = successCallback;
             _levelupFailAction = failCallback;
-            var coroutine = StartCoroutine(Network.PlayerEquipment.CoLevelUpEquippedJewel(playerEquipment.Id, position));
+            var coroutine = StartCoroutine<GameErrorCode>(Network.PlayerEquipment.CoLevelUpEquippedJewel(playerEquipment.Id, position));
             yield return coroutine.ActualCoroutine;
             if (coroutine.ReturnValue == GameErrorCode.Success)
             {
@@ -882,7 +881,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         /// <returns></returns>
         public IEnumerator CoSendInheritRelicEquipment(Guid fromGuid,Guid toGuid, Action<GameErrorCode> callback)
         {
-            var coroutine = StartCoroutine(Network.PlayerEquipment.CoInheritRelicEquipment(fromGuid,toGuid));
+            var coroutine = StartCoroutine<GameErrorCode>(Network.PlayerEquipment.CoInheritRelicEquipment(fromGuid,toGuid));
             yield return coroutine.ActualCoroutine;
             callback(coroutine.ReturnValue);
         }
@@ -934,7 +933,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         /// <returns></returns>
         public IEnumerator CoSendRelicEquipmentEat(Guid guid, List<Guid> consumGuids, Action<GameErrorCode> callback)
         {
-            var coroutine = StartCoroutine(Network.PlayerEquipment.CoRelicEquipmentEat(guid, consumGuids));
+            var coroutine = StartCoroutine<GameErrorCode>(Network.PlayerEquipment.CoRelicEquipmentEat(guid, consumGuids));
             yield return coroutine.ActualCoroutine;
             callback(coroutine.ReturnValue);
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Dalnolio.Pokemon.ClientLibrary.Core.Events;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using Dalnolio.Pokemon.ServerClientShared.Core;
@@ -8,8 +9,7 @@ using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Entities;
 using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
 using Dalnolio.Pokemon.ServerClientShared.Templates;
-using Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
-using Dalnolio.Pokemon.Definations;
+using static Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
 
 namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
 {
@@ -148,14 +148,14 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         private IEnumerator CoTrain(Guid pokemonId, bool byGameMoney, int count, Action<GameErrorCode> callback)
         {
             var coroutine = byGameMoney ? Network.Pokemon.CoTrainByGameMoney(pokemonId) : Network.Pokemon.CoTrainByRealMoney(pokemonId, count);
-            var _cort = this.StartCoroutine(coroutine);
+            var _cort = this.StartCoroutine<GameErrorCode>(coroutine);
             yield return _cort.ActualCoroutine;
             callback(_cort.ReturnValue);
         }
 
         private IEnumerator CoAcceptTrain(Guid pokemonId, Action<GameErrorCode> callback)
         {
-            var _coroutine = this.StartCoroutine(Network.Pokemon.CoAcceptGameMoneyTrainResult(pokemonId));
+            var _coroutine = this.StartCoroutine<GameErrorCode>(Network.Pokemon.CoAcceptGameMoneyTrainResult(pokemonId));
             yield return _coroutine.ActualCoroutine;
             callback(_coroutine.ReturnValue);
         }
@@ -230,7 +230,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
 
         private IEnumerator CoLevelUpSkill(Guid pokemonId, byte slot, Action<GameErrorCode> uiCallback, Action<bool> successCallback)
         {
-            var _cort = this.StartCoroutine(Network.Pokemon.CoLevelUpSkill(pokemonId, slot, successCallback));
+            var _cort = this.StartCoroutine<GameErrorCode>(Network.Pokemon.CoLevelUpSkill(pokemonId, slot, successCallback));
             yield return _cort.ActualCoroutine;
 
             uiCallback(_cort.ReturnValue);
@@ -253,7 +253,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
 
         public IEnumerator CoSendAddPokemonToTeam(Guid guid, Action<GameErrorCode> callback)
         {
-            var _cort = this.StartCoroutine(Network.Pokemon.CoSendAddPokemon(guid));
+            var _cort = this.StartCoroutine<GameErrorCode>(Network.Pokemon.CoSendAddPokemon(guid));
             yield return _cort.ActualCoroutine;
             callback(_cort.ReturnValue);
         }
@@ -288,7 +288,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         /// <returns></returns>
         public IEnumerator CoSendReplacePokemon(byte slot, Guid guid, Action<GameErrorCode> callback)
         {
-            var _cort = this.StartCoroutine(Network.Pokemon.CoSendReplacePokemon(slot, guid));
+            var _cort = this.StartCoroutine<GameErrorCode>(Network.Pokemon.CoSendReplacePokemon(slot, guid));
             yield return _cort.ActualCoroutine;
             callback(_cort.ReturnValue);
         }
@@ -303,14 +303,14 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
 
         public IEnumerator CoSendLockForWonder(Guid guid, Action<GameErrorCode> callback)
         {
-            var _cort = this.StartCoroutine(Network.Pokemon.CoLockForWonder(guid));
+            var _cort = this.StartCoroutine<GameErrorCode>(Network.Pokemon.CoLockForWonder(guid));
             yield return _cort.ActualCoroutine;
             callback(_cort.ReturnValue);
         }
 
         public IEnumerator CoSendUnLockForWonder(Guid guid, Action<GameErrorCode> callback)
         {
-            var _cort = this.StartCoroutine(Network.Pokemon.CoUnLockForWonder(guid));
+            var _cort = this.StartCoroutine<GameErrorCode>(Network.Pokemon.CoUnLockForWonder(guid));
             yield return _cort.ActualCoroutine;
             callback(_cort.ReturnValue);
         }
@@ -514,7 +514,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
                 guidList.Add(consumePm.Id);
             }
             _consumePokemons = consumePms;
-            var _cort = this.StartCoroutine(Network.Pokemon.CoEvolve(pokemon.Id, guidList));
+            var _cort = this.StartCoroutine<GameErrorCode>(Network.Pokemon.CoEvolve(pokemon.Id, guidList));
             yield return _cort.ActualCoroutine;
             if (_cort.ReturnValue == GameErrorCode.Success)
             {   

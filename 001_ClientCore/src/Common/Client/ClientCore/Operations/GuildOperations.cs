@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dalnolio.Pokemon.ClientLibrary.Core.Cache;
 using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
-using Dalnolio.Pokemon.ClientLibrary.Core.Setup;
 using Dalnolio.Pokemon.ClientLibrary.Core.Utilities;
 using System.Collections;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
@@ -14,7 +12,7 @@ using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Entities;
 using Dalnolio.Pokemon.ServerClientShared.Core;
 using Dalnolio.Pokemon.ClientLibrary.Core.DebugTools;
-using Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
+using static Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
 namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
 {
     public class GuildOperations : OperationsBase

@@ -8,6 +8,7 @@ using Dalnolio.Pokemon.ClientLibrary.Core.DebugTools;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using Dalnolio.Pokemon.ServerClientShared.Core;
+using static Dalnolio.Pokemon.ServerClientShared.Core.OperatorBase;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
 using Dalnolio.Pokemon.ServerClientShared.Net.Response;
@@ -36,7 +37,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         internal override void Init()
         {
             base.Init();
-            GroupCompetitionConfig.SetGroupCompetitionConfig(TemplateManager.Instance.FindTemplateFromCache<PokemonContestMobTemplate>().ToList());
+            GroupCompetitionConfig.SetGroupCompetitionConfig(Managers.TemplateManager.Instance.FindTemplateFromCache<PokemonContestMobTemplate>().ToList());
         }
 
         #region 辅助数据

@@ -2,31 +2,28 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 
-using Dalnolio.Pokemon.ClientLibrary.Core.Events.Args;
 using Dalnolio.Pokemon.ClientLibrary.Core.Events.EventArgs;
-using Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
+using static Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Net;
-using Dalnolio.Pokemon.ServerClientShared.Net.Packet.Actuals;
 using Dalnolio.Pokemon.ServerClientShared.Net.Request;
 using Dalnolio.Pokemon.ServerClientShared.Net.Response;
 using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
 using Dalnolio.Pokemon.ServerClientShared.Core;
 using Dalnolio.Utilities;
-using EventArgs = Dalnolio.Pokemon.ClientLibrary.Core.Events.EventArgs.EventArgs;
 
-using Dalnolio.Pokemon.ClientLibrary.Core.Entities.MagnificentMatch;
 
-using Dalnolio.Pokemon.ServerClientShared.Entities.Entity.MagnificentMatch;
 
 namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
 {
     public class PlayerNetworking : NetworkingBase
     {
+        internal GameErrorCode LastGameErrorCode { get; private set; }
+
         #region Redeem Codes
 
         internal IEnumerator CoRedeemCode(string cdkey)

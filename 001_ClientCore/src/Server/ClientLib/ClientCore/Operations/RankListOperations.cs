@@ -11,7 +11,6 @@ using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
 using Dalnolio.Pokemon.ServerClientShared.Net.Response;
 using Dalnolio.Pokemon.ServerClientShared.Templates;
-using Dalnolio.Shared.Utilities;
 
 namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
 {
@@ -169,7 +168,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         #region CoGetPlayerRankingList
         public IEnumerator CoGetPlayerRankingList(Action pcallback)
         {
-            var co = StartCoroutine(NetworkManager.Instance.RankList.CoGetPlayerRankingList());
+            var co = StartCoroutine<GameErrorCode>(NetworkManager.Instance.RankList.CoGetPlayerRankingList());
             yield return co.ActualCoroutine;
 
             if (co.ReturnValue == GameErrorCode.Success)
@@ -193,7 +192,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         #region CoGetPokemonRankingList
         public IEnumerator CoGetPokemonRankingList()
         {
-            var co = StartCoroutine(NetworkManager.Instance.RankList.CoGetPokemonRankingList());
+            var co = StartCoroutine<GameErrorCode>(NetworkManager.Instance.RankList.CoGetPokemonRankingList());
             yield return co.ActualCoroutine;
 
             if (co.ReturnValue == GameErrorCode.Success)
@@ -218,7 +217,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         #region CoGetGalleryXPRankingList
         public IEnumerator CoGetGalleryRankingList()
         {
-            var co = StartCoroutine(NetworkManager.Instance.RankList.CoGetGalleryRankingList());
+            var co = StartCoroutine<GameErrorCode>(NetworkManager.Instance.RankList.CoGetGalleryRankingList());
             yield return co.ActualCoroutine;
 
             if (co.ReturnValue == GameErrorCode.Success)
@@ -250,7 +249,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         /// <returns>The get red envelope ranking list.</returns>
         public IEnumerator CoGetRedEnvelopeRankingList()
         {
-            var co = StartCoroutine(NetworkManager.Instance.RankList.CoGetRedEnvelopeRankingList());
+            var co = StartCoroutine<GameErrorCode>(NetworkManager.Instance.RankList.CoGetRedEnvelopeRankingList());
             yield return co.ActualCoroutine;
 
             if (co.ReturnValue == GameErrorCode.Success)

@@ -150,6 +150,17 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Managers
             callback(assetId, instantiated, version, result, data);
         }
 
+        /// <summary>
+        /// A loaded prefab is instantiated into the scene (unless told not to), other assets only when forced.
+        /// </summary>
+        private static TResource TryInstantiate<TResource>(Object loadedAsset, bool dontInstantiate, bool forceInstantiate)
+            where TResource : Object
+        {
+            if (forceInstantiate || (!dontInstantiate && loadedAsset is GameObject))
+                return Instantiate(loadedAsset) as TResource;
+            return loadedAsset as TResource;
+        }
+
         private IEnumerator CoLoadFromResource(string assetId, AssetBundleInfo info, Action<Object> callback)
         {
             _loadFromResourceQueue.Enqueue(assetId);

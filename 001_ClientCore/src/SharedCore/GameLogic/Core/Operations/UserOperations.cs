@@ -10,7 +10,7 @@ using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using Dalnolio.Pokemon.ClientLibrary.Definations.Templates;
 using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
 using Dalnolio.Pokemon.ClientLibrary.Templates;
-using Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
+using static Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
 using Dalnolio.Pokemon.ClientLibrary.Core.Utilities;
 using Dalnolio.Pokemon.ServerClientShared.Core;
 using Dalnolio.Pokemon.ServerClientShared.Definations;

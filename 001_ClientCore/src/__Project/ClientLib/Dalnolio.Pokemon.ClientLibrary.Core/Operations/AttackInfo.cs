@@ -1,6 +1,5 @@
 using System;
 using Dalnolio.Pokemon.ClientLibrary.Core.Operations;
-using Pokemon.Core.Monster.MonsterEntity;
 
 namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
 {

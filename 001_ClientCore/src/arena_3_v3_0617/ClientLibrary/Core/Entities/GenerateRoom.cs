@@ -8,7 +8,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Entities
     using ServerClientShared.Entities;
     using ServerClientShared.Entities.Entity;
     using ClientLibrary.Core.DebugTools;
-    using ServerClientShared.Core.OperatorBase;
+    using static ServerClientShared.Core.OperatorBase;
     public class GenerateRoom : IEntity, IGenerateRoomEntity
     {
         private GenerateRoomInfoEntity _generateRoomInfoEntity;

@@ -5,7 +5,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Entities
 using ServerClientShared.Entities;
 using ClientLibrary.Core.Extensions;
 using ClientLibrary.Core.Events;
-using ClientLibrary.Core.Events.EventSenders;
+using static ClientLibrary.Core.Events.EventSenders;
 using ClientLibrary.Core.Managers;
 using ClientLibrary.Core.DebugTools;
     using ServerClientShared.Entities.Entity;

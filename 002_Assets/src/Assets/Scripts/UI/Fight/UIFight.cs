@@ -13,7 +13,7 @@ using Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters;
 using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
 using Dalnolio.Pokemon.ClientLibrary.Core.Events;
 using Dalnolio.Pokemon.ClientLibrary.Core.Events.EventArgs;
-using Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
+using static Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using Dalnolio.Pokemon.ClientLibrary.Core.Operations;
@@ -24,7 +24,7 @@ using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Utilities;
 
 using Dalnolio.Pokemon.ServerClientShared.Core;
-using Dalnolio.Pokemon.ServerClientShared.Core.OperatorBase;
+using static Dalnolio.Pokemon.ServerClientShared.Core.OperatorBase;
 using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
 using Dalnolio.Pokemon.ServerClientShared.Templates;
 using Dalnolio.Pokemon.ServerClientShared.Templates.MiscConfigTemplate;

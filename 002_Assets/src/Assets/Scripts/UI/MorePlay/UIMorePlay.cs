@@ -4,7 +4,7 @@ using UnityEngine;
 using GameLogic;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
-using Dalnolio.Pokemon.ServerClientShared.Core.OperatorBase;
+using static Dalnolio.Pokemon.ServerClientShared.Core.OperatorBase;
 using Assets.Scripts.UI.Tools;
 using Self.UI.Logic.ViewLogic.LogicDefine;
 namespace Assets.Scripts.UI.MorePlay

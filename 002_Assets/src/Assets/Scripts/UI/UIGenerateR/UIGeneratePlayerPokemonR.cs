@@ -12,7 +12,7 @@ using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using Dalnolio.Pokemon.ClientLibrary.Core.Operations.GenerateRoomOperations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Operations.GenerateRoomOperations.Requests;
 using Dalnolio.Pokemon.ClientLibrary.Core.Operations.GenerateRoomOperations.Responses;
-using Dalnolio.Pokemon.ServerClientShared.Core.OperatorBase;
+using static Dalnolio.Pokemon.ServerClientShared.Core.OperatorBase;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Entities;
 using Dalnolio.Pokemon.ServerClientShared.Enums;

@@ -173,5 +173,6 @@ namespace Dalnolio.Pokemon.ServerClientShared.Definations.LogEventTypes
         UseItemIncrese,
         LevelUpAssetConsume,
         JewelDisassembleConsume,
+        OtherReasons,
     }
 }

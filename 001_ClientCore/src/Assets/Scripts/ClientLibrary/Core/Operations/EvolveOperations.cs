@@ -7,7 +7,6 @@ using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using Dalnolio.Pokemon.ServerClientShared.Core;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Net.Response;
-using Dalnolio.Pokemon.ServerClientShared.Net.Send;
 using Item = Dalnolio.Pokemon.ClientLibrary.Core.Entities.Item;
 
 namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations

@@ -7,7 +7,7 @@ using Dalnolio.Pokemon.ServerClientShared.Core;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Net.Response;
 using Item = Dalnolio.Pokemon.ClientLibrary.Core.Entities.Item;
-using Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
+using static Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
 
 namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
 {
@@ -64,7 +64,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
 
                 int changeResult = 0;
                 FastChangePlayerEquipmentOperator<PlayerEquipment> operation = new FastChangePlayerEquipmentOperator<PlayerEquipment>(Game.PlayerLogic.SharedPlayerOperator, dataList);
-                operation.ChangeEquipment(currentPlayer.PlayerEquipmentInventory, currentPlayer.ItemInventory, ref changeResult);
+                operation.ChangeEquipment(currentPlayer.PlayerEquipmentInventory, currentPlayer.ItemInventory, out changeResult);
 
                 /* broadcast event */
                 UIEventHolder.OnUpdatePlayerEquipFinished(PlayerEquipmentPart.None);

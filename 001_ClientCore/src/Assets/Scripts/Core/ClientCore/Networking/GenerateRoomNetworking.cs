@@ -3,19 +3,11 @@ using System;
 using UnityEngine;
 using System.Collections;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
-using Dalnolio.Pokemon.ClientLibrary.Core.Definations.Enums;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
-using Dalnolio.Pokemon.ClientLibrary.Core.Networking.Base;
 using Dalnolio.Pokemon.ServerClientShared.Net;
-using Dalnolio.Pokemon.ServerClientShared.Net.Base;
 using Dalnolio.Pokemon.ServerClientShared.Net.Response;
-using Dalnolio.Pokemon.ClientLibrary.Core.Extensions.Debugging;
-using Dalnolio.Pokemon.ServerClientShared.Utilities;
-using Dalnolio.Pokemon.ServerClientShared.Utilities.Validation;
-using Dalnolio.Pokemon.ClientLibrary.Core.Utities;
 using Dalnolio.Pokemon.ServerClientShared.Net.Request;
-using Dalnolio.Pokemon.ServerClientShared.Utilities.EnumConvert;
 
 namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
 {

@@ -14,7 +14,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
         #region Get Ranking List
         internal IEnumerator CoGetPlayerRankingList()
         {
-            yield return StartCoroutine(CoSendRequest(Net.CommandCodes.Client_GetPlayerRankingList, new EmptyRequest(),
+            yield return StartCoroutine(CoSendRequest<GetPlayerRankingListResponse>(Net.CommandCodes.Client_GetPlayerRankingList, new EmptyRequest(),
                 GetPlayerRankingListCallback));
             yield return LastGameErrorCodeByCommand[Net.CommandCodes.Client_GetPlayerRankingList];
         }
@@ -30,7 +30,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
 
         internal IEnumerator CoGetPokemonRankingList()
         {
-            yield return StartCoroutine(CoSendRequest(Net.CommandCodes.Client_GetPokemonRankingList, new EmptyRequest(),
+            yield return StartCoroutine(CoSendRequest<GetPokemonRankingListResponse>(Net.CommandCodes.Client_GetPokemonRankingList, new EmptyRequest(),
                 GetPokemonRankingListCallback));
             yield return LastGameErrorCodeByCommand[Net.CommandCodes.Client_GetPokemonRankingList];
         }
@@ -45,7 +45,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
         }
         internal IEnumerator CoGetGalleryRankingList()
         {
-            yield return StartCoroutine(CoSendRequest(Net.CommandCodes.Client_GetGalleryRankingList, new EmptyRequest(),
+            yield return StartCoroutine(CoSendRequest<GetGalleryRankingListResponse>(Net.CommandCodes.Client_GetGalleryRankingList, new EmptyRequest(),
                 GetGalleryRankingListCallback));
             yield return LastGameErrorCodeByCommand[Net.CommandCodes.Client_GetGalleryRankingList];
         }
@@ -60,7 +60,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
         }
         internal IEnumerator CoGetRedEnvelopeRankingList()
         {
-            yield return StartCoroutine(CoSendRequest(Net.CommandCodes.Client_GetRedEnvelopeRankingList,
+            yield return StartCoroutine(CoSendRequest<GetRedEnvelopeRankingListResponse>(Net.CommandCodes.Client_GetRedEnvelopeRankingList,
                 new EmptyRequest(), GetRedEnvelopeRankingListCallback));
             yield return LastGameErrorCodeByCommand[Net.CommandCodes.Client_GetRedEnvelopeRankingList];
         }

@@ -27,7 +27,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
         internal IEnumerator CoGetPayOrderIdAndPaySecret(string productId)
         {
             var request = new SimpleStringRequest {Name = productId};
-            yield return StartCoroutine(CoSendRequest(Net.CommandCodes.Client_GetRechargeInfo, request,
+            yield return StartCoroutine(CoSendRequest<GetRechargeInfoResponse>(Net.CommandCodes.Client_GetRechargeInfo, request,
                 GetPaySecretCallback));
             yield return LastGameErrorCodeByCommand[Net.CommandCodes.Client_GetRechargeInfo];
         }
@@ -50,7 +50,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
         internal IEnumerator CoSendBuyVipBox(string vipBoxId)
         {
             var request = new SimpleStringRequest { Name = vipBoxId };
-            yield return StartCoroutine(CoSendRequest(Net.CommandCodes.Client_BuyVipBox, request,
+            yield return StartCoroutine(CoSendRequest<BuyVipBoxResponse>(Net.CommandCodes.Client_BuyVipBox, request,
                 BuyVipBoxCallback));
             yield return LastGameErrorCodeByCommand[Net.CommandCodes.Client_BuyVipBox];
         }
@@ -69,7 +69,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
         internal IEnumerator CoSendGetCardValidPeriod()
         {
             var request = new EmptyRequest();
-            yield return StartCoroutine(CoSendRequest(Net.CommandCodes.Client_GetCardValidPeriod, request, GetCardValidPeriodCallback));
+            yield return StartCoroutine(CoSendRequest<SimpleStringResponse>(Net.CommandCodes.Client_GetCardValidPeriod, request, GetCardValidPeriodCallback));
             yield return LastGameErrorCodeByCommand[Net.CommandCodes.Client_GetCardValidPeriod];
         }
         private void GetCardValidPeriodCallback(NetworkRequestStatus status, Net.IPacketHeader header, SimpleStringResponse response)

@@ -19,7 +19,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
         internal IEnumerator CoGetRedEnvelope(Guid guid)
         {
             var request = new SimpleGuidRequest {Id = guid};
-            yield return StartCoroutine(CoSendRequest(Net.CommandCodes.Client_GetRedEnvelope, request, GetRedEnvelopeCallback));
+            yield return StartCoroutine(CoSendRequest<GetRedEnvelopeResponse>(Net.CommandCodes.Client_GetRedEnvelope, request, GetRedEnvelopeCallback));
             yield return LastGameErrorCodeByCommand[Net.CommandCodes.Client_GetRedEnvelope];
         }
 

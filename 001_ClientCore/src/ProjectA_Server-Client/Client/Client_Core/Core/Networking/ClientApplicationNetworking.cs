@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
-using Dalnolio.Pokemon.ClientLibrary.Core.UiControllers;
 using Dalnolio.Pokemon.ServerClientShared.Net;
 using Dalnolio.Pokemon.ServerClientShared.Net.Request;
 using Dalnolio.Pokemon.ServerClientShared.Net.Response;

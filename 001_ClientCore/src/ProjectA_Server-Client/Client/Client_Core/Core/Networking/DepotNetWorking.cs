@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
-using Dalnolio.Pokemon.ClientLibrary.Core.UiControllers.Dipos;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Net;
 using Dalnolio.Pokemon.ServerClientShared.Net.Request;

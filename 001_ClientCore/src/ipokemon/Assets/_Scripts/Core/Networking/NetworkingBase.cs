@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.DebugTools;
-using Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
+using static Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
@@ -26,7 +26,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
         }
 
         // Only for localMode test usage
-        protected abstract TResponseBody GetFakeResponseBodyForTest<TResponseBody>(CommandCodes command, PacketBodyBase requestPacketBody) where TResponseBody : PacketBodyBase, new();
+        protected virtual TResponseBody GetFakeResponseBodyForTest<TResponseBody>(CommandCodes command, PacketBodyBase requestPacketBody) where TResponseBody : PacketBodyBase, new() { return null; }
 
         protected IEnumerator CoSendRequest<TResponseBody>(CommandCodes command, PacketBodyBase requestPacketBody, Action<NetworkRequestStatus, IPacketHeader, TResponseBody> responseCallback) where TResponseBody : ResponseBodyBase, new()
         {

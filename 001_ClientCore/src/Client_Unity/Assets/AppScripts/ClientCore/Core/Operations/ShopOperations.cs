@@ -132,7 +132,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         private void BuyShopItems(byte position)
         {
             var shopOperator = new ShopOperator(ShopInfo);
-            shopOperator.BuyShopItems(position, Game.PlayerLogic.SharedPlayerOperator, ref deltaGameMoney, ref deltaRealMoney);
+            shopOperator.BuyShopItems(position, Game.PlayerLogic.SharedPlayerOperator, out deltaGameMoney, out deltaRealMoney);
         }
 
         /// <summary>
@@ -303,7 +303,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         private void ManualRefreshShopItems()
         {
             var shopOperator = new ShopOperator(ShopInfo);
-            shopOperator.ManualRefreshShopItems(Game.PlayerLogic.SharedPlayerOperator, ref deltaRealMoney);
+            shopOperator.ManualRefreshShopItems(Game.PlayerLogic.SharedPlayerOperator, out deltaRealMoney);
         }
 
         /// <summary>
@@ -368,7 +368,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         private void BuyAllShopItems()
         {
             var shopOperator = new ShopOperator(ShopInfo);
-            shopOperator.BuyAllShopItems(Game.PlayerLogic.SharedPlayerOperator, ref deltaGameMoney, ref deltaRealMoney);
+            shopOperator.BuyAllShopItems(Game.PlayerLogic.SharedPlayerOperator, out deltaGameMoney, out deltaRealMoney);
         }
 
         /// <summary>

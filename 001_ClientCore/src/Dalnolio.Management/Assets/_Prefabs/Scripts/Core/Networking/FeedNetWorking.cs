@@ -1,23 +1,17 @@
 #region Using Directives
 
-using Game.Logic;
 
 using System.Collections;
 using System.Collections.Generic;
 
-using ECCommon.Utilities;
 
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
-using Dalnolio.Pokemon.ClientLibrary.Core.Models;
-using Dalnolio.Pokemon.ClientLibrary.Core.Net;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Net;
-using Dalnolio.Pokemon.ServerClientShared.Net.PacketBody;
 using Dalnolio.Pokemon.ServerClientShared.Net.Request;
 using Dalnolio.Pokemon.ServerClientShared.Net.Response;
-using Dalnolio.Pokemon.ServerClientShared.Utilities;
 using System;
 #endregion
 

@@ -2,11 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using Dalnolio.Pokemon.ClientLibrary.Core.Networking.Basic;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
-using Dalnolio.Pokemon.ClientLibrary.Core.Entries;
-using Dalnolio.Melvevio.ClientLibrary.Core.Networking;
-using Dalnolio.Pokemon.ClientLibrary.Core.Templates;
 
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Net;

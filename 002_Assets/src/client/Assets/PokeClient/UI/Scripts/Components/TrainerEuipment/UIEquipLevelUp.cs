@@ -11,7 +11,7 @@ namespace Assets.Scripts.UI.TrainerEuipment
     using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
     using Dalnolio.Pokemon.ClientLibrary.Core.Net;
     using Dalnolio.Pokemon.ClientLibrary.Core.Resource;
-    using Dalnolio.Pokemon.ServerClientShared.Core.OperatorBase;
+    using static Dalnolio.Pokemon.ServerClientShared.Core.OperatorBase;
     using Dalnolio.Pokemon.ServerClientShared.Definations;
     using Dalnolio.Pokemon.ServerClientShared.Helpers;
     using Dalnolio.Pokemon.ServerClientShared.Templates;

@@ -5,7 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
-using Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
+using static Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using Dalnolio.Pokemon.ServerClientShared.Core;
@@ -50,7 +50,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
 
         public IEnumerator CoMailListToServer(Action callback)
         {
-            var result = StartCoroutine(Network.Mail.CoOpenMailBox());
+            var result = StartCoroutine<GameErrorCode>(Network.Mail.CoOpenMailBox());
             yield return result.ActualCoroutine;
             if (result.ReturnValue == GameErrorCode.Success)
             {
@@ -80,7 +80,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
 
         public IEnumerator CoReadMail(Mail pdata)
         {
-            var result = StartCoroutine(Network.Mail.CoReadMail(pdata.Id));
+            var result = StartCoroutine<GameErrorCode>(Network.Mail.CoReadMail(pdata.Id));
             yield return result.ActualCoroutine;
             if (result.ReturnValue == GameErrorCode.Success)
             {
@@ -108,7 +108,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         {
             _mail = data;
 
-            var result = StartCoroutine(Network.Mail.CoGetMailAttachments(data.Id));
+            var result = StartCoroutine<GameErrorCode>(Network.Mail.CoGetMailAttachments(data.Id));
             yield return result.ActualCoroutine;
             if (result.ReturnValue == GameErrorCode.Success)
             {
@@ -153,7 +153,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
                                                                                         mail.RealMoney,
                                                                                         LogEventTypes.
                                                                                             RealMoneyChangeReasons.
-                                                                                            Mail, "", "");
+                                                                                            MailAttachment, "", "");
                 gotAwardStrs.Add(string.Format(@_("获得 钻石 +{0}"), mail.RealMoney));
             }
             if (mail.Exp != 0)
@@ -203,7 +203,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         public IEnumerator CoDeleteMailToServer(Mail toDeleteMail, Action refreshmaillistcallback)
         {
             var toDeleteMailIds = new List<ulong> {toDeleteMail.Id};
-            var result = StartCoroutine(Network.Mail.CoDeleteMail(toDeleteMailIds));
+            var result = StartCoroutine<GameErrorCode>(Network.Mail.CoDeleteMail(toDeleteMailIds));
             yield return result.ActualCoroutine;
             if (result.ReturnValue == GameErrorCode.Success)
             {
@@ -218,7 +218,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
 
         public IEnumerator CoGetAllMailAttachments()
         {
-            var result = StartCoroutine(Network.Mail.CoGetAllMailAttachments());
+            var result = StartCoroutine<GameErrorCode>(Network.Mail.CoGetAllMailAttachments());
             yield return result.ActualCoroutine;
             if (result.ReturnValue == GameErrorCode.Success)
             {
@@ -266,7 +266,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
 
         public IEnumerator CoDeleteAllMails()
         {
-            var result = StartCoroutine(Network.Mail.CoDeleteAllMails());
+            var result = StartCoroutine<GameErrorCode>(Network.Mail.CoDeleteAllMails());
             yield return result.ActualCoroutine;
             if (result.ReturnValue == GameErrorCode.Success)
             {
