@@ -18,13 +18,13 @@ namespace Assets.Scripts
         /// </summary>
         public static void OnGameStart()
         {
-            if (!MonoBehaviourSingleton<PlatformFunctions>.Instance.RunningOnRealMobileDevicePlatform)
+            if (!SingletonBase<PlatformFunctions>.Instance.RunningOnRealMobileDevicePlatform)
             {
                 return;
             }
 
-            TalkingDataGA.OnStart(MonoBehaviourSingleton<PlatformFunctions>.Instance.TalkingDataAppId,
-                MonoBehaviourSingleton<PlatformFunctions>.Instance.TalkingDataChannelId);
+            TalkingDataGA.OnStart(SingletonBase<PlatformFunctions>.Instance.TalkingDataAppId,
+                SingletonBase<PlatformFunctions>.Instance.TalkingDataChannelId);
         }
 
         /// <summary>
@@ -32,7 +32,7 @@ namespace Assets.Scripts
         /// </summary>
         public static void OnGameEnd()
         {
-            if (!MonoBehaviourSingleton<PlatformFunctions>.Instance.RunningOnRealMobileDevicePlatform)
+            if (!SingletonBase<PlatformFunctions>.Instance.RunningOnRealMobileDevicePlatform)
             {
                 return;
             }
@@ -46,7 +46,7 @@ namespace Assets.Scripts
         /// </summary>
         public static void OnUserLogin(Guid userId, string userName, bool isGuest)
         {
-            if (!MonoBehaviourSingleton<PlatformFunctions>.Instance.RunningOnRealMobileDevicePlatform)
+            if (!SingletonBase<PlatformFunctions>.Instance.RunningOnRealMobileDevicePlatform)
             {
                 return;
             }
@@ -68,7 +68,7 @@ namespace Assets.Scripts
         /// </summary>
         public static void OnEnterServer(int serverId)
         {
-            if (!MonoBehaviourSingleton<PlatformFunctions>.Instance.RunningOnRealMobileDevicePlatform)
+            if (!SingletonBase<PlatformFunctions>.Instance.RunningOnRealMobileDevicePlatform)
             {
                 return;
             }
@@ -86,7 +86,7 @@ namespace Assets.Scripts
         /// </summary>
         public static void OnLevelChanged(int level)
         {
-            if (!MonoBehaviourSingleton<PlatformFunctions>.Instance.RunningOnRealMobileDevicePlatform)
+            if (!SingletonBase<PlatformFunctions>.Instance.RunningOnRealMobileDevicePlatform)
             {
                 return;
             }
@@ -104,7 +104,7 @@ namespace Assets.Scripts
         /// </summary>
         public static void OnRealMoneyConsumed(int delta, string reason, int count)
         {
-            if (!MonoBehaviourSingleton<PlatformFunctions>.Instance.RunningOnRealMobileDevicePlatform)
+            if (!SingletonBase<PlatformFunctions>.Instance.RunningOnRealMobileDevicePlatform)
             {
                 return;
             }
@@ -114,7 +114,7 @@ namespace Assets.Scripts
 
         public static void OnRealMoneyItemConsumed(string reason, int count)
         {
-            if (!MonoBehaviourSingleton<PlatformFunctions>.Instance.RunningOnRealMobileDevicePlatform)
+            if (!SingletonBase<PlatformFunctions>.Instance.RunningOnRealMobileDevicePlatform)
             {
                 return;
             }
@@ -124,7 +124,7 @@ namespace Assets.Scripts
 
         public static void OnChargeRequest(Dalnolio.Pokemon.ClientLibrary.Core.Definations.PayParams param)
         {
-            TDGAVirtualCurrency.OnChargeRequest(param.OrderId, param.ProductId, param.Amount/100d, "CNY", param.ProductCount, MonoBehaviourSingleton<PlatformFunctions>.Instance.GetRechargePlatformCode());
+            TDGAVirtualCurrency.OnChargeRequest(param.OrderId, param.ProductId, param.Amount/100d, "CNY", param.ProductCount, SingletonBase<PlatformFunctions>.Instance.GetRechargePlatformCode());
         }
 
         public static void OnChargeSuccess(string orderId)

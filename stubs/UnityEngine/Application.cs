@@ -43,6 +43,18 @@ namespace UnityEngine
             get { return Ensure(Path.Combine(Engine.DataPath, "Cache")); }
         }
 
+        /// <summary>Always true in the player.</summary>
+        public static bool isPlaying
+        {
+            get { return true; }
+        }
+
+        /// <summary>Asks the player to quit: the host sees Engine.QuitRequested.</summary>
+        public static void Quit()
+        {
+            Engine.RequestQuit();
+        }
+
         public static RuntimePlatform platform
         {
             get { return RuntimePlatform.Android; }

@@ -26,5 +26,15 @@ namespace UnityEngine
         {
             Engine.Log(LogType.Error, message == null ? "Null" : message.ToString());
         }
+
+        /// <summary>Pauses the editor; nothing in the player.</summary>
+        public static void DebugBreak()
+        {
+        }
+
+        public static void LogException(System.Exception exception)
+        {
+            Engine.LogException(exception);
+        }
     }
 }

@@ -59,8 +59,9 @@ namespace UnityEngine
 
         /// <summary>
         /// Runs one frame: advances Time by FrameStep, finishes the WWW requests started before it,
-        /// calls Start (before a behaviour's first Update) and Update on active enabled behaviours, fires due
-        /// Invoke/InvokeRepeating calls, resumes coroutines whose yield is over, then destroys what Destroy named.
+        /// delivers the messages device plugins sent (UnitySendMessage), calls Start (before a behaviour's
+        /// first Update) and Update on active enabled behaviours, fires due Invoke/InvokeRepeating calls,
+        /// resumes coroutines whose yield is over, then destroys what Destroy named.
         /// </summary>
         public static void RunFrame()
         {
@@ -70,6 +71,7 @@ namespace UnityEngine
             {
                 _frame++;
                 CompleteRequests();
+                DeliverJavaMessages();
 
                 foreach (var mb in BehavioursSnapshot())
                 {
@@ -118,6 +120,10 @@ namespace UnityEngine
             foreach (var co in Coroutines) co.Done = true;
             Coroutines.Clear();
             lock (Requests) Requests.Clear();
+            ForgetJavaMessages();
+            DelayedDestroys.Clear();
+            _quitRequested = false;
+            Random.Reseed();
             _frame = 0;
             Placeholders.ClearCache();
             PlayerPrefs.Unload();
@@ -204,6 +210,7 @@ namespace UnityEngine
                 Debug.LogError("AddComponent: " + type.FullName + " cannot be added as a component.");
                 return null;
             }
+            AddRequiredComponents(go, type, fillFields);
             Component c;
             try
             {
@@ -227,6 +234,22 @@ namespace UnityEngine
             if (!ReferenceEquals(mb, null))
                 Refresh(mb);
             return c;
+        }
+
+        /// <summary>[RequireComponent]: the required types the object lacks are added first, as Unity does.</summary>
+        private static void AddRequiredComponents(GameObject go, Type type, bool fillFields)
+        {
+            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                var required = req.m_Type0;
+                if (required == null || required == typeof(Transform)) continue;
+                var present = false;
+                foreach (var existing in go.Components)
+                    if (!existing.IsDestroyed && required.IsInstanceOfType(existing))
+                        present = true;
+                if (!present)
+                    AddComponent(go, required, fillFields);
+            }
         }
 
         /// <summary>Brings a behaviour's Awake/OnEnable/OnDisable state in line with its object's activity and its enabled flag.</summary>
@@ -271,6 +294,44 @@ namespace UnityEngine
 
         // ---- destroy -------------------------------------------------------------------------
 
+        private sealed class DelayedDestroy
+        {
+            public Object Target;
+            public double Due;
+        }
+
+        private static readonly List<DelayedDestroy> DelayedDestroys = new List<DelayedDestroy>();
+        private static bool _quitRequested;
+
+        /// <summary>True once the game has called Application.Quit (until Reset).</summary>
+        public static bool QuitRequested
+        {
+            get { return _quitRequested; }
+        }
+
+        internal static void RequestQuit()
+        {
+            _quitRequested = true;
+        }
+
+        internal static void ScheduleDestroy(Object obj, float delay)
+        {
+            if (delay <= 0f)
+            {
+                ScheduleDestroy(obj);
+                return;
+            }
+            if (!Object.IsAlive(obj)) return;
+            DelayedDestroys.Add(new DelayedDestroy { Target = obj, Due = GameTime + delay });
+        }
+
+        internal static void DestroyImmediate(Object obj)
+        {
+            if (!Object.IsAlive(obj)) return;
+            PendingDestroy.RemoveAll(o => ReferenceEquals(o, obj));
+            DestroyNow(obj);
+        }
+
         internal static void ScheduleDestroy(Object obj)
         {
             if (!Object.IsAlive(obj)) return;
@@ -281,6 +342,12 @@ namespace UnityEngine
 
         private static void ProcessDestroys()
         {
+            foreach (var d in DelayedDestroys.ToArray())
+            {
+                if (GameTime + 1e-6 < d.Due) continue;
+                DelayedDestroys.Remove(d);
+                ScheduleDestroy(d.Target);
+            }
             for (var round = 0; PendingDestroy.Count > 0 && round < 100; round++)
             {
                 var batch = PendingDestroy.ToArray();

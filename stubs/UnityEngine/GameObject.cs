@@ -4,6 +4,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+    public enum SendMessageOptions
+    {
+        RequireReceiver = 0,
+        DontRequireReceiver = 1
+    }
+
     public sealed class GameObject : Object
     {
         internal readonly List<Component> Components = new List<Component>();
@@ -36,6 +42,25 @@ namespace UnityEngine
         public Transform transform
         {
             get { return TransformRef; }
+        }
+
+        /// <summary>The object itself.</summary>
+        public GameObject gameObject
+        {
+            get { return this; }
+        }
+
+        /// <summary>The object's Renderer (Unity 4's shortcut for GetComponent&lt;Renderer&gt;()).</summary>
+        public Renderer renderer
+        {
+            get { return GetComponent<Renderer>(); }
+        }
+
+        /// <summary>Unity 4's old name: reading is activeInHierarchy, setting is SetActive.</summary>
+        public bool active
+        {
+            get { return activeInHierarchy; }
+            set { SetActive(value); }
         }
 
         public int layer
@@ -93,6 +118,20 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>The first T on this object or, going up, on an active parent (components present only: nothing is added).</summary>
+        public T GetComponentInParent<T>()
+        {
+            for (var t = TransformRef; !ReferenceEquals(t, null); t = t.ParentRef)
+            {
+                var go = t.GameObjectRef;
+                if (go.IsDestroyed || !go.activeInHierarchy) continue;
+                foreach (var c in go.Components)
+                    if (!c.IsDestroyed && c is T)
+                        return (T)(object)c;
+            }
+            return default(T);
+        }
+
         public T[] GetComponents<T>()
         {
             var result = new List<T>();
@@ -143,6 +182,12 @@ namespace UnityEngine
 
         public void SendMessage(string methodName, object value)
         {
+            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+        }
+
+        /// <summary>With DontRequireReceiver, no error is logged when no script has the method.</summary>
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
             if (!activeInHierarchy) return;
             var received = false;
             foreach (var c in Components.ToArray())
@@ -152,7 +197,7 @@ namespace UnityEngine
                 if (Engine.CallMessage(mb, methodName, value))
                     received = true;
             }
-            if (!received)
+            if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver on '" + name + "'!");
         }
 

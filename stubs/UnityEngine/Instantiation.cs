@@ -90,12 +90,20 @@ namespace UnityEngine
             return dst;
         }
 
+        /// <summary>Unity's serialization depth limit for nested [Serializable] classes.</summary>
+        private const int MaxDepth = 10;
+
         private static void CopyFields(Component from, Component to, Dictionary<object, object> map)
+        {
+            CopyFields((object)from, to, map, 0);
+        }
+
+        private static void CopyFields(object from, object to, Dictionary<object, object> map, int depth)
         {
             foreach (var field in Placeholders.SerializedFields(from.GetType()))
             {
                 if (!IsCopied(field.FieldType)) continue;
-                field.SetValue(to, CopyValue(field.GetValue(from), map));
+                field.SetValue(to, CopyValue(field.GetValue(from), map, depth));
             }
         }
 
@@ -110,7 +118,11 @@ namespace UnityEngine
             return type.IsClass && !type.IsGenericType && type.IsDefined(typeof(SerializableAttribute), false);
         }
 
-        private static object CopyValue(object value, Dictionary<object, object> map)
+        /// <summary>
+        /// Engine objects are shared (or pointed at their copies inside the hierarchy); arrays, lists and
+        /// [Serializable] class instances are copied, as Unity's serialization makes each copy its own.
+        /// </summary>
+        private static object CopyValue(object value, Dictionary<object, object> map, int depth)
         {
             if (value == null) return null;
             var o = value as Object;
@@ -124,7 +136,7 @@ namespace UnityEngine
             {
                 var copy = (Array)array.Clone();
                 for (var i = 0; i < copy.Length; i++)
-                    copy.SetValue(CopyValue(copy.GetValue(i), map), i);
+                    copy.SetValue(CopyValue(copy.GetValue(i), map, depth), i);
                 return copy;
             }
             var list = value as IList;
@@ -132,8 +144,24 @@ namespace UnityEngine
             {
                 var copy = (IList)Activator.CreateInstance(value.GetType());
                 foreach (var item in list)
-                    copy.Add(CopyValue(item, map));
+                    copy.Add(CopyValue(item, map, depth));
                 return copy;
+            }
+            var type = value.GetType();
+            if (type.IsClass && type != typeof(string) && !typeof(Delegate).IsAssignableFrom(type) &&
+                type.IsDefined(typeof(SerializableAttribute), false) && depth < MaxDepth)
+            {
+                object instance;
+                try
+                {
+                    instance = Activator.CreateInstance(type, true);
+                }
+                catch (Exception)
+                {
+                    instance = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+                }
+                CopyFields(value, instance, map, depth + 1);
+                return instance;
             }
             return value;
         }

@@ -19,6 +19,12 @@ namespace UnityEngine
             return Engine.StartCoroutine(this, routine);
         }
 
+        /// <summary>Stops every coroutine this behaviour started.</summary>
+        public void StopAllCoroutines()
+        {
+            Engine.StopCoroutines(this);
+        }
+
         /// <summary>Calls the named method after the given seconds of game time.</summary>
         public void Invoke(string methodName, float time)
         {

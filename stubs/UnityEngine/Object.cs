@@ -30,6 +30,18 @@ namespace UnityEngine
             Engine.ScheduleDestroy(obj);
         }
 
+        /// <summary>Destroys the object at the end of the frame in which t seconds of game time have passed.</summary>
+        public static void Destroy(Object obj, float t)
+        {
+            Engine.ScheduleDestroy(obj, t);
+        }
+
+        /// <summary>Destroys the object now (OnDisable/OnDestroy run before this returns).</summary>
+        public static void DestroyImmediate(Object obj)
+        {
+            Engine.DestroyImmediate(obj);
+        }
+
         /// <summary>Marks the object's root GameObject to survive scene loads.</summary>
         public static void DontDestroyOnLoad(Object target)
         {

@@ -247,7 +247,7 @@ namespace UnityEngine
             return found;
         }
 
-        private static IEnumerable<Type> LoadableTypes(Assembly asm)
+        internal static IEnumerable<Type> LoadableTypes(Assembly asm)
         {
             try
             {
@@ -284,7 +284,7 @@ namespace UnityEngine
             return null;
         }
 
-        private static bool LoadReferencedAssemblies()
+        internal static bool LoadReferencedAssemblies()
         {
             var loadedAny = false;
             var known = new HashSet<string>(StringComparer.OrdinalIgnoreCase);

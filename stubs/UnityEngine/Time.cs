@@ -14,6 +14,12 @@ namespace UnityEngine
             get { return Engine.FrameStep; }
         }
 
+        /// <summary>Unity's physics step (no physics runs here).</summary>
+        public static float fixedDeltaTime
+        {
+            get { return 0.02f; }
+        }
+
         public static float realtimeSinceStartup
         {
             get { return (float)Engine.GameTime; }

@@ -48,6 +48,32 @@ namespace UnityEngine
             set { LocalPositionValue = ReferenceEquals(ParentRef, null) ? value : Vector3.Subtract(value, ParentRef.position); }
         }
 
+        public int childCount
+        {
+            get
+            {
+                var n = 0;
+                foreach (var child in Children)
+                    if (!child.IsDestroyed) n++;
+                return n;
+            }
+        }
+
+        /// <summary>The rotation as set (kept beside the Euler angles, which it does not change: no rotation maths here).</summary>
+        public Quaternion rotation { get; set; }
+
+        /// <summary>Turns by the Euler angles (added to the local ones).</summary>
+        public void Rotate(float xAngle, float yAngle, float zAngle)
+        {
+            LocalEulerValue = Vector3.Add(LocalEulerValue, new Vector3(xAngle, yAngle, zAngle));
+        }
+
+        /// <summary>Turns by the angle about the axis (added to the local Euler angles along the axis).</summary>
+        public void Rotate(Vector3 axis, float angle)
+        {
+            LocalEulerValue = Vector3.Add(LocalEulerValue, axis * angle);
+        }
+
         public Vector3 eulerAngles
         {
             get { return ReferenceEquals(ParentRef, null) ? LocalEulerValue : Vector3.Add(ParentRef.eulerAngles, LocalEulerValue); }

@@ -91,6 +91,21 @@ namespace UnityEngine
             get { return bytes.Length; }
         }
 
+        /// <summary>The downloaded image as a texture: a blank texture named after the URL's file (the image is not decoded).</summary>
+        public Texture2D texture
+        {
+            get
+            {
+                var path = _url;
+                var q = path.IndexOf('?');
+                if (q >= 0) path = path.Substring(0, q);
+                var tex = new Texture2D(4, 4);
+                tex.name = Path.GetFileNameWithoutExtension(path);
+                tex.LoadImage(bytes);
+                return tex;
+            }
+        }
+
         /// <summary>The downloaded file as an asset bundle (a placeholder: its assets are the placeholder prefabs, found by name).</summary>
         public AssetBundle assetBundle
         {

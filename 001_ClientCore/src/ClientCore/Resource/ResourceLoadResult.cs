@@ -8,5 +8,12 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Resource
         Success,
         NotFound,
         Failure,
+
+        Successful = Success,
+        Succeed = Success,
+        Succeeded = Success,
+        Ok = Success,
+        Completed = Success,
+        NoErrors = Success,
     }
 }

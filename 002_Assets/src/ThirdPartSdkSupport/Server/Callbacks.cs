@@ -53,8 +53,8 @@ namespace Assets.Scripts.ThirdPartySDK
             switch (code)
             {
                 case ThirdPartySdkCallbackResult.Success:
-                    userId = MonoBehaviourSingleton<SdkProvider>.Instance.GetUserId();
-                    token = MonoBehaviourSingleton<SdkProvider>.Instance.GetAccessToken();
+                    userId = SingletonBase<SdkProvider>.Instance.GetUserId();
+                    token = SingletonBase<SdkProvider>.Instance.GetAccessToken();
                     break;
                 case ThirdPartySdkCallbackResult.Failed:
                     break;
@@ -74,7 +74,7 @@ namespace Assets.Scripts.ThirdPartySDK
             DebugLog.LogDebug("SwitcheUser result: {0}", msg);
             if (code == ThirdPartySdkCallbackResult.Success)
             {
-                MonoBehaviourSingleton<SdkProvider>.Instance.RestartApp(2000);
+                SingletonBase<SdkProvider>.Instance.RestartApp(2000);
             }
         }
 

@@ -1,18 +1,15 @@
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Scripts.UI.PokedexUI;
 using UnityEngine;
 using Dalnolio.Pokemon.ClientLibrary.Core.Events;
 using Dalnolio.Pokemon.ClientLibrary.Core.Events.EventArgs;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using Dalnolio.Pokemon.ClientLibrary.Core.Resource;
-using Dalnolio.Pokemon.ServerClientShared.Definations.Templates;
 using Dalnolio.Pokemon.ServerClientShared.Templates;
 
 namespace Assets.Scripts.UI
 {
     using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
-    using Dalnolio.Pokemon.ClientLibrary.Core.Util;
 
     abstract class FirstLevelUIBase : UIBase
     {

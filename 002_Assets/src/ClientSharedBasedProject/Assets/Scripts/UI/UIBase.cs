@@ -1,0 +1,120 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
+using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
+using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
+using UnityEngine;
+
+namespace Assets.Scripts.UI
+{
+    /// <summary>
+    /// The base of every screen: UIManager loads it (CoOnLoad), then initializes and starts it;
+    /// a screen opened from another is its child and goes with it.
+    /// </summary>
+    public abstract class UIBase : ExtendedMonoBehaviour, IUI
+    {
+        private readonly List<IUI> _children = new List<IUI>();
+        private Dictionary<UIPanel, int> _panelDepths;
+
+        protected UIBase()
+        {
+            ContinueLoad = true;
+        }
+
+        public Guid Id { get; set; }
+
+        public IUI Parent { get; set; }
+
+        /// <summary>Set false while loading to give the screen up.</summary>
+        public bool ContinueLoad { get; protected set; }
+
+        public virtual int MaxInstanceCount
+        {
+            get { return 1; }
+        }
+
+        public virtual bool NeedMainMenuMask
+        {
+            get { return true; }
+        }
+
+        protected static UIManager Manager
+        {
+            get { return UIManager.Instance; }
+        }
+
+        protected static GameManager GameLogic
+        {
+            get { return GameManager.Instance; }
+        }
+
+        public IEnumerator CoOnLoading(IUIParameter param)
+        {
+            yield return StartCoroutine(CoOnLoad(param));
+        }
+
+        public virtual IEnumerator CoOnLoad(IUIParameter param)
+        {
+            yield break;
+        }
+
+        public void InitializeAndStart(IUIParameter param)
+        {
+            InitializeComponents();
+            OnStartInternal(param);
+        }
+
+        public void Add(IUI child)
+        {
+            _children.Add(child);
+        }
+
+        public IEnumerator<IUI> GetEnumerator()
+        {
+            return _children.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
+        /// <summary>
+        /// Puts the screen's panels at <paramref name="depth"/>, keeping their order within the screen.
+        /// </summary>
+        public void SetDepth(int depth)
+        {
+            if (_panelDepths == null)
+                _panelDepths = GetComponentsInChildren<UIPanel>(true).ToDictionary(panel => panel, panel => panel.depth);
+            foreach (var panel in _panelDepths)
+                panel.Key.depth = depth + panel.Value;
+        }
+
+        protected abstract void InitializeComponents();
+
+        protected abstract void OnStartInternal(IUIParameter param);
+
+        protected abstract void OnEnableInternal();
+
+        protected abstract void OnDisableInternal();
+
+        protected abstract void OnDestroyInternal();
+
+        private void OnEnable()
+        {
+            OnEnableInternal();
+        }
+
+        private void OnDisable()
+        {
+            OnDisableInternal();
+        }
+
+        private void OnDestroy()
+        {
+            OnDestroyInternal();
+        }
+    }
+}

@@ -1,0 +1,427 @@
+// Part of the game server stand-in: its small in-memory world (accounts, sessions, players) and its own seed (World.xml).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml;
+using Dalnolio.Pokemon.ServerClientShared.Definations;
+using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
+
+namespace Stubs.GameServer
+{
+    /// <summary>An account: made by register, guest login or a channel SDK login.</summary>
+    public sealed class Account
+    {
+        internal Account(UserEntity user)
+        {
+            User = user;
+        }
+
+        public UserEntity User { get; private set; }
+
+        public Guid Id
+        {
+            get { return User.Id; }
+        }
+
+        public string Password { get; set; }
+
+        /// <summary>The device a guest account belongs to.</summary>
+        public string DeviceId { get; set; }
+
+        public LoginSdkTypes SdkType { get; set; }
+
+        /// <summary>The session of the last login (a new one per login).</summary>
+        public Guid SessionId { get; internal set; }
+
+        /// <summary>The player selected (or created) last, by server path.</summary>
+        public Dictionary<string, Guid> SelectedPlayers = new Dictionary<string, Guid>(StringComparer.OrdinalIgnoreCase);
+    }
+
+    /// <summary>A player of an account on one server, with what a SelectPlayerResponse carries beside the player entity.</summary>
+    public sealed class PlayerState
+    {
+        internal PlayerState(Account account, string serverPath, PlayerEntity entity)
+        {
+            Account = account;
+            ServerPath = serverPath;
+            Entity = entity;
+            Tutorial = TutorialEntity.CreateEmptyTutorialEntity();
+            Recharge = RechargeEntity.CreateForNet();
+            Gacha = GachaEntity.CreateForNet();
+            CountdownGift = new CountdownGiftInfo();
+            FriendList = new List<Guid>();
+            AppliedFriendList = new List<Guid>();
+            AwardedLoginPokemonActivityNumbers = new List<int>();
+        }
+
+        public Account Account { get; private set; }
+
+        /// <summary>The server the player lives on: the path of its ServerUri ("/game").</summary>
+        public string ServerPath { get; private set; }
+
+        public PlayerEntity Entity { get; private set; }
+
+        public Guid Id
+        {
+            get { return Entity.Id; }
+        }
+
+        public TutorialEntity Tutorial { get; set; }
+        public RechargeEntity Recharge { get; set; }
+        public GachaEntity Gacha { get; set; }
+        public CountdownGiftInfo CountdownGift { get; set; }
+        public List<Guid> FriendList { get; private set; }
+        public List<Guid> AppliedFriendList { get; private set; }
+        public List<int> AwardedLoginPokemonActivityNumbers { get; private set; }
+        public byte ApplyFriendCount { get; set; }
+        public byte DestinyTowerLayer { get; set; }
+        public byte DestinyTowerSweepCount { get; set; }
+    }
+
+    /// <summary>
+    /// The stand-in's world: the template data, its own seed (World.xml: core setting, what a new player starts with,
+    /// the announcement) and what requests put into it. All access goes through the server's one lock.
+    /// </summary>
+    public sealed class World
+    {
+        private readonly Dictionary<Guid, Account> _accounts = new Dictionary<Guid, Account>();
+        private readonly Dictionary<string, Account> _accountsByName = new Dictionary<string, Account>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, Account> _guestsByDevice = new Dictionary<string, Account>(StringComparer.Ordinal);
+        private readonly Dictionary<string, Account> _sdkAccounts = new Dictionary<string, Account>(StringComparer.Ordinal);
+        private readonly Dictionary<Guid, Account> _sessions = new Dictionary<Guid, Account>();
+        private readonly Dictionary<Guid, PlayerState> _players = new Dictionary<Guid, PlayerState>();
+        private readonly Dictionary<string, string> _coreSetting = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        private int _guestNumber;
+
+        public World(TemplateData templates)
+        {
+            Templates = templates;
+            Announcement = string.Empty;
+            ReadSeed();
+        }
+
+        public TemplateData Templates { get; private set; }
+
+        public string Announcement { get; set; }
+        public ulong NewPlayerGameMoney { get; set; }
+        public uint NewPlayerRealMoney { get; set; }
+        public ushort NewPlayerPokemonBagCellCount { get; set; }
+        public ushort NewPlayerEquipmentBagCellCount { get; set; }
+
+        /// <summary>Where the server writes warnings (null: nowhere).</summary>
+        public TextWriter Log { get; set; }
+
+        public IEnumerable<Account> Accounts
+        {
+            get { return _accounts.Values; }
+        }
+
+        public IEnumerable<PlayerState> Players
+        {
+            get { return _players.Values; }
+        }
+
+        #region Accounts and sessions
+
+        public Account FindAccountByName(string userName)
+        {
+            Account account;
+            return userName != null && _accountsByName.TryGetValue(userName, out account) ? account : null;
+        }
+
+        public Account FindGuest(string deviceId)
+        {
+            Account account;
+            return deviceId != null && _guestsByDevice.TryGetValue(deviceId, out account) ? account : null;
+        }
+
+        public Account FindSdkAccount(LoginSdkTypes sdk, string uid)
+        {
+            Account account;
+            return _sdkAccounts.TryGetValue(SdkKey(sdk, uid), out account) ? account : null;
+        }
+
+        /// <summary>A registered account: its user name bound.</summary>
+        public Account CreateAccount(string userName, string password)
+        {
+            var account = NewAccount(userName, userName);
+            account.Password = password;
+            account.User.HasUserNameBound = true;
+            _accountsByName[userName] = account;
+            return account;
+        }
+
+        /// <summary>A guest account of a device (it replaces the device's earlier guest).</summary>
+        public Account CreateGuest(string deviceId)
+        {
+            _guestNumber++;
+            var name = "guest" + _guestNumber.ToString(CultureInfo.InvariantCulture);
+            while (_accountsByName.ContainsKey(name))
+                name += "_";
+            var account = NewAccount(name, name);
+            account.Password = string.Empty;
+            account.DeviceId = deviceId ?? string.Empty;
+            account.User.HasUserNameBound = false;
+            _guestsByDevice[account.DeviceId] = account;
+            return account;
+        }
+
+        /// <summary>An account of a channel SDK user.</summary>
+        public Account CreateSdkAccount(LoginSdkTypes sdk, string uid, string token)
+        {
+            var account = NewAccount(uid, uid);
+            account.SdkType = sdk;
+            account.Password = string.Empty;
+            account.User.IsThirdParty = true;
+            account.User.HasUserNameBound = true;
+            account.User.ThirdPartyUser.ThirdPartyUid = uid;
+            account.User.ThirdPartyUser.AccessToken = token ?? string.Empty;
+            _sdkAccounts[SdkKey(sdk, uid)] = account;
+            return account;
+        }
+
+        /// <summary>Gives a guest account a user name and password.</summary>
+        public void BindUserName(Account account, string userName, string password)
+        {
+            if (account.User.UserName != null && FindAccountByName(account.User.UserName) == account)
+                _accountsByName.Remove(account.User.UserName);
+            account.User.UserName = userName;
+            account.User.NickName = userName;
+            account.User.HasUserNameBound = true;
+            account.Password = password;
+            _accountsByName[userName] = account;
+            if (!string.IsNullOrEmpty(account.DeviceId) && FindGuest(account.DeviceId) == account)
+                _guestsByDevice.Remove(account.DeviceId);
+        }
+
+        /// <summary>Starts a new session for the account (ending its earlier one) and returns its id.</summary>
+        public Guid StartSession(Account account)
+        {
+            if (account.SessionId != Guid.Empty)
+                _sessions.Remove(account.SessionId);
+            account.SessionId = Guid.NewGuid();
+            _sessions[account.SessionId] = account;
+            return account.SessionId;
+        }
+
+        public Account FindSession(Guid sessionId)
+        {
+            Account account;
+            return _sessions.TryGetValue(sessionId, out account) ? account : null;
+        }
+
+        private Account NewAccount(string userName, string nickName)
+        {
+            var user = UserEntity.CreateUserEntityForNet();
+            user.Id = Guid.NewGuid();
+            user.UserName = userName;
+            user.NickName = nickName;
+            user.RegisterTime = DateTime.Now;
+            user.IsActivated = true;
+            user.BannedUntil = DateTime.MinValue;
+            user.ThirdPartyUser.AccessToken = string.Empty;
+            user.ThirdPartyUser.RefreshToken = string.Empty;
+            user.ThirdPartyUser.ThirdPartyUid = string.Empty;
+            var account = new Account(user);
+            _accounts[user.Id] = account;
+            if (!string.IsNullOrEmpty(userName) && !_accountsByName.ContainsKey(userName))
+                _accountsByName[userName] = account;
+            return account;
+        }
+
+        private static string SdkKey(LoginSdkTypes sdk, string uid)
+        {
+            return ((int)sdk).ToString(CultureInfo.InvariantCulture) + ":" + uid;
+        }
+
+        #endregion
+
+        #region Players
+
+        public PlayerState FindPlayer(Guid playerId)
+        {
+            PlayerState player;
+            return _players.TryGetValue(playerId, out player) ? player : null;
+        }
+
+        public List<PlayerState> PlayersOf(Account account, string serverPath)
+        {
+            return _players.Values
+                .Where(p => p.Account == account && string.Equals(p.ServerPath, serverPath, StringComparison.OrdinalIgnoreCase))
+                .ToList();
+        }
+
+        public PlayerState FindPlayerByName(string serverPath, string name)
+        {
+            return _players.Values.FirstOrDefault(p =>
+                string.Equals(p.ServerPath, serverPath, StringComparison.OrdinalIgnoreCase) &&
+                string.Equals(p.Entity.Name, name, StringComparison.Ordinal));
+        }
+
+        /// <summary>
+        /// Makes a player from its Player.xml row: name from the request; gender, level, icon and first pokemon
+        /// (initpokemonid at initpokemonlevel, in the fight team) from the row; money and bag sizes from World.xml.
+        /// </summary>
+        public PlayerState CreatePlayer(Account account, string serverPath, string name, TemplateRow template)
+        {
+            var now = DateTime.Now;
+            var entity = PlayerEntity.CreatePlayerEntityForNet();
+            entity.Id = Guid.NewGuid();
+            entity.Name = name;
+            entity.TemplateId = template.Id;
+            entity.IsMale = !string.Equals(template.Get("gender"), GenderTypes.Female.ToString(), StringComparison.OrdinalIgnoreCase) &&
+                            template.Get("gender") != ((int)GenderTypes.Female).ToString(CultureInfo.InvariantCulture);
+            entity.Level = Math.Max((byte)1, template.GetByte("initlevel", 1));
+            entity.Exp = 0;
+            entity.VipLevel = 0;
+            entity.AvatarIconId = template.Get("icon", string.Empty);
+            entity.UploadAvatarTime = DateTime.MinValue;
+            entity.Title = string.Empty;
+            entity.GuildName = string.Empty;
+            entity.LastActiveTime = now;
+            entity.CreateTime = now;
+            entity.GameMoney = NewPlayerGameMoney;
+            entity.RealMoney = NewPlayerRealMoney;
+            entity.PokemonInventoryEntity.PokemonBagCellCount = NewPlayerPokemonBagCellCount;
+            entity.PokemonInventoryEntity.PokemonBagExpandId = string.Empty;
+            entity.PlayerEquipmentInventory.EquipmentBagCellCount = NewPlayerEquipmentBagCellCount;
+            entity.PlayerEquipmentInventory.EquipmentBagExpandId = string.Empty;
+            entity.PlayerEquipmentInventory.ForgeTemplateId = string.Empty;
+
+            var pokemonId = template.Get("initpokemonid");
+            if (!string.IsNullOrEmpty(pokemonId))
+            {
+                var pokemon = PokemonEntity.CreateForNet();
+                pokemon.Id = Guid.NewGuid();
+                pokemon.TemplateId = pokemonId;
+                pokemon.Level = Math.Max((byte)1, template.GetByte("initpokemonlevel", 1));
+                pokemon.IsMale = entity.IsMale;
+                pokemon.CreateTime = now;
+                var pokemonTemplate = Templates.Find("Pokemon", pokemonId);
+                var skillCount = pokemonTemplate == null ? 0 : pokemonTemplate.GetByte("skillcount");
+                for (var i = 0; i < skillCount; i++)
+                    pokemon.SkillLevels.Add(0);
+                entity.PokemonInventoryEntity.Pokemons.Add(pokemon.Id, pokemon);
+                entity.FightPokemons.Add(pokemon.Id);
+                entity.PokemonCount = 1;
+            }
+
+            var player = new PlayerState(account, serverPath, entity);
+            player.ApplyFriendCount = NewCoreSetting(null).MaxApplyFriendCount;
+            _players[entity.Id] = player;
+            return player;
+        }
+
+        #endregion
+
+        #region Seed (World.xml)
+
+        /// <summary>The core setting Hello carries: World.xml's CoreSetting row, ServerId set to the server's id.</summary>
+        public CoreSettingEntity NewCoreSetting(string serverId)
+        {
+            var entity = new CoreSettingEntity();
+            foreach (var property in typeof(CoreSettingEntity).GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                string text;
+                if (!property.CanWrite || !_coreSetting.TryGetValue(property.Name, out text))
+                    continue;
+                object value;
+                if (TryConvert(text, property.PropertyType, out value))
+                    property.SetValue(entity, value);
+                else
+                    Warn("World.xml CoreSetting {0}=\"{1}\" is not a {2}", property.Name.ToLowerInvariant(), text, property.PropertyType.Name);
+            }
+            if (entity.RefreshArenaShopHours == null)
+                entity.RefreshArenaShopHours = new List<byte>();
+            entity.ServerId = serverId ?? entity.ServerId ?? string.Empty;
+            entity.MapServer = entity.MapServer ?? string.Empty;
+            entity.NormalGachaItemTemplateId = entity.NormalGachaItemTemplateId ?? string.Empty;
+            entity.RareGachaItemTemplateId = entity.RareGachaItemTemplateId ?? string.Empty;
+            entity.MaleGenerateItem = entity.MaleGenerateItem ?? string.Empty;
+            entity.LevelUpEquipmentConsumeMaterialTemplateId = entity.LevelUpEquipmentConsumeMaterialTemplateId ?? string.Empty;
+            return entity;
+        }
+
+        private void ReadSeed()
+        {
+            var document = new XmlDocument();
+            using (var stream = typeof(World).Assembly.GetManifestResourceStream("Stubs.GameServer.World.xml"))
+            {
+                if (stream == null)
+                    return;
+                document.Load(stream);
+            }
+            foreach (XmlNode node in document.DocumentElement.ChildNodes)
+            {
+                var element = node as XmlElement;
+                if (element == null)
+                    continue;
+                var row = TemplateData.ToRow(element);
+                switch (element.Name)
+                {
+                    case "Server":
+                        Announcement = row.Get("announcement", string.Empty);
+                        break;
+                    case "NewPlayer":
+                        NewPlayerGameMoney = (ulong)Math.Max(0, row.GetInt64("gamemoney"));
+                        NewPlayerRealMoney = (uint)Math.Max(0, row.GetInt64("realmoney"));
+                        NewPlayerPokemonBagCellCount = (ushort)Math.Max(0, row.GetInt64("pokemonbagcellcount"));
+                        NewPlayerEquipmentBagCellCount = (ushort)Math.Max(0, row.GetInt64("equipmentbagcellcount"));
+                        break;
+                    case "CoreSetting":
+                        foreach (var name in row.Names)
+                            _coreSetting[name] = row.Get(name);
+                        break;
+                }
+            }
+        }
+
+        private static bool TryConvert(string text, Type type, out object value)
+        {
+            value = null;
+            var invariant = CultureInfo.InvariantCulture;
+            try
+            {
+                if (type == typeof(string))
+                    value = text;
+                else if (type == typeof(List<byte>))
+                    value = text.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
+                        .Select(s => byte.Parse(s.Trim(), invariant)).ToList();
+                else if (type == typeof(DateTime))
+                    value = DateTime.Parse(text, invariant);
+                else if (type == typeof(bool))
+                    value = text == "1" || string.Equals(text, "true", StringComparison.OrdinalIgnoreCase);
+                else if (type.IsEnum)
+                    value = Enum.Parse(type, text, true);
+                else if (type.IsPrimitive)
+                    value = Convert.ChangeType(text, type, invariant);
+                else
+                    return false;
+                return true;
+            }
+            catch (FormatException)
+            {
+                return false;
+            }
+            catch (OverflowException)
+            {
+                return false;
+            }
+            catch (ArgumentException)
+            {
+                return false;
+            }
+        }
+
+        internal void Warn(string format, params object[] args)
+        {
+            if (Log != null)
+                Log.WriteLine("[GameServer] " + string.Format(CultureInfo.InvariantCulture, format, args));
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,28 @@
+// Stand-in for NGUI's UICamera: here only its event sending (Notify), which is what a tap on an object does.
+using UnityEngine;
+
+/// <summary>
+/// NGUI's UICamera turns touches into messages sent to the touched object. Nothing is touched here:
+/// the host calls Notify(go, "OnClick", null) for a tap, which reaches UIButton (onClick), UIToggle
+/// (value = !value), UIEventListener (onClick) and any script's own OnClick on that object.
+/// </summary>
+public class UICamera : MonoBehaviour
+{
+    private static int mNotifying;
+
+    /// <summary>Sends the message to every script on the object if the object is active; no receiver is fine.</summary>
+    public static void Notify(GameObject go, string funcName, object obj)
+    {
+        if (mNotifying > 10) return;
+        if (go == null || !go.activeInHierarchy) return;
+        ++mNotifying;
+        try
+        {
+            go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
+        }
+        finally
+        {
+            --mNotifying;
+        }
+    }
+}
