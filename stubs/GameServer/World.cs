@@ -110,6 +110,10 @@ namespace Stubs.GameServer
         public uint NewPlayerRealMoney { get; set; }
         public ushort NewPlayerPokemonBagCellCount { get; set; }
         public ushort NewPlayerEquipmentBagCellCount { get; set; }
+        public string NewPlayerPokemonBagExpandId { get; set; }
+        public string NewPlayerEquipmentBagExpandId { get; set; }
+        public string NewPlayerForgeTemplateId { get; set; }
+        public byte NewPlayerStageNum { get; set; }
 
         /// <summary>Where the server writes warnings (null: nowhere).</summary>
         public TextWriter Log { get; set; }
@@ -286,10 +290,12 @@ namespace Stubs.GameServer
             entity.GameMoney = NewPlayerGameMoney;
             entity.RealMoney = NewPlayerRealMoney;
             entity.PokemonInventoryEntity.PokemonBagCellCount = NewPlayerPokemonBagCellCount;
-            entity.PokemonInventoryEntity.PokemonBagExpandId = string.Empty;
+            entity.PokemonInventoryEntity.PokemonBagExpandId = NewPlayerPokemonBagExpandId;
             entity.PlayerEquipmentInventory.EquipmentBagCellCount = NewPlayerEquipmentBagCellCount;
-            entity.PlayerEquipmentInventory.EquipmentBagExpandId = string.Empty;
-            entity.PlayerEquipmentInventory.ForgeTemplateId = string.Empty;
+            entity.PlayerEquipmentInventory.EquipmentBagExpandId = NewPlayerEquipmentBagExpandId;
+            entity.PlayerEquipmentInventory.ForgeTemplateId = NewPlayerForgeTemplateId;
+            entity.MaxStageNum = NewPlayerStageNum;
+            entity.CurrentStageNum = NewPlayerStageNum;
 
             var pokemonId = template.Get("initpokemonid");
             if (!string.IsNullOrEmpty(pokemonId))
@@ -370,6 +376,10 @@ namespace Stubs.GameServer
                         NewPlayerRealMoney = (uint)Math.Max(0, row.GetInt64("realmoney"));
                         NewPlayerPokemonBagCellCount = (ushort)Math.Max(0, row.GetInt64("pokemonbagcellcount"));
                         NewPlayerEquipmentBagCellCount = (ushort)Math.Max(0, row.GetInt64("equipmentbagcellcount"));
+                        NewPlayerPokemonBagExpandId = row.Get("pokemonbagexpandid", string.Empty);
+                        NewPlayerEquipmentBagExpandId = row.Get("equipmentbagexpandid", string.Empty);
+                        NewPlayerForgeTemplateId = row.Get("forgetemplateid", string.Empty);
+                        NewPlayerStageNum = (byte)Math.Max(1, row.GetInt64("stagenum"));
                         break;
                     case "CoreSetting":
                         foreach (var name in row.Names)

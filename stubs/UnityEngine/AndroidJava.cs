@@ -159,13 +159,13 @@ namespace UnityEngine
             lock (ByClassName)
             {
                 if (ByClassName.TryGetValue(className, out found)) return found;
-                var assemblies = AppDomain.CurrentDomain.GetAssemblies();
+                var assemblies = Placeholders.ContextAssemblies();
                 if (assemblies.Length != _assembliesScanned)
                 {
                     Scan(assemblies);
                     if (!ByClassName.ContainsKey(className) && Placeholders.LoadReferencedAssemblies())
-                        Scan(AppDomain.CurrentDomain.GetAssemblies());
-                    _assembliesScanned = AppDomain.CurrentDomain.GetAssemblies().Length;
+                        Scan(Placeholders.ContextAssemblies());
+                    _assembliesScanned = Placeholders.ContextAssemblies().Length;
                 }
                 ByClassName.TryGetValue(className, out found);
                 return found;

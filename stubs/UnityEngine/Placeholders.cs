@@ -1,5 +1,6 @@
 // Part of the engine stand-in (a stand-in for Unity's UnityEngine assembly).
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -222,7 +223,7 @@ namespace UnityEngine
                 return null;
             if (!type.IsInterface && !typeof(Component).IsAssignableFrom(type)) return null;
             if (!type.IsAbstract && !type.IsInterface && !type.ContainsGenericParameters) return type;
-            var assemblies = AppDomain.CurrentDomain.GetAssemblies();
+            var assemblies = ContextAssemblies();
             if (assemblies.Length != _assembliesScanned)
             {
                 ConcreteTypes.Clear();
@@ -230,19 +231,20 @@ namespace UnityEngine
             }
             Type found;
             if (ConcreteTypes.TryGetValue(type, out found)) return found;
-            found = null;
-            var count = 0;
+            var candidates = new List<Type>();
             foreach (var asm in assemblies)
             {
                 foreach (var t in LoadableTypes(asm))
                 {
                     if (t.IsAbstract || t.IsInterface || t.ContainsGenericParameters) continue;
                     if (!typeof(Component).IsAssignableFrom(t) || !type.IsAssignableFrom(t)) continue;
-                    found = t;
-                    count++;
+                    candidates.Add(t);
                 }
             }
-            if (count != 1) found = null;
+            // several: a type already living on a scene object (a manager asking for its part) is not the part
+            if (candidates.Count > 1)
+                candidates.RemoveAll(t => Engine.SceneObjectsSnapshot().Any(go => go.Components.Any(c => !c.IsDestroyed && t.IsInstanceOfType(c))));
+            found = candidates.Count == 1 ? candidates[0] : null;
             ConcreteTypes[type] = found;
             return found;
         }
@@ -276,7 +278,7 @@ namespace UnityEngine
 
         private static Type SearchLoaded(string fullName)
         {
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+            foreach (var asm in ContextAssemblies())
             {
                 var t = asm.GetType(fullName, false);
                 if (t != null) return t;
@@ -284,13 +286,24 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>The load context of this engine: a host may run several boots, each in its own.</summary>
+        private static System.Runtime.Loader.AssemblyLoadContext Context
+        {
+            get { return System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(Object).Assembly); }
+        }
+
+        internal static Assembly[] ContextAssemblies()
+        {
+            return Context.Assemblies.ToArray();
+        }
+
         internal static bool LoadReferencedAssemblies()
         {
             var loadedAny = false;
             var known = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+            foreach (var asm in ContextAssemblies())
                 known.Add(asm.GetName().Name);
-            var queue = new Queue<Assembly>(AppDomain.CurrentDomain.GetAssemblies());
+            var queue = new Queue<Assembly>(ContextAssemblies());
             while (queue.Count > 0)
             {
                 foreach (var reference in queue.Dequeue().GetReferencedAssemblies())
@@ -298,7 +311,7 @@ namespace UnityEngine
                     if (!known.Add(reference.Name)) continue;
                     try
                     {
-                        queue.Enqueue(Assembly.Load(reference));
+                        queue.Enqueue(Context.LoadFromAssemblyName(reference));
                         loadedAny = true;
                     }
                     catch (Exception)
