@@ -1,0 +1,55 @@
+using System;
+using System.Linq;
+using UnityPlayer;
+using Xunit;
+
+namespace Pokemon.Tests.Jobs
+{
+    /// <summary>
+    /// One game server stand-in on loopback for the game's tests, which run one after another.
+    /// </summary>
+    public sealed class GameFixture : IDisposable
+    {
+        public GameFixture()
+        {
+            Server = new Stubs.GameServer.GameServer();
+            Server.Start();
+        }
+
+        public Stubs.GameServer.GameServer Server { get; private set; }
+
+        public void Dispose()
+        {
+            Server.Stop();
+        }
+    }
+
+    [CollectionDefinition("game")]
+    public sealed class GameCollection : ICollectionFixture<GameFixture>
+    {
+    }
+
+    internal static class GamePlayerExtensions
+    {
+        /// <summary>Boots the game and runs it to its first screen.</summary>
+        public static GamePlayer BootToFirstScreen()
+        {
+            var player = GamePlayer.Boot();
+            player.RunUntilStable();
+            return player;
+        }
+
+        public static GamePlayer Act(this GamePlayer player, Action<GamePlayer> action)
+        {
+            action(player);
+            player.RunUntilStable();
+            return player;
+        }
+
+        /// <summary>The shown lines whose path contains <paramref name="part"/>.</summary>
+        public static string[] Lines(this GamePlayer player, string part)
+        {
+            return player.Show().Split('\n').Where(line => line.Contains(part)).ToArray();
+        }
+    }
+}
