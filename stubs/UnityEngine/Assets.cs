@@ -11,6 +11,11 @@ namespace UnityEngine
     /// <summary>A shader is a blank, named placeholder.</summary>
     public class Shader : Object
     {
+        /// <summary>A blank shader of that name (nothing is drawn).</summary>
+        public static Shader Find(string name)
+        {
+            return new Shader { name = name };
+        }
     }
 
     /// <summary>A material: its shader, its main texture and the float properties set on it (nothing is drawn).</summary>

@@ -42,5 +42,13 @@ namespace Dalnolio.Pokemon.ServerClientShared.Templates
         {
             return (text ?? "").Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Split('|'));
         }
+
+        /// <summary>
+        /// The pokemons a new player may choose from, from InitAlternativePokemonIdStr ("id,id,...").
+        /// </summary>
+        public List<string> InitAlternativePokemonIds
+        {
+            get { return (InitAlternativePokemonIdStr ?? "").Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries).ToList(); }
+        }
     }
 }

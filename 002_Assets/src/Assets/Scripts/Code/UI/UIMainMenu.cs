@@ -11,7 +11,6 @@ using Assets.Scripts.ThirdPartySDK;
 using Assets.Scripts.UI.Tools;
 using UnityEngine;
 using Dalnolio.Pokemon.ClientLibrary.Core;
-using Dalnolio.Pokemon.ClientLibrary.Core.Constants;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters;
 using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
@@ -27,11 +26,8 @@ using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Templates;
 using DateTime = System.DateTime;
 using Object = UnityEngine.Object;
-using CoreSetting = Dalnolio.Pokemon.ServerClientShared.Core.OperatorBase.CoreSetting;
 using UIEventHolder = Assets.Scripts.Events.UIEventHolder;
 using LogicEventHolder = Assets.Scripts.Events.LogicEventHolder;
-using UIEventSender = Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders.UIEventHolder;
-using LogicEventSender = Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders.LogicEventHolder;
 
 #endregion
 
@@ -339,12 +335,12 @@ namespace Assets.Scripts.UI
             else
             {
                 SingletonMonoBehaviourBase<GameManager>.Instance.DepotLogic.ShowHideMainMenuDepotFullTip(false);
-                UIEventSender.OnShowHideDepotNewItemTipInMainMenu(false);
+                EventSenders.UIEventHolder.OnShowHideDepotNewItemTipInMainMenu(false);
                 foreach (var entry in pokemons)
                 {
                     if (entry.Value.IsNew)
                     {
-                        UIEventSender.OnShowHideDepotNewItemTipInMainMenu(true);
+                        EventSenders.UIEventHolder.OnShowHideDepotNewItemTipInMainMenu(true);
                         break;
                     }
                 }
@@ -416,7 +412,7 @@ namespace Assets.Scripts.UI
 
             FristWinBoss();
 
-            LogicEventSender.OnPokemonInventroyChanged();
+            EventSenders.LogicEventHolder.OnPokemonInventroyChanged();
 
             UpdateGachaNewbeeTip();
 
@@ -431,9 +427,9 @@ namespace Assets.Scripts.UI
                 GameLogic.MagnificentMatchLogic.SetIsInTimeTrue();
             }
 
-            if (ClientApplication.Instance.CurrentPlayer.Level >= CoreSetting.OpenDestinyTowerLevel)
+            if (ClientApplication.Instance.CurrentPlayer.Level >= OperatorBase.CoreSetting.OpenDestinyTowerLevel)
             {
-                UIEventSender.OnShowHideTowerFightButtonRedTip(true);
+                EventSenders.UIEventHolder.OnShowHideTowerFightButtonRedTip(true);
             }
 
             ShowHideMorePlayRedPoint();
@@ -457,17 +453,17 @@ namespace Assets.Scripts.UI
             yield return this.StartCoroutine(SingletonMonoBehaviourBase<ResourceManager>.Instance.CoLoadResource<Texture2D, int>("activitybanner_0112_01", delegate(string id, Texture2D res, string version, ResourceLoadResult result, int index)
             {
                 _banners[index] = res;
-            }, keepPreviousReferenceToken:false, holdReference:false, dontDestroy:false, parameter:0));
+            }, useCache: false, data: 0));
 
             yield return this.StartCoroutine(SingletonMonoBehaviourBase<ResourceManager>.Instance.CoLoadResource<Texture2D, int>("activitybanner_0112_02", delegate(string id, Texture2D res, string version, ResourceLoadResult result, int index)
             {
                 _banners[index] = res;
-            }, keepPreviousReferenceToken: false, holdReference: false, dontDestroy: false, parameter: 1));
+            }, useCache: false, data: 1));
 
             yield return this.StartCoroutine(SingletonMonoBehaviourBase<ResourceManager>.Instance.CoLoadResource<Texture2D, int>("activitybanner_0112_03", delegate(string id, Texture2D res, string version, ResourceLoadResult result, int index)
             {
                 _banners[index] = res;
-            }, keepPreviousReferenceToken: false, holdReference: false, dontDestroy: false, parameter: 2));
+            }, useCache: false, data: 2));
 
 
             // 轮播图
@@ -655,7 +651,7 @@ namespace Assets.Scripts.UI
         private void FristWinBoss()
         {
             //注释 如果完成副本and通关副本
-            if (ClientApplication.Instance.CurrentPlayer.AwardedStageNum > CoreSetting.MaxStageNum)
+            if (ClientApplication.Instance.CurrentPlayer.AwardedStageNum > OperatorBase.CoreSetting.MaxStageNum)
             {
                 BossAwardBtn.SetActive(false);
                 return;
@@ -949,7 +945,7 @@ namespace Assets.Scripts.UI
             if (code == GameErrorCode.Ok)
             {
                 message = "兑换成功，请检查邮件领取".@_();
-                UIEventSender.OnShowHideMailTipInMainMenu(true);
+                EventSenders.UIEventHolder.OnShowHideMailTipInMainMenu(true);
             }
             else
             {
@@ -986,7 +982,7 @@ namespace Assets.Scripts.UI
 
         private void ShowFirendTip()
         {
-            if (ClientApplication.Instance.CurrentPlayer.Level >= CoreSetting.ActiveFriendSystemLevel)
+            if (ClientApplication.Instance.CurrentPlayer.Level >= OperatorBase.CoreSetting.ActiveFriendSystemLevel)
             {
                 this.TipFriendUISprite.enabled = true;
             }
@@ -1032,7 +1028,7 @@ namespace Assets.Scripts.UI
         {
             if (!GameLogic.ArenaLogic.CanAccessArenaUI())
             {
-                Manager.ShowTipBox(string.Format(@"需要达到{0}级才能进入竞技场".@_(), CoreSetting.ArenaOpenConditionLevel), 2);
+                Manager.ShowTipBox(string.Format(@"需要达到{0}级才能进入竞技场".@_(), OperatorBase.CoreSetting.ArenaOpenConditionLevel), 2);
                 return;
             }
             OpenSoloUIByName("UI_Arena");
@@ -1042,7 +1038,7 @@ namespace Assets.Scripts.UI
         {
             if (!GameLogic.GachaLogic.CanAccessGachaUI())
             {
-                Manager.ShowTipBox(string.Format(@"需要达到{0}级才能进入精灵乐园".@_(), CoreSetting.GachaLevelLimited), 2);
+                Manager.ShowTipBox(string.Format(@"需要达到{0}级才能进入精灵乐园".@_(), OperatorBase.CoreSetting.GachaLevelLimited), 2);
                 return;
             }
             OpenSoloUIByName("UI_ExtractCard");
@@ -1052,7 +1048,7 @@ namespace Assets.Scripts.UI
         {
             if (!GameLogic.DepotLogic.CanAccessTradeUI())
             {
-                Manager.ShowTipBox(string.Format(@"需要达到{0}级才能进入奇迹兑换".@_(), CoreSetting.WonderTradeLevelLimited), 2);
+                Manager.ShowTipBox(string.Format(@"需要达到{0}级才能进入奇迹兑换".@_(), OperatorBase.CoreSetting.WonderTradeLevelLimited), 2);
                 return;
             }
             OpenSoloUIByName("UI_TradeSprite");
@@ -1112,7 +1108,7 @@ namespace Assets.Scripts.UI
         {
             if (!GameLogic.GuildLogic.CanAccessGuildUI())
             {
-                Manager.ShowTipBox(string.Format(@"需要达到{0}级才能进入战团".@_(), CoreSetting.JoinGuildLevelLimited), 2);
+                Manager.ShowTipBox(string.Format(@"需要达到{0}级才能进入战团".@_(), OperatorBase.CoreSetting.JoinGuildLevelLimited), 2);
                 return;
             }
             ButtonMainPage_Click(ButtonMainPage.gameObject);
@@ -1123,7 +1119,7 @@ namespace Assets.Scripts.UI
         {
             if (!GameLogic.FriendLogic.CanAccessFriendUI())
             {
-                Manager.ShowTipBox(string.Format(@"需要达到{0}级才能进入好友".@_(), CoreSetting.ActiveFriendSystemLevel), 2);
+                Manager.ShowTipBox(string.Format(@"需要达到{0}级才能进入好友".@_(), OperatorBase.CoreSetting.ActiveFriendSystemLevel), 2);
                 return;
             }
             OpenSoloUIByName("UI_Friend");
@@ -1134,7 +1130,7 @@ namespace Assets.Scripts.UI
             UITools.Instance.HideGameObject(TipShop.gameObject);
             if (!GameLogic.ShopLogic.CanAccessShopUI())
             {
-                Manager.ShowTipBox(string.Format(@"需要达到{0}级才能进入商店".@_(), CoreSetting.OpenShopLevelLimited), 2);
+                Manager.ShowTipBox(string.Format(@"需要达到{0}级才能进入商店".@_(), OperatorBase.CoreSetting.OpenShopLevelLimited), 2);
                 return;
             }
             OpenSoloUIByName("UI_Shop");
@@ -1319,7 +1315,7 @@ namespace Assets.Scripts.UI
         #region 商店
         private void ShowShopHint() //跨天刷新商店显示红点
         {
-            if (ClientApplication.Instance.CurrentPlayer.Level < CoreSetting.OpenShopLevelLimited)
+            if (ClientApplication.Instance.CurrentPlayer.Level < OperatorBase.CoreSetting.OpenShopLevelLimited)
             {
                 return;
             }
@@ -1341,7 +1337,7 @@ namespace Assets.Scripts.UI
         #region 战团
         private void ShowBattlegroupsTip()
         {
-            if (ClientApplication.Instance.CurrentPlayer.Level < CoreSetting.GuildChatLevelLimited || ClientApplication.Instance.CurrentPlayer.GuildId == Guid.Empty)
+            if (ClientApplication.Instance.CurrentPlayer.Level < OperatorBase.CoreSetting.GuildChatLevelLimited || ClientApplication.Instance.CurrentPlayer.GuildId == Guid.Empty)
             {
                 TipBattlegroupsUISprite.gameObject.SetActive(false);
                 return;
@@ -1408,8 +1404,8 @@ namespace Assets.Scripts.UI
             NewbeeGachaPark.SetActive(false);
             var playerLevel = ClientApplication.Instance.CurrentPlayer.Level;
             var yes = ClientApplication.Instance.CurrentPlayer.TutorialStatus.HasFlag(_tutorialEight);
-            var count = ClientApplication.Instance.CurrentPlayer.ItemInventory.GetItemCount(CoreSetting.NormalGachaItemTemplateId);
-            if (!yes && playerLevel >= CoreSetting.GachaLevelLimited && count > 0)
+            var count = ClientApplication.Instance.CurrentPlayer.ItemInventory.GetItemCount(OperatorBase.CoreSetting.NormalGachaItemTemplateId);
+            if (!yes && playerLevel >= OperatorBase.CoreSetting.GachaLevelLimited && count > 0)
             {
                 NewbeeGachaPark.SetActive(true);
             }
@@ -1810,7 +1806,7 @@ namespace Assets.Scripts.UI
         private void TradeSpriteTutorial()
         {
             if (CurrentPlayer.PokemonInventory.Pokemons.Count >= 4 &&
-                CurrentPlayer.Level >= CoreSetting.WonderTradeLevelLimited &&
+                CurrentPlayer.Level >= OperatorBase.CoreSetting.WonderTradeLevelLimited &&
                 !CurrentPlayer.TutorialStatus.HasFlag(_tutorialFour) &&
                 SingletonMonoBehaviourBase<GameManager>.Instance.DepotLogic.AutoFilter())
             {
@@ -1854,7 +1850,7 @@ namespace Assets.Scripts.UI
             }
             else
             {
-                GameLogic.RedEnvelopeLogic.OnResetRedEnvelopeUi();
+                GameLogic.RedEnvelopeLogic.OnResetRedEnvelopeUi(GetCanShowRedEnvelopePanelDictRedEnvolopeLocalPosition());
             }
         }
 

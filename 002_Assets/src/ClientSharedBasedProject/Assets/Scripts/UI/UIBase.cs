@@ -2,7 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using Dalnolio.Pokemon.ClientLibrary.Core;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
+using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using UnityEngine;
@@ -17,6 +19,13 @@ namespace Assets.Scripts.UI
     {
         private readonly List<IUI> _children = new List<IUI>();
         private Dictionary<UIPanel, int> _panelDepths;
+        private int _depth;
+
+        /// <summary>The shader that shifts a texture's hue, saturation and brightness (HSB).</summary>
+        public static Shader HSBShader
+        {
+            get { return Shader.Find("Custom/HSB"); }
+        }
 
         protected UIBase()
         {
@@ -48,6 +57,27 @@ namespace Assets.Scripts.UI
         protected static GameManager GameLogic
         {
             get { return GameManager.Instance; }
+        }
+
+        protected static Player CurrentPlayer
+        {
+            get { return ClientApplication.Instance.CurrentPlayer; }
+        }
+
+        /// <summary>The number of screens opened from this one.</summary>
+        protected int Count
+        {
+            get { return _children.Count; }
+        }
+
+        protected IUI GetChildByIndex(int index)
+        {
+            return _children[index];
+        }
+
+        protected void Remove(IUI child)
+        {
+            _children.Remove(child);
         }
 
         public IEnumerator CoOnLoading(IUIParameter param)
@@ -86,10 +116,26 @@ namespace Assets.Scripts.UI
         /// </summary>
         public void SetDepth(int depth)
         {
-            if (_panelDepths == null)
-                _panelDepths = GetComponentsInChildren<UIPanel>(true).ToDictionary(panel => panel, panel => panel.depth);
-            foreach (var panel in _panelDepths)
+            _depth = depth;
+            foreach (var panel in PanelDepths)
                 panel.Key.depth = depth + panel.Value;
+        }
+
+        /// <summary>
+        /// Puts a panel shown over the screen above the screen's other panels (less <paramref name="offset"/> below that).
+        /// </summary>
+        protected void FixPanelDepth(UIPanel panel, int offset = 0)
+        {
+            panel.depth = _depth + PanelDepths.Values.DefaultIfEmpty(0).Max() + 1 + offset;
+        }
+
+        private Dictionary<UIPanel, int> PanelDepths
+        {
+            get
+            {
+                return _panelDepths ?? (_panelDepths =
+                    GetComponentsInChildren<UIPanel>(true).ToDictionary(panel => panel, panel => panel.depth));
+            }
         }
 
         protected abstract void InitializeComponents();

@@ -327,6 +327,16 @@ namespace Assets.Scripts.UI.CreatePlayer
         {
             ErrorMessageLabel.text = string.Empty;
             CreatePlayerButton.transform.Find("Label").GetComponent<UILabel>().text = _("创建角色");
+            // the handlers the screen's prefab wired
+            EventDelegate.Set(CreatePlayerButton.onClick, OnCreatePlayerClicked);
+            EventDelegate.Set(RandomNameButton.onClick, OnRandomNameClicked);
+            EventDelegate.Set(PlayerNameInput.onChange, OnPlayerNameChanged);
+            foreach (var role in new[] { Role01, Role02, Role03, Role04 })
+            {
+                role.GetComponent<UIToggle>().group = 1;
+                EventDelegate.Set(role.GetComponent<UIToggle>().onChange, OnToggleSelectedChanged);
+            }
+            Role01.Selected = true;
         }
 
 

@@ -1,0 +1,33 @@
+using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
+using UnityEngine;
+
+namespace Assets.Scripts.UI.Tools
+{
+    /// <summary>
+    /// Small helpers the screens share for showing, hiding and setting widgets.
+    /// </summary>
+    public class UITools : SingletonBase<UITools>
+    {
+        private UITools()
+        {
+        }
+
+        public void ShowGameObject(GameObject go)
+        {
+            if (go != null && !go.activeSelf)
+                go.SetActive(true);
+        }
+
+        public void HideGameObject(GameObject go)
+        {
+            if (go != null && go.activeSelf)
+                go.SetActive(false);
+        }
+
+        public void SetToggleValue(UIToggle toggle, bool value)
+        {
+            if (toggle.value != value)
+                toggle.value = value;
+        }
+    }
+}
