@@ -79,6 +79,21 @@ namespace Pokemon.Tests.Jobs
         }
 
         [Fact]
+        public void ANameTakenOnTheServerIsRefusedWithTheServersMessage()
+        {
+            var name = NewPlayerName();
+            using (EnterWithNewPlayer(name))
+            {
+            }
+
+            using (var player = EnterWithNewPlayer(name))
+            {
+                Assert.Contains("名字已被使用", player.Lines("UI_CreatePlayer/ErrorMessageLabel").Single());
+                Assert.Empty(player.Lines("UI_MainMenu"));
+            }
+        }
+
+        [Fact]
         public void ChangingServerEntersTheChosenServer()
         {
             using (var player = GamePlayerExtensions.BootToFirstScreen())
