@@ -17,7 +17,7 @@ namespace Dalnolio.Pokemon.ServerClientShared.Templates
         /// </summary>
         public List<string> HonorForgeTemplateIds
         {
-            get { return HonorForgestr.Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries).ToList(); }
+            get { return TemplateLists.Split(HonorForgestr).ToList(); }
         }
     }
 }

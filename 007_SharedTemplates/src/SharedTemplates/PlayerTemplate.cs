@@ -40,7 +40,7 @@ namespace Dalnolio.Pokemon.ServerClientShared.Templates
 
         private static IEnumerable<string[]> ParseSkillValues(string text)
         {
-            return (text ?? "").Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Split('|'));
+            return TemplateLists.Split(text).Select(entry => entry.Split('|'));
         }
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace Dalnolio.Pokemon.ServerClientShared.Templates
         /// </summary>
         public List<string> InitAlternativePokemonIds
         {
-            get { return (InitAlternativePokemonIdStr ?? "").Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries).ToList(); }
+            get { return TemplateLists.Split(InitAlternativePokemonIdStr).ToList(); }
         }
     }
 }
