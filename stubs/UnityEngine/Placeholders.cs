@@ -12,6 +12,8 @@ namespace UnityEngine
     /// 1. A prefab the game loads by name is DataPath/Resources/PATH.prefab, one line naming its root
     ///    component types by full name, comma separated ("Assets.Scripts.UI.UILogin, UIPanel").
     ///    A line naming one non-component type (e.g. "UnityEngine.Texture2D") is a blank asset of that type.
+    ///    Further lines "PATH: Type, Type" name what the prefab's children carry where a script reads them
+    ///    before it could make them (a list's cells); "Grid/Item[4]: Type" stands for the cells Item0..Item3.
     /// 2. On an object built from it (and its clones and descendants), Transform.Find makes missing children
     ///    blank; GetComponent on such a blank child adds a blank component; a component's public or
     ///    [SerializeField] field of a UnityEngine.Object type is filled, before Awake, with a blank child
@@ -51,7 +53,7 @@ namespace UnityEngine
                 asset = null;
                 var file = Path.Combine(ResourcesDirectory, key + ".prefab");
                 if (File.Exists(file))
-                    asset = Build(assetName, ReadLine(file), file);
+                    asset = Build(assetName, ReadLines(file), file);
                 if (Object.IsAlive(asset)) Cache[key] = asset;
                 else Cache.Remove(key);
             }
@@ -79,15 +81,14 @@ namespace UnityEngine
             return Load(assetName, type);
         }
 
-        private static string ReadLine(string file)
+        private static List<string> ReadLines(string file)
         {
-            foreach (var line in File.ReadAllLines(file))
-                if (line.Trim().Length > 0)
-                    return line.Trim();
-            return string.Empty;
+            var lines = File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0).ToList();
+            if (lines.Count == 0) lines.Add(string.Empty);
+            return lines;
         }
 
-        private static Object Build(string assetName, string line, string file)
+        private static List<Type> ReadTypes(string line, string file)
         {
             var types = new List<Type>();
             foreach (var part in line.Split(','))
@@ -98,6 +99,12 @@ namespace UnityEngine
                 if (t == null) Debug.LogError("Placeholder " + file + " names an unknown type: " + typeName);
                 else types.Add(t);
             }
+            return types;
+        }
+
+        private static Object Build(string assetName, List<string> lines, string file)
+        {
+            var types = ReadTypes(lines[0], file);
             if (types.Count == 1 && typeof(Object).IsAssignableFrom(types[0]) &&
                 !typeof(Component).IsAssignableFrom(types[0]) && types[0] != typeof(GameObject))
                 return CreateBlankAsset(types[0], assetName);
@@ -109,6 +116,31 @@ namespace UnityEngine
                 if (t == typeof(GameObject) || t == typeof(Transform)) continue;
                 var c = Engine.AddComponent(go, t, false);
                 if (!ReferenceEquals(c, null)) added.Add(c);
+            }
+            foreach (var line in lines.Skip(1))
+            {
+                var colon = line.IndexOf(':');
+                if (colon < 0) continue;
+                var path = line.Substring(0, colon).Trim();
+                var childTypes = ReadTypes(line.Substring(colon + 1), file);
+                var count = 1;
+                var bracket = path.IndexOf('[');
+                if (bracket > 0)
+                {
+                    count = int.Parse(path.Substring(bracket + 1).TrimEnd(']'));
+                    path = path.Substring(0, bracket);
+                }
+                for (var i = 0; i < count; i++)
+                {
+                    var child = go;
+                    foreach (var part in (bracket > 0 ? path + i : path).Split('/'))
+                        child = ChildFor(child, part);
+                    foreach (var t in childTypes)
+                    {
+                        var c = Engine.AddComponent(child, t, false);
+                        if (!ReferenceEquals(c, null)) added.Add(c);
+                    }
+                }
             }
             foreach (var c in added)
                 FillFields(c);

@@ -1,5 +1,6 @@
 // Part of the engine stand-in (a stand-in for Unity's UnityEngine assembly).
 using System;
+using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -104,6 +105,11 @@ namespace UnityEngine
         public Transform FindChild(string name)
         {
             return Find(name);
+        }
+
+        public Transform GetChild(int index)
+        {
+            return Children.Where(child => !child.IsDestroyed).ElementAt(index);
         }
 
         internal Transform FindDirectChild(string childName)

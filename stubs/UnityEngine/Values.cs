@@ -320,6 +320,16 @@ namespace UnityEngine
         {
             return (int)Math.Ceiling(f);
         }
+
+        public static int Max(int a, int b)
+        {
+            return Math.Max(a, b);
+        }
+
+        public static int Min(int a, int b)
+        {
+            return Math.Min(a, b);
+        }
     }
 
     /// <summary>Random numbers from a fixed seed, so runs repeat (the seed is set again on Engine.Reset).</summary>

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 
 namespace Dalnolio.Pokemon.ServerClientShared.Templates
@@ -25,6 +26,14 @@ namespace Dalnolio.Pokemon.ServerClientShared.Templates
         public Dictionary<FightAttributeTypes, ushort> AttributeDictionary
         {
             get { return Attributes.ToFightAttributeDictionary(); }
+        }
+
+        /// <summary>
+        /// One line per attribute the jewel adds ("Attack +10").
+        /// </summary>
+        public List<string> AttributeDescriptions
+        {
+            get { return AttributeDictionary.Where(pair => pair.Value > 0).Select(pair => pair.Key + " +" + pair.Value).ToList(); }
         }
     }
 }

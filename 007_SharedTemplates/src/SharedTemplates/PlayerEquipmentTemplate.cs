@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 
 namespace Dalnolio.Pokemon.ServerClientShared.Templates
@@ -26,6 +27,14 @@ namespace Dalnolio.Pokemon.ServerClientShared.Templates
         public byte MaxLevel { get; internal set; }
         public float LevelUpIncreasement { get; internal set; }
         public List<RandomAttributeInfo> RandomAttributes { get; internal set; }
+
+        /// <summary>
+        /// The limits of each random attribute, by its type.
+        /// </summary>
+        public Dictionary<FightAttributeTypes, RandomAttributeInfo> RandomAttributeLimits
+        {
+            get { return RandomAttributes.ToDictionary(info => info.AttributeType); }
+        }
         public List<PlayerEquipmentLevelUpInfo> LevelUpInfos { get; internal set; }
         public PokemonAttribute FixedAttributes { get; internal set; }
 

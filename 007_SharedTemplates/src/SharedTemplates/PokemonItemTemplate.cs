@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 
 namespace Dalnolio.Pokemon.ServerClientShared.Templates
@@ -20,5 +22,13 @@ namespace Dalnolio.Pokemon.ServerClientShared.Templates
         public string Picture { get; internal set; }
         public string LootStageStr { get; internal set; }
         public string Discribe { get; internal set; }
+
+        /// <summary>
+        /// The stages and destiny tower layers that drop the item (LootStageStr's entries).
+        /// </summary>
+        public List<string> LootStages
+        {
+            get { return TemplateLists.Split(LootStageStr).ToList(); }
+        }
     }
 }

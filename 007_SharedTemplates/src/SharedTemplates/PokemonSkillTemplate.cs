@@ -41,5 +41,21 @@ namespace Dalnolio.Pokemon.ServerClientShared.Templates
         {
             get { return LevelUpNodes.ToDictionary(node => node.Level); }
         }
+
+        /// <summary>
+        /// The power at a skill level: each level above the first adds the level-up increase.
+        /// </summary>
+        public uint GetPowerByLevel(byte level)
+        {
+            return (uint)System.Math.Ceiling(Power * (1 + LevelUpIncreasement * (level - 1)));
+        }
+
+        /// <summary>
+        /// The share of its own HP a self skill restores at a skill level.
+        /// </summary>
+        public float GetSelfHpChangeForSelfSkill(byte level)
+        {
+            return SelfHpChange * (1 + LevelUpIncreasement * (level - 1));
+        }
     }
 }

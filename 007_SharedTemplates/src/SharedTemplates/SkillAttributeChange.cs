@@ -11,5 +11,23 @@ namespace Dalnolio.Pokemon.ServerClientShared.Templates
         public float SpAtk { get; internal set; }
         public float SpDef { get; internal set; }
         public float Speed { get; internal set; }
+
+        /// <summary>
+        /// The change at a skill level: each level above the first adds the level-up increase.
+        /// </summary>
+        public SkillAttributeChange GetEffectByLevel(byte level, float levelUpIncreasement)
+        {
+            var factor = 1 + levelUpIncreasement * (level - 1);
+            return new SkillAttributeChange
+            {
+                Rate = Rate,
+                Hp = Hp * factor,
+                Attack = Attack * factor,
+                Defense = Defense * factor,
+                SpAtk = SpAtk * factor,
+                SpDef = SpDef * factor,
+                Speed = Speed * factor
+            };
+        }
     }
 }

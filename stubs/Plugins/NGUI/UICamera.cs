@@ -15,6 +15,9 @@ public class UICamera : MonoBehaviour
     {
         if (mNotifying > 10) return;
         if (go == null || !go.activeInHierarchy) return;
+        // a switched-off button has its collider off: the touch reaches nothing on it
+        var button = go.GetComponent<UIButton>();
+        if (button != null && !button.isEnabled) return;
         ++mNotifying;
         try
         {

@@ -4,5 +4,9 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations {
         Aoe,
         Attack,
         KillMonster,
+        Supply,
+        Critical,
+        Normal = Attack,
+        FinalHit = KillMonster,
     }
 }

@@ -118,7 +118,18 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
             HomePrepareGenerate = 2,
 
             AwayViewRoom = 3,
-            AwayRequest = 4
+            AwayRequest = 4,
+
+            None = CreateRoom,
+            CreateGenerateRoom = CreateRoom,
+            HomeCreatedGenerateRoom = HomeWaitForRequest,
+            Creator = HomeWaitForRequest,
+            HomeVerifyGenerateRoom = HomePrepareGenerate,
+            Requester = HomePrepareGenerate,
+            AwayApplyGenerateRoom = AwayViewRoom,
+            NotParticipate = AwayViewRoom,
+            AwayGenerateRoomResult = AwayRequest,
+            Chosen = AwayRequest
         }
 
         #region 没有操作时，隔一段时间刷新页面

@@ -7,7 +7,6 @@ using UnityEngine;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.DebugTools;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
-using Dalnolio.Pokemon.ClientLibrary.Core.Logics;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using Dalnolio.Pokemon.ClientLibrary.Core.Operations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Resource;

@@ -70,6 +70,6 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters
 
 
         public enum LevelupJewelFlag : int
-        { LevelUpJewel = 0, LevelUpEquippedJewel = 1 };
+        { LevelUpJewel = 0, LevelUpEquippedJewel = 1, Backpack = LevelUpJewel, PlayerEquipment = LevelUpEquippedJewel };
     }
 }

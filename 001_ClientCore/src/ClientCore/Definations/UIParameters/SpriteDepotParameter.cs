@@ -5,7 +5,8 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters
     public class SpriteDepotParameter:IUIParameter
     {
         public enum EnterIntoDepot
-        { BrowseMode = 0, singleMode = 1 ,EventMode = 2,EvolutionMode=3, MainMenu = 4}; 
+        { BrowseMode = 0, singleMode = 1 ,EventMode = 2,EvolutionMode=3, MainMenu = 4,
+            FromMenuBar = MainMenu, FromEvolution = EvolutionMode, Evolvtion = EvolutionMode, FromTrade = EventMode, TradeSprite = EventMode, FromAdventureTeam = singleMode}; 
          private int _gridIndex;
          private EnterIntoDepot _intoDepot;
          private OperationType _operate;

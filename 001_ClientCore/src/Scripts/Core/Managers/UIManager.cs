@@ -119,7 +119,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Managers
         }
 
         public IEnumerator CoShowUI(string uiName, IUI parentUI = null, IUIParameter param = null,
-            bool ignoreDepth = false)
+            bool ignoreDepth = false, bool needPlayShowAnimation = true)
         {
             Guid newUiId = Guid.NewGuid();
             GameObject newUiObject = null;

@@ -119,7 +119,7 @@ namespace Assets.Scripts.UI
             }
         }
 
-        public static Color GetColorByRarity(byte rarity)
+        public static Color GetColorByRarity(this byte rarity)
         {
             switch (rarity)
             {

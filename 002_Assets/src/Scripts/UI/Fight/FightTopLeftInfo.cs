@@ -1,6 +1,5 @@
 using System.Collections;
 using Assets.Scripts.UI.Fight;
-using Assets.Scripts.UI.Main;
 using UnityEngine;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;

@@ -6,8 +6,6 @@ namespace Assets.Scripts.UI.Guild
 
     using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
     using Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters;
-    using Dalnolio.Pokemon.ClientLibrary.Core.Definations.UI.Common;
-    using Dalnolio.Pokemon.ClientLibrary.Core.ClientApi.Definations.MessageParameters;
     using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
     using Dalnolio.Pokemon.ClientLibrary.Core.Operations;
     using Dalnolio.Pokemon.ClientLibrary.Core;

@@ -4,7 +4,6 @@ using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using UnityEngine;
 
 using Dalnolio.Pokemon.ClientLibrary.Core;
-using Dalnolio.Pokemon.ClientLibrary.Core.Definations.UI.Common;
 using Dalnolio.Pokemon.ClientLibrary.Core.Resource;
 
 namespace Assets.Scripts.UI.Guild

@@ -11,7 +11,6 @@ namespace Assets.Scripts.UI.UIPlayerEquipment
     using Dalnolio.Pokemon.ClientLibrary.Core.Operations;
     using Dalnolio.Pokemon.ClientLibrary.Core.Operations.Filters;
     using Dalnolio.Pokemon.ClientLibrary.Core.Resource;
-    using GameLogic;
     using System;
     using System.Collections;
     using System.Collections.Generic;
@@ -431,7 +430,7 @@ namespace Assets.Scripts.UI.UIPlayerEquipment
         {
             if (gameErrorCode != GameErrorCode.OK)
             {
-                var error = Manager.GetGameErrorCodeString(gameErrorCode);
+                var error = GameLogic.GetGameErrorCodeString(gameErrorCode);
 
                 if (gameErrorCode == GameErrorCode.RequestBuyGameMoney)
                 {
@@ -496,7 +495,7 @@ namespace Assets.Scripts.UI.UIPlayerEquipment
             }
             else
             {
-                var errorCode = PlayerEquipmentLogic.CheckCanRelicEquipmentEat(_curEquipment, _dataEquipmentsExt, ref _needGold);
+                var errorCode = PlayerEquipmentLogic.CheckCanRelicEquipmentEat(_curEquipment, _dataEquipmentsExt, out _needGold);
 
                 if (errorCode == GameErrorCode.OK)
                 {
@@ -510,7 +509,7 @@ namespace Assets.Scripts.UI.UIPlayerEquipment
                 }
                 else
                 {
-                    var error = Manager.GetGameErrorCodeString(errorCode);
+                    var error = GameLogic.GetGameErrorCodeString(errorCode);
                     Manager.ShowTipBox(error, 2f);
                 }
             }

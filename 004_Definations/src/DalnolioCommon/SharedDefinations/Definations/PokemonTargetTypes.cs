@@ -35,5 +35,7 @@ namespace Dalnolio.Pokemon.ServerClientShared.Definations
         MySelf = Self,
         MySelfSingle = SelfSingle,
         MySelfAll = SelfAll,
+        AllSelfTeam = SelfAll,
+        AllEnemyTeam = EnemyAll,
     }
 }

@@ -45,5 +45,21 @@ namespace Dalnolio.Pokemon.ServerClientShared.Definations
         /// 基于自身属性值（速度）变化
         /// </summary>
         SelfAttributeSpeedChange,
+
+        Power = SkillPower,
+        FixedDamage = SkillPower,
+        SelfHpPercentDamage = SelfHpChange,
+        SelfHpEffect = SelfAttributeHpChange,
+        SelfAttrChangeHp = SelfAttributeHpChange,
+        SelfAttackEffect = SelfAttributeAttackChange,
+        SelfAttrChangeAttack = SelfAttributeAttackChange,
+        SelfSpAtkEffect = SelfAttributeSpAtkChange,
+        SelfAttrChangeSpAtk = SelfAttributeSpAtkChange,
+        SelfDefenseEffect = SelfAttributeDefenseChange,
+        SelfAttrChangeDef = SelfAttributeDefenseChange,
+        SelfSpDefEffect = SelfAttributeSpDefChange,
+        SelfAttrChangeSpDef = SelfAttributeSpDefChange,
+        SelfSpeedEffect = SelfAttributeSpeedChange,
+        SelfAttrChangeSpeed = SelfAttributeSpeedChange,
     }
 }

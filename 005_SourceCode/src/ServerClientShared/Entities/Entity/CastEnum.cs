@@ -69,6 +69,9 @@ namespace Dalnolio.Pokemon.ServerClientShared.Entities.Entity
         GuildExerciseType = Minion,
         GuildExerciseBossType = GuildBoss,
         StageBossType = DestinyBoss,
+        Npc = Robot,
+        Destiny = DestinyTowerAi,
+        Stage = Minion,
     }
 
     [Flags]

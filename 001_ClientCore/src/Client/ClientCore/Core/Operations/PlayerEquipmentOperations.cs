@@ -43,6 +43,9 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
             None,
             IsRelic,
             NotRelic,
+            Normal = NotRelic,
+            AfterRelic = NotRelic,
+            EquipmentEat = NotRelic,
         }
         private readonly Color _greenColor = new Color(0, 0.7921569f, 0.09411765f);
 

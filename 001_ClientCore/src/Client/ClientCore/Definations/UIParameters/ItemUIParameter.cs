@@ -11,6 +11,9 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters
         {
             Backpack = 0,
             PokemonEvolution = 1,
+            Drop = 2,
+            Other = 3,
+            Evolvition = PokemonEvolution,
         }
 
         public ItemUIParameter()

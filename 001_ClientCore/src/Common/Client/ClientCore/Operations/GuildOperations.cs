@@ -730,6 +730,8 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
 			Member = 0,
 			VicePresident = 1,
 			President = 2,
+			GUILD_MASTER = President,
+			SUB_GUILD_MASTER = VicePresident,
 		}
 	}
 }

@@ -70,7 +70,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Managers
         }
 
         public IEnumerator CoLoadResource<TResource, TCallbackParameter>(string assetId, ResourceLoadedDelegate<TResource, TCallbackParameter> callback,
-            bool useCache, bool dontInstantiate = false, bool forceInstantiate = false, TCallbackParameter data = default(TCallbackParameter))
+            bool useCache = true, bool dontInstantiate = false, bool forceInstantiate = false, TCallbackParameter data = default(TCallbackParameter), bool cancalOnUIClose = false)
             where TResource : Object
         {
             CheckIfInitCompleteOrThrowException();

@@ -7,7 +7,6 @@ namespace Assets.Scripts.UI.PokemonEgg
     using Dalnolio.Pokemon.ClientLibrary.Core.Operations;
     using Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters;
     using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
-    using Dalnolio.Pokemon.ClientLibrary.Core.Lua;
     using Dalnolio.Pokemon.ServerClientShared.Definations;
     using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
     using System.Collections;

@@ -123,7 +123,7 @@ namespace Assets.Scripts.UI.EquipTeam
 
                 IFilter<PlayerEquipment> filter = new EmptyFilter();
                 filter = new RelicFilter(filter, PlayerEquipmentOperations.RelicType.None);
-                filter = new SortFilter(filter);
+                filter = new SortFilter(filter, false);
                 filter = new PartFilter(filter, part);
 
                 StartCoroutine(

@@ -1,5 +1,4 @@
 using System.CodeDom;
-using Assets.Scripts.Common.Resource;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using System.Collections.Generic;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters;

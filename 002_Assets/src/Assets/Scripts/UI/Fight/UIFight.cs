@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Assets.Scripts.Platform;
-using Assets.ToogleAndTween;
 using Dalnolio.Pokemon.ClientLibrary.Core;
 using Dalnolio.Pokemon.ClientLibrary.Core.Configuration;
 using Dalnolio.Pokemon.ClientLibrary.Core.DebugTools;
@@ -21,13 +20,12 @@ using Dalnolio.Pokemon.ClientLibrary.Core.Resource;
 using Dalnolio.Pokemon.ClientLibrary.Core.Utilities;
 using Dalnolio.Pokemon.ServerClientShared;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
-using Dalnolio.Pokemon.ServerClientShared.Utilities;
 
 using Dalnolio.Pokemon.ServerClientShared.Core;
 using static Dalnolio.Pokemon.ServerClientShared.Core.OperatorBase;
+using TemplateManager = Dalnolio.Pokemon.ClientLibrary.Core.Managers.TemplateManager;
 using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
 using Dalnolio.Pokemon.ServerClientShared.Templates;
-using Dalnolio.Pokemon.ServerClientShared.Templates.MiscConfigTemplate;
 using UnityEngine;
 namespace Assets.Scripts.UI.Fight
 {

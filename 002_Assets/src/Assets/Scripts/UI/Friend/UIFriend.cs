@@ -15,7 +15,6 @@ using Dalnolio.Pokemon.ClientLibrary.Core.Operations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters;
 using Dalnolio.Pokemon.ClientLibrary.Core.Events;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
-using Dalnolio.Pokemon.ServerClientShared.Operator.Constant;
 using static Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
 using Dalnolio.Pokemon.ServerClientShared.Entities;
 using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;

@@ -1,12 +1,8 @@
 using System;
-using ClientDefinations;
-using ClientTemplates;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
-using Object = ClientTemplates.Object;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using UnityEngine;
-using Dalnolio.Pokemon.ClientLibrary.Core.Definitions;
 namespace Assets.Scripts.UI.Friend
 {
     internal abstract class UIViewDetailsBase : UIBase

@@ -1,12 +1,10 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using GameLogic;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
 using static Dalnolio.Pokemon.ServerClientShared.Core.OperatorBase;
 using Assets.Scripts.UI.Tools;
-using Self.UI.Logic.ViewLogic.LogicDefine;
 namespace Assets.Scripts.UI.MorePlay
 {
   /// <summary>

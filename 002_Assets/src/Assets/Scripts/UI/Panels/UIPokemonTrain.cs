@@ -1,16 +1,15 @@
 using UnityEngine;
 using System.Collections;
-using Dalnolio.Pokemon.ClientLibrary.Core.Data;
 using Dalnolio.Pokemon.ClientLibrary.Core.DebugTools;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
 using static Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
-using Dalnolio.Pokemon.ClientLibrary.Core.Logic;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using Dalnolio.Pokemon.ServerClientShared.Core;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 
+using UIParameters = Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters;
 namespace Assets.Scripts.UI
 {
 	internal class UIPokemonTrain : UIBase

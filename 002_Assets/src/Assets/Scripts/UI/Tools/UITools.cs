@@ -12,16 +12,18 @@ namespace Assets.Scripts.UI.Tools
         {
         }
 
-        public void ShowGameObject(GameObject go)
+        public void ShowGameObject(params GameObject[] gos)
         {
-            if (go != null && !go.activeSelf)
-                go.SetActive(true);
+            foreach (var go in gos)
+                if (go != null && !go.activeSelf)
+                    go.SetActive(true);
         }
 
-        public void HideGameObject(GameObject go)
+        public void HideGameObject(params GameObject[] gos)
         {
-            if (go != null && go.activeSelf)
-                go.SetActive(false);
+            foreach (var go in gos)
+                if (go != null && go.activeSelf)
+                    go.SetActive(false);
         }
 
         public void SetToggleValue(UIToggle toggle, bool value)

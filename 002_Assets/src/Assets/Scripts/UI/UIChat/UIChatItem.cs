@@ -1,19 +1,15 @@
-using Assets.Scripts.UI.UITip;
 using Dalnolio.Pokemon.ClientLibrary.Core;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
-using Dalnolio.Pokemon.ClientLibrary.Core.Definations.Enums;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters;
-using Dalnolio.Pokemon.ClientLibrary.Core.Device;
 using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using System;
 using UnityEngine;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
-using Dalnolio.Pokemon.ServerClientShared.Definations.Enums;
 using Dalnolio.Pokemon.ServerClientShared.Entities;
-using Dalnolio.Pokemon.ServerClientShared.Utils;
 
+using UIParameters = Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters;
 namespace Assets.Scripts.UI.UIChat
 {
     /// <summary>

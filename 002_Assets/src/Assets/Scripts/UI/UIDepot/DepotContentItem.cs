@@ -1,4 +1,3 @@
-using Assets.Scripts.UI.UITip;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
 using System;
 using System.Collections;
@@ -9,9 +8,7 @@ using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using Dalnolio.Pokemon.ClientLibrary.Core.Resource;
-using Dalnolio.Pokemon.ClientLibrary.Core.Tutorial;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
-using Dalnolio.Pokemon.ServerClientShared.Utils;
 
 namespace Assets.Scripts.UI.UIDepot
 {

@@ -14,6 +14,7 @@ using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters;
 using Dalnolio.Pokemon.ServerClientShared.Templates;
 
+using Dalnolio.Pokemon.ClientLibrary.Core.Events;
 namespace Assets.Scripts.UI.UIFirstBlood
 {
     class UIFirstBlood : UIBase

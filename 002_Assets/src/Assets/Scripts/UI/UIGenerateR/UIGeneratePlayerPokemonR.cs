@@ -9,13 +9,10 @@ using Dalnolio.Pokemon.ClientLibrary.Core.DebugTools;
 using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
-using Dalnolio.Pokemon.ClientLibrary.Core.Operations.GenerateRoomOperations;
-using Dalnolio.Pokemon.ClientLibrary.Core.Operations.GenerateRoomOperations.Requests;
-using Dalnolio.Pokemon.ClientLibrary.Core.Operations.GenerateRoomOperations.Responses;
+using static Dalnolio.Pokemon.ClientLibrary.Core.Operations.GenerateRoomOperations;
 using static Dalnolio.Pokemon.ServerClientShared.Core.OperatorBase;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Entities;
-using Dalnolio.Pokemon.ServerClientShared.Enums;
 
 namespace Assets.Scripts.UI.UIGenerateRoom
 {

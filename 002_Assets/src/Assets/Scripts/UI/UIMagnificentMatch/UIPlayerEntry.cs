@@ -3,7 +3,6 @@ using System.Collections;
 using System.Globalization;
 using Assets.Scripts.Platform;
 using Assets.Scripts.UI.Fight;
-using Assets.Scripts.UI.General;
 using Assets.Scripts.UI.Tools;
 using Dalnolio.Pokemon.ClientLibrary.Core.Events;
 using Dalnolio.Pokemon.ClientLibrary.Core.Events.EventArgs;

@@ -1,14 +1,12 @@
 using System;
 using System.Collections;
 using Assets.Scripts.UI.Fight;
-using Assets.Scripts.UI.General;
 using Assets.Scripts.UI.Tools;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using Dalnolio.Pokemon.ClientLibrary.Core.Operations;
 using Dalnolio.Pokemon.ServerClientShared.Templates;
 using UnityEngine;
-using Dalnolio.Pokemon.Utilities;
 
 namespace Assets.Scripts.UI.UIMagnificentMatch
 {

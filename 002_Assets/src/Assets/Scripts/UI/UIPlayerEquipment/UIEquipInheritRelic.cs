@@ -1,9 +1,6 @@
 using System;
 using System.Collections;
-using Assets.Scripts.Manager;
-using Assets.Scripts.UI.DlgMessageBox;
 using Assets.Scripts.UI.Tools;
-using GameLogic;
 using UnityEngine;
 using Dalnolio.Pokemon.ClientLibrary.Core;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
@@ -16,7 +13,6 @@ using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using Dalnolio.Pokemon.ClientLibrary.Core.Operations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Operations.Filters;
 using Dalnolio.Pokemon.ClientLibrary.Core.Resource;
-using Dalnolio.Pokemon.Misc.Common;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Templates;
 using IFilter = Dalnolio.Pokemon.ClientLibrary.Core.Operations.Filters.IFilter<Dalnolio.Pokemon.ClientLibrary.Core.Entities.PlayerEquipment>;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
 using UnityEngine;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
-using Dalnolio.Pokemon.ClientLibrary.Core.Templates;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
@@ -480,7 +479,7 @@ namespace Assets.Scripts.UI.UIPlayerEquipment
                 PlayerEquipmentInventory equipmentInventory = SingletonMonoBehaviourBase<ClientApplication>.Instance.CurrentPlayer.PlayerEquipmentInventory;
 
                 int equippedInventoryCount = 0;
-                GameLogic.PlayerEquipmentLogic.RemovePlayerEquipment(equipmentInventory, equipmentPart, _dataPlayerEquipment, ref equippedInventoryCount);
+                GameLogic.PlayerEquipmentLogic.RemovePlayerEquipment(equipmentInventory, equipmentPart, _dataPlayerEquipment, out equippedInventoryCount);
                 EventSenders.UIEventHolder.OnUpdatePlayerEquipFinished(equipmentPart);
 
                 _closeCallback();

@@ -2,14 +2,10 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Assets.Scripts.UI.Tools;
-using Dalnolio.Pokemon.ClientLibrary.Core.Command.Game;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
-using Dalnolio.Pokemon.ClientLibrary.Core.Network;
-using Dalnolio.Pokemon.ClientLibrary.Core.Network.RequestPayload;
-using Dalnolio.Pokemon.ClientLibrary.Core.Network.ResponsePayload;
 using Dalnolio.Pokemon.ClientLibrary.Core.Resource;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 

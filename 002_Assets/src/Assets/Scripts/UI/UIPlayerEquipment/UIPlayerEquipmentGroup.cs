@@ -1,19 +1,12 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Dalnolio.Pokemon.ClientLibrary.Core.Command.Game;
-using Dalnolio.Pokemon.ClientLibrary.Core.Commands.Game;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters;
-using Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters.Results;
 using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
 using Dalnolio.Pokemon.ClientLibrary.Core.Events;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
-using Dalnolio.Pokemon.ClientLibrary.Core.Managers.Notification;
-using Dalnolio.Pokemon.ClientLibrary.Core.Network;
-using Dalnolio.Pokemon.ClientLibrary.Core.Network.RequestPayload;
-using Dalnolio.Pokemon.ClientLibrary.Core.Network.ResponsePayload;
 using Dalnolio.Pokemon.ClientLibrary.Core.Utilities;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 

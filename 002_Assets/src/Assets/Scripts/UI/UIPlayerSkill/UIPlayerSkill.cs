@@ -10,14 +10,8 @@ using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
 using Dalnolio.Pokemon.ClientLibrary.Core.Events;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
-using Dalnolio.Pokemon.ClientLibrary.Core.Managers.Notification;
 using Dalnolio.Pokemon.ClientLibrary.Core.Resource;
 using Dalnolio.Pokemon.ClientLibrary.Core.Utilities;
-using Dalnolio.Pokemon.ClientLibrary.Core.Network;
-using Dalnolio.Pokemon.ClientLibrary.Core.Network.RequestPayload;
-using Dalnolio.Pokemon.ClientLibrary.Core.Network.ResponsePayload;
-using Dalnolio.Pokemon.ClientLibrary.Core.Command.Game;
-using Dalnolio.Pokemon.ClientLibrary.Core.Network.Notification;
 using UnityEngine;
 
 namespace Assets.Scripts.UI.UIPlayerSkill

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.UI.Tools;
-using Assets.Scripts.UI.UIConfirmBox;
 using Assets.Scripts.UI.UIDepot;
 using UnityEngine;
 using Dalnolio.Pokemon.ClientLibrary.Core;

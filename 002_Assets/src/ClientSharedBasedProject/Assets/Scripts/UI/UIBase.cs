@@ -7,6 +7,8 @@ using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
+using Dalnolio.Pokemon.ClientLibrary.Core.Operations;
+using Dalnolio.Pokemon.ServerClientShared.Definations;
 using UnityEngine;
 
 namespace Assets.Scripts.UI
@@ -57,6 +59,89 @@ namespace Assets.Scripts.UI
         protected static GameManager GameLogic
         {
             get { return GameManager.Instance; }
+        }
+
+        protected static GameManager GameManager
+        {
+            get { return GameManager.Instance; }
+        }
+
+        protected static UIManager UIManager
+        {
+            get { return UIManager.Instance; }
+        }
+
+        protected static ResourceManager ResourceManager
+        {
+            get { return ResourceManager.Instance; }
+        }
+
+        protected static TemplateManager TemplateManager
+        {
+            get { return TemplateManager.Instance; }
+        }
+
+        protected static ShopOperations ShopLogic
+        {
+            get { return GameLogic.ShopLogic; }
+        }
+
+        protected static BackpackOperations BackpackLogic
+        {
+            get { return GameLogic.BackpackLogic; }
+        }
+
+        protected static ServerTimerOperations ServerTimerLogic
+        {
+            get { return GameLogic.ServerTimerLogic; }
+        }
+
+        protected static DestinyTowerOperations DestinyTowerLogic
+        {
+            get { return GameLogic.DestinyTowerLogic; }
+        }
+
+        protected static ActivityOperations ActivityLogic
+        {
+            get { return GameLogic.ActivityLogic; }
+        }
+
+        protected static PlayerEquipmentOperations PlayerEquipmentLogic
+        {
+            get { return GameLogic.PlayerEquipmentLogic; }
+        }
+
+        protected static MagnificentMatchOperations MagnificentMatchLogic
+        {
+            get { return GameLogic.MagnificentMatchLogic; }
+        }
+
+        protected static RedEnvelopeOperations RedEnvelopeLogic
+        {
+            get { return GameLogic.RedEnvelopeLogic; }
+        }
+
+        /// <summary>The shader that draws a texture in its own colours.</summary>
+        public static Shader ColorShader
+        {
+            get { return Shader.Find("Unlit/Transparent Colored"); }
+        }
+
+        /// <summary>The shader that draws a texture grey (what is locked or not owned).</summary>
+        public static Shader GrayShader
+        {
+            get { return Shader.Find("Unlit/Transparent Colored Gray"); }
+        }
+
+        protected static string GetGameErrorCodeString(GameErrorCode code, params object[] formatStrings)
+        {
+            return GameLogic.GetGameErrorCodeString(code, formatStrings);
+        }
+
+        /// <summary>Gives the screen up while it loads (UIManager then closes it).</summary>
+        protected void CancelLoad()
+        {
+            ContinueLoad = false;
         }
 
         protected static Player CurrentPlayer

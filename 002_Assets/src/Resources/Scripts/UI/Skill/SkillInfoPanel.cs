@@ -1,5 +1,4 @@
 using System;
-using Assets.Scripts.UI.Tips;
 using UnityEngine;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;

@@ -5,19 +5,15 @@ using System.Linq;
 using Assets.Scripts.UI.Tools;
 using UnityEngine;
 using Dalnolio.Pokemon.ClientLibrary.Core;
-using Dalnolio.Pokemon.ClientLibrary.Core.ClientEvents.PlayerEquipmentEvents;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters;
 using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
 using Dalnolio.Pokemon.ClientLibrary.Core.Events;
 using static Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
-using Dalnolio.Pokemon.ClientLibrary.Core.Logics;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Templates;
-using Dalnolio.Pokemon.ClientLibrary.Core.Cores;
-using Dalnolio.Pokemon.ClientLibrary.Core.Cores.Notifications;
 
 namespace Assets.Scripts.UI.UIPlayerEquipment
 {

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using Dalnolio.Pokemon.ClientLibrary.Core;
 using Dalnolio.Pokemon.ClientLibrary.Core.Events;
-using Dalnolio.Pokemon.ClientLibrary.Core.Events.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using Dalnolio.Pokemon.ClientLibrary.Core.Resource;
-using Dalnolio.Pokemon.ClientLibrary.Core.Util;
 using Dalnolio.Pokemon.ServerClientShared.Definations.Templates;
 using Dalnolio.Pokemon.ServerClientShared.Templates;
 

@@ -6,14 +6,14 @@ using UnityEngine;
 using Dalnolio.Pokemon.ClientLibrary.Core;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Events;
-using Dalnolio.Pokemon.ClientLibrary.Core.Events.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using Dalnolio.Pokemon.ClientLibrary.Core.Operations;
-using Dalnolio.Pokemon.ServerClientShared.Definations.Templates;
 using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
+using Dalnolio.Pokemon.ServerClientShared.Definations.Templates;
 using Dalnolio.Pokemon.ServerClientShared.Templates;
 
+using UIParameters = Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters;
 namespace Assets.Scripts.UI.Fight
 {
     internal class UIOffLineFight : UIBase

@@ -1,9 +1,7 @@
-using Assets.Scripts.UI.Pie3D;
 using UnityEngine;
 using Dalnolio.Pokemon.ClientLibrary.Core;
 using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
 using Dalnolio.Pokemon.ClientLibrary.Core.Events;
-using Dalnolio.Pokemon.ClientLibrary.Core.Events.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using Dalnolio.Pokemon.ClientLibrary.Core.Operations;
@@ -19,8 +17,8 @@ namespace Assets.Scripts.UI.Friend
     using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
     using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
     using Dalnolio.Pokemon.ClientLibrary.Core.Operations;
-    using Dalnolio.Pokemon.ClientLibrary.Core.Util;
     using Dalnolio.Pokemon.ServerClientShared.Templates;
+    using ApplyFriendState = Assets.Scripts.UI.Friend.UIFriend.ApplyFriendState;
 
     internal class AddFriendItem : ExtendedMonoBehaviour
     {

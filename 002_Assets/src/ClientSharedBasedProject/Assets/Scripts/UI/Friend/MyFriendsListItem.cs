@@ -1,4 +1,3 @@
-using Assets.Scripts.UI.Pie3D;
 using UnityEngine;
 using Dalnolio.Pokemon.ClientLibrary.Core;
 using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
@@ -8,7 +7,6 @@ using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 namespace Assets.Scripts.UI.Friend
 {
     using Dalnolio.Pokemon.ClientLibrary.Core.Events;
-    using Dalnolio.Pokemon.ClientLibrary.Core.Events.Definations;
 
     class MyFriendListItem : ExtendedMonoBehaviour
     {

@@ -5,7 +5,6 @@ using Dalnolio.Pokemon.ClientLibrary.Core.Events.EventArgs;
 using System.Collections;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
-using GameLogic;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 
 namespace Assets.Scripts.UI.Activity

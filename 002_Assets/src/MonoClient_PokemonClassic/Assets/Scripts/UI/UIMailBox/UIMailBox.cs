@@ -136,7 +136,7 @@ namespace Assets.Scripts.UI.UIMailBox
 
         private IEnumerator CoGetMailList()
         {
-            var co = StartCoroutine(GameManager.Instance.MailLogic.CoMailListToServer(MailListCallback));
+            var co = StartCoroutine<GameErrorCode>(GameManager.Instance.MailLogic.CoMailListToServer(MailListCallback));
 
             yield return co.ActualCoroutine;
 
@@ -269,7 +269,7 @@ namespace Assets.Scripts.UI.UIMailBox
 
         private IEnumerator CoGetAllMail()
         {
-            var co = StartCoroutine(GameManager.Instance.MailLogic.CoGetAllMailAttachments());
+            var co = StartCoroutine<GameErrorCode>(GameManager.Instance.MailLogic.CoGetAllMailAttachments());
 
             yield return co.ActualCoroutine;
 
@@ -310,7 +310,7 @@ namespace Assets.Scripts.UI.UIMailBox
 
         private IEnumerator CoDeleteAllMails()
         {
-            var co = StartCoroutine(GameManager.Instance.MailLogic.CoDeleteAllMails());
+            var co = StartCoroutine<GameErrorCode>(GameManager.Instance.MailLogic.CoDeleteAllMails());
 
             yield return co.ActualCoroutine;
 

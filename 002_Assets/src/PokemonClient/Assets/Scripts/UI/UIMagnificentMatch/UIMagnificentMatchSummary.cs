@@ -4,16 +4,11 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Dalnolio.Pokemon.ClientLibrary.Core;
-using Dalnolio.Pokemon.ClientLibrary.Core.DataCenter;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
 using static Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
-using Dalnolio.Pokemon.ClientLibrary.Core.ExtendedData;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
-using Dalnolio.Pokemon.ClientLibrary.Core.Utilities.Definations;
-using Dalnolio.Pokemon.ClientLibrary.Core.Utilities.Managers;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
-using Dalnolio.Pokemon.ServerClientShared.Models;
 
 namespace Assets.Scripts.UI.UIMagnificentMatch
 {

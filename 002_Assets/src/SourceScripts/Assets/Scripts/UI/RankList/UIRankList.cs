@@ -11,10 +11,8 @@ using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using Dalnolio.Pokemon.ClientLibrary.Core.Resource;
-using Dalnolio.Pokemon.ClientLibrary.Tools;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
-using Dalnolio.Pokemon.Templates;
 
 namespace Assets.Scripts.UI.RankList
 {
@@ -60,7 +58,8 @@ namespace Assets.Scripts.UI.RankList
             /// <summary>
             ///     每日红包排行
             /// </summary>
-            RedEnvelope
+            RedEnvelope,
+            PowerRank = Arena
         }
 
         public static UIRankList Instance

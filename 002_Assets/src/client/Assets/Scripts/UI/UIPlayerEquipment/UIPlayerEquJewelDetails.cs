@@ -10,8 +10,6 @@ using static Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using Dalnolio.Pokemon.ClientLibrary.Core.Resource;
-using Dalnolio.Pokemon.ClientLibrary.Core.Templates;
-using Dalnolio.Pokemon.Core.Managers.I18N;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
 
@@ -208,7 +206,7 @@ namespace Assets.Scripts.UI.UIPlayerEquipment
         /// <returns>IEnumerator</returns>
         private IEnumerator CoUnload()
         {
-            var co = StartCoroutine(SingletonMonoBehaviourBase<GameManager>.Instance.PlayerEquipmentLogic.CoDigoutJewel(_playerEquipment, new List<byte>() { _position }));
+            var co = StartCoroutine<GameErrorCode>(SingletonMonoBehaviourBase<GameManager>.Instance.PlayerEquipmentLogic.CoDigoutJewel(_playerEquipment, new List<byte>() { _position }));
             yield return co.ActualCoroutine;
             if (co.ReturnValue != GameErrorCode.Ok)
             {

@@ -8,7 +8,6 @@ using Dalnolio.Pokemon.ClientLibrary.Core.DebugTools;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using Dalnolio.Pokemon.ClientLibrary.Core.Resource;
-using Dalnolio.Pokemon.ClientLibrary.Core.Templates;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
 using static Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
@@ -105,7 +104,7 @@ namespace Assets.Scripts.UI.UIPlayerEquipment
         private IEnumerator CoInlayJewel()
         {
             var co =
-            StartCoroutine(SingletonMonoBehaviourBase<GameManager>.Instance.PlayerEquipmentLogic.CoInlayJewel(UIPlayerEquJewelInlay.Instance.PlayerEquipment, _item.TemplateId,
+            StartCoroutine<GameErrorCode>(SingletonMonoBehaviourBase<GameManager>.Instance.PlayerEquipmentLogic.CoInlayJewel(UIPlayerEquJewelInlay.Instance.PlayerEquipment, _item.TemplateId,
                     UIPlayerEquJewelInlay.Instance.CurrentPosition));
             yield return co.ActualCoroutine;
             if (co.ReturnValue != GameErrorCode.Ok)

@@ -274,7 +274,7 @@ namespace Assets.Scripts.UI.UIPlayerEquipment
         /// <returns>IEnumerator</returns>
         private IEnumerator CoUnload()
         {
-            var co = StartCoroutine(SingletonMonoBehaviourBase<GameManager>.Instance.PlayerEquipmentLogic.CoDigoutJewel(PlayerEquipment, GetPositionListTemplateIdNotEmpty()));
+            var co = StartCoroutine<GameErrorCode>(SingletonMonoBehaviourBase<GameManager>.Instance.PlayerEquipmentLogic.CoDigoutJewel(PlayerEquipment, GetPositionListTemplateIdNotEmpty()));
             yield return co.ActualCoroutine;
             if (co.ReturnValue != GameErrorCode.Ok)
             {

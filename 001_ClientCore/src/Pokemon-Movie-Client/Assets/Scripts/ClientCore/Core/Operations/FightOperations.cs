@@ -24,6 +24,11 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         private byte _currentFightWithBossStageNum = 0;
         private int testTime = 0;
 
+        /// <summary>
+        /// Seconds between two requests of the stage fight being shown.
+        /// </summary>
+        public int StageFightTime = 10;
+
         private Entity.MutipleFightRecord _mutipleFightRecord;
         /// <summary>
         /// 首次击杀Boss后获得的真实货币数量
@@ -620,6 +625,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
             Attrubute,
 
             OffLineFight,
+            DarkConfusing = OffLineFight,
         }
 
         private class OneEnemyInfo

@@ -3,7 +3,6 @@ using Dalnolio.Pokemon.ClientLibrary.Core.DebugTools;
 using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
-using Dalnolio.Pokemon.ClientLibrary.Core.Utils.LocalData;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 
 namespace Assets.Scripts.UI.UIBackpack

@@ -7,7 +7,6 @@ using Assets.Scripts.UI.NGuiExtend;
 using Assets.Scripts.UI.Tools;
 using UnityEngine;
 using Dalnolio.Pokemon.ClientLibrary.Core;
-using Dalnolio.Pokemon.ClientLibrary.Core.ClientSceneStates;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
 using static Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
@@ -15,9 +14,9 @@ using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using Dalnolio.Pokemon.ClientLibrary.Core.Resource;
 using Dalnolio.Pokemon.ClientLibrary.Core.Utilities;
-using Dalnolio.Pokemon.ClientLibrary.Logic;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 
+using Dalnolio.Pokemon.ClientLibrary.Core.Events;
 namespace Assets.Scripts.UI.UIBackpack
 {
     internal class UIBackpack : UIBase
@@ -344,7 +343,7 @@ namespace Assets.Scripts.UI.UIBackpack
 
         private IEnumerator CoExpandBag()
         {
-            var co = StartCoroutine(GameLogic.BackpackLogic.CoExpandPlayerEquipmentBag());
+            var co = StartCoroutine<GameErrorCode>(GameLogic.BackpackLogic.CoExpandPlayerEquipmentBag());
             yield return co.ActualCoroutine;
             if (co.ReturnValue != GameErrorCode.NoError)
             {
@@ -445,7 +444,7 @@ namespace Assets.Scripts.UI.UIBackpack
         
         private IEnumerator CoSellItems()
         {
-            var co = StartCoroutine(GameLogic.BackpackLogic.CoSellItems(SelectedItemList));
+            var co = StartCoroutine<GameErrorCode>(GameLogic.BackpackLogic.CoSellItems(SelectedItemList));
             yield return co.ActualCoroutine;
             if (co.ReturnValue == GameErrorCode.NoError)
             {

@@ -372,7 +372,7 @@ namespace Assets.Scripts.UI.Arena
 
         private IEnumerator CoSendArenaRequestToServerOnLoad()
         {
-            var co = StartCoroutine(SingletonMonoBehaviourBase<GameManager>.Instance.ArenaLogic.CoSendArenaRequestToServer());
+            var co = StartCoroutine<GameErrorCode>(SingletonMonoBehaviourBase<GameManager>.Instance.ArenaLogic.CoSendArenaRequestToServer());
             yield return co.ActualCoroutine;
             if (co.ReturnValue == GameErrorCode.Success)
             {
@@ -509,7 +509,7 @@ namespace Assets.Scripts.UI.Arena
 
         private IEnumerator CoSendArenaRequestToServerOpenChallengePage(Action initChallengePageCallback)
         {
-            var co = StartCoroutine(SingletonMonoBehaviourBase<GameManager>.Instance.ArenaLogic.CoSendArenaRequestToServer());
+            var co = StartCoroutine<GameErrorCode>(SingletonMonoBehaviourBase<GameManager>.Instance.ArenaLogic.CoSendArenaRequestToServer());
             yield return co.ActualCoroutine;
             if (co.ReturnValue == GameErrorCode.Success)
             {
@@ -562,7 +562,7 @@ namespace Assets.Scripts.UI.Arena
 
         private IEnumerator CoFightWithPlayer(Guid enemyid, bool needCostRealMoney)
         {
-            var co = StartCoroutine(SingletonMonoBehaviourBase<GameManager>.Instance.ArenaLogic.CoFightWithPlayer(enemyid));
+            var co = StartCoroutine<GameErrorCode>(SingletonMonoBehaviourBase<GameManager>.Instance.ArenaLogic.CoFightWithPlayer(enemyid));
             yield return co.ActualCoroutine;
             if (co.ReturnValue == GameErrorCode.Success)
             {
@@ -621,7 +621,7 @@ namespace Assets.Scripts.UI.Arena
 
         private IEnumerator CoOpenArenaShop()
         {
-            var co = StartCoroutine(SingletonMonoBehaviourBase<GameManager>.Instance.ArenaLogic.CoRequestOpenArenaShop());
+            var co = StartCoroutine<GameErrorCode>(SingletonMonoBehaviourBase<GameManager>.Instance.ArenaLogic.CoRequestOpenArenaShop());
             yield return co.ActualCoroutine;
             if (co.ReturnValue == GameErrorCode.Success)
             {
@@ -661,7 +661,7 @@ namespace Assets.Scripts.UI.Arena
 
         private IEnumerator CoAutoRefreshShop()
         {
-            var co = StartCoroutine(SingletonMonoBehaviourBase<GameManager>.Instance.ArenaLogic.CoRequestAutoRefreshArenaShop());
+            var co = StartCoroutine<GameErrorCode>(SingletonMonoBehaviourBase<GameManager>.Instance.ArenaLogic.CoRequestAutoRefreshArenaShop());
             yield return co.ActualCoroutine;
             if (co.ReturnValue == GameErrorCode.Success)
             {
@@ -781,7 +781,7 @@ namespace Assets.Scripts.UI.Arena
 
         private IEnumerator CoManualRefreshArenaShop()
         {
-            var co = StartCoroutine(SingletonMonoBehaviourBase<GameManager>.Instance.ArenaLogic.CoRequestManualRefreshArenaShop());
+            var co = StartCoroutine<GameErrorCode>(SingletonMonoBehaviourBase<GameManager>.Instance.ArenaLogic.CoRequestManualRefreshArenaShop());
             yield return co.ActualCoroutine;
             if (co.ReturnValue == GameErrorCode.Success)
             {
@@ -808,7 +808,7 @@ namespace Assets.Scripts.UI.Arena
 
         private IEnumerator CoGetFightRecords()
         {
-            var co = StartCoroutine(SingletonMonoBehaviourBase<GameManager>.Instance.ArenaLogic.CoGetFightRecords(SetFightingRecordList));
+            var co = StartCoroutine<GameErrorCode>(SingletonMonoBehaviourBase<GameManager>.Instance.ArenaLogic.CoGetFightRecords(SetFightingRecordList));
             yield return co.ActualCoroutine;
             if (co.ReturnValue == GameErrorCode.Success)
             {

@@ -13,6 +13,7 @@ namespace Assets.Scripts.UI.RankList
     using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
     using Dalnolio.Pokemon.ServerClientShared.Entities;
 
+using UIParameters = Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters;
     class UIRankListEntry : ExtendedMonoBehaviour
     {
         private BasePlayer _player;

@@ -13,6 +13,7 @@ namespace Assets.Scripts.UI.RechargeVip
     using Dalnolio.Pokemon.ServerClientShared.Definations;
     using Dalnolio.Pokemon.ServerClientShared.Templates;
 
+using UIParameters = Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters;
     internal class UIRecharge : UIBase
     {
         public UILabel VipTipUILabel;

@@ -2,20 +2,17 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Globalization;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
-using Dalnolio.Pokemon.ClientLibrary.Core.Events.EventArguments;
 using static Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
 using Dalnolio.Pokemon.ClientLibrary.Core.Operations;
 using Dalnolio.Pokemon.ServerClientShared.Core;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
-using Dalnolio.Pokemon.ServerClientShared.Extensions;
 using UnityEngine;
 
 using Assets.Scripts.UI.Tools;
-using Dalnolio.Pokemon.SharedCore.Globals;
-using AuctionLogic = Dalnolio.Pokemon.ClientLibrary.Core.Operations.AuctionLogic;
 
+using Dalnolio.Pokemon.ClientLibrary.Core.Events;
 namespace Assets.Scripts.UI.UIShop
 {
     class UIShopItem : ExtendedMonoBehaviour
@@ -206,7 +203,7 @@ namespace Assets.Scripts.UI.UIShop
 
         IEnumerator CoBuyShopItems()
         {
-            var co = StartCoroutine(GameManager.Instance.ShopLogic.CoBuyShopItems(_entryData.ShopItemInfoData.Slot,
+            var co = StartCoroutine<GameErrorCode>(GameManager.Instance.ShopLogic.CoBuyShopItems(_entryData.ShopItemInfoData.Slot,
                 _shopScript.UpdateData));
             yield return co.ActualCoroutine;
             if (co.ReturnValue != GameErrorCode.Success)

@@ -9,11 +9,10 @@ namespace Assets.Scripts.UI.TrainerEuipment
     using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
     using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
     using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
-    using Dalnolio.Pokemon.ClientLibrary.Core.Net;
     using Dalnolio.Pokemon.ClientLibrary.Core.Resource;
     using static Dalnolio.Pokemon.ServerClientShared.Core.OperatorBase;
+    using TemplateManager = Dalnolio.Pokemon.ClientLibrary.Core.Managers.TemplateManager;
     using Dalnolio.Pokemon.ServerClientShared.Definations;
-    using Dalnolio.Pokemon.ServerClientShared.Helpers;
     using Dalnolio.Pokemon.ServerClientShared.Templates;
     using Scripts.UI.Tools;
     using UI.UIPlayerEquipment;
@@ -355,7 +354,7 @@ namespace Assets.Scripts.UI.TrainerEuipment
         {
             if (err != GameErrorCode.Success)
             {
-                Manager.ShowTipBox(err.GetGameErrorCodeString(), 4f);
+                Manager.ShowTipBox(GameLogic.GetGameErrorCodeString(err), 4f);
             }
             else
             {

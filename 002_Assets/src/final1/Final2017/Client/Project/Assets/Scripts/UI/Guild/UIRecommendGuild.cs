@@ -8,7 +8,7 @@ using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Events;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Managers;
-using Dalnolio.Pokemon.ClientLibrary.Core.Operations.GuildOperations;
+using static Dalnolio.Pokemon.ClientLibrary.Core.Operations.GuildOperations;
 using static Dalnolio.Pokemon.ServerClientShared.Core.OperatorBase;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using GuildEntity = Dalnolio.Pokemon.ClientLibrary.Core.Entities.Guild;

@@ -1,0 +1,216 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
+using Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters;
+using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
+using Dalnolio.Pokemon.ClientLibrary.Core.Events;
+using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
+using Dalnolio.Pokemon.ServerClientShared.Definations;
+using Pokemon = Dalnolio.Pokemon.ClientLibrary.Core.Entities.Pokemon;
+
+namespace Assets.Scripts.UI.EquipTeam
+{
+    /// <summary>
+    ///     The team screen (prefab UI_EquipTeam): the attack team (own, or the one the opener hands in),
+    ///     the selected pokemon's info and skills, and the trainer's equipment slots.
+    /// </summary>
+    internal class UIEquipTeam : UIBase
+    {
+        private const int TeamSlotCount = 6;
+        private const int SkillSlotCount = 6;
+        private const int EquipSlotCount = 10;
+
+        private static UIEquipTeam _instance;
+
+        /// <summary>
+        ///     the equipment slot last tapped
+        /// </summary>
+        public static int _selectEquipSlotIndex = -1;
+
+        private readonly List<UITeamItem> _teamItems = new List<UITeamItem>();
+        private readonly List<UISkillItem> _skillItems = new List<UISkillItem>();
+        private readonly List<UIPlayerEquipItem> _equipItems = new List<UIPlayerEquipItem>();
+        private UIPokemonInfo _pokemonInfo;
+        private GameObject _equipSelected;
+        private UIButton _backButton;
+        private UILabel _titleLabel;
+
+        private readonly List<Pokemon> _pokemons = new List<Pokemon>();
+        private Dictionary<PlayerEquipmentPart, PlayerEquipment> _equipments;
+        private bool _viewMode;
+        private int _selectedPokemonIndex = -1;
+
+        public static UIEquipTeam Instance
+        {
+            get { return _instance; }
+        }
+
+        private void Awake()
+        {
+            _instance = this;
+        }
+
+        protected override void InitializeComponents()
+        {
+            _titleLabel = transform.FindChild("Title/Label").GetComponent<UILabel>();
+            _backButton = transform.FindChild("BackButton").GetComponent<UIButton>();
+            _pokemonInfo = transform.FindChild("PokemonInfo").GetComponent<UIPokemonInfo>();
+            _equipSelected = transform.FindChild("Equipments/Selected").gameObject;
+
+            _teamItems.Clear();
+            for (var i = 0; i < TeamSlotCount; i++)
+            {
+                var index = i;
+                var item = transform.FindChild("Team/Item" + (i + 1)).GetComponent<UITeamItem>();
+                UIEventListener.Get(item.TeamItem.gameObject).onClick = go => SelectPokemon(index);
+                _teamItems.Add(item);
+            }
+
+            _skillItems.Clear();
+            for (var i = 0; i < SkillSlotCount; i++)
+                _skillItems.Add(transform.FindChild("Skills/Item" + (i + 1)).GetComponent<UISkillItem>());
+
+            _equipItems.Clear();
+            for (var i = 0; i < EquipSlotCount; i++)
+            {
+                var item = transform.FindChild("Equipments/Item" + (i + 1)).GetComponent<UIPlayerEquipItem>();
+                item.InitData(this);
+                _equipItems.Add(item);
+            }
+
+            UIEventListener.Get(_backButton.gameObject).onClick = go => Manager.HideUI(Id);
+        }
+
+        protected override void OnStartInternal(IUIParameter param)
+        {
+            var parameter = param as PlayerEquipTeamParameter ?? new PlayerEquipTeamParameter();
+
+            _viewMode = parameter.TeamEnter == PlayerEquipTeamEnterType.RankList ||
+                        parameter.TeamEnter == PlayerEquipTeamEnterType.ViewPlayerPokemons;
+            _titleLabel.text = parameter.PlayerInfo != null ? parameter.PlayerInfo.Name : _("队伍");
+
+            _pokemons.Clear();
+            if (parameter.PokemonData != null)
+            {
+                _pokemons.AddRange(parameter.PokemonData);
+            }
+            else
+            {
+                foreach (var id in CurrentPlayer.FightPokemons)
+                    _pokemons.Add(CurrentPlayer.PokemonInventory.Pokemons[id]);
+            }
+
+            _equipments = _viewMode ? parameter.EquippedEquipmentEntities : CurrentPlayer.PlayerEquipments;
+
+            _selectEquipSlotIndex = -1;
+            _equipSelected.SetActive(false);
+
+            UpdateTeam();
+            UpdateEquipments();
+            SelectPokemon(_pokemons.Count > 0 ? 0 : -1);
+
+            EventCenter.LogicEvents.PlayerEquipmentChanged += OnPlayerEquipmentChanged;
+            EventCenter.LogicEvents.PokemonSkillChanged += UpdateSkills;
+        }
+
+        protected override void OnEnableInternal()
+        {
+        }
+
+        protected override void OnDisableInternal()
+        {
+        }
+
+        protected override void OnDestroyInternal()
+        {
+            if (EventCenter.LogicEvents != null)
+            {
+                EventCenter.LogicEvents.PlayerEquipmentChanged -= OnPlayerEquipmentChanged;
+                EventCenter.LogicEvents.PokemonSkillChanged -= UpdateSkills;
+            }
+
+            if (_instance == this)
+                _instance = null;
+        }
+
+        #region called by the items
+
+        /// <summary>
+        ///     marks the equipment slot <paramref name="slot"/> as the selected one
+        /// </summary>
+        public void SetSelectedEquipment(int slot)
+        {
+            _equipSelected.transform.localPosition = _equipItems[slot].transform.localPosition;
+            _equipSelected.SetActive(true);
+        }
+
+        /// <summary>
+        ///     the body part of equipment slot <paramref name="index"/> (slots follow the part order)
+        /// </summary>
+        public PlayerEquipmentPart GetPartByIndex(int index)
+        {
+            return (PlayerEquipmentPart)(index + 1);
+        }
+
+        /// <summary>
+        ///     the equipment worn in slot <paramref name="index"/>, or null
+        /// </summary>
+        public PlayerEquipment GetEquipmentByIndex(int index)
+        {
+            PlayerEquipment equipment;
+            if (_equipments != null && _equipments.TryGetValue(GetPartByIndex(index), out equipment))
+                return equipment;
+            return null;
+        }
+
+        #endregion
+
+        private Pokemon GetPokemonByIndex(int index)
+        {
+            return index >= 0 && index < _pokemons.Count ? _pokemons[index] : null;
+        }
+
+        private void SelectPokemon(int index)
+        {
+            if (GetPokemonByIndex(index) == null) return;
+
+            _selectedPokemonIndex = index;
+            _pokemonInfo.UpdateItemData(_pokemons[index]);
+            UpdateSkills();
+        }
+
+        private void UpdateTeam()
+        {
+            for (var i = 0; i < _teamItems.Count; i++)
+                _teamItems[i].UpdateItemData(GetPokemonByIndex(i), (byte)i);
+        }
+
+        private void UpdateSkills()
+        {
+            var pokemon = GetPokemonByIndex(_selectedPokemonIndex);
+            if (pokemon == null) return;
+
+            for (var i = 0; i < _skillItems.Count; i++)
+            {
+                _skillItems[i].ViewDetailMode = _viewMode;
+                _skillItems[i].UpdateItemData(pokemon, (byte)i);
+            }
+        }
+
+        private void UpdateEquipments()
+        {
+            for (var i = 0; i < _equipItems.Count; i++)
+            {
+                _equipItems[i].ViewMode = _viewMode;
+                _equipItems[i].UpdateItemData(GetEquipmentByIndex(i));
+                _equipItems[i].ShowRedTip(!_viewMode && CurrentPlayer.HasStrongerEquipmentFor(GetPartByIndex(i)));
+            }
+        }
+
+        private void OnPlayerEquipmentChanged(PlayerEquipmentPart part)
+        {
+            if (!_viewMode)
+                UpdateEquipments();
+        }
+    }
+}
