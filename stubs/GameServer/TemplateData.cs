@@ -127,6 +127,12 @@ namespace Stubs.GameServer
             var attributes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             foreach (XmlAttribute attribute in element.Attributes)
                 attributes[attribute.Name] = attribute.Value;
+            // a child element's attributes stand as "Child.attribute" (DestinyTower's FirstPassAward.itemsstr)
+            foreach (XmlNode child in element.ChildNodes)
+                if (child is XmlElement && child.Attributes != null)
+                    foreach (XmlAttribute attribute in child.Attributes)
+                        if (!attributes.ContainsKey(child.Name + "." + attribute.Name))
+                            attributes[child.Name + "." + attribute.Name] = attribute.Value;
             return new TemplateRow(attributes);
         }
 

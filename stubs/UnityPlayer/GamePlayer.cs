@@ -176,6 +176,7 @@ namespace UnityPlayer
         {
             const int batch = 10;
             var last = Show();
+            var seen = new List<string>();
             var quiet = 0;
             var ran = 0;
             while (ran < maxFrames && (quiet < quietFrames || last.Length == 0))
@@ -189,10 +190,17 @@ namespace UnityPlayer
                 {
                     quiet = 0;
                     last = now;
+                    foreach (var line in now.Split('\n'))
+                        if (!seen.Contains(line)) seen.Add(line);
                 }
             }
+            var end = last.Split('\n');
+            ShownMeanwhile = seen.Where(line => line.Length > 0 && !end.Contains(line)).ToArray();
             return ran;
         }
+
+        /// <summary>The lines shown during the last RunUntilStable that are gone at its end (a tip box that faded).</summary>
+        public string[] ShownMeanwhile { get; private set; } = new string[0];
 
         // ---- reaching the game -------------------------------------------------------------------
 

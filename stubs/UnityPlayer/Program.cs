@@ -104,7 +104,8 @@ namespace UnityPlayer
             switch (command)
             {
                 case "show":
-                    PrintScreen(player, rest == "all");
+                    Console.WriteLine("--- frame " + player.FrameCount + " ---");
+                    Console.WriteLine(player.Show(rest == "all"));
                     break;
                 case "click":
                     player.Click(Unquote(rest));
@@ -138,6 +139,11 @@ namespace UnityPlayer
 
         private static void PrintScreen(GamePlayer player, bool everything)
         {
+            if (player.ShownMeanwhile.Length > 0)
+            {
+                Console.WriteLine("--- shown meanwhile, gone since ---");
+                Console.WriteLine(string.Join("\n", player.ShownMeanwhile));
+            }
             var screen = player.Show(everything);
             Console.WriteLine("--- frame " + player.FrameCount + " ---");
             Console.WriteLine(screen.Length == 0 ? "(nothing active)" : screen);

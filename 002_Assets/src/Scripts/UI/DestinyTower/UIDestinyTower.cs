@@ -209,6 +209,7 @@ namespace Assets.Scripts.UI.DestinyTower
         {
             UIEventListener.Get(_sweepUIButton.gameObject).onClick = SweepDestinyTower_Click;
             UIEventListener.Get(_fightUIButton.gameObject).onClick = FightingBtn_Click;
+            UIEventListener.Get(transform.Find("AutoFight").gameObject).onClick = AutoFightingBtn_Click;
         }
 
         void AddEvent()

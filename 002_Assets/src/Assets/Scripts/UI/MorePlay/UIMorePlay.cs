@@ -38,6 +38,10 @@ namespace Assets.Scripts.UI.MorePlay
 
     protected override void InitializeComponents()
     {
+      // the handlers the screen's prefab wired
+      EventDelegate.Set(transform.Find("Btn1").GetComponent<UIButton>().onClick, OnClickBtn1);
+      EventDelegate.Set(transform.Find("Btn2").GetComponent<UIButton>().onClick, OnClickBtn2);
+      EventDelegate.Set(transform.Find("BtnClose").GetComponent<UIButton>().onClick, OnClickBtnClose);
       //秘境的红点显示
       if (DestinyTowerLogic.GetSweepTowerRedTipState() || DestinyTowerLogic.ShowFightButtonRedTip)
       {

@@ -1,0 +1,132 @@
+// Part of the game server stand-in: the destiny tower (enter, fight the layer's boss, auto fight, sweep).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Dalnolio.Pokemon.ServerClientShared.Definations;
+using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
+using Dalnolio.Pokemon.ServerClientShared.Net;
+using Dalnolio.Pokemon.ServerClientShared.Net.Response;
+
+namespace Stubs.GameServer
+{
+    /// <summary>
+    /// The tower as the player's state holds it. A fight is not played here (the server's fight engine is not
+    /// rebuilt): the record names the player's fighting pokemons and the layer's boss (DestinyTower.xml), and the
+    /// player wins; the client shows it and climbs.
+    /// </summary>
+    public static class DestinyTowerCommands
+    {
+        public static void Register(CommandTable table)
+        {
+            table.Add(CommandCodes.EnterDestinyTower, Enter);
+            table.Add(CommandCodes.FightWithDestinyTowerBoss, FightWithBoss);
+            table.Add(CommandCodes.AutoFightWithDestinyTowerBoss, AutoFight);
+            table.Add(CommandCodes.SweepDestinyTower, Sweep);
+        }
+
+        private static DestinyTowerEntity Tower(PlayerState player)
+        {
+            // a player who never entered stands before the first layer
+            if (player.DestinyTowerLayer == 0)
+                player.DestinyTowerLayer = 1;
+            var tower = DestinyTowerEntity.CreateForNet();
+            tower.Layer = player.DestinyTowerLayer;
+            tower.SweepCount = player.DestinyTowerSweepCount;
+            return tower;
+        }
+
+        private static ResponseBodyBase Enter(CommandContext context)
+        {
+            if (!context.RequireAccount() || context.Player == null)
+                return null;
+            return new EnterDestinyTowerResponse { Result = GameErrorCode.Success, DestinyTower = Tower(context.Player) };
+        }
+
+        private static TemplateRow LayerRow(CommandContext context, byte layer)
+        {
+            return context.World.Templates.Rows("DestinyTower").FirstOrDefault(row => row.Get("layer") == layer.ToString());
+        }
+
+        private static Record Fight(CommandContext context, TemplateRow boss)
+        {
+            var record = new Record { Win = true, EnemeyName = boss.Get("bossname", string.Empty), StageOrDestinyId = byte.Parse(boss.Get("layer")) };
+            var entity = context.Player.Entity;
+            foreach (var id in entity.FightPokemons)
+            {
+                PokemonEntity pokemon;
+                if (!entity.PokemonInventoryEntity.Pokemons.TryGetValue(id, out pokemon)) continue;
+                var template = context.World.Templates.Find("Pokemon", pokemon.TemplateId);
+                record.PlayerFightPokemonInfos.Add(new FightPokemonInfo
+                {
+                    Id = pokemon.Id, GroupType = GroupTypes.Player, Level = pokemon.Level, IsPlayer = true,
+                    Name = template == null ? pokemon.TemplateId : template.Get("name", pokemon.TemplateId),
+                    AvatarId = template == null ? string.Empty : template.Get("picture", string.Empty)
+                });
+            }
+            record.EnemyFightPokemonsInfos.Add(new FightPokemonInfo
+            {
+                Id = Guid.NewGuid(), GroupType = GroupTypes.DestinyTowerAi, Name = boss.Get("bossname", string.Empty),
+                Level = byte.Parse(boss.Get("bosslevel", "1")), MaxHp = int.Parse(boss.Get("bosshp", "1"))
+            });
+            return record;
+        }
+
+        private static List<string> Drops(TemplateRow boss)
+        {
+            return boss.Get("FirstPassAward.itemsstr", string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+        }
+
+        private static ResponseBodyBase FightWithBoss(CommandContext context)
+        {
+            if (!context.RequireAccount() || context.Player == null)
+                return null;
+            var player = context.Player;
+            var boss = LayerRow(context, Tower(player).Layer);
+            if (boss == null)
+                return CommandContext.Fail<FightWithDestinyTowerBossResponse>(GameErrorCode.ArgumentInvalid);
+            var response = new FightWithDestinyTowerBossResponse { Result = GameErrorCode.Success, IsPass = true, FightRecord = Fight(context, boss) };
+            response.Items.AddRange(Drops(boss));
+            player.DestinyTowerLayer++;
+            response.Layer = player.DestinyTowerLayer;
+            return response;
+        }
+
+        private static ResponseBodyBase AutoFight(CommandContext context)
+        {
+            if (!context.RequireAccount() || context.Player == null)
+                return null;
+            var player = context.Player;
+            var response = new AutoFightWithDestinyTowerBossResponse { Result = GameErrorCode.Success, StartLayer = Tower(player).Layer };
+            for (var boss = LayerRow(context, player.DestinyTowerLayer); boss != null; boss = LayerRow(context, player.DestinyTowerLayer))
+            {
+                response.FightRecords[player.DestinyTowerLayer] = Fight(context, boss);
+                response.Items[player.DestinyTowerLayer] = Drops(boss);
+                player.DestinyTowerLayer++;
+            }
+            response.EndLayer = player.DestinyTowerLayer;
+            return response;
+        }
+
+        private static ResponseBodyBase Sweep(CommandContext context)
+        {
+            if (!context.RequireAccount() || context.Player == null)
+                return null;
+            var player = context.Player;
+            var response = new SweepDestinyTowerResponse { Result = GameErrorCode.Success };
+            for (byte layer = 1; layer < Tower(player).Layer; layer++)
+            {
+                var boss = LayerRow(context, layer);
+                if (boss == null) continue;
+                foreach (var item in Drops(boss))
+                {
+                    TemplateWithCount counted;
+                    if (!response.Items.TryGetValue(item, out counted))
+                        response.Items[item] = counted = new TemplateWithCount { TemplateId = item };
+                    counted.Count++;
+                }
+            }
+            player.DestinyTowerSweepCount++;
+            return response;
+        }
+    }
+}

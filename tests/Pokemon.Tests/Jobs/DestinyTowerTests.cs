@@ -1,0 +1,28 @@
+using System.Linq;
+using Xunit;
+
+namespace Pokemon.Tests.Jobs
+{
+    [Collection("game")]
+    public class DestinyTowerTests
+    {
+        public DestinyTowerTests(GameFixture game)
+        {
+        }
+
+        [Fact]
+        public void TheTowerOpensFromTheMorePlayMenuAndBeatingTheBossClimbsALayer()
+        {
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(AccountAndPlayerTests.NewPlayerName()))
+            {
+                player.Act(p => p.Click("ButtonTower"));
+                player.Act(p => p.Click("UI_MorePlay/Btn1"));
+                Assert.Contains("第1层", player.Lines("UI_Tower/TittleTowerLayer").Single());
+
+                player.Act(p => p.Click("UI_Tower/Fight"));
+                Assert.Contains("第2层", player.Lines("UI_Tower/TittleTowerLayer").Single());
+                Assert.Contains("第1层奖励", player.Lines("UI_Tower/Scroll View/Label").Single());
+            }
+        }
+    }
+}
