@@ -128,6 +128,9 @@ namespace Stubs.GameServer
             get { return _players.Values; }
         }
 
+        /// <summary>The guilds of all servers (GuildCommands).</summary>
+        public readonly List<GuildState> Guilds = new List<GuildState>();
+
         #region Accounts and sessions
 
         public Account FindAccountByName(string userName)
