@@ -104,14 +104,14 @@ namespace Stubs.GameServer
             };
         }
 
-        /// <summary>The server's guilds, the first ten.</summary>
+        /// <summary>The server's guilds, the ten newest first.</summary>
         private static ResponseBodyBase GetRecommendGuilds(CommandContext context)
         {
             return new GetRecommendGuildsResponse
             {
                 Result = GameErrorCode.Success,
                 RecommendGuildEntities = context.World.Guilds.Where(g => g.ServerPath == context.ServerPath)
-                    .Take(RecommendCount).Select(g => g.Entity).ToList()
+                    .Reverse().Take(RecommendCount).Select(g => g.Entity).ToList()
             };
         }
 
