@@ -46,6 +46,7 @@ namespace Stubs.GameServer
             AccountCommands.Register(Commands);
             PlayerCommands.Register(Commands);
             DestinyTowerCommands.Register(Commands);
+            GuildCommands.Register(Commands);
         }
 
         public TemplateData Templates { get; private set; }
