@@ -114,6 +114,8 @@ namespace Stubs.GameServer
         public string NewPlayerEquipmentBagExpandId { get; set; }
         public string NewPlayerForgeTemplateId { get; set; }
         public byte NewPlayerStageNum { get; set; }
+        public string NewPlayerItems { get; set; }
+        public string NewPlayerEquipments { get; set; }
 
         /// <summary>Where the server writes warnings (null: nowhere).</summary>
         public TextWriter Log { get; set; }
@@ -315,6 +317,8 @@ namespace Stubs.GameServer
                 entity.PokemonCount = 1;
             }
 
+            BackpackCommands.GiveNewPlayerItems(this, entity);
+
             var player = new PlayerState(account, serverPath, entity);
             player.ApplyFriendCount = NewCoreSetting(null).MaxApplyFriendCount;
             _players[entity.Id] = player;
@@ -380,6 +384,8 @@ namespace Stubs.GameServer
                         NewPlayerEquipmentBagExpandId = row.Get("equipmentbagexpandid", string.Empty);
                         NewPlayerForgeTemplateId = row.Get("forgetemplateid", string.Empty);
                         NewPlayerStageNum = (byte)Math.Max(1, row.GetInt64("stagenum"));
+                        NewPlayerItems = row.Get("items", string.Empty);
+                        NewPlayerEquipments = row.Get("equipments", string.Empty);
                         break;
                     case "CoreSetting":
                         foreach (var name in row.Names)

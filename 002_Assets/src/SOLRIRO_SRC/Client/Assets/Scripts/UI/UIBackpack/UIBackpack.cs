@@ -173,6 +173,7 @@ namespace Assets.Scripts.UI.UIBackpack
 
         protected override void InitializeComponents()
         {
+            TglEqu.group = TglGoods.group = 1;
             UITools.Instance.HideGameObject(BpBatchSell.gameObject);
             WcieItemList.Init(0);
         }

@@ -1,0 +1,204 @@
+// Part of the game server stand-in: the backpack (sell, use, open treasure boxes, batch sell equipments) and pokemon eggs.
+using System;
+using System.Globalization;
+using System.Linq;
+using Dalnolio.Pokemon.ServerClientShared.Definations;
+using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
+using Dalnolio.Pokemon.ServerClientShared.Net;
+using Dalnolio.Pokemon.ServerClientShared.Net.Request;
+using Dalnolio.Pokemon.ServerClientShared.Net.Response;
+
+namespace Stubs.GameServer
+{
+    public static class BackpackCommands
+    {
+        public static void Register(CommandTable table)
+        {
+            table.Add(CommandCodes.GetItems, GetItems);
+            table.Add(CommandCodes.SellItems, SellItems);
+            table.Add(CommandCodes.UseItems, UseItems);
+            table.Add(CommandCodes.OpenTreasureBox, OpenTreasureBox);
+            table.Add(CommandCodes.BatchSellEquipments, BatchSellEquipments);
+            table.Add(CommandCodes.OpenPokemonEgg, OpenPokemonEgg);
+        }
+
+        /// <summary>A new player's bag: World.xml NewPlayer items ("id|count,...") and equipments ("id,...").</summary>
+        internal static void GiveNewPlayerItems(World world, PlayerEntity entity)
+        {
+            foreach (var part in Split(world.NewPlayerItems))
+            {
+                var pair = part.Split('|');
+                entity.ItemInventory.AddItem(pair[0].Trim(), pair.Length > 1 ? int.Parse(pair[1], CultureInfo.InvariantCulture) : 1);
+            }
+            foreach (var templateId in Split(world.NewPlayerEquipments))
+            {
+                var equipment = PlayerEquipmentEntity.CreateForNet();
+                equipment.Id = Guid.NewGuid();
+                equipment.TemplateId = templateId;
+                entity.PlayerEquipmentInventory.Equipments.Add(equipment.Id, equipment);
+            }
+        }
+
+        private static ResponseBodyBase GetItems(CommandContext context)
+        {
+            if (!context.RequireAccount())
+                return null;
+            var player = context.Player;
+            if (player == null)
+                return CommandContext.Fail<GetItemsResponse>(GameErrorCode.PlayerNotFound);
+            return new GetItemsResponse { Result = GameErrorCode.Success, ItemInventory = player.Entity.ItemInventory };
+        }
+
+        /// <summary>Takes the sold items from the bag and pays their PokemonItem.xml sell price.</summary>
+        private static ResponseBodyBase SellItems(CommandContext context)
+        {
+            if (!context.RequireAccount())
+                return null;
+            var request = context.RequestAs<SellItemsRequest>();
+            var player = context.Player;
+            if (player == null)
+                return CommandContext.Fail<SellItemsResponse>(GameErrorCode.PlayerNotFound);
+            if (request == null || request.Items == null || request.Items.Any(i => ItemRow(context, i.TemplateId) == null || i.Count <= 0))
+                return CommandContext.Fail<SellItemsResponse>(GameErrorCode.ArgumentInvalid);
+            foreach (var item in request.Items)
+            {
+                var row = ItemRow(context, item.TemplateId);
+                Take(player.Entity, item.TemplateId, item.Count);
+                player.Entity.GameMoney += (ulong)row.GetInt64("sellgamemoney") * (ulong)item.Count;
+                player.Entity.RealMoney += (uint)row.GetInt64("sellrealmoney") * (uint)item.Count;
+            }
+            return new SellItemsResponse { Result = GameErrorCode.Success };
+        }
+
+        /// <summary>Uses one item: takes it from the bag and gives its increasegamemoney / increaserealmoney.</summary>
+        private static ResponseBodyBase UseItems(CommandContext context)
+        {
+            if (!context.RequireAccount())
+                return null;
+            var request = context.RequestAs<SimpleTemplateIdRequest>();
+            var player = context.Player;
+            if (player == null)
+                return CommandContext.Fail<UseItemsResponse>(GameErrorCode.PlayerNotFound);
+            var row = request == null ? null : ItemRow(context, request.TemplateId);
+            if (row == null)
+                return CommandContext.Fail<UseItemsResponse>(GameErrorCode.ArgumentInvalid);
+            Take(player.Entity, request.TemplateId, 1);
+            player.Entity.GameMoney += (ulong)row.GetInt64("increasegamemoney");
+            player.Entity.RealMoney += (uint)row.GetInt64("increaserealmoney");
+            return new UseItemsResponse { Result = GameErrorCode.Success };
+        }
+
+        /// <summary>
+        /// Opens COUNT boxes of the TreasureBox.xml row whose treasureboxid the request names: takes the boxes and the
+        /// keys (diamonds for the keys missing), and drops the row's first lootcount loot items, one each per box.
+        /// </summary>
+        private static ResponseBodyBase OpenTreasureBox(CommandContext context)
+        {
+            if (!context.RequireAccount())
+                return null;
+            var request = context.RequestAs<OpenTreasureBoxRequest>();
+            var player = context.Player;
+            if (player == null)
+                return CommandContext.Fail<OpenTreasureBoxResponse>(GameErrorCode.PlayerNotFound);
+            var box = request == null ? null
+                : context.World.Templates.Rows("TreasureBox").FirstOrDefault(r => r.Get("treasureboxid") == request.TemplateId);
+            if (box == null || request.Count == 0)
+                return CommandContext.Fail<OpenTreasureBoxResponse>(GameErrorCode.ArgumentInvalid);
+
+            var entity = player.Entity;
+            var keyId = box.Get("requireitem", string.Empty);
+            var keys = Math.Min(request.Count, entity.ItemInventory.GetItemCount(keyId));
+            Take(entity, keyId, keys);
+            entity.RealMoney -= Math.Min(entity.RealMoney, (uint)box.GetInt64("requirerealmoney") * (uint)(request.Count - keys));
+            Take(entity, request.TemplateId, request.Count);
+
+            var response = new OpenTreasureBoxResponse { Result = GameErrorCode.Success };
+            foreach (var lootId in Split(box.Get("lootitemsstr")).Take(box.GetInt32("lootcount", 1)))
+            {
+                response.Items[lootId] = new TemplateWithCount { TemplateId = lootId, Count = request.Count };
+                entity.ItemInventory.AddItem(lootId, request.Count);
+            }
+            return response;
+        }
+
+        /// <summary>Sells equipments of the bag by id for their PlayerEquipment.xml sellgamemoney; answers the money now held.</summary>
+        private static ResponseBodyBase BatchSellEquipments(CommandContext context)
+        {
+            if (!context.RequireAccount())
+                return null;
+            var request = context.RequestAs<BatchSellEquipmentsRequest>();
+            var player = context.Player;
+            if (player == null)
+                return CommandContext.Fail<SimpleGameMoneyResponse>(GameErrorCode.PlayerNotFound);
+            var equipments = player.Entity.PlayerEquipmentInventory.Equipments;
+            if (request == null || request.EquipmentIds == null || request.EquipmentIds.Any(id => !equipments.ContainsKey(id)))
+                return CommandContext.Fail<SimpleGameMoneyResponse>(GameErrorCode.ArgumentInvalid);
+            foreach (var id in request.EquipmentIds)
+            {
+                var row = context.World.Templates.Find("PlayerEquipment", equipments[id].TemplateId);
+                player.Entity.GameMoney += row == null ? 0UL : (ulong)row.GetInt64("sellgamemoney");
+                equipments.Remove(id);
+            }
+            return new SimpleGameMoneyResponse { Result = GameErrorCode.Success, GameMoney = player.Entity.GameMoney };
+        }
+
+        /// <summary>
+        /// Opens COUNT eggs of the PokemonEgg.xml row whose pokemoneggid the request names: takes the eggs and hatches
+        /// lootcount pokemons per egg, drawn from the row's loot list, at level 1, into the player's bag.
+        /// </summary>
+        private static ResponseBodyBase OpenPokemonEgg(CommandContext context)
+        {
+            if (!context.RequireAccount())
+                return null;
+            var request = context.RequestAs<OpenPokemonEggRequest>();
+            var player = context.Player;
+            if (player == null)
+                return CommandContext.Fail<OpenPokemonEggResponse>(GameErrorCode.PlayerNotFound);
+            var egg = request == null ? null
+                : context.World.Templates.Rows("PokemonEgg").FirstOrDefault(r => r.Get("pokemoneggid") == request.TemplateId);
+            var loot = egg == null ? new string[0] : Split(egg.Get("lootitemsstr")).ToArray();
+            if (loot.Length == 0 || request.Count <= 0)
+                return CommandContext.Fail<OpenPokemonEggResponse>(GameErrorCode.ArgumentInvalid);
+
+            var entity = player.Entity;
+            Take(entity, request.TemplateId, request.Count);
+            var response = new OpenPokemonEggResponse { Result = GameErrorCode.Success };
+            var random = new Random();
+            for (var i = 0; i < request.Count * Math.Max(1, egg.GetInt32("lootcount", 1)); i++)
+            {
+                var pokemon = PokemonEntity.CreateForNet();
+                pokemon.Id = Guid.NewGuid();
+                pokemon.TemplateId = loot[random.Next(loot.Length)];
+                pokemon.Level = 1;
+                pokemon.IsMale = random.Next(2) == 0;
+                pokemon.CreateTime = DateTime.Now;
+                var pokemonTemplate = context.World.Templates.Find("Pokemon", pokemon.TemplateId);
+                var skillCount = pokemonTemplate == null ? 0 : pokemonTemplate.GetByte("skillcount");
+                for (var s = 0; s < skillCount; s++)
+                    pokemon.SkillLevels.Add(0);
+                entity.PokemonInventoryEntity.Pokemons.Add(pokemon.Id, pokemon);
+                entity.PokemonCount++;
+                response.Pokemons.Add(pokemon);
+            }
+            return response;
+        }
+
+        private static TemplateRow ItemRow(CommandContext context, string templateId)
+        {
+            return string.IsNullOrEmpty(templateId) ? null : context.World.Templates.Find("PokemonItem", templateId);
+        }
+
+        /// <summary>Takes up to COUNT of an item from the bag.</summary>
+        private static void Take(PlayerEntity entity, string templateId, int count)
+        {
+            count = Math.Min(count, entity.ItemInventory.GetItemCount(templateId));
+            if (count > 0)
+                entity.ItemInventory.ConsumeItem(templateId, count, default);
+        }
+
+        private static string[] Split(string list)
+        {
+            return (list ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim()).ToArray();
+        }
+    }
+}
