@@ -241,6 +241,10 @@ namespace Assets.Scripts.UI.PokemonEgg
 
         protected override void InitializeComponents()
         {
+            GachaPanelGo = transform.Find("PanelGacha").gameObject;
+            DetailPanelGo = DetailInfo.gameObject;
+            UIEventListener.Get(BtnBackUIButton.gameObject).onClick = go => OnClickBtnBack();
+            UIEventListener.Get(DetailInfo.BtnBackUILabel.gameObject).onClick = go => DetailInfo.OnClickBack();
         }
 
         public override IEnumerator CoOnLoad(IUIParameter paramter)
