@@ -47,6 +47,7 @@ namespace Stubs.GameServer
             PlayerCommands.Register(Commands);
             DestinyTowerCommands.Register(Commands);
             GuildCommands.Register(Commands);
+            BackpackCommands.Register(Commands);
         }
 
         public TemplateData Templates { get; private set; }
