@@ -37,8 +37,6 @@ namespace Assets.Scripts.UI
             _message = transform.Find("MessageBox/Message").GetComponent<UILabel>();
             _okButton = transform.Find("MessageBox/BtnOK").GetComponent<UIButton>();
             _cancelButton = transform.Find("MessageBox/BtnCancel").GetComponent<UIButton>();
-            transform.Find("MessageBox/BtnOK/Label").GetComponent<UILabel>();
-            transform.Find("MessageBox/BtnCancel/Label").GetComponent<UILabel>();
             EventDelegate.Set(_okButton.onClick, OnOkClicked);
             EventDelegate.Set(_cancelButton.onClick, OnCancelClicked);
             UIEventListener.Get(transform.Find("MessageBox/Mask").gameObject).onClick = OnMaskClicked;
