@@ -45,6 +45,8 @@ namespace Stubs.GameServer
             Commands = new CommandTable();
             AccountCommands.Register(Commands);
             PlayerCommands.Register(Commands);
+            ShopCommands.Register(Commands);
+            RechargeCommands.Register(Commands);
         }
 
         public TemplateData Templates { get; private set; }

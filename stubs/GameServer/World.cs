@@ -79,6 +79,9 @@ namespace Stubs.GameServer
         public byte ApplyFriendCount { get; set; }
         public byte DestinyTowerLayer { get; set; }
         public byte DestinyTowerSweepCount { get; set; }
+
+        /// <summary>The player's shop (ShopCommands), null until the first visit.</summary>
+        public ShopEntity Shop { get; set; }
     }
 
     /// <summary>

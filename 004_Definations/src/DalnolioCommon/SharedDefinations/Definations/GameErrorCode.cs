@@ -316,7 +316,7 @@ namespace Dalnolio.Pokemon.ServerClientShared.Definations
         PlayerMyseldNotInGuildAnymore,
         EzActivityCountdownGiftNotExist,
         EzActivityCountdownGiftInvalidTime,
-        NotEnoughGameMoney,
+        NotEnoughGameMoney = 0x80002003, // the value UIShopItem compares its error code with
         RequireFailGameMoney,
         RequireFailRealMoney,
         RequestBuyGameMoney,

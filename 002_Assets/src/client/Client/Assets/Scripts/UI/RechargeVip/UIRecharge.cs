@@ -236,6 +236,13 @@ using UIParameters = Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameter
 
         protected override void InitializeComponents()
         {
+            // the handlers the screen's prefab wired
+            UIEventListener.Get(transform.Find("BtnViewVip").gameObject).onClick = go => OnClickBtnViewVip();
+            UIEventListener.Get(transform.Find("BtnRecharge").gameObject).onClick = go => OnClickBtnRecharge();
+            UIEventListener.Get(transform.Find("BtnClose").gameObject).onClick = go => OnClickBtnClose();
+            UIEventListener.Get(_uiVip.BtnBuyBoxUIButton.gameObject).onClick = go => _uiVip.OnClickBtnBuyGift();
+            UIEventListener.Get(_uiVip.BtnArrowLeft.gameObject).onClick = go => _uiVip.OnClickBtnLeft();
+            UIEventListener.Get(_uiVip.BtnArrowRight.gameObject).onClick = go => _uiVip.OnClickBtnRight();
         }
 
         public override IEnumerator CoOnLoad(IUIParameter paramter)
