@@ -1,0 +1,164 @@
+using System;
+using System.Linq;
+using Dalnolio.Pokemon.ServerClientShared.Definations;
+using UnityPlayer;
+using Xunit;
+
+namespace Pokemon.Tests.Jobs
+{
+    [Collection("game")]
+    public class ShopAndRechargeTests
+    {
+        private readonly GameFixture _game;
+
+        public ShopAndRechargeTests(GameFixture game)
+        {
+            _game = game;
+        }
+
+        private static object CurrentPlayer(GamePlayer player)
+        {
+            return player.Get(player.Get(player.GameType("Dalnolio.Pokemon.ClientLibrary.Core.ClientApplication"), "Instance"), "CurrentPlayer");
+        }
+
+        private static object Logic(GamePlayer player, string name)
+        {
+            return player.Get(player.Get(player.GameType("Dalnolio.Pokemon.ClientLibrary.Core.Managers.GameManager"), "Instance"), name);
+        }
+
+        /// <summary>The game's error code (of the boot's own load context) as the tests' one.</summary>
+        private static GameErrorCode Code(object code)
+        {
+            return (GameErrorCode)Convert.ToUInt32(code);
+        }
+
+        /// <summary>Clicks and runs a few frames: the 2 s tip is still up.</summary>
+        private static string TipAfterClick(GamePlayer player, string path)
+        {
+            player.Click(path);
+            player.Frames(20);
+            var tip = player.Lines("TipBox/Label").Single();
+            player.RunUntilStable();
+            return tip;
+        }
+
+        [Fact]
+        public void ShopShowsTheServersItemsBuysOneChecksMoneyBuysAllAndRefreshes()
+        {
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(AccountAndPlayerTests.NewPlayerName()))
+            {
+                player.Act(p => p.Click("ButtonShop"));
+                Assert.Contains("\"金币袋\"", player.Lines("UI_Shop/GrdEntry/Item0/LblName").Single());
+                Assert.Contains("\"10000\"", player.Lines("UI_Shop/GrdEntry/Item3/LblPrice").Single());
+                Assert.Equal(6, player.Lines("/BtnBuy/Label").Count(l => l.Contains("GrdEntry")));
+
+                player.Act(p => p.Click("Item0/BtnBuy"));
+                Assert.Contains("\"8000\"", player.Lines("UI_Shop/LblGameMoney").Single());
+                Assert.Contains("(disabled)", player.Lines("Item0/BtnBuy ").Single());
+                Assert.Equal(1, player.Invoke(player.Get(CurrentPlayer(player), "ItemInventory"), "GetItemCount", "item0001"));
+
+                player.Act(p => p.Click("Item3/BtnBuy"));
+                Assert.Contains("\"金币不足，是否前往购买金币？\"", player.Lines("MessageBox/Message").Single());
+                Assert.Contains("\"8000\"", player.Lines("UI_Shop/LblGameMoney").Single());
+
+                player.Act(p => p.Click("MessageBox/BtnOK"));
+                player.Act(p => p.Click("UI_BuyGameMoney/BtnBuy"));
+                player.Act(p => p.Click("UI_BuyGameMoney/BtnExit"));
+                Assert.Contains("\"23600\"", player.Lines("UI_Shop/LblGameMoney").Single());
+
+                player.Act(p => p.Click("UI_Shop/BtnBuyAll"));
+                Assert.Contains("\"8100\"", player.Lines("UI_Shop/LblGameMoney").Single());
+                Assert.Contains("\"70\"", player.Lines("UI_Shop/LblRealMoney").Single());
+                Assert.DoesNotContain("(disabled)", player.Lines("Item0/BtnBuy ").Single());
+
+                Assert.Contains("无法刷新商店", TipAfterClick(player, "UI_Shop/BtnRefresh"));
+                player.Set(CurrentPlayer(player), "VipLevel", (byte)1);
+                player.Act(p => p.Click("Item0/BtnBuy"));
+                player.Act(p => p.Click("UI_Shop/BtnRefresh"));
+                Assert.Contains("\"60\"", player.Lines("UI_Shop/LblRealMoney").Single());
+                Assert.DoesNotContain("(disabled)", player.Lines("Item0/BtnBuy ").Single());
+            }
+        }
+
+        [Fact]
+        public void BuyingGameMoneyTradesDiamondsForGoldAsOftenAsTheVipLevelAllows()
+        {
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(AccountAndPlayerTests.NewPlayerName()))
+            {
+                player.Act(p => p.Click("GoldUILabel"));
+                Assert.Contains("今日剩余购买次数：3", player.Lines("UI_BuyGameMoney/LblLeftCount").Single());
+                Assert.Contains("\"15600\"", player.Lines("UI_BuyGameMoney/LblAmount").Single());
+
+                Assert.Contains("获得15600金币", TipAfterClick(player, "UI_BuyGameMoney/BtnBuy"));
+                player.Act(p => p.Click("UI_BuyGameMoney/BtnBuy"));
+                player.Act(p => p.Click("UI_BuyGameMoney/BtnBuy"));
+                Assert.Contains("\"56800\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
+                Assert.Contains("\"60\"", player.Lines("UI_MainMenu/DiamondUILabel").Single());
+                Assert.Contains("今日剩余购买次数：0", player.Lines("UI_BuyGameMoney/LblLeftCount").Single());
+
+                Assert.Contains("TodayBuyGameMoneyOverVipLevelLimit", TipAfterClick(player, "UI_BuyGameMoney/BtnBuy"));
+                Assert.Contains("\"56800\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
+                var onServer = _game.Server.WithWorld(world => world.Players.Single(p => p.Entity.Name == (string)player.Get(CurrentPlayer(player), "Name")));
+                Assert.Equal(60u, onServer.Entity.RealMoney);
+            }
+        }
+
+        [Fact]
+        public void RechargeListsTheDataAndAnUnpaidPaymentAddsNoDiamondsAndTheVipBoxIsBought()
+        {
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(AccountAndPlayerTests.NewPlayerName()))
+            {
+                player.Act(p => p.Click("DiamondUILabel"));
+                Assert.Contains("\"60\"", player.Lines("UwciExt/Item0/FixDiamondUILabel").Single());
+                Assert.Contains("\"30\"", player.Lines("UwciExt/Item4/MonthDayUILabel").Single());
+                Assert.Contains("再充值 [ffe50f]60[-] 钻石", player.Lines("UI_RechargeVip/VipTipUILabel").Single());
+
+                player.Act(p => p.Click("UwciExt/Item0"));
+                Assert.Contains("充值失败", player.Lines("TipBox/Label").Single());
+                Assert.Contains("\"100\"", player.Lines("UI_MainMenu/DiamondUILabel").Single());
+
+                player.Act(p => p.Click("BtnViewVip"));
+                Assert.Contains("\"0\"", player.Lines("_uiVip/VipUILabel").Single());
+                player.Act(p => p.Click("BtnBuyBoxUIButton"));
+                Assert.Contains("\"90\"", player.Lines("UI_MainMenu/DiamondUILabel").Single());
+                Assert.Contains("(disabled)", player.Lines("_uiVip/BtnBuyBoxUIButton").Single());
+                Assert.Equal(2, player.Invoke(player.Get(CurrentPlayer(player), "ItemInventory"), "GetItemCount", "item0001"));
+            }
+        }
+
+        [Fact]
+        public void APaidPaymentTakesTheCodesPaidPathAndWaitsForTheServersOrder()
+        {
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(AccountAndPlayerTests.NewPlayerName()))
+            {
+                player.Set(player.PluginsAssembly.GetType("UnityThirdPartySdk"), "PayAnswersPaid", true);
+                player.Act(p => p.Click("DiamondUILabel"));
+                player.Act(p => p.Click("UwciExt/Item1"));
+                Assert.Contains("订单处理中，请稍候", player.Lines("TipBox/Label").Single());
+                Assert.Contains("\"100\"", player.Lines("UI_MainMenu/DiamondUILabel").Single());
+            }
+        }
+
+        [Fact]
+        public void BuyGameMoneyAndVipBoxChecksFollowVipLevelAndBuyCount()
+        {
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(AccountAndPlayerTests.NewPlayerName()))
+            {
+                player.Act(p => p.Click("ButtonShop"));
+                var shop = Logic(player, "ShopLogic");
+                Assert.Equal(40u, player.Invoke(shop, "CostRealMoneyOfBuyGameMoney", (byte)3));
+                Assert.Equal(GameErrorCode.Success, Code(player.Invoke(shop, "CheckCanBuyGameMoney", (byte)3)));
+                Assert.Equal(GameErrorCode.TodayBuyGameMoneyOverVipLevelLimit, Code(player.Invoke(shop, "CheckCanBuyGameMoney", (byte)4)));
+
+                var recharge = Logic(player, "RechargeLogic");
+                Assert.Equal(GameErrorCode.Success, Code(player.Invoke(recharge, "CheckBuyVipBox", "vipbox00")));
+                Assert.Equal(GameErrorCode.VipCanNotRefreshShop, Code(player.Invoke(recharge, "CheckBuyVipBox", "vipbox01")));
+                player.Set(CurrentPlayer(player), "VipLevel", (byte)2);
+                Assert.Equal(GameErrorCode.Success, Code(player.Invoke(shop, "CheckCanBuyGameMoney", (byte)5)));
+                Assert.Equal(GameErrorCode.NotEnoughRealMoneyConsume, Code(player.Invoke(shop, "CheckCanBuyGameMoney", (byte)6)));
+                Assert.Equal(GameErrorCode.TodayBuyGameMoneyOverVipLevelLimit, Code(player.Invoke(shop, "CheckCanBuyGameMoney", (byte)9)));
+                Assert.Equal(GameErrorCode.NotEnoughRealMoneyConsume, Code(player.Invoke(recharge, "CheckBuyVipBox", "vipbox02")));
+            }
+        }
+    }
+}
