@@ -48,6 +48,8 @@ namespace Stubs.GameServer
             DestinyTowerCommands.Register(Commands);
             GuildCommands.Register(Commands);
             BackpackCommands.Register(Commands);
+            ShopCommands.Register(Commands);
+            RechargeCommands.Register(Commands);
         }
 
         public TemplateData Templates { get; private set; }
