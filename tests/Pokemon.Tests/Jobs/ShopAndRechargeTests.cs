@@ -55,7 +55,7 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("Item0/BtnBuy"));
                 Assert.Contains("\"8000\"", player.Lines("UI_Shop/LblGameMoney").Single());
                 Assert.Contains("(disabled)", player.Lines("Item0/BtnBuy ").Single());
-                Assert.Equal(1, player.Invoke(player.Get(CurrentPlayer(player), "ItemInventory"), "GetItemCount", "item0001"));
+                Assert.Equal(1 + 3, player.Invoke(player.Get(CurrentPlayer(player), "ItemInventory"), "GetItemCount", "item0001"));
 
                 player.Act(p => p.Click("Item3/BtnBuy"));
                 Assert.Contains("\"金币不足，是否前往购买金币？\"", player.Lines("MessageBox/Message").Single());
@@ -122,7 +122,7 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("BtnBuyBoxUIButton"));
                 Assert.Contains("\"90\"", player.Lines("UI_MainMenu/DiamondUILabel").Single());
                 Assert.Contains("(disabled)", player.Lines("_uiVip/BtnBuyBoxUIButton").Single());
-                Assert.Equal(2, player.Invoke(player.Get(CurrentPlayer(player), "ItemInventory"), "GetItemCount", "item0001"));
+                Assert.Equal(2 + 3, player.Invoke(player.Get(CurrentPlayer(player), "ItemInventory"), "GetItemCount", "item0001"));
             }
         }
 
