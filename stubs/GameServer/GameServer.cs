@@ -45,6 +45,9 @@ namespace Stubs.GameServer
             Commands = new CommandTable();
             AccountCommands.Register(Commands);
             PlayerCommands.Register(Commands);
+            ArenaCommands.Register(Commands);
+            RankListCommands.Register(Commands);
+            RedEnvelopeCommands.Register(Commands);
         }
 
         public TemplateData Templates { get; private set; }

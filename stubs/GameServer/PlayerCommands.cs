@@ -85,7 +85,8 @@ namespace Stubs.GameServer
                 StatusEntity = StatusEntity.CreateForNet(),
                 Record = new MutipleFightRecord(),
                 PlayerChangesAfterFight = new PlayerChangesAfterFight(),
-                ActivityBasicDataString = string.Empty
+                ActivityBasicDataString = string.Empty,
+                RedEnvelopEntities = RedEnvelopeCommands.OnOffer(context.World, player)
             };
         }
 

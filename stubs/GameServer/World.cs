@@ -85,7 +85,7 @@ namespace Stubs.GameServer
     /// The stand-in's world: the template data, its own seed (World.xml: core setting, what a new player starts with,
     /// the announcement) and what requests put into it. All access goes through the server's one lock.
     /// </summary>
-    public sealed class World
+    public sealed partial class World
     {
         private readonly Dictionary<Guid, Account> _accounts = new Dictionary<Guid, Account>();
         private readonly Dictionary<string, Account> _accountsByName = new Dictionary<string, Account>(StringComparer.OrdinalIgnoreCase);

@@ -14,6 +14,7 @@ namespace UnityEngine
     ///    A line naming one non-component type (e.g. "UnityEngine.Texture2D") is a blank asset of that type.
     ///    Further lines "PATH: Type, Type" name what the prefab's children carry where a script reads them
     ///    before it could make them (a list's cells); "Grid/Item[4]: Type" stands for the cells Item0..Item3.
+    ///    A field named as the last part of such a line's path ("Root/TexIcon: UITexture") is that child.
     /// 2. On an object built from it (and its clones and descendants), Transform.Find makes missing children
     ///    blank; GetComponent on such a blank child adds a blank component; a component's public or
     ///    [SerializeField] field of a UnityEngine.Object type is filled, before Awake, with a blank child
@@ -30,6 +31,8 @@ namespace UnityEngine
         private static readonly Dictionary<Type, Type> ConcreteTypes = new Dictionary<Type, Type>();
         private static int _assembliesScanned;
         private static readonly Dictionary<Type, List<FieldInfo>> FieldsByType = new Dictionary<Type, List<FieldInfo>>();
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, object> LineChildren =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, object>();
 
         private static string ResourcesDirectory
         {
@@ -135,6 +138,7 @@ namespace UnityEngine
                     var child = go;
                     foreach (var part in (bracket > 0 ? path + i : path).Split('/'))
                         child = ChildFor(child, part);
+                    LineChildren.AddOrUpdate(child, null);
                     foreach (var t in childTypes)
                     {
                         var c = Engine.AddComponent(child, t, false);
@@ -206,20 +210,38 @@ namespace UnityEngine
         private static Object MakeFieldValue(GameObject go, string fieldName, Type fieldType)
         {
             if (fieldType == typeof(GameObject))
-                return ChildFor(go, fieldName);
+                return FieldChild(go, fieldName);
             if (fieldType == typeof(Transform))
-                return ChildFor(go, fieldName).TransformRef;
+                return FieldChild(go, fieldName).TransformRef;
             if (typeof(Component).IsAssignableFrom(fieldType))
             {
                 var concrete = ResolveConcrete(fieldType);
                 if (concrete == null) return null;
-                var child = ChildFor(go, fieldName);
+                var child = FieldChild(go, fieldName);
                 foreach (var existing in child.Components)
                     if (!existing.IsDestroyed && fieldType.IsInstanceOfType(existing))
                         return existing;
                 return Engine.AddComponent(child, concrete, true);
             }
             return CreateBlankAsset(fieldType, fieldName);
+        }
+
+        /// <summary>The child a field stands for: the direct child of its name, else one a prefab line made below, else a blank one.</summary>
+        private static GameObject FieldChild(GameObject go, string fieldName)
+        {
+            if (ReferenceEquals(go.TransformRef.FindDirectChild(fieldName), null))
+            {
+                var queue = new Queue<Transform>(go.TransformRef.Children);
+                while (queue.Count > 0)
+                {
+                    var t = queue.Dequeue();
+                    object unused;
+                    if (t.GameObjectRef.name == fieldName && LineChildren.TryGetValue(t.GameObjectRef, out unused))
+                        return t.GameObjectRef;
+                    foreach (var c in t.Children) queue.Enqueue(c);
+                }
+            }
+            return ChildFor(go, fieldName);
         }
 
         private static GameObject ChildFor(GameObject go, string childName)

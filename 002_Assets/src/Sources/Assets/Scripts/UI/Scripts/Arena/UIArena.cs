@@ -707,7 +707,7 @@ namespace Assets.Scripts.UI.Arena
             var result = SingletonMonoBehaviourBase<GameManager>.Instance.ArenaLogic.CheckCanBuyArenaShopItem(exchangeItem.ShopInfo.Slot);
             switch (result)
             {
-                case GameErrorCode.ItemNotEnough:
+                case GameErrorCode.NotEnoughArenaHonorToBuyItems:
                     SingletonMonoBehaviourBase<UIManager>.Instance.ShowTipBox("荣誉点数不足，请努力积累。".@_(), 2f);
                     break;
                 case GameErrorCode.Success:
@@ -770,7 +770,7 @@ namespace Assets.Scripts.UI.Arena
             var canRefreshShop = SingletonMonoBehaviourBase<GameManager>.Instance.ArenaLogic.CheckCanManualRefreshShop();
             switch (canRefreshShop)
             {
-                case GameErrorCode.ItemNotEnough:
+                case GameErrorCode.NotEnoughArenaHonorToRefreshShopItems:
                     SingletonMonoBehaviourBase<UIManager>.Instance.ShowMessageBox("友情提示".@_(), "荣誉不足".@_(), "关闭".@_(), string.Empty, true, true, true, null, null);
                     break;
                 case GameErrorCode.Success:
