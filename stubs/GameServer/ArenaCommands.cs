@@ -45,7 +45,8 @@ namespace Stubs.GameServer
 
         /// <summary>
         /// A fight with one of the offered places (PlayerArenaNotFound otherwise). The stand-in runs no fight: the
-        /// attacker wins, and takes the enemy's rank where it is better. Both sides get a record.
+        /// attacker wins, and takes the enemy's rank where it is better. Both sides get a record. A fight beyond the
+        /// free ones of the day is one bought: it costs the BuyFightCountCost diamonds the client asked the player for.
         /// </summary>
         private static ResponseBodyBase FightWithPlayer(CommandContext context)
         {
@@ -72,6 +73,14 @@ namespace Stubs.GameServer
                 SetRank(place, enemyRank);
             }
             place.Arena.LastFightTime = now;
+            var setting = world.NewCoreSetting(null);
+            if (place.Arena.FightCountOfToday < setting.MaxFreeFightWithPlayerCount)
+                place.Arena.FightCountOfToday += 1;
+            else
+            {
+                place.Arena.BuyFightCountOfToday += 1;
+                player.Entity.RealMoney -= Math.Min(player.Entity.RealMoney, setting.BuyFightCountCost);
+            }
             var enemyEntity = BasePlayer(world, enemy);
             place.Records.Add(new ArenaRecord { At = now, Entity = Record(enemyEntity, true, true, rank, world.ArenaRankOf(place)) });
             enemy.Records.Add(new ArenaRecord { At = now, Entity = Record(BasePlayer(world, place), false, false, enemyRank, world.ArenaRankOf(enemy)) });

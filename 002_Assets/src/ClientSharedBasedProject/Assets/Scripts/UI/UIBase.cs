@@ -246,6 +246,9 @@ namespace Assets.Scripts.UI
         private void OnDestroy()
         {
             OnDestroyInternal();
+            var parent = Parent as UIBase;
+            if (parent != null)
+                parent.Remove(this);
         }
     }
 }
