@@ -75,8 +75,8 @@ namespace Stubs.GameServer
             }
         }
 
-        /// <summary>How many red envelopes each player grabbed.</summary>
-        public Dictionary<Guid, uint> RedEnvelopeGrabs
+        /// <summary>The diamonds each player got from red envelopes (the red envelope rank list).</summary>
+        public Dictionary<Guid, uint> RedEnvelopeDiamonds
         {
             get { return _redEnvelopeGrabs; }
         }

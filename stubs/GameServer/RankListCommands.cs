@@ -1,4 +1,4 @@
-// Part of the game server stand-in: the rank lists (arena ranking, pokemon fight points, gallery, red envelopes grabbed).
+// Part of the game server stand-in: the rank lists (arena ranking, pokemon fight points, gallery, diamonds from red envelopes).
 using System.Linq;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
@@ -73,19 +73,19 @@ namespace Stubs.GameServer
             return response;
         }
 
-        /// <summary>The server's players who grabbed the most red envelopes.</summary>
+        /// <summary>The server's players who got the most diamonds from red envelopes.</summary>
         private static ResponseBodyBase GetRedEnvelopeRankingList(CommandContext context)
         {
             if (!context.RequireAccount())
                 return null;
             var world = context.World;
             var response = new GetRedEnvelopeRankingListResponse { Result = GameErrorCode.Success };
-            foreach (var grabs in world.RedEnvelopeGrabs.OrderByDescending(g => g.Value).Take(ListLength))
+            foreach (var got in world.RedEnvelopeDiamonds.OrderByDescending(g => g.Value).Take(ListLength))
             {
-                var player = world.FindPlayer(grabs.Key);
+                var player = world.FindPlayer(got.Key);
                 if (player == null || !string.Equals(player.ServerPath, context.ServerPath, System.StringComparison.OrdinalIgnoreCase))
                     continue;
-                response.Players.Add(new RedEnvelopeEntity { Player = ArenaCommands.BasePlayer(player), Count = grabs.Value });
+                response.Players.Add(new RedEnvelopeEntity { Player = ArenaCommands.BasePlayer(player), Count = got.Value });
             }
             return response;
         }

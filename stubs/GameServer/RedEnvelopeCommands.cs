@@ -26,7 +26,7 @@ namespace Stubs.GameServer
 
         /// <summary>
         /// One grab of an envelope on offer (ArgumentInvalid for one the player grabbed or that is used up): its money
-        /// goes to the player and counts on the red envelope rank list.
+        /// goes to the player, its diamonds count on the red envelope rank list.
         /// </summary>
         private static ResponseBodyBase GetRedEnvelope(CommandContext context)
         {
@@ -42,9 +42,9 @@ namespace Stubs.GameServer
             envelope.GrabbedBy.Add(player.Id);
             player.Entity.GameMoney += envelope.GameMoney;
             player.Entity.RealMoney += envelope.RealMoney;
-            uint grabs;
-            context.World.RedEnvelopeGrabs.TryGetValue(player.Id, out grabs);
-            context.World.RedEnvelopeGrabs[player.Id] = grabs + 1;
+            uint diamonds;
+            context.World.RedEnvelopeDiamonds.TryGetValue(player.Id, out diamonds);
+            context.World.RedEnvelopeDiamonds[player.Id] = diamonds + envelope.RealMoney;
             var award = new AwardFromRedEnvelope { GameMoneyAddition = envelope.GameMoney, RealMoneyAddition = envelope.RealMoney };
             return new GetRedEnvelopeResponse { Result = GameErrorCode.Success, AwardFromRedEnvelope = award };
         }

@@ -19,7 +19,7 @@ namespace UnityEngine
     ///    blank; GetComponent on such a blank child adds a blank component; a component's public or
     ///    [SerializeField] field of a UnityEngine.Object type is filled, before Awake, with a blank child
     ///    named after the field carrying that type (a GameObject field gets the child, a Transform field
-    ///    its transform, an asset type a blank asset).
+    ///    its transform, an asset type a blank asset); an unset array of objects is empty, as Unity leaves it.
     /// </summary>
     internal static class Placeholders
     {
@@ -199,6 +199,9 @@ namespace UnityEngine
             foreach (var field in SerializedFields(c.GetType()))
             {
                 var fieldType = field.FieldType;
+                // Unity never leaves a serialized array of objects null: an unset one is empty
+                if (fieldType.IsArray && typeof(Object).IsAssignableFrom(fieldType.GetElementType()) && field.GetValue(c) == null)
+                    field.SetValue(c, Array.CreateInstance(fieldType.GetElementType(), 0));
                 if (!typeof(Object).IsAssignableFrom(fieldType)) continue;
                 if (Object.IsAlive(field.GetValue(c) as Object)) continue;
                 var value = MakeFieldValue(go, field.Name, fieldType);
