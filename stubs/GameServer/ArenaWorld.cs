@@ -1,5 +1,5 @@
-// Part of the game server stand-in: what the arena (ranking, shops, fight records), the rank lists and the red
-// envelopes keep in the world, and their seed in World.xml (Arena, ArenaRobot, RedEnvelope).
+// Part of the game server stand-in: what the arena (ranking, shops, fight records), the group match, the rank lists
+// and the red envelopes keep in the world, and their seed in World.xml (Arena, ArenaRobot, RedEnvelope).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -18,6 +18,9 @@ namespace Stubs.GameServer
 
         /// <summary>A robot's own entity (a player's is made from its entity when asked).</summary>
         public BasePlayerEntity Robot { get; set; }
+
+        /// <summary>The medals a robot has when a group match starts (World.xml ArenaRobot medals).</summary>
+        public int RobotMedals { get; set; }
 
         public string RobotPokemonId { get; set; }
         public byte RobotPokemonLevel { get; set; }
@@ -47,8 +50,64 @@ namespace Stubs.GameServer
         public HashSet<Guid> GrabbedBy { get; set; }
     }
 
+    /// <summary>A player's group match: the player and the arena robots, since the player first looked at it.</summary>
+    public sealed class GroupMatch
+    {
+        public DateTime StartTime { get; set; }
+        public List<GroupMemberMemoryData> Members { get; set; }
+
+        /// <summary>Per member, the medals each other member took from it (negative) or it took back (positive).</summary>
+        public Dictionary<Guid, Dictionary<Guid, int>> Revenge { get; set; }
+
+        public Dictionary<Guid, int> MaxPoint { get; set; }
+        public DateTime LastPvpTime { get; set; }
+    }
+
     public sealed partial class World
     {
+        private readonly Dictionary<Guid, GroupMatch> _groupMatches = new Dictionary<Guid, GroupMatch>();
+
+        /// <summary>The player's group match, started now on its first asking.</summary>
+        public GroupMatch GroupMatchOf(PlayerState player)
+        {
+            GroupMatch match;
+            if (_groupMatches.TryGetValue(player.Id, out match))
+                return match;
+            match = new GroupMatch
+            {
+                StartTime = DateTime.Now,
+                Members = new List<GroupMemberMemoryData>(),
+                Revenge = new Dictionary<Guid, Dictionary<Guid, int>>(),
+                MaxPoint = new Dictionary<Guid, int>(),
+                LastPvpTime = DateTime.MinValue
+            };
+            match.Members.Add(new GroupMemberMemoryData
+            {
+                MemberId = player.Id,
+                Name = player.Entity.Name,
+                AvatarIconId = player.Entity.AvatarIconId ?? string.Empty,
+                AvatarIconUpLoadTime = player.Entity.UploadAvatarTime,
+                FightPoint = player.Entity.FightPoint
+            });
+            foreach (var robot in ArenaRanking.Where(p => p.Player == null))
+                match.Members.Add(new GroupMemberMemoryData
+                {
+                    MemberId = robot.Robot.Id,
+                    Name = robot.Robot.Name,
+                    AvatarIconId = robot.Robot.AvatarIconId,
+                    AvatarIconUpLoadTime = robot.Robot.UploadAvatarTime,
+                    FightPoint = robot.Robot.FightPoint,
+                    Point = robot.RobotMedals
+                });
+            foreach (var member in match.Members)
+            {
+                match.Revenge[member.MemberId] = new Dictionary<Guid, int>();
+                match.MaxPoint[member.MemberId] = member.Point;
+            }
+            _groupMatches[player.Id] = match;
+            return match;
+        }
+
         private List<ArenaPlace> _arenaRanking;
         private List<RedEnvelopeState> _redEnvelopes;
         private readonly Dictionary<Guid, uint> _redEnvelopeGrabs = new Dictionary<Guid, uint>();
@@ -145,6 +204,7 @@ namespace Stubs.GameServer
                             Robot = robot,
                             RobotPokemonId = row.Get("pokemon", string.Empty),
                             RobotPokemonLevel = row.GetByte("pokemonlevel", 1),
+                            RobotMedals = row.GetInt32("medals"),
                             Arena = robotArena,
                             Records = new List<ArenaRecord>()
                         });

@@ -47,6 +47,7 @@ namespace Stubs.GameServer
             PlayerCommands.Register(Commands);
             ArenaCommands.Register(Commands);
             RankListCommands.Register(Commands);
+            MagnificentMatchCommands.Register(Commands);
             RedEnvelopeCommands.Register(Commands);
         }
 

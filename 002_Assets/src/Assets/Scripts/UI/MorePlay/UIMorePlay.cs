@@ -38,6 +38,7 @@ namespace Assets.Scripts.UI.MorePlay
 
     protected override void InitializeComponents()
     {
+      UIEventListener.Get(transform.Find("Btn2").gameObject).onClick = go => OnClickBtn2();
       //秘境的红点显示
       if (DestinyTowerLogic.GetSweepTowerRedTipState() || DestinyTowerLogic.ShowFightButtonRedTip)
       {
