@@ -50,6 +50,10 @@ namespace Stubs.GameServer
             BackpackCommands.Register(Commands);
             ShopCommands.Register(Commands);
             RechargeCommands.Register(Commands);
+            ArenaCommands.Register(Commands);
+            RankListCommands.Register(Commands);
+            MagnificentMatchCommands.Register(Commands);
+            RedEnvelopeCommands.Register(Commands);
         }
 
         public TemplateData Templates { get; private set; }
