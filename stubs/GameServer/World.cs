@@ -115,6 +115,9 @@ namespace Stubs.GameServer
         public string NewPlayerForgeTemplateId { get; set; }
         public byte NewPlayerStageNum { get; set; }
 
+        /// <summary>World.xml's NewPlayerBag row: the equipments and items a new player has in the bag (PlayerEquipmentCommands).</summary>
+        public TemplateRow NewPlayerBag { get; set; }
+
         /// <summary>Where the server writes warnings (null: nowhere).</summary>
         public TextWriter Log { get; set; }
 
@@ -315,6 +318,7 @@ namespace Stubs.GameServer
                 entity.PokemonCount = 1;
             }
 
+            PlayerEquipmentCommands.GiveNewPlayer(this, entity, template);
             var player = new PlayerState(account, serverPath, entity);
             player.ApplyFriendCount = NewCoreSetting(null).MaxApplyFriendCount;
             _players[entity.Id] = player;
@@ -380,6 +384,9 @@ namespace Stubs.GameServer
                         NewPlayerEquipmentBagExpandId = row.Get("equipmentbagexpandid", string.Empty);
                         NewPlayerForgeTemplateId = row.Get("forgetemplateid", string.Empty);
                         NewPlayerStageNum = (byte)Math.Max(1, row.GetInt64("stagenum"));
+                        break;
+                    case "NewPlayerBag":
+                        NewPlayerBag = row;
                         break;
                     case "CoreSetting":
                         foreach (var name in row.Names)

@@ -104,6 +104,7 @@ namespace Assets.Scripts.UI.EquipTeam
 
             _selectEquipSlotIndex = -1;
             _equipSelected.SetActive(false);
+            EventCenter.UiEvents.SelectPlayerEquipFinished += OnSelectPlayerEquipFinished;
 
             UpdateTeam();
             UpdateEquipments();
@@ -128,6 +129,8 @@ namespace Assets.Scripts.UI.EquipTeam
                 EventCenter.LogicEvents.PlayerEquipmentChanged -= OnPlayerEquipmentChanged;
                 EventCenter.LogicEvents.PokemonSkillChanged -= UpdateSkills;
             }
+            if (EventCenter.UiEvents != null)
+                EventCenter.UiEvents.SelectPlayerEquipFinished -= OnSelectPlayerEquipFinished;
 
             if (_instance == this)
                 _instance = null;
@@ -205,6 +208,30 @@ namespace Assets.Scripts.UI.EquipTeam
                 _equipItems[i].UpdateItemData(GetEquipmentByIndex(i));
                 _equipItems[i].ShowRedTip(!_viewMode && CurrentPlayer.HasStrongerEquipmentFor(GetPartByIndex(i)));
             }
+        }
+
+        /// <summary>
+        ///     an equipment chosen in the equipment list for the empty slot tapped: worn there
+        /// </summary>
+        private void OnSelectPlayerEquipFinished(object sender, Dalnolio.Pokemon.ClientLibrary.Core.Events.EventArgs.PlayerEquipEventArgs e)
+        {
+            var part = GetPartByIndex(_selectEquipSlotIndex);
+            var error = PlayerEquipmentLogic.CheckCanAddPlayerEquipment(e.PlayerEquipment, part);
+            if (error != GameErrorCode.Success)
+            {
+                Manager.ShowTipBox(GetGameErrorCodeString(error), 2f);
+                return;
+            }
+            StartCoroutine(PlayerEquipmentLogic.CoSendAddPlayerEquipment(part, e.PlayerEquipment.Id, result =>
+            {
+                if (result != GameErrorCode.Success)
+                {
+                    Manager.ShowTipBox(GetGameErrorCodeString(result), 2f);
+                    return;
+                }
+                int deltaFightPoint;
+                PlayerEquipmentLogic.AddPlayerEquipment(CurrentPlayer.PlayerEquipmentInventory, e.PlayerEquipment, part, out deltaFightPoint);
+            }));
         }
 
         private void OnPlayerEquipmentChanged(PlayerEquipmentPart part)

@@ -104,7 +104,7 @@ namespace Assets.Scripts.UI.EquipTeam
         /// </summary>
         private void ItemOnClicked(GameObject go)
         {
-            var slot = int.Parse(go.name.Replace("Item", string.Empty)) - 1;
+            var slot = int.Parse(name.Replace("Item", string.Empty)) - 1;
 
             UIEquipTeam._selectEquipSlotIndex  = slot;
 

@@ -563,6 +563,16 @@ namespace Assets.Scripts.UI.UIPlayerEquipment
 
         protected override void InitializeComponents()
         {
+            UIEventListener.Get(BtnUnloadGameObject).onClick = go => OnClickBtnUnLoad();
+            UIEventListener.Get(BtnReplaceGameObject).onClick = go => OnClickBtnReplace();
+            UIEventListener.Get(BtnEnhanceGameObject).onClick = go => OnClickBtnLevelUp();
+            UIEventListener.Get(BtnRefreshGameObject).onClick = go => OnClickBtnRefresh();
+            UIEventListener.Get(BtnJewelInlayGameObject).onClick = go => OnClickBtnInlay();
+            UIEventListener.Get(BtnJewelUpGameObject).onClick = go => OnClickBtnJewelUp();
+            UIEventListener.Get(BtnEatGameObject).onClick = go => OnClickBtnEat();
+            UIEventListener.Get(BtnInheritGameObject).onClick = go => OnClickBtnInherit();
+            UIEventListener.Get(BtnFusionGameObject).onClick = go => OnClickBtnFusion();
+            UIEventListener.Get(transform.Find("BtnClose").gameObject).onClick = go => OnClickBtnClose();
         }
 
         public override IEnumerator CoOnLoad(IUIParameter parameter)

@@ -1,0 +1,239 @@
+// Part of the game server stand-in: the player's equipment (equip, remove, replace, auto dress, level up, refresh,
+// fusion, forge, jewels, relics) and player skills. The client's PlayerEquipmentOperations and the shared operators
+// check and compute; the stand-in answers Success and keeps where each equipment is (bag or worn).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Xml;
+using Dalnolio.Pokemon.ServerClientShared.Definations;
+using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
+using Dalnolio.Pokemon.ServerClientShared.Net;
+using Dalnolio.Pokemon.ServerClientShared.Net.Request;
+using Dalnolio.Pokemon.ServerClientShared.Net.Response;
+
+namespace Stubs.GameServer
+{
+    public static class PlayerEquipmentCommands
+    {
+        /// <summary>Jewel positions of an equipment (0: drilled with game money, 1-3: with the hammers).</summary>
+        private const byte JewelPositionCount = 4;
+
+        public static void Register(CommandTable table)
+        {
+            table.Add(CommandCodes.AddPlayerEquipmentRequest, AddPlayerEquipment);
+            table.Add(CommandCodes.ReplacePlayerEquipmentRequest, AddPlayerEquipment);
+            table.Add(CommandCodes.RemovePlayerEquipmentRequest, RemovePlayerEquipment);
+            table.Add(CommandCodes.FastChangePlayerEquipment, FastChangePlayerEquipment);
+        }
+
+        /// <summary>
+        /// What a new player starts with beside CreatePlayer's: the Player.xml row's initplayerequipment worn, and
+        /// World.xml's NewPlayerBag equipments and items in the bag.
+        /// </summary>
+        internal static void GiveNewPlayer(World world, PlayerEntity entity, TemplateRow template)
+        {
+            var worn = template.Get("initplayerequipment");
+            if (!string.IsNullOrEmpty(worn))
+            {
+                var equipment = NewEquipment(world, worn);
+                if (equipment != null)
+                {
+                    equipment.IsEquipped = true;
+                    entity.PlayerEquipments[Part(world, worn)] = equipment;
+                }
+            }
+            var bag = world.NewPlayerBag;
+            if (bag == null)
+                return;
+            foreach (var id in Split(bag.Get("equipments", string.Empty)))
+            {
+                var equipment = NewEquipment(world, id);
+                if (equipment != null)
+                    entity.PlayerEquipmentInventory.Equipments.Add(equipment.Id, equipment);
+            }
+            foreach (var item in Split(bag.Get("items", string.Empty)))
+            {
+                var parts = item.Split('|');
+                entity.ItemInventory.AddItem(parts[0], parts.Length > 1 ? int.Parse(parts[1], CultureInfo.InvariantCulture) : 1);
+            }
+        }
+
+        /// <summary>A new equipment of the PlayerEquipment.xml row: its fixed attributes, the first random one at its lower limit, closed jewel positions.</summary>
+        internal static PlayerEquipmentEntity NewEquipment(World world, string templateId)
+        {
+            var element = EquipmentElement(world, templateId);
+            if (element == null)
+            {
+                world.Warn("PlayerEquipment.xml has no {0}", templateId);
+                return null;
+            }
+            var equipment = PlayerEquipmentEntity.CreateForNet();
+            equipment.Id = Guid.NewGuid();
+            equipment.TemplateId = templateId;
+            var fixedAttributes = element["FixedAttributes"];
+            if (fixedAttributes != null)
+            {
+                foreach (XmlAttribute attribute in fixedAttributes.Attributes)
+                {
+                    FightAttributeTypes type;
+                    ushort value;
+                    if (Enum.TryParse(attribute.Name, true, out type) && ushort.TryParse(attribute.Value, out value) && value > 0)
+                        equipment.FixedAttributes[type] = new PlayerEquipmentAttribute { Type = type, BaseAttributeValue = value };
+                }
+            }
+            var randomAttributes = element["RandomAttributes"];
+            var count = int.Parse(element.GetAttribute("randomattributecount") == string.Empty ? "0" : element.GetAttribute("randomattributecount"), CultureInfo.InvariantCulture);
+            if (randomAttributes != null)
+            {
+                foreach (XmlNode node in randomAttributes.ChildNodes)
+                {
+                    var item = node as XmlElement;
+                    FightAttributeTypes type;
+                    if (item == null || equipment.RandomAttributes.Count >= count || !Enum.TryParse(item.GetAttribute("attributetype"), true, out type))
+                        continue;
+                    equipment.RandomAttributes[type] = new PlayerEquipmentAttribute { Type = type, BaseAttributeValue = ushort.Parse(item.GetAttribute("lowerlimit"), CultureInfo.InvariantCulture) };
+                }
+            }
+            for (byte position = 0; position < JewelPositionCount; position++)
+                equipment.JewelList[position] = new PlayerEquipmentJewelInfo { Position = position, IsOpened = false, JewelItemId = string.Empty };
+            foreach (var attribute in equipment.FixedAttributes.Values)
+                equipment.BaseFightPoint += attribute.BaseAttributeValue;
+            foreach (var attribute in equipment.RandomAttributes.Values)
+                equipment.BaseFightPoint += attribute.BaseAttributeValue;
+            return equipment;
+        }
+
+        private static Dictionary<string, XmlElement> _equipmentElements;
+        private static string _equipmentElementsDirectory;
+
+        private static XmlElement EquipmentElement(World world, string templateId)
+        {
+            var directory = world.Templates.Directory;
+            if (_equipmentElements == null || _equipmentElementsDirectory != directory)
+            {
+                var elements = new Dictionary<string, XmlElement>(StringComparer.OrdinalIgnoreCase);
+                var path = Path.Combine(directory ?? string.Empty, "PlayerEquipment.xml");
+                if (File.Exists(path))
+                {
+                    var document = new XmlDocument();
+                    document.Load(path);
+                    foreach (XmlNode node in document.DocumentElement.ChildNodes)
+                    {
+                        var element = node as XmlElement;
+                        if (element != null)
+                            elements[element.GetAttribute("id")] = element;
+                    }
+                }
+                _equipmentElements = elements;
+                _equipmentElementsDirectory = directory;
+            }
+            XmlElement found;
+            return _equipmentElements.TryGetValue(templateId ?? string.Empty, out found) ? found : null;
+        }
+
+        private static PlayerEquipmentPart Part(World world, string templateId)
+        {
+            var row = world.Templates.Find("PlayerEquipment", templateId);
+            PlayerEquipmentPart part;
+            return row != null && Enum.TryParse(row.Get("part"), true, out part) ? part : PlayerEquipmentPart.None;
+        }
+
+        private static IEnumerable<string> Split(string list)
+        {
+            foreach (var part in list.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                if (part.Trim().Length > 0)
+                    yield return part.Trim();
+        }
+
+        /// <summary>The player's equipment of that id, in the bag or worn (null if none).</summary>
+        internal static PlayerEquipmentEntity FindEquipment(PlayerEntity entity, Guid id)
+        {
+            PlayerEquipmentEntity equipment;
+            if (entity.PlayerEquipmentInventory.Equipments.TryGetValue(id, out equipment))
+                return equipment;
+            foreach (var worn in entity.PlayerEquipments.Values)
+                if (worn.Id == id)
+                    return worn;
+            return null;
+        }
+
+        /// <summary>Wears the bag's equipment at the part; what was worn there goes to the bag.</summary>
+        private static void Wear(PlayerEntity entity, PlayerEquipmentPart part, PlayerEquipmentEntity equipment)
+        {
+            PlayerEquipmentEntity old;
+            if (entity.PlayerEquipments.TryGetValue(part, out old) && old.Id != equipment.Id)
+                TakeOff(entity, part);
+            entity.PlayerEquipmentInventory.Equipments.Remove(equipment.Id);
+            equipment.IsEquipped = true;
+            entity.PlayerEquipments[part] = equipment;
+        }
+
+        private static void TakeOff(PlayerEntity entity, PlayerEquipmentPart part)
+        {
+            PlayerEquipmentEntity old;
+            if (!entity.PlayerEquipments.TryGetValue(part, out old))
+                return;
+            entity.PlayerEquipments.Remove(part);
+            old.IsEquipped = false;
+            entity.PlayerEquipmentInventory.Equipments[old.Id] = old;
+        }
+
+        private static PlayerState PlayerOf(CommandContext context)
+        {
+            return context.RequireAccount() ? context.Player : null;
+        }
+
+        /// <summary>Add and replace: the equipment of the request worn at its part (CanNotFindPlayerEquipment if the player has none of that id).</summary>
+        private static ResponseBodyBase AddPlayerEquipment(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<ErrorCodeResponse>(GameErrorCode.PlayerNotFound);
+            var request = context.RequestAs<AddOrChangePlayerEquipmentRequest>();
+            var equipment = request == null ? null : FindEquipment(player.Entity, request.NewPlayerEquipment);
+            if (equipment == null)
+                return CommandContext.Fail<ErrorCodeResponse>(GameErrorCode.CanNotFindPlayerEquipment);
+            Wear(player.Entity, request.Part, equipment);
+            return new ErrorCodeResponse { Result = GameErrorCode.Success };
+        }
+
+        private static ResponseBodyBase RemovePlayerEquipment(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<ErrorCodeResponse>(GameErrorCode.PlayerNotFound);
+            var request = context.RequestAs<RemovePlayerEquipmentRequest>();
+            if (request == null || !player.Entity.PlayerEquipments.ContainsKey(request.Part))
+                return CommandContext.Fail<ErrorCodeResponse>(GameErrorCode.CanNotFindEquipment);
+            TakeOff(player.Entity, request.Part);
+            return new ErrorCodeResponse { Result = GameErrorCode.Success };
+        }
+
+        /// <summary>Auto dress (and a single replace): each new equipment worn at its part, the jewels moved over where asked.</summary>
+        private static ResponseBodyBase FastChangePlayerEquipment(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<ErrorCodeResponse>(GameErrorCode.PlayerNotFound);
+            var request = context.RequestAs<FastChangePlayerEquipmentRequest>();
+            if (request == null || request.PlayerEquipmentInfos == null)
+                return CommandContext.Fail<ErrorCodeResponse>(GameErrorCode.ArgumentInvalid);
+            foreach (var info in request.PlayerEquipmentInfos)
+            {
+                var equipment = FindEquipment(player.Entity, info.NewPlayerEquipment);
+                if (equipment == null)
+                    return CommandContext.Fail<ErrorCodeResponse>(GameErrorCode.CanNotFindPlayerEquipment);
+                var old = info.OldPlayerEquipment == Guid.Empty ? null : FindEquipment(player.Entity, info.OldPlayerEquipment);
+                if (old != null && info.IsSwapJewel)
+                {
+                    var jewels = equipment.JewelList;
+                    equipment.JewelList = old.JewelList;
+                    old.JewelList = jewels;
+                }
+                Wear(player.Entity, Part(context.World, equipment.TemplateId), equipment);
+            }
+            return new ErrorCodeResponse { Result = GameErrorCode.Success };
+        }
+    }
+}
