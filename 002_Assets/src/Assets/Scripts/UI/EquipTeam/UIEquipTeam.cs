@@ -79,6 +79,8 @@ namespace Assets.Scripts.UI.EquipTeam
             }
 
             UIEventListener.Get(_backButton.gameObject).onClick = go => Manager.HideUI(Id);
+            UIEventListener.Get(transform.FindChild("AutoDressButton").gameObject).onClick = go => StartCoroutine(Manager.CoShowUI("UI_AutoDress", this, null));
+            UIEventListener.Get(transform.FindChild("PlayerSkillButton").gameObject).onClick = go => StartCoroutine(Manager.CoShowUI("UI_PlayerSkill", this, null));
         }
 
         protected override void OnStartInternal(IUIParameter param)

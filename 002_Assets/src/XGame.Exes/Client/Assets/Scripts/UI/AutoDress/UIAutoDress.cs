@@ -222,6 +222,8 @@ namespace Assets.Scripts.UI.AutoDress
 
         protected override void InitializeComponents()
         {
+            UIEventListener.Get(transform.Find("BtnDress").gameObject).onClick = go => OnClickBtnDress();
+            UIEventListener.Get(transform.Find("BtnClose").gameObject).onClick = go => OnClickBtnClose();
         }
 
         public override IEnumerator CoOnLoad(IUIParameter paramter)

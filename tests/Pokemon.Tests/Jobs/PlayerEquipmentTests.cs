@@ -1,0 +1,122 @@
+using System;
+using System.Collections;
+using System.Linq;
+using Dalnolio.Pokemon.ServerClientShared.Definations;
+using UnityPlayer;
+using Xunit;
+
+namespace Pokemon.Tests.Jobs
+{
+    [Collection("game")]
+    public class PlayerEquipmentTests
+    {
+        private const string GamePath = Stubs.GameServer.GameServer.GamePath;
+        private readonly GameFixture _game;
+
+        public PlayerEquipmentTests(GameFixture game)
+        {
+            _game = game;
+        }
+
+        /// <summary>The client's current player (ClientApplication.Instance.CurrentPlayer).</summary>
+        private static object ClientPlayer(GamePlayer player)
+        {
+            var application = player.Get(player.GameType("Dalnolio.Pokemon.ClientLibrary.Core.ClientApplication"), "Instance");
+            return player.Get(application, "CurrentPlayer");
+        }
+
+        /// <summary>The template id of the equipment the client's player wears at the part, or null.</summary>
+        private static string ClientWorn(GamePlayer player, PlayerEquipmentPart part)
+        {
+            var worn = (IDictionary)player.Get(ClientPlayer(player), "PlayerEquipments");
+            foreach (DictionaryEntry entry in worn)
+                if (entry.Key.ToString() == part.ToString())
+                    return (string)player.Get(entry.Value, "TemplateId");
+            return null;
+        }
+
+        private Stubs.GameServer.PlayerState ServerPlayer(string name)
+        {
+            return _game.Server.WithWorld(world => world.FindPlayerByName(GamePath, name));
+        }
+
+        private static GamePlayer EnterAndOpenSlot(string name, int slot)
+        {
+            var player = AccountAndPlayerTests.EnterWithNewPlayer(name);
+            player.Act(p => p.Click("ButtonTeam"));
+            player.Act(p => p.Click("Equipments/Item" + slot + "/ItemBg"));
+            return player;
+        }
+
+        [Fact]
+        public void TappingAnEmptySlotListsTheBagsEquipmentOfThatPartAndEquipsTheOneChosen()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = EnterAndOpenSlot(name, 1))
+            {
+                Assert.Contains("\"LV1 布帽 +0\"", player.Lines("SelectForEquipExtPage(Clone)/uiwc/Item0/Name").First());
+                Assert.Empty(player.Lines("SelectForEquipExtPage(Clone)/uiwc/Item1/Name"));
+
+                player.Act(p => p.Click("SelectForEquipExtPage(Clone)/uiwc/Item0"));
+
+                Assert.Equal("equip003", ClientWorn(player, PlayerEquipmentPart.Head));
+                Assert.Equal("equip003", ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Head].TemplateId);
+                player.Act(p => p.Click("Equipments/Item1/ItemBg"));
+                Assert.Contains("\"LV1 布帽 +0\"", player.Lines("DetailPage(Clone)/TipName").Single());
+            }
+        }
+
+        [Fact]
+        public void RemovingTheWornWeaponPutsItBackInTheBag()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = EnterAndOpenSlot(name, 9))
+            {
+                Assert.Contains("\"LV1 木剑 +0\"", player.Lines("DetailPage(Clone)/TipName").Single());
+
+                player.Act(p => p.Click("DetailPage(Clone)/BtnUnloadGameObject"));
+
+                Assert.Null(ClientWorn(player, PlayerEquipmentPart.Weapon));
+                var entity = ServerPlayer(name).Entity;
+                Assert.False(entity.PlayerEquipments.ContainsKey(PlayerEquipmentPart.Weapon));
+                Assert.Equal(2, entity.PlayerEquipmentInventory.Equipments.Values.Count(e => e.TemplateId == "equip001"));
+            }
+        }
+
+        [Fact]
+        public void ReplacingTheWornWeaponWearsTheOneChosenFromTheBag()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = EnterAndOpenSlot(name, 9))
+            {
+                var entity = ServerPlayer(name).Entity;
+                var bagWeapon = entity.PlayerEquipmentInventory.Equipments.Values.Single(e => e.TemplateId == "equip001").Id;
+
+                player.Act(p => p.Click("DetailPage(Clone)/BtnReplaceGameObject"));
+                Assert.Contains("\"LV1 木剑 +0\"", player.Lines("SelectForEquipPage(Clone)/uiwc/Item0/Name").Single());
+                player.Act(p => p.Click("SelectForEquipPage(Clone)/uiwc/Item0"));
+
+                Assert.Equal(bagWeapon, entity.PlayerEquipments[PlayerEquipmentPart.Weapon].Id);
+                var clientWorn = ((IDictionary)player.Get(ClientPlayer(player), "PlayerEquipments")).Values.Cast<object>()
+                    .Select(e => (Guid)player.Get(e, "Id"));
+                Assert.Contains(bagWeapon, clientWorn);
+            }
+        }
+
+        [Fact]
+        public void LevellingUpTheWornWeaponRaisesItsEnhanceLevelAndPower()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = EnterAndOpenSlot(name, 9))
+            {
+                player.Act(p => p.Click("DetailPage(Clone)/BtnEnhanceGameObject"));
+                Assert.Contains("\"LV1 木剑+0\"", player.Lines("EnhancePage(Clone)/EquipName").Single());
+
+                player.Act(p => p.Click("EnhancePage(Clone)/IntensifyButton"));
+
+                Assert.Contains("\"LV1 木剑+1\"", player.Lines("EnhancePage(Clone)/EquipName").Single());
+                Assert.Contains("强化战斗力 4", player.Lines("EnhancePage(Clone)/AttributeTable/FightPoint").Single());
+            }
+        }
+    }
+}
