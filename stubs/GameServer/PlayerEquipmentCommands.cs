@@ -25,6 +25,9 @@ namespace Stubs.GameServer
             table.Add(CommandCodes.ReplacePlayerEquipmentRequest, AddPlayerEquipment);
             table.Add(CommandCodes.RemovePlayerEquipmentRequest, RemovePlayerEquipment);
             table.Add(CommandCodes.FastChangePlayerEquipment, FastChangePlayerEquipment);
+            table.Add(CommandCodes.LevelUpPlayerEquipmentRequest, LevelUpPlayerEquipment);
+            table.Add(CommandCodes.LearnSkill, LearnPlayerSkill);
+            table.Add(CommandCodes.LevelUpPlayerSkill, LevelUpPlayerSkill);
         }
 
         /// <summary>
@@ -234,6 +237,46 @@ namespace Stubs.GameServer
                 Wear(player.Entity, Part(context.World, equipment.TemplateId), equipment);
             }
             return new ErrorCodeResponse { Result = GameErrorCode.Success };
+        }
+
+        /// <summary>Level up: the equipment's enhance level one up (the client's operator computes the rest).</summary>
+        private static ResponseBodyBase LevelUpPlayerEquipment(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<LevelUpPlayerEquipmentResponse>(GameErrorCode.PlayerNotFound);
+            var request = context.RequestAs<SimpleGuidRequest>();
+            var equipment = request == null ? null : FindEquipment(player.Entity, request.Id);
+            if (equipment == null)
+                return CommandContext.Fail<LevelUpPlayerEquipmentResponse>(GameErrorCode.CanNotFindPlayerEquipment);
+            equipment.EnhanceLevel++;
+            return new LevelUpPlayerEquipmentResponse { Result = GameErrorCode.Success, GameMoney = player.Entity.GameMoney };
+        }
+
+        /// <summary>Learn: the skill of the request at level 1.</summary>
+        private static ResponseBodyBase LearnPlayerSkill(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<SimpleGameMoneyResponse>(GameErrorCode.PlayerNotFound);
+            var request = context.RequestAs<SimpleStringRequest>();
+            if (request == null || string.IsNullOrEmpty(request.Name))
+                return CommandContext.Fail<SimpleGameMoneyResponse>(GameErrorCode.ArgumentInvalid);
+            player.Entity.PlayerSkills[request.Name] = 1;
+            return new SimpleGameMoneyResponse { Result = GameErrorCode.Success, GameMoney = player.Entity.GameMoney };
+        }
+
+        /// <summary>Level up: the skill of the request at the level it asks.</summary>
+        private static ResponseBodyBase LevelUpPlayerSkill(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<LevelUpPlayerSkillResponse>(GameErrorCode.PlayerNotFound);
+            var request = context.RequestAs<LevelUpPlayerSkillRequest>();
+            if (request == null || string.IsNullOrEmpty(request.SkillName))
+                return CommandContext.Fail<LevelUpPlayerSkillResponse>(GameErrorCode.ArgumentInvalid);
+            player.Entity.PlayerSkills[request.SkillName] = request.RearchLevel;
+            return new LevelUpPlayerSkillResponse { Result = GameErrorCode.Success };
         }
     }
 }

@@ -118,5 +118,45 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("强化战斗力 4", player.Lines("EnhancePage(Clone)/AttributeTable/FightPoint").Single());
             }
         }
+
+        [Fact]
+        public void AutoDressWearsTheBagsEquipmentForTheEmptyParts()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
+            {
+                player.Act(p => p.Click("ButtonTeam"));
+                player.Act(p => p.Click("AutoDressButton"));
+                Assert.Contains("本次换装3件", player.Lines("UI_AutoDress/DressTip1").Single());
+                Assert.Contains("icon_equip002", player.Lines("UI_AutoDress/ScrollView/Grid/Item0/DesIcon").Single());
+
+                player.Act(p => p.Click("UI_AutoDress/BtnDress"));
+
+                Assert.Empty(player.Lines("UI_AutoDress"));
+                Assert.Equal("equip002", ClientWorn(player, PlayerEquipmentPart.Armor));
+                Assert.Equal("equip005", ClientWorn(player, PlayerEquipmentPart.Neck));
+                var worn = ServerPlayer(name).Entity.PlayerEquipments;
+                Assert.Equal(new[] { "equip001", "equip002", "equip003", "equip005" }, worn.Values.Select(e => e.TemplateId).OrderBy(id => id));
+            }
+        }
+
+        [Fact]
+        public void LearningAPlayerSkillPaysItsCostAndShowsItAtLevelOne()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
+            {
+                player.Act(p => p.Click("ButtonTeam"));
+                player.Act(p => p.Click("PlayerSkillButton"));
+                Assert.Contains("\"1000\"", player.Lines("PlayerSkillEntry(Clone)#1/LblCost").Single());
+                Assert.Contains("\"5级解锁\"", player.Lines("PlayerSkillEntry(Clone)#2/LblLock").Single());
+
+                player.Act(p => p.Click("PlayerSkillEntry(Clone)#1/BtnLearn"));
+
+                Assert.Contains("\"训练师之怒 LV.1\"", player.Lines("PlayerSkillEntry(Clone)#1/LblName").Single());
+                Assert.Equal(9000UL, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
+                Assert.Equal(1, ServerPlayer(name).Entity.PlayerSkills["skill101"]);
+            }
+        }
     }
 }
