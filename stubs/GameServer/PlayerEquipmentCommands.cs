@@ -26,6 +26,7 @@ namespace Stubs.GameServer
             table.Add(CommandCodes.RemovePlayerEquipmentRequest, RemovePlayerEquipment);
             table.Add(CommandCodes.FastChangePlayerEquipment, FastChangePlayerEquipment);
             table.Add(CommandCodes.LevelUpPlayerEquipmentRequest, LevelUpPlayerEquipment);
+            table.Add(CommandCodes.FusionPlayerEquipmentRequest, FusionPlayerEquipment);
             table.Add(CommandCodes.LearnSkill, LearnPlayerSkill);
             table.Add(CommandCodes.LevelUpPlayerSkill, LevelUpPlayerSkill);
         }
@@ -277,6 +278,30 @@ namespace Stubs.GameServer
                 return CommandContext.Fail<LevelUpPlayerSkillResponse>(GameErrorCode.ArgumentInvalid);
             player.Entity.PlayerSkills[request.SkillName] = request.RearchLevel;
             return new LevelUpPlayerSkillResponse { Result = GameErrorCode.Success };
+        }
+
+        /// <summary>Fusion: the bag's equipments of the request go; the fusion point grows by their templates' fusionpoint; no new equipment.</summary>
+        private static ResponseBodyBase FusionPlayerEquipment(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<FusionPlayerEquipmentResponse>(GameErrorCode.PlayerNotFound);
+            var request = context.RequestAs<FusionPlayerEquipmentRequest>();
+            var bag = player.Entity.PlayerEquipmentInventory;
+            if (request == null || request.ConsumeEquipmentIds.Count == 0 || !request.ConsumeEquipmentIds.TrueForAll(bag.Equipments.ContainsKey))
+                return CommandContext.Fail<FusionPlayerEquipmentResponse>(GameErrorCode.CanNotFindPlayerEquipment);
+            foreach (var id in request.ConsumeEquipmentIds)
+            {
+                var row = context.World.Templates.Find("PlayerEquipment", bag.Equipments[id].TemplateId);
+                bag.FusionPoint += (uint)(row == null ? 0 : row.GetInt64("fusionpoint"));
+                bag.Equipments.Remove(id);
+            }
+            return new FusionPlayerEquipmentResponse
+            {
+                Result = GameErrorCode.Success,
+                FusionPoint = bag.FusionPoint,
+                Equipments = new List<PlayerEquipmentEntity>()
+            };
         }
     }
 }

@@ -158,5 +158,27 @@ namespace Pokemon.Tests.Jobs
                 Assert.Equal(1, ServerPlayer(name).Entity.PlayerSkills["skill101"]);
             }
         }
+
+        [Fact]
+        public void SmeltingFusesTheBagsEquipmentIntoFusionPointsAndAnEmptyChoiceIsRefused()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
+            {
+                player.Act(p => p.Click("ButtonSmelt"));
+                Assert.Contains("\"当前熔炼值：0\"", player.Lines("FusionPage(Clone)/EquipFusion/CurrentFusionValueLabel").Single());
+
+                player.Act(p => p.Click("FusionPage(Clone)/EquipFusion/FusionButton"));
+
+                Assert.Contains("\"当前熔炼值：40\"", player.Lines("FusionPage(Clone)/EquipFusion/CurrentFusionValueLabel").Single());
+                var entity = ServerPlayer(name).Entity;
+                Assert.Empty(entity.PlayerEquipmentInventory.Equipments);
+                Assert.Equal(40u, entity.PlayerEquipmentInventory.FusionPoint);
+
+                player.Click("FusionPage(Clone)/EquipFusion/FusionButton");
+                player.Frames(5);
+                Assert.Contains("请添加物品后熔炼！", player.Show());
+            }
+        }
     }
 }
