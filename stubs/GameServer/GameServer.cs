@@ -54,6 +54,7 @@ namespace Stubs.GameServer
             RankListCommands.Register(Commands);
             MagnificentMatchCommands.Register(Commands);
             RedEnvelopeCommands.Register(Commands);
+            PlayerEquipmentCommands.Register(Commands);
         }
 
         public TemplateData Templates { get; private set; }

@@ -120,6 +120,9 @@ namespace Stubs.GameServer
         public string NewPlayerItems { get; set; }
         public string NewPlayerEquipments { get; set; }
 
+        /// <summary>World.xml's NewPlayerBag row: the equipments and items a new player has in the bag (PlayerEquipmentCommands).</summary>
+        public TemplateRow NewPlayerBag { get; set; }
+
         /// <summary>Where the server writes warnings (null: nowhere).</summary>
         public TextWriter Log { get; set; }
 
@@ -325,6 +328,7 @@ namespace Stubs.GameServer
 
             BackpackCommands.GiveNewPlayerItems(this, entity);
 
+            PlayerEquipmentCommands.GiveNewPlayer(this, entity, template);
             var player = new PlayerState(account, serverPath, entity);
             player.ApplyFriendCount = NewCoreSetting(null).MaxApplyFriendCount;
             _players[entity.Id] = player;
@@ -392,6 +396,9 @@ namespace Stubs.GameServer
                         NewPlayerStageNum = (byte)Math.Max(1, row.GetInt64("stagenum"));
                         NewPlayerItems = row.Get("items", string.Empty);
                         NewPlayerEquipments = row.Get("equipments", string.Empty);
+                        break;
+                    case "NewPlayerBag":
+                        NewPlayerBag = row;
                         break;
                     case "CoreSetting":
                         foreach (var name in row.Names)
