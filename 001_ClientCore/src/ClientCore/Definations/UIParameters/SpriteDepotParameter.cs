@@ -5,8 +5,8 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters
     public class SpriteDepotParameter:IUIParameter
     {
         public enum EnterIntoDepot
-        { BrowseMode = 0, singleMode = 1 ,EventMode = 2,EvolutionMode=3, MainMenu = 4,
-            FromMenuBar = MainMenu, FromEvolution = EvolutionMode, Evolvtion = EvolutionMode, FromTrade = EventMode, TradeSprite = EventMode, FromAdventureTeam = singleMode}; 
+        { BrowseMode = 0, singleMode = 1 ,EventMode = 2,EvolutionMode=3, MainMenu = BrowseMode,
+            FromMenuBar = BrowseMode, FromEvolution = EventMode, Evolvtion = EvolutionMode, FromTrade = singleMode, TradeSprite = singleMode, FromAdventureTeam = EvolutionMode}; 
          private int _gridIndex;
          private EnterIntoDepot _intoDepot;
          private OperationType _operate;

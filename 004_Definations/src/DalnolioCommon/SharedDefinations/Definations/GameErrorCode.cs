@@ -341,8 +341,6 @@ namespace Dalnolio.Pokemon.ServerClientShared.Definations
         MoneyNotEnough,
         NO_ERROR_WITH_NOTHING_TO_DO,
         LackOfMoney,
-        ExpandDepotFailedProperty,
-        ExpandDepotFailedMax,
         GuildNotEnoughLevelToUseChat,
         AccountNotBinded,
         NoEnoughGold,
@@ -503,5 +501,7 @@ namespace Dalnolio.Pokemon.ServerClientShared.Definations
         CanNotFindPlayerEquipment,
         PlayerInventoryItemNotExisted,
         PlayerInventoryItemNotEnough,
+        ExpandDepotFailedProperty = NotEnoughRealMoneyConsume,
+        ExpandDepotFailedMax = ExpandPokemonBagAlreadyExceedTopLimit,
     }
 }

@@ -1,0 +1,229 @@
+// Part of the game server stand-in: the player's pokemons (depot bag, wonder-trade lock, attack queue, effort
+// training, evolution, skills, experience potions) and the gallery.
+using System;
+using System.Collections.Generic;
+using Dalnolio.Pokemon.ServerClientShared.Definations;
+using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
+using Dalnolio.Pokemon.ServerClientShared.Net;
+using Dalnolio.Pokemon.ServerClientShared.Net.Request;
+using Dalnolio.Pokemon.ServerClientShared.Net.Response;
+using Dalnolio.Utilities;
+
+namespace Stubs.GameServer
+{
+    public static class PokemonCommands
+    {
+        /// <summary>The game-money training result the player has not accepted yet, by pokemon.</summary>
+        private static readonly Dictionary<Guid, PokemonAttributeChanges> PendingTrain = new Dictionary<Guid, PokemonAttributeChanges>();
+
+        private static readonly Random Random = new Random();
+
+        public static void Register(CommandTable table)
+        {
+            table.Add(CommandCodes.ExpandBag, ExpandBag);
+            table.Add(CommandCodes.LockForWonder, context => Lock(context, true));
+            table.Add(CommandCodes.UnLockForWonder, context => Lock(context, false));
+            table.Add(CommandCodes.AddPokemonIntoAttackQueue, AddToAttackQueue);
+            table.Add(CommandCodes.ChangePokemonInAttackQueue, ChangeInAttackQueue);
+            table.Add(CommandCodes.CRefreshEffortByGameMoney, TrainByGameMoney);
+            table.Add(CommandCodes.AcceptRefreshEffortResult, AcceptTrain);
+            table.Add(CommandCodes.RefreshEffortByRealMoney, TrainByRealMoney);
+            table.Add(CommandCodes.EvolvePokemon, Evolve);
+            table.Add(CommandCodes.LevelUpSkill, LevelUpSkill);
+            table.Add(CommandCodes.EatExpPotion, EatExpPotion);
+            table.Add(CommandCodes.GetGallery, GetGallery);
+        }
+
+        private static PokemonEntity FindPokemon(PlayerState player, Guid id)
+        {
+            PokemonEntity pokemon;
+            return player != null && player.Entity.PokemonInventoryEntity.Pokemons.TryGetValue(id, out pokemon) ? pokemon : null;
+        }
+
+        /// <summary>The bag grows to the PokemonBagExpand row's limit for its real money.</summary>
+        private static ResponseBodyBase ExpandBag(CommandContext context)
+        {
+            var player = context.Player;
+            if (player == null) return CommandContext.Fail<ExpandBagResponse>(GameErrorCode.PlayerNotFound);
+            var inventory = player.Entity.PokemonInventoryEntity;
+            var row = context.World.Templates.Find("PokemonBagExpand", inventory.PokemonBagExpandId);
+            if (row == null) return CommandContext.Fail<ExpandBagResponse>(GameErrorCode.ExpandPokemonBagAlreadyExceedTopLimit);
+            player.Entity.RealMoney -= (uint)row.GetInt64("consumerealmoney");
+            inventory.PokemonBagCellCount = (ushort)row.GetInt32("bagtoplimit");
+            inventory.PokemonBagExpandId = row.Get("nextid", string.Empty);
+            return new ExpandBagResponse { Result = GameErrorCode.Success, RealMoney = player.Entity.RealMoney, BagCellCount = (ushort)inventory.PokemonBagCellCount };
+        }
+
+        private static ResponseBodyBase Lock(CommandContext context, bool forbidden)
+        {
+            var request = context.RequestAs<SimpleGuidRequest>();
+            var pokemon = request == null ? null : FindPokemon(context.Player, request.Id);
+            if (pokemon == null) return CommandContext.Fail<ErrorCodeResponse>(GameErrorCode.PokemonNotFound);
+            pokemon.ForbiddenWonder = forbidden;
+            return new ErrorCodeResponse { Result = GameErrorCode.Success };
+        }
+
+        private static ResponseBodyBase AddToAttackQueue(CommandContext context)
+        {
+            var request = context.RequestAs<AddPokemonIntoAttckQueueRequest>();
+            var pokemon = request == null ? null : FindPokemon(context.Player, request.PokemonId);
+            if (pokemon == null) return CommandContext.Fail<ErrorCodeResponse>(GameErrorCode.PokemonNotFound);
+            context.Player.Entity.FightPokemons.Add(pokemon.Id);
+            return new ErrorCodeResponse { Result = GameErrorCode.Success };
+        }
+
+        private static ResponseBodyBase ChangeInAttackQueue(CommandContext context)
+        {
+            var request = context.RequestAs<ChangePokemonInAttackQueueRequest>();
+            var pokemon = request == null ? null : FindPokemon(context.Player, request.NewPokemonId);
+            if (pokemon == null || request.Slot >= context.Player.Entity.FightPokemons.Count)
+                return CommandContext.Fail<ErrorCodeResponse>(GameErrorCode.PokemonNotFound);
+            context.Player.Entity.FightPokemons[request.Slot] = pokemon.Id;
+            return new ErrorCodeResponse { Result = GameErrorCode.Success };
+        }
+
+        /// <summary>A training's effort changes: each attribute moves by -3..+5.</summary>
+        private static PokemonAttributeChanges NewChanges(int count)
+        {
+            var changes = new PokemonAttributeChanges();
+            for (var i = 0; i < count; i++)
+            {
+                lock (Random)
+                {
+                    changes = changes + new PokemonAttributeChanges
+                    {
+                        Hp = Random.Next(-3, 6), Attack = Random.Next(-3, 6), Defense = Random.Next(-3, 6),
+                        SpAtk = Random.Next(-3, 6), SpDef = Random.Next(-3, 6), Speed = Random.Next(-3, 6)
+                    };
+                }
+            }
+            return changes;
+        }
+
+        private static void ApplyChanges(PokemonEntity pokemon, PokemonAttributeChanges changes)
+        {
+            var e = pokemon.EffortAttributes ?? new PokemonAttribute();
+            Func<uint, int, uint> add = (value, delta) => (uint)Math.Max(0, (long)value + delta);
+            e.Hp = add(e.Hp, changes.Hp);
+            e.Attack = add(e.Attack, changes.Attack);
+            e.Defense = add(e.Defense, changes.Defense);
+            e.SpAtk = add(e.SpAtk, changes.SpAtk);
+            e.SpDef = add(e.SpDef, changes.SpDef);
+            e.Speed = add(e.Speed, changes.Speed);
+            pokemon.EffortAttributes = e;
+        }
+
+        private static ResponseBodyBase TrainByGameMoney(CommandContext context)
+        {
+            var request = context.RequestAs<SimpleGuidRequest>();
+            var pokemon = request == null ? null : FindPokemon(context.Player, request.Id);
+            if (pokemon == null) return CommandContext.Fail<CRefreshEffortByGameMoneyResponse>(GameErrorCode.PokemonNotFound);
+            var cost = context.World.NewCoreSetting(null).GameMoneyForRefreshEffort;
+            context.Player.Entity.GameMoney -= cost;
+            var changes = NewChanges(1);
+            lock (PendingTrain) PendingTrain[pokemon.Id] = changes;
+            return new CRefreshEffortByGameMoneyResponse
+            {
+                Result = GameErrorCode.Success, Changes = changes, GameMoney = context.Player.Entity.GameMoney, DetaGameMoney = -(long)cost
+            };
+        }
+
+        private static ResponseBodyBase AcceptTrain(CommandContext context)
+        {
+            var request = context.RequestAs<SimpleGuidRequest>();
+            var pokemon = request == null ? null : FindPokemon(context.Player, request.Id);
+            PokemonAttributeChanges changes = null;
+            if (pokemon != null)
+                lock (PendingTrain)
+                    if (PendingTrain.TryGetValue(pokemon.Id, out changes)) PendingTrain.Remove(pokemon.Id);
+            if (changes == null) return CommandContext.Fail<PokemonAttributeResponse>(GameErrorCode.PokemonNotFound);
+            ApplyChanges(pokemon, changes);
+            return new PokemonAttributeResponse
+            {
+                Result = GameErrorCode.Success, PokemonAttribute = pokemon.EffortAttributes,
+                PokemonFightPoint = pokemon.PokemonFightPoint, PlayerFightPoint = context.Player.Entity.FightPoint,
+                GameMoney = context.Player.Entity.GameMoney
+            };
+        }
+
+        /// <summary>Real-money training is kept at once (the client accepts it without asking).</summary>
+        private static ResponseBodyBase TrainByRealMoney(CommandContext context)
+        {
+            var request = context.RequestAs<RefreshEffortByRealMoneyRequest>();
+            var pokemon = request == null ? null : FindPokemon(context.Player, request.PokemonId);
+            if (pokemon == null || request.RefreshCount < 1) return CommandContext.Fail<RefreshEffortByRealMoneyResponse>(GameErrorCode.PokemonNotFound);
+            var cost = context.World.NewCoreSetting(null).RealMoneyForRefreshEffort * (uint)request.RefreshCount;
+            context.Player.Entity.RealMoney -= cost;
+            var changes = NewChanges(request.RefreshCount);
+            ApplyChanges(pokemon, changes);
+            return new RefreshEffortByRealMoneyResponse
+            {
+                Result = GameErrorCode.Success, Changes = changes, PokemonAttribute = pokemon.EffortAttributes,
+                PokemonFightPoint = pokemon.PokemonFightPoint, PlayerFightPoint = context.Player.Entity.FightPoint,
+                RealMoney = context.Player.Entity.RealMoney, DetaRealMoney = -(int)cost
+            };
+        }
+
+        /// <summary>The pokemon becomes its template's evolveid; the consumed pokemons, money and items go.</summary>
+        private static ResponseBodyBase Evolve(CommandContext context)
+        {
+            var request = context.RequestAs<EvolvePokemonRequest>();
+            var pokemon = request == null ? null : FindPokemon(context.Player, request.EvolvePokemonId);
+            var template = pokemon == null ? null : context.World.Templates.Find("Pokemon", pokemon.TemplateId);
+            if (template == null || string.IsNullOrEmpty(template.Get("evolveid")))
+                return CommandContext.Fail<EvolveResponse>(GameErrorCode.PokemonNoEvolve);
+            var entity = context.Player.Entity;
+            foreach (var id in request.ConsumePokemonIds ?? new List<Guid>())
+                entity.PokemonInventoryEntity.Pokemons.Remove(id);
+            entity.GameMoney -= (ulong)template.GetInt64("evolvegamemoney");
+            pokemon.TemplateId = template.Get("evolveid");
+            return new EvolveResponse
+            {
+                Result = GameErrorCode.Success, PokeTemplateId = pokemon.TemplateId, PokemonFightPoint = pokemon.PokemonFightPoint,
+                GameMoney = entity.GameMoney, PlayerFightPoint = entity.FightPoint
+            };
+        }
+
+        /// <summary>A skill slot goes one level up (an unlearnt slot counts as level 1); it always succeeds.</summary>
+        private static ResponseBodyBase LevelUpSkill(CommandContext context)
+        {
+            var request = context.RequestAs<LearnOrLevelUpSkillRequest>();
+            var pokemon = request == null ? null : FindPokemon(context.Player, request.PokemonId);
+            if (pokemon == null) return CommandContext.Fail<LevelUpSkillResponse>(GameErrorCode.PokemonNotFound);
+            while (pokemon.SkillLevels.Count <= request.SlotKey) pokemon.SkillLevels.Add(0);
+            pokemon.SkillLevels[request.SlotKey] = (byte)(Math.Max((byte)1, pokemon.SkillLevels[request.SlotKey]) + 1);
+            return new LevelUpSkillResponse { Result = GameErrorCode.Success, Success = true };
+        }
+
+        /// <summary>The potions are taken from the items; the pokemon's level and experience as the world keeps them.</summary>
+        private static ResponseBodyBase EatExpPotion(CommandContext context)
+        {
+            var request = context.RequestAs<EatExpPotionRequest>();
+            var pokemon = request == null ? null : FindPokemon(context.Player, request.Id);
+            if (pokemon == null) return CommandContext.Fail<EatExpPotionResponse>(GameErrorCode.PokemonNotFound);
+            var items = context.Player.Entity.ItemInventory;
+            foreach (var potion in request.ExpPotions ?? new Dictionary<string, int>())
+                if (items != null) items.ConsumeItem(potion.Key, potion.Value, Dalnolio.Pokemon.ServerClientShared.Definations.LogEventTypes.ItemChangeReason.EatExperiencePotion);
+            return new EatExpPotionResponse
+            {
+                Result = GameErrorCode.Success, PokemonFightPoint = pokemon.PokemonFightPoint, PokemonLevel = pokemon.Level,
+                PokemonExp = pokemon.Exp, PlayerFightPoint = context.Player.Entity.FightPoint
+            };
+        }
+
+        /// <summary>The gallery flags: the serial numbers of the gallery rows whose pokemon the player owns.</summary>
+        private static ResponseBodyBase GetGallery(CommandContext context)
+        {
+            var player = context.Player;
+            if (player == null) return CommandContext.Fail<GetGalleryResponse>(GameErrorCode.PlayerNotFound);
+            var owned = new HashSet<string>();
+            foreach (var pokemon in player.Entity.PokemonInventoryEntity.Pokemons.Values)
+                owned.Add(pokemon.TemplateId);
+            var flags = new BigFlags((int)context.World.NewCoreSetting(null).GalleryCount + 1);
+            foreach (var row in context.World.Templates.Rows("Gallery"))
+                if (owned.Contains(row.Get("pokemontemplateid")))
+                    flags.SetFlag(row.GetInt32("serialnumber"));
+            return new GetGalleryResponse { Result = GameErrorCode.Success, Gallery = GalleryEntity.CreateGalleryEntity(flags) };
+        }
+    }
+}
