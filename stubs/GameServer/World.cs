@@ -115,6 +115,15 @@ namespace Stubs.GameServer
         public string NewPlayerForgeTemplateId { get; set; }
         public byte NewPlayerStageNum { get; set; }
 
+        /// <summary>The pokemons (templateid|level, comma separated) a new player has in the depot beside the team's.</summary>
+        public string NewPlayerPokemons { get; set; }
+
+        /// <summary>The items (templateid|count, comma separated) a new player starts with.</summary>
+        public string NewPlayerItems { get; set; }
+
+        /// <summary>A pokemon's skill slots (the team screen shows six, the locked ones too).</summary>
+        private const int SkillSlotCount = 6;
+
         /// <summary>Where the server writes warnings (null: nowhere).</summary>
         public TextWriter Log { get; set; }
 
@@ -308,11 +317,30 @@ namespace Stubs.GameServer
                 pokemon.CreateTime = now;
                 var pokemonTemplate = Templates.Find("Pokemon", pokemonId);
                 var skillCount = pokemonTemplate == null ? 0 : pokemonTemplate.GetByte("skillcount");
-                for (var i = 0; i < skillCount; i++)
+                for (var i = 0; i < Math.Max(skillCount, SkillSlotCount); i++)
                     pokemon.SkillLevels.Add(0);
                 entity.PokemonInventoryEntity.Pokemons.Add(pokemon.Id, pokemon);
                 entity.FightPokemons.Add(pokemon.Id);
                 entity.PokemonCount = 1;
+            }
+            foreach (var start in (NewPlayerPokemons ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                var parts = start.Split('|');
+                var pokemon = PokemonEntity.CreateForNet();
+                pokemon.Id = Guid.NewGuid();
+                pokemon.TemplateId = parts[0];
+                pokemon.Level = parts.Length > 1 ? byte.Parse(parts[1], CultureInfo.InvariantCulture) : (byte)1;
+                pokemon.IsMale = entity.IsMale;
+                pokemon.CreateTime = now;
+                for (var i = 0; i < SkillSlotCount; i++)
+                    pokemon.SkillLevels.Add(0);
+                entity.PokemonInventoryEntity.Pokemons.Add(pokemon.Id, pokemon);
+                entity.PokemonCount++;
+            }
+            foreach (var start in (NewPlayerItems ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                var parts = start.Split('|');
+                entity.ItemInventory.AddItem(parts[0], parts.Length > 1 ? int.Parse(parts[1], CultureInfo.InvariantCulture) : 1);
             }
 
             var player = new PlayerState(account, serverPath, entity);
@@ -380,6 +408,8 @@ namespace Stubs.GameServer
                         NewPlayerEquipmentBagExpandId = row.Get("equipmentbagexpandid", string.Empty);
                         NewPlayerForgeTemplateId = row.Get("forgetemplateid", string.Empty);
                         NewPlayerStageNum = (byte)Math.Max(1, row.GetInt64("stagenum"));
+                        NewPlayerPokemons = row.Get("pokemons", string.Empty);
+                        NewPlayerItems = row.Get("items", string.Empty);
                         break;
                     case "CoreSetting":
                         foreach (var name in row.Names)

@@ -1,9 +1,11 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters;
 using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
 using Dalnolio.Pokemon.ClientLibrary.Core.Events;
+using Dalnolio.Pokemon.ClientLibrary.Core.Events.EventArgs;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Pokemon = Dalnolio.Pokemon.ClientLibrary.Core.Entities.Pokemon;
@@ -62,13 +64,17 @@ namespace Assets.Scripts.UI.EquipTeam
             {
                 var index = i;
                 var item = transform.FindChild("Team/Item" + (i + 1)).GetComponent<UITeamItem>();
-                UIEventListener.Get(item.TeamItem.gameObject).onClick = go => SelectPokemon(index);
+                UIEventListener.Get(item.TeamItem.gameObject).onClick = go => OnTeamItemClicked(index);
                 _teamItems.Add(item);
             }
 
             _skillItems.Clear();
             for (var i = 0; i < SkillSlotCount; i++)
-                _skillItems.Add(transform.FindChild("Skills/Item" + (i + 1)).GetComponent<UISkillItem>());
+            {
+                var item = transform.FindChild("Skills/Item" + (i + 1)).GetComponent<UISkillItem>();
+                item.ItemBg.name = "Item" + (i + 1);
+                _skillItems.Add(item);
+            }
 
             _equipItems.Clear();
             for (var i = 0; i < EquipSlotCount; i++)
@@ -79,6 +85,7 @@ namespace Assets.Scripts.UI.EquipTeam
             }
 
             UIEventListener.Get(_backButton.gameObject).onClick = go => Manager.HideUI(Id);
+            UIEventListener.Get(transform.FindChild("ChangeButton").gameObject).onClick = go => OpenDepot(OperationType.Replace);
         }
 
         protected override void OnStartInternal(IUIParameter param)
@@ -111,6 +118,7 @@ namespace Assets.Scripts.UI.EquipTeam
 
             EventCenter.LogicEvents.PlayerEquipmentChanged += OnPlayerEquipmentChanged;
             EventCenter.LogicEvents.PokemonSkillChanged += UpdateSkills;
+            EventCenter.UiEvents.SelectPokemonFinished += OnSelectPokemonFinished;
         }
 
         protected override void OnEnableInternal()
@@ -128,6 +136,8 @@ namespace Assets.Scripts.UI.EquipTeam
                 EventCenter.LogicEvents.PlayerEquipmentChanged -= OnPlayerEquipmentChanged;
                 EventCenter.LogicEvents.PokemonSkillChanged -= UpdateSkills;
             }
+            if (EventCenter.UiEvents != null)
+                EventCenter.UiEvents.SelectPokemonFinished -= OnSelectPokemonFinished;
 
             if (_instance == this)
                 _instance = null;
@@ -177,6 +187,66 @@ namespace Assets.Scripts.UI.EquipTeam
             _selectedPokemonIndex = index;
             _pokemonInfo.UpdateItemData(_pokemons[index]);
             UpdateSkills();
+        }
+
+        /// <summary>
+        ///     a team slot: a pokemon is shown, an empty slot picks one from the depot for the attack queue
+        /// </summary>
+        private void OnTeamItemClicked(int index)
+        {
+            if (GetPokemonByIndex(index) != null || _viewMode)
+            {
+                SelectPokemon(index);
+                return;
+            }
+
+            var err = GameLogic.PokemonLogic.CanAddPokemonToTeam();
+            if (err != GameErrorCode.Success)
+            {
+                Manager.ShowTipBox(GameLogic.GetGameErrorCodeString(err), 2f);
+                return;
+            }
+
+            OpenDepot(OperationType.Add);
+        }
+
+        private void OpenDepot(OperationType operation)
+        {
+            if (_viewMode || (operation == OperationType.Replace && GetPokemonByIndex(_selectedPokemonIndex) == null)) return;
+
+            var parameter = new SpriteDepotParameter
+            {
+                IntoDepot = SpriteDepotParameter.EnterIntoDepot.FromEvolution,
+                TeamOperation = operation
+            };
+            StartCoroutine(Manager.CoShowUI("UI_Depot", this, parameter));
+        }
+
+        private void OnSelectPokemonFinished(object sender, PokemonEventArgs e)
+        {
+            if (e.OperationType == OperationType.Add)
+            {
+                GameLogic.PokemonLogic.AddPokemonToTeam(e.Pokemon);
+                StartCoroutine(GameLogic.PokemonLogic.CoSendAddPokemonToTeam(e.Pokemon.Id, TeamChangedCallback));
+            }
+            else
+            {
+                var slot = (byte)_selectedPokemonIndex;
+                GameLogic.PokemonLogic.ReplacePokemon(slot, _pokemons, e.Pokemon);
+                StartCoroutine(GameLogic.PokemonLogic.CoSendReplacePokemon(slot, e.Pokemon.Id, TeamChangedCallback));
+            }
+        }
+
+        private void TeamChangedCallback(GameErrorCode err)
+        {
+            if (err != GameErrorCode.Success)
+                Manager.ShowTipBox(GameLogic.GetGameErrorCodeString(err), 2f);
+
+            _pokemons.Clear();
+            foreach (var id in CurrentPlayer.FightPokemons)
+                _pokemons.Add(CurrentPlayer.PokemonInventory.Pokemons[id]);
+            UpdateTeam();
+            SelectPokemon(Math.Max(0, _selectedPokemonIndex));
         }
 
         private void UpdateTeam()

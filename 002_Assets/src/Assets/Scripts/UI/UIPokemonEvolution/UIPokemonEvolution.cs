@@ -71,6 +71,7 @@ namespace Assets.Scripts.UI.UIPokemonEvolution
             _evolutionItemList = GridEvolutionItems.GetComponentsInChildren<UIPokemonEvolutionItemEntry>().ToList();
             _evolutionPokemonList = GridEvolutionPokemons.GetComponentsInChildren<DepotContentItem>().ToList();
             _evolutionBgList = GridEvolutionBGs.GetComponentsInChildren<UIPokemonSelectItemInfo>().ToList();
+            for (var i = 0; i < _evolutionBgList.Count; i++) _evolutionBgList[i].Index = i;
 
             UIEventListener.Get(btnEnvole.gameObject).onClick = btnEnvole_Click;
             EventCenter.UiEvents.SelectEvolutionPokemonFinished += UpdateEvolutionNeedPokemon;
