@@ -82,20 +82,25 @@ namespace Stubs.GameServer
             return new ErrorCodeResponse { Result = GameErrorCode.Success };
         }
 
-        /// <summary>A training's effort changes: each attribute moves by -3..+5.</summary>
-        private static PokemonAttributeChanges NewChanges(int count)
+        /// <summary>A training's effort changes: each attribute moves by -3..+5, staying within 0..max.</summary>
+        private static PokemonAttributeChanges NewChanges(PokemonEntity pokemon, int count, uint max)
         {
+            var e = pokemon.EffortAttributes ?? new PokemonAttribute();
             var changes = new PokemonAttributeChanges();
+            Func<uint, int, int> step = (value, delta) =>
+            {
+                int move;
+                lock (Random) move = Random.Next(-3, 6);
+                return Math.Max(-(int)value, Math.Min((int)max - (int)value, delta + move));
+            };
             for (var i = 0; i < count; i++)
             {
-                lock (Random)
-                {
-                    changes = changes + new PokemonAttributeChanges
-                    {
-                        Hp = Random.Next(-3, 6), Attack = Random.Next(-3, 6), Defense = Random.Next(-3, 6),
-                        SpAtk = Random.Next(-3, 6), SpDef = Random.Next(-3, 6), Speed = Random.Next(-3, 6)
-                    };
-                }
+                changes.Hp = step(e.Hp, changes.Hp);
+                changes.Attack = step(e.Attack, changes.Attack);
+                changes.Defense = step(e.Defense, changes.Defense);
+                changes.SpAtk = step(e.SpAtk, changes.SpAtk);
+                changes.SpDef = step(e.SpDef, changes.SpDef);
+                changes.Speed = step(e.Speed, changes.Speed);
             }
             return changes;
         }
@@ -118,9 +123,10 @@ namespace Stubs.GameServer
             var request = context.RequestAs<SimpleGuidRequest>();
             var pokemon = request == null ? null : FindPokemon(context.Player, request.Id);
             if (pokemon == null) return CommandContext.Fail<CRefreshEffortByGameMoneyResponse>(GameErrorCode.PokemonNotFound);
-            var cost = context.World.NewCoreSetting(null).GameMoneyForRefreshEffort;
+            var setting = context.World.NewCoreSetting(null);
+            var cost = setting.GameMoneyForRefreshEffort;
             context.Player.Entity.GameMoney -= cost;
-            var changes = NewChanges(1);
+            var changes = NewChanges(pokemon, 1, setting.MaxEffortAttribute);
             lock (PendingTrain) PendingTrain[pokemon.Id] = changes;
             return new CRefreshEffortByGameMoneyResponse
             {
@@ -152,9 +158,10 @@ namespace Stubs.GameServer
             var request = context.RequestAs<RefreshEffortByRealMoneyRequest>();
             var pokemon = request == null ? null : FindPokemon(context.Player, request.PokemonId);
             if (pokemon == null || request.RefreshCount < 1) return CommandContext.Fail<RefreshEffortByRealMoneyResponse>(GameErrorCode.PokemonNotFound);
-            var cost = context.World.NewCoreSetting(null).RealMoneyForRefreshEffort * (uint)request.RefreshCount;
+            var setting = context.World.NewCoreSetting(null);
+            var cost = setting.RealMoneyForRefreshEffort * (uint)request.RefreshCount;
             context.Player.Entity.RealMoney -= cost;
-            var changes = NewChanges(request.RefreshCount);
+            var changes = NewChanges(pokemon, request.RefreshCount, setting.MaxEffortAttribute);
             ApplyChanges(pokemon, changes);
             return new RefreshEffortByRealMoneyResponse
             {

@@ -66,8 +66,8 @@ namespace Assets.Scripts.UI
         {
             _title.text = title;
             _message.text = message;
-            _okButton.GetComponentInChildren<UILabel>().text = okButtonCaption;
-            _cancelButton.GetComponentInChildren<UILabel>().text = cancelButtonCaption;
+            _okButton.transform.Find("Label").GetComponent<UILabel>().text = okButtonCaption;
+            _cancelButton.transform.Find("Label").GetComponent<UILabel>().text = cancelButtonCaption;
             _cancelButton.gameObject.SetActive(!isOKOnly);
             _closeAsOKOrCancel = closeAsOKOrCancel;
             _outsideClickAsClose = outsideClickAsClose;
@@ -94,8 +94,7 @@ namespace Assets.Scripts.UI
 
         private void CloseMessageBox(Action callback)
         {
-            if (_closeAsOKOrCancel || callback == null)
-                _messageBox.SetActive(false);
+            _messageBox.SetActive(false);
             if (callback != null)
                 callback();
         }
