@@ -1,0 +1,226 @@
+using System;
+using System.Linq;
+using UnityPlayer;
+using Xunit;
+
+namespace Pokemon.Tests.Jobs
+{
+    /// <summary>Issue 13: the pokemon depot, team, evolution, training, skills and gallery, through the game.</summary>
+    [Collection("game")]
+    public class PokemonTests
+    {
+        private readonly GameFixture _game;
+
+        public PokemonTests(GameFixture game)
+        {
+            _game = game;
+        }
+
+        private static object CurrentPlayer(GamePlayer player)
+        {
+            return player.Get(player.GameType("Dalnolio.Pokemon.ClientLibrary.Core.ClientApplication"), "Instance.CurrentPlayer");
+        }
+
+        private Stubs.GameServer.PlayerState ServerPlayer(string name)
+        {
+            return _game.Server.WithWorld(world => world.FindPlayerByName(Stubs.GameServer.GameServer.GamePath, name));
+        }
+
+        /// <summary>Clicks and runs a few frames: what a tip box says is on the screen for two seconds only.</summary>
+        private static string TipAfterClick(GamePlayer player, string path)
+        {
+            player.Click(path);
+            player.Frames(5);
+            var tip = player.Lines("TipBox/Label").SingleOrDefault() ?? string.Empty;
+            player.RunUntilStable();
+            return tip;
+        }
+
+        /// <summary>Main menu, team, the team's first pokemon: its detail page.</summary>
+        private static void OpenFirstPokemonDetail(GamePlayer player)
+        {
+            player.Act(p => p.Click("ButtonTeam"));
+            player.Act(p => p.Click("PokemonInfo/ItemBg"));
+        }
+
+        [Fact]
+        public void TheDepotShowsThePokemonsAndExpandsTheBagForDiamondsWhileThereAreEnough()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
+            {
+                player.Act(p => p.Click("ButtonPet"));
+                Assert.Contains("\"3/50\"", player.Lines("UI_Depot/ShowEnlarge/itemCountLabel").Single());
+                Assert.Contains("\"杰尼龟\"", player.Lines("WrapContent/Item2/Name").Single());
+
+                player.Act(p => p.Click("btnEnlarge"));
+                Assert.Contains("50钻石", player.Lines("MessageBox/Message").Single());
+                player.Act(p => p.Click("MessageBox/BtnOK"));
+                Assert.Contains("\"3/60\"", player.Lines("UI_Depot/ShowEnlarge/itemCountLabel").Single());
+                Assert.Contains("\"50\"", player.Lines("UI_MainMenu/DiamondUILabel").Single());
+                Assert.Equal(60, ServerPlayer(name).Entity.PokemonInventoryEntity.PokemonBagCellCount);
+
+                player.Act(p => p.Click("btnEnlarge"));
+                Assert.Contains("NotEnoughRealMoneyConsume", TipAfterClick(player, "MessageBox/BtnOK"));
+                Assert.Contains("\"3/60\"", player.Lines("UI_Depot/ShowEnlarge/itemCountLabel").Single());
+                Assert.Equal(50u, ServerPlayer(name).Entity.RealMoney);
+            }
+        }
+
+        [Fact]
+        public void APokemonIsLockedAgainstWonderTradeAndUnlockedFromItsDetailPage()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
+            {
+                OpenFirstPokemonDetail(player);
+                player.Act(p => p.Click("BtnLock"));
+                Assert.Contains("\"解锁\"", player.Lines("UI_SpriteDetailInfo/Bg/BtnLock/Label").Single());
+                var pokemonId = ServerPlayer(name).Entity.FightPokemons[0];
+                Assert.True(ServerPlayer(name).Entity.PokemonInventoryEntity.Pokemons[pokemonId].ForbiddenWonder);
+
+                player.Act(p => p.Click("ButtonPet"));
+                Assert.Single(player.Lines("UI_Depot/ItemListBG/ScrollView/WrapContent/Item0/Lock"));
+
+                player.Act(p => p.Click("BtnLock"));
+                Assert.Contains("\"锁定\"", player.Lines("UI_SpriteDetailInfo/Bg/BtnLock/Label").Single());
+                Assert.False(ServerPlayer(name).Entity.PokemonInventoryEntity.Pokemons[pokemonId].ForbiddenWonder);
+            }
+        }
+
+        [Fact]
+        public void TheTeamAddsAPokemonOnceTheLevelOpensASlotAndChangesOne()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
+            {
+                player.Act(p => p.Click("ButtonTeam"));
+                Assert.Contains("CanNotAddPokemonsInFightQueue", TipAfterClick(player, "Team/Item2/TeamItem"));
+                Assert.Empty(player.Lines("UI_Depot"));
+
+                player.Act(p => p.Click("UI_EquipTeam/BackButton"));
+                player.Set(CurrentPlayer(player), "Level", (byte)10);
+                player.Act(p => p.Click("ButtonTeam"));
+                player.Act(p => p.Click("Team/Item2/TeamItem"));
+                player.Act(p => p.Click("WrapContent/Item1/Texture"));
+                Assert.Contains("\"水\"", player.Lines("Team/Item2/AttribName").Single());
+                Assert.Equal(2, ServerPlayer(name).Entity.FightPokemons.Count);
+
+                var first = ServerPlayer(name).Entity.FightPokemons[0];
+                player.Act(p => p.Click("Team/Item1/TeamItem"));
+                player.Act(p => p.Click("ChangeButton"));
+                player.Act(p => p.Click("WrapContent/Item0/Texture"));
+                var fight = ServerPlayer(name).Entity.FightPokemons;
+                var inventory = ServerPlayer(name).Entity.PokemonInventoryEntity.Pokemons;
+                Assert.NotEqual(first, fight[0]);
+                Assert.Equal(new[] { "pm001", "pm004" }, fight.Select(id => inventory[id].TemplateId).ToArray());
+                Assert.Equal(fight, ((System.Collections.Generic.IEnumerable<Guid>)player.Get(CurrentPlayer(player), "FightPokemons")).ToList());
+            }
+        }
+
+        [Fact]
+        public void APokemonEvolvesWithTheChosenMaterialAndEatsAnExperiencePotion()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
+            {
+                OpenFirstPokemonDetail(player);
+                Assert.Contains("ReachMaxLevel", TipAfterClick(player, "BtnFeed"));
+                var server = ServerPlayer(name).Entity;
+                Assert.Equal(3, server.ItemInventory.GetItemCount("item0010"));
+                player.Set(CurrentPlayer(player), "Level", (byte)10);
+                player.Act(p => p.Click("BtnFeed"));
+                Assert.Equal(2, server.ItemInventory.GetItemCount("item0010"));
+                Assert.Equal(2, player.Invoke(player.Get(CurrentPlayer(player), "ItemInventory"), "GetItemCount", "item0010"));
+                var pokemonId = server.FightPokemons[0];
+
+                player.Act(p => p.Click("BtnEvolve"));
+                Assert.Contains("无法进化", TipAfterClick(player, "btnEnvole"));
+                Assert.Equal("pm001", server.PokemonInventoryEntity.Pokemons[pokemonId].TemplateId);
+
+                player.Act(p => p.Click("GridEvolutionBGs/Item0"));
+                player.Act(p => p.Click("WrapContent/Item0/Texture"));
+                Assert.Contains("\"小火龙\"", player.Lines("GridEvolutionPokemons/Item0/Name").Single());
+                player.Act(p => p.Click("btnEnvole"));
+
+                Assert.Contains("火恐龙", player.Lines("OldPokemonInfo/LblLevelName").Single());
+                Assert.Equal("pm002", server.PokemonInventoryEntity.Pokemons[pokemonId].TemplateId);
+                Assert.Equal(2, server.PokemonInventoryEntity.Pokemons.Count);
+                Assert.Contains("\"8000\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
+            }
+        }
+
+        [Fact]
+        public void TrainingByGameMoneyIsKeptWhenSavedAndByDiamondsAtOnceForAVip()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
+            {
+                OpenFirstPokemonDetail(player);
+                player.Act(p => p.Click("BtnTrain"));
+                var server = ServerPlayer(name).Entity;
+                var pokemon = server.PokemonInventoryEntity.Pokemons[server.FightPokemons[0]];
+
+                player.Act(p => p.Click("BtnNormal"));
+                Assert.Single(player.Lines("NormalTrainResultButtons/BtnSave/Label"));
+                Assert.Contains("\"9900\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
+                player.Act(p => p.Click("NormalTrainResultButtons/BtnSave"));
+                var shownHp = player.Lines("UI_PokemonTrain/Bg/Item1/Label1").Single();
+                Assert.Contains("\"" + pokemon.EffortAttributes.Hp + "\"", shownHp);
+
+                Assert.Contains("VipNotAllowRefreshPokemon", TipAfterClick(player, "BtnRare"));
+                Assert.Equal(100u, server.RealMoney);
+                player.Set(CurrentPlayer(player), "VipLevel", (byte)2);
+                player.Act(p => p.Click("BtnRare"));
+                Assert.Equal(90u, server.RealMoney);
+                Assert.Single(player.Lines("AdvancedTrainResultButtons/BtnSave/Label"));
+                player.Act(p => p.Click("AdvancedTrainResultButtons/BtnSave"));
+                Assert.Contains("\"" + pokemon.EffortAttributes.Speed + "\"", player.Lines("UI_PokemonTrain/Bg/Item6/Label1").Single());
+
+            }
+        }
+
+        [Fact]
+        public void ASkillLevelsUpWithItsBookAndMoneyAndNotWithoutThem()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
+            {
+                player.Act(p => p.Click("ButtonTeam"));
+                player.Act(p => p.Click("Skills/Item1/Item1"));
+                Assert.Contains("\"Lv. 1\"", player.Lines("UI_SkillDetail/SkillDetailPanel/Bar1/Label1").Single());
+                player.Act(p => p.Click("SkillViewButtons/BtnLevelUp"));
+                Assert.Contains("1/1", player.Lines("UI_SkillLevelUp/Material/countbg/lblCount").Single());
+
+                player.Act(p => p.Click("UI_SkillLevelUp/BtnLevelUp"));
+                Assert.Contains("\"LV:2\"", player.Lines("UI_SkillLevelUp/CurrentSkill/lblLevel").Single());
+                Assert.Contains("\"9000\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
+                var server = ServerPlayer(name).Entity;
+                Assert.Equal(2, server.PokemonInventoryEntity.Pokemons[server.FightPokemons[0]].SkillLevels[0]);
+
+                Assert.Contains("0/2", player.Lines("UI_SkillLevelUp/Material/countbg/lblCount").Single());
+                Assert.NotEmpty(TipAfterClick(player, "UI_SkillLevelUp/BtnLevelUp"));
+                Assert.Contains("\"LV:2\"", player.Lines("UI_SkillLevelUp/CurrentSkill/lblLevel").Single());
+                Assert.Equal(2, server.PokemonInventoryEntity.Pokemons[server.FightPokemons[0]].SkillLevels[0]);
+            }
+        }
+
+        [Fact]
+        public void TheGalleryNamesThePokemonsOwnedAndOpensOnlyThose()
+        {
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(AccountAndPlayerTests.NewPlayerName()))
+            {
+                player.Act(p => p.Click("ButtonGallery"));
+                Assert.Contains("\"小火龙\"", player.Lines("Container/Item0/Name/lblName").Single());
+                Assert.Contains("\"???\"", player.Lines("Container/Item1/Name/lblName").Single());
+                Assert.Contains("\"杰尼龟\"", player.Lines("Container/Item3/Name/lblName").Single());
+
+                player.Act(p => p.Click("Container/Item1"));
+                Assert.Empty(player.Lines("UI_Gallery/Popup"));
+                player.Act(p => p.Click("Container/Item0"));
+                Assert.Contains("\"小火龙\"", player.Lines("Popup/BackgroundAndTitle/lblTitle").Single());
+                Assert.Contains("big_pm002", player.Lines("Popup/LowerPanel/UpgradeRoute1/Icon").Single());
+            }
+        }
+    }
+}
