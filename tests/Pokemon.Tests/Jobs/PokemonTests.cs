@@ -222,5 +222,38 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("big_pm002", player.Lines("Popup/LowerPanel/UpgradeRoute1/Icon").Single());
             }
         }
+
+        /// <summary>The depot's list for each opener (DepotOprations.GetDepotData by the opener's enter mode).</summary>
+        [Fact]
+        public void TheDepotListsWhatEachOpenerMayChoose()
+        {
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(AccountAndPlayerTests.NewPlayerName()))
+            {
+                var depot = player.Get(player.Get(player.GameType("Dalnolio.Pokemon.ClientLibrary.Core.Managers.GameManager"), "Instance"), "DepotLogic");
+                var parameterType = player.GameType("Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters.SpriteDepotParameter");
+                var inventory = (System.Collections.IDictionary)player.Get(CurrentPlayer(player), "PokemonInventory.Pokemons");
+                var fightId = ((System.Collections.Generic.IList<Guid>)player.Get(CurrentPlayer(player), "FightPokemons"))[0];
+                var fighting = inventory[fightId];
+                Func<string, string[]> list = mode =>
+                {
+                    var parameter = Activator.CreateInstance(parameterType);
+                    player.Set(parameter, "IntoDepot", Enum.Parse(parameterType.GetNestedType("EnterIntoDepot"), mode));
+                    player.Set(parameter, "LimitRarity", 2);
+                    player.Set(parameter, "CurrentSelectPokemon", fighting);
+                    var pokemons = (System.Collections.IEnumerable)player.Invoke(depot, "GetDepotData", parameter);
+                    return pokemons.Cast<object>().Select(p => (string)player.Get(p, "TemplateId")).OrderBy(id => id).ToArray();
+                };
+
+                Assert.Equal(new[] { "pm001", "pm001", "pm004" }, list("MainMenu"));
+                Assert.Equal(new[] { "pm001", "pm004" }, list("FromEvolution"));
+                Assert.Equal(new[] { "pm001", "pm004" }, list("Evolvtion"));
+
+                var water = inventory.Values.Cast<object>().Single(p => (string)player.Get(p, "TemplateId") == "pm004");
+                player.Set(water, "ForbiddenWonder", true);
+                Assert.Equal(new[] { "pm001" }, list("Evolvtion"));
+                Assert.Equal(new[] { "pm001" }, list("TradeSprite"));
+                Assert.Equal(new[] { "pm001", "pm004" }, list("FromEvolution"));
+            }
+        }
     }
 }

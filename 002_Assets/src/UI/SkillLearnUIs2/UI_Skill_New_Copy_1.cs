@@ -153,6 +153,7 @@ namespace Assets.Scripts.UI.Skill
             _effectBorder = transform.Find("SkillDetailPanel/IconBg/EffectFrameSprite").gameObject;
 
             UIButton btn = transform.Find("SkillDetailPanel/SkillViewButtons/BtnLevelUp").GetComponent<UIButton>();
+            BtnLevelUpGameObject = btn.gameObject;
 
             btn.onClick.Add(new EventDelegate(OnSwitchToLevelUpClicked));
             btn.transform.Find("Label").GetComponent<UILabel>().text = _("升级");
