@@ -32,10 +32,9 @@ namespace Stubs.GameServer
             }
             foreach (var templateId in Split(world.NewPlayerEquipments))
             {
-                var equipment = PlayerEquipmentEntity.CreateForNet();
-                equipment.Id = Guid.NewGuid();
-                equipment.TemplateId = templateId;
-                entity.PlayerEquipmentInventory.Equipments.Add(equipment.Id, equipment);
+                var equipment = PlayerEquipmentCommands.NewEquipment(world, templateId);
+                if (equipment != null)
+                    entity.PlayerEquipmentInventory.Equipments.Add(equipment.Id, equipment);
             }
         }
 

@@ -55,6 +55,7 @@ namespace Stubs.GameServer
             MagnificentMatchCommands.Register(Commands);
             RedEnvelopeCommands.Register(Commands);
             PlayerEquipmentCommands.Register(Commands);
+            PokemonCommands.Register(Commands);
         }
 
         public TemplateData Templates { get; private set; }

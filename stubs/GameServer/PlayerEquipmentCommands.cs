@@ -31,10 +31,7 @@ namespace Stubs.GameServer
             table.Add(CommandCodes.LevelUpPlayerSkill, LevelUpPlayerSkill);
         }
 
-        /// <summary>
-        /// What a new player starts with beside CreatePlayer's: the Player.xml row's initplayerequipment worn, and
-        /// World.xml's NewPlayerBag equipments and items in the bag.
-        /// </summary>
+        /// <summary>What a new player wears: the Player.xml row's initplayerequipment (the bag is World.xml's NewPlayer, BackpackCommands).</summary>
         internal static void GiveNewPlayer(World world, PlayerEntity entity, TemplateRow template)
         {
             var worn = template.Get("initplayerequipment");
@@ -46,20 +43,6 @@ namespace Stubs.GameServer
                     equipment.IsEquipped = true;
                     entity.PlayerEquipments[Part(world, worn)] = equipment;
                 }
-            }
-            var bag = world.NewPlayerBag;
-            if (bag == null)
-                return;
-            foreach (var id in Split(bag.Get("equipments", string.Empty)))
-            {
-                var equipment = NewEquipment(world, id);
-                if (equipment != null)
-                    entity.PlayerEquipmentInventory.Equipments.Add(equipment.Id, equipment);
-            }
-            foreach (var item in Split(bag.Get("items", string.Empty)))
-            {
-                var parts = item.Split('|');
-                entity.ItemInventory.AddItem(parts[0], parts.Length > 1 ? int.Parse(parts[1], CultureInfo.InvariantCulture) : 1);
             }
         }
 
@@ -141,13 +124,6 @@ namespace Stubs.GameServer
             var row = world.Templates.Find("PlayerEquipment", templateId);
             PlayerEquipmentPart part;
             return row != null && Enum.TryParse(row.Get("part"), true, out part) ? part : PlayerEquipmentPart.None;
-        }
-
-        private static IEnumerable<string> Split(string list)
-        {
-            foreach (var part in list.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
-                if (part.Trim().Length > 0)
-                    yield return part.Trim();
         }
 
         /// <summary>The player's equipment of that id, in the bag or worn (null if none).</summary>

@@ -120,8 +120,11 @@ namespace Stubs.GameServer
         public string NewPlayerItems { get; set; }
         public string NewPlayerEquipments { get; set; }
 
-        /// <summary>World.xml's NewPlayerBag row: the equipments and items a new player has in the bag (PlayerEquipmentCommands).</summary>
-        public TemplateRow NewPlayerBag { get; set; }
+        /// <summary>The pokemons (templateid|level, comma separated) a new player has in the depot beside the team's.</summary>
+        public string NewPlayerPokemons { get; set; }
+
+        /// <summary>A pokemon's skill slots (the team screen shows six, the locked ones too).</summary>
+        private const int SkillSlotCount = 6;
 
         /// <summary>Where the server writes warnings (null: nowhere).</summary>
         public TextWriter Log { get; set; }
@@ -319,16 +322,30 @@ namespace Stubs.GameServer
                 pokemon.CreateTime = now;
                 var pokemonTemplate = Templates.Find("Pokemon", pokemonId);
                 var skillCount = pokemonTemplate == null ? 0 : pokemonTemplate.GetByte("skillcount");
-                for (var i = 0; i < skillCount; i++)
+                for (var i = 0; i < Math.Max(skillCount, SkillSlotCount); i++)
                     pokemon.SkillLevels.Add(0);
                 entity.PokemonInventoryEntity.Pokemons.Add(pokemon.Id, pokemon);
                 entity.FightPokemons.Add(pokemon.Id);
                 entity.PokemonCount = 1;
             }
+            foreach (var start in (NewPlayerPokemons ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                var parts = start.Split('|');
+                var pokemon = PokemonEntity.CreateForNet();
+                pokemon.Id = Guid.NewGuid();
+                pokemon.TemplateId = parts[0];
+                pokemon.Level = parts.Length > 1 ? byte.Parse(parts[1], CultureInfo.InvariantCulture) : (byte)1;
+                pokemon.IsMale = entity.IsMale;
+                pokemon.CreateTime = now;
+                for (var i = 0; i < SkillSlotCount; i++)
+                    pokemon.SkillLevels.Add(0);
+                entity.PokemonInventoryEntity.Pokemons.Add(pokemon.Id, pokemon);
+                entity.PokemonCount++;
+            }
 
             BackpackCommands.GiveNewPlayerItems(this, entity);
-
             PlayerEquipmentCommands.GiveNewPlayer(this, entity, template);
+
             var player = new PlayerState(account, serverPath, entity);
             player.ApplyFriendCount = NewCoreSetting(null).MaxApplyFriendCount;
             _players[entity.Id] = player;
@@ -396,9 +413,7 @@ namespace Stubs.GameServer
                         NewPlayerStageNum = (byte)Math.Max(1, row.GetInt64("stagenum"));
                         NewPlayerItems = row.Get("items", string.Empty);
                         NewPlayerEquipments = row.Get("equipments", string.Empty);
-                        break;
-                    case "NewPlayerBag":
-                        NewPlayerBag = row;
+                        NewPlayerPokemons = row.Get("pokemons", string.Empty);
                         break;
                     case "CoreSetting":
                         foreach (var name in row.Names)
