@@ -32,7 +32,7 @@ namespace Stubs.GameServer
         }
 
         /// <summary>What a new player wears: the Player.xml row's initplayerequipment (the bag is World.xml's NewPlayer, BackpackCommands).</summary>
-        internal static void GiveNewPlayer(World world, PlayerEntity entity, TemplateRow template)
+        internal static void WearNewPlayerEquipment(World world, PlayerEntity entity, TemplateRow template)
         {
             var worn = template.Get("initplayerequipment");
             if (!string.IsNullOrEmpty(worn))

@@ -344,7 +344,7 @@ namespace Stubs.GameServer
             }
 
             BackpackCommands.GiveNewPlayerItems(this, entity);
-            PlayerEquipmentCommands.GiveNewPlayer(this, entity, template);
+            PlayerEquipmentCommands.WearNewPlayerEquipment(this, entity, template);
 
             var player = new PlayerState(account, serverPath, entity);
             player.ApplyFriendCount = NewCoreSetting(null).MaxApplyFriendCount;

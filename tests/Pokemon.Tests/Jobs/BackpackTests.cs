@@ -6,9 +6,10 @@ using Xunit;
 namespace Pokemon.Tests.Jobs
 {
     /// <summary>
-    /// The backpack, treasure boxes and pokemon eggs. A new player's bag (World.xml NewPlayer): equip001..003 (white),
+    /// The backpack, treasure boxes and pokemon eggs. A new player's bag (World.xml NewPlayer): equip001..003, equip005 (white),
     /// item0001 金币袋 x3, item0010 初级经验药水 x5, item0053 精灵球 x10, item0057 铜宝箱 x2, item0054 铜钥匙 x1,
-    /// item0058 银宝箱 x1, item0059 金宝箱 x1, item0030 精灵蛋 x2; 10000 gold, 100 diamonds.
+    /// item0058 银宝箱 x1, item0059 金宝箱 x1, item0030 精灵蛋 x2, item0060 红宝石(1级) x5 and eight more kinds
+    /// (17 kinds); 10000 gold, 100 diamonds.
     /// </summary>
     [Collection("game")]
     public class BackpackTests
@@ -57,16 +58,16 @@ namespace Pokemon.Tests.Jobs
             using (var player = AccountAndPlayerTests.EnterWithNewPlayer(AccountAndPlayerTests.NewPlayerName()))
             {
                 player.Act(p => p.Click("ButtonBag"));
-                Assert.Equal(3, player.Lines("UI_Backpack/WcieItemList/").Count(l => l.Contains("lblEquipmentLevel  label \"LV1\"")));
-                Assert.Contains("\"3/50\"", player.Lines("UI_Backpack/LblCapacity").Single());
+                Assert.Equal(4, player.Lines("UI_Backpack/WcieItemList/").Count(l => l.Contains("lblEquipmentLevel  label \"LV1\"")));
+                Assert.Contains("\"4/50\"", player.Lines("UI_Backpack/LblCapacity").Single());
 
                 player.Act(p => p.Click("TglGoods"));
                 Assert.Contains("toggle off", player.Lines("UI_Backpack/TglEqu ").Single());
                 var names = player.Lines("UI_Backpack/WcieItemList/").Where(l => l.Contains("/lblName")).ToArray();
-                Assert.Equal(8, names.Length);
+                Assert.Equal(17, names.Length);
                 Assert.Contains("\"精灵球\"", names[0]);
                 Assert.Contains("×10", player.Lines("UI_Backpack/WcieItemList/" + Cell(player, "精灵球") + "/lblNum").Single());
-                Assert.Contains("\"精灵蛋\"", names[7]);
+                Assert.Contains("\"精灵蛋\"", names[15]);
             }
         }
 
@@ -122,13 +123,13 @@ namespace Pokemon.Tests.Jobs
             {
                 player.Act(p => p.Click("ButtonBag"));
                 player.Act(p => p.Click("BtnPatchSellEqu"));
-                Assert.Contains("\"白色装备*3\"", player.Lines("BpBatchSell/lblWhiteNum").Single());
+                Assert.Contains("\"白色装备*4\"", player.Lines("BpBatchSell/lblWhiteNum").Single());
 
                 Assert.Contains("无法出售，无该类型装备", ClickForTip(player, "BpBatchSell/btnGreenSell"));
-                Assert.Contains("出售成功，获得300金币", ClickForTip(player, "BpBatchSell/btnWhiteSell"));
+                Assert.Contains("出售成功，获得400金币", ClickForTip(player, "BpBatchSell/btnWhiteSell"));
                 Assert.Contains("\"白色装备*0\"", player.Lines("BpBatchSell/lblWhiteNum").Single());
                 Assert.Contains("\"0/50\"", player.Lines("UI_Backpack/LblCapacity").Single());
-                Assert.Contains("\"10300\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
+                Assert.Contains("\"10400\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
                 Assert.Equal(0, _game.Server.WithWorld(w =>
                     w.FindPlayerByName(Stubs.GameServer.GameServer.GamePath, name).Entity.PlayerEquipmentInventory.Equipments.Count));
             }
@@ -165,7 +166,7 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("UI_OpenTreasureBox/BtnExit"));
                 player.Act(p => p.Click("TglGoods"));
                 Assert.Contains("×5", player.Lines("WcieItemList/" + Cell(player, "金币袋") + "/lblNum").Single());
-                Assert.Contains("×1", player.Lines("WcieItemList/" + Cell(player, "红宝石(1级)") + "/lblNum").Single());
+                Assert.Contains("×6", player.Lines("WcieItemList/" + Cell(player, "红宝石(1级)") + "/lblNum").Single());
             }
         }
 

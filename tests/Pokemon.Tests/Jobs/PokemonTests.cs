@@ -127,11 +127,11 @@ namespace Pokemon.Tests.Jobs
                 OpenFirstPokemonDetail(player);
                 Assert.Contains("ReachMaxLevel", TipAfterClick(player, "BtnFeed"));
                 var server = ServerPlayer(name).Entity;
-                Assert.Equal(3, server.ItemInventory.GetItemCount("item0010"));
+                Assert.Equal(5, server.ItemInventory.GetItemCount("item0010"));
                 player.Set(CurrentPlayer(player), "Level", (byte)10);
                 player.Act(p => p.Click("BtnFeed"));
-                Assert.Equal(2, server.ItemInventory.GetItemCount("item0010"));
-                Assert.Equal(2, player.Invoke(player.Get(CurrentPlayer(player), "ItemInventory"), "GetItemCount", "item0010"));
+                Assert.Equal(4, server.ItemInventory.GetItemCount("item0010"));
+                Assert.Equal(4, player.Invoke(player.Get(CurrentPlayer(player), "ItemInventory"), "GetItemCount", "item0010"));
                 var pokemonId = server.FightPokemons[0];
 
                 player.Act(p => p.Click("BtnEvolve"));
