@@ -45,6 +45,8 @@ namespace Stubs.GameServer
             Commands = new CommandTable();
             AccountCommands.Register(Commands);
             PlayerCommands.Register(Commands);
+            MailCommands.Register(Commands);
+            ChatCommands.Register(Commands);
         }
 
         public TemplateData Templates { get; private set; }

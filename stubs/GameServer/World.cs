@@ -55,6 +55,7 @@ namespace Stubs.GameServer
             FriendList = new List<Guid>();
             AppliedFriendList = new List<Guid>();
             AwardedLoginPokemonActivityNumbers = new List<int>();
+            Mails = new List<MailEntity>();
         }
 
         public Account Account { get; private set; }
@@ -79,6 +80,12 @@ namespace Stubs.GameServer
         public byte ApplyFriendCount { get; set; }
         public byte DestinyTowerLayer { get; set; }
         public byte DestinyTowerSweepCount { get; set; }
+
+        /// <summary>The player's mail box (MailCommands).</summary>
+        public List<MailEntity> Mails { get; private set; }
+
+        /// <summary>How many of the world's chat messages the player's polls have been given (ChatCommands).</summary>
+        public int ChatMessagesGiven { get; set; }
     }
 
     /// <summary>
@@ -114,6 +121,19 @@ namespace Stubs.GameServer
         public string NewPlayerEquipmentBagExpandId { get; set; }
         public string NewPlayerForgeTemplateId { get; set; }
         public byte NewPlayerStageNum { get; set; }
+
+        /// <summary>The mails a new player finds in the mail box (World.xml Mail rows).</summary>
+        public readonly List<MailEntity> NewPlayerMails = new List<MailEntity>();
+
+        /// <summary>The chat messages sent on this world, oldest first (ChatCommands).</summary>
+        public readonly List<MessageEntity> ChatMessages = new List<MessageEntity>();
+
+        private ulong _lastMailId;
+
+        public ulong NextMailId()
+        {
+            return ++_lastMailId;
+        }
 
         /// <summary>Where the server writes warnings (null: nowhere).</summary>
         public TextWriter Log { get; set; }
@@ -317,6 +337,8 @@ namespace Stubs.GameServer
 
             var player = new PlayerState(account, serverPath, entity);
             player.ApplyFriendCount = NewCoreSetting(null).MaxApplyFriendCount;
+            foreach (var mail in NewPlayerMails)
+                player.Mails.Add(MailCommands.Copy(mail, NextMailId(), now));
             _players[entity.Id] = player;
             return player;
         }
@@ -380,6 +402,9 @@ namespace Stubs.GameServer
                         NewPlayerEquipmentBagExpandId = row.Get("equipmentbagexpandid", string.Empty);
                         NewPlayerForgeTemplateId = row.Get("forgetemplateid", string.Empty);
                         NewPlayerStageNum = (byte)Math.Max(1, row.GetInt64("stagenum"));
+                        break;
+                    case "Mail":
+                        NewPlayerMails.Add(MailCommands.FromSeed(row));
                         break;
                     case "CoreSetting":
                         foreach (var name in row.Names)

@@ -12,7 +12,7 @@ namespace Dalnolio.Pokemon.ServerClientShared.Definations
         Annoucement,
         Special,
         StandardChannel,
-        Battlegroup,
-        Announcement,
+        Battlegroup = Guild,
+        Announcement = Annoucement,
     }
 }
