@@ -345,6 +345,20 @@ namespace Assets.Scripts.UI.UIChat
 
             iptMessage.defaultText = _("点此输入聊天信息");
 
+            // the handlers the screen's prefab wired
+            tglServer.group = tglWorld.group = tglBattlegroup.group = tglPrivate.group = 1;
+            tglWorld.value = true;
+            EventDelegate.Set(tglServer.onChange, tglServer_Click);
+            EventDelegate.Set(tglWorld.onChange, tglWorld_Click);
+            EventDelegate.Set(tglBattlegroup.onChange, tglBattlegroup_Click);
+            EventDelegate.Set(tglPrivate.onChange, tglPrivate_Click);
+            EventDelegate.Set(_tglPrivateMessageReceiverButton.onChange, OnPopupButtonStatusChanged);
+            foreach (var tgl in _tglPrivateMessageReceivers)
+            {
+                tgl.group = 2;
+                EventDelegate.Set(tgl.onChange, OnPrivateMessageRecevierToggleChanged);
+            }
+
             var cellNum = wcieMessageList.GetCellNum();
             for (var i = 0; i < cellNum; i++)
                 wcieMessageList.GetChildItem(i).GetComponent<UIChatItem>().InitializeComponents(this);
