@@ -128,7 +128,7 @@ namespace Stubs.GameServer
         }
 
         /// <summary>What a message or a list carries of a player: its IBasePlayerEntity values.</summary>
-        internal static BasePlayerEntity BasePlayerOf(IBasePlayerEntity player)
+        public static BasePlayerEntity BasePlayerOf(IBasePlayerEntity player)
         {
             var entity = BasePlayerEntity.CreateForNet();
             foreach (var property in typeof(IBasePlayerEntity).GetProperties())
