@@ -36,6 +36,12 @@ namespace Pokemon.Tests.Jobs
         {
             var player = GamePlayer.Boot();
             player.RunUntilStable();
+            // the boot waits for a thread-pool worker (ResourceUpdater's local file list), which frames can outrun
+            for (var i = 0; i < 50 && player.Show().Length == 0; i++)
+            {
+                System.Threading.Thread.Sleep(100);
+                player.RunUntilStable();
+            }
             return player;
         }
 
