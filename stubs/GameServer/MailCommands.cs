@@ -108,6 +108,13 @@ namespace Stubs.GameServer
             return new ErrorCodeResponse { Result = GameErrorCode.Success };
         }
 
+        /// <summary>The status poll's count of new mails: those unread, or whose attachments are not taken.</summary>
+        internal static StatusEntity WithNewMailCount(StatusEntity status, PlayerState player)
+        {
+            status.NewIndividualMailCount = (uint)player.Mails.Count(m => m.HasAttachment ? !m.HasGetAttachment : !m.HasRead);
+            return status;
+        }
+
         /// <summary>The session's player; null with header status NotAuthorized if there is no session.</summary>
         private static PlayerState Player(CommandContext context)
         {

@@ -82,7 +82,7 @@ namespace Stubs.GameServer
             return new StatusChangeResponse
             {
                 Result = GameErrorCode.Success,
-                StatusEntity = StatusEntity.CreateForNet(),
+                StatusEntity = MailCommands.WithNewMailCount(StatusEntity.CreateForNet(), player),
                 Record = new MutipleFightRecord(),
                 PlayerChangesAfterFight = new PlayerChangesAfterFight(),
                 ActivityBasicDataString = string.Empty

@@ -65,6 +65,9 @@ namespace Pokemon.Tests.Jobs
             var name = AccountAndPlayerTests.NewPlayerName();
             using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
             {
+                player.Frames(31 * 30);
+                Assert.Single(player.Lines("UI_MainMenu/TipMailUISprite"));
+
                 player.Act(p => p.Click("ButtonMail"));
                 var titles = player.Lines("WcieMails/Item").Where(l => l.Contains("/LblName")).ToArray();
                 Assert.Equal(3, titles.Length);
