@@ -142,6 +142,11 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Type("iptMessage", "   "));
                 Assert.Contains("MessageIsEmpty", TipAfterClick(player, "btnSendMessage"));
                 Assert.Equal(1, _game.Server.WithWorld(world => world.ChatMessages.Count(m => m.Sender.Name == name)));
+
+                player.Act(p => p.Click("btnExit"));
+                player.Act(p => p.Click("ButtonChat"));
+                player.Act(p => p.Click("tglServer"));
+                Assert.Equal(cell, CellOf(player, "hello " + name));
             }
         }
 

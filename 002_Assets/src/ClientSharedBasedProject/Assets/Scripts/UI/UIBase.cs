@@ -245,6 +245,9 @@ namespace Assets.Scripts.UI
 
         private void OnDestroy()
         {
+            var parent = Parent as UIBase;
+            if (parent != null)
+                parent.Remove(this);
             OnDestroyInternal();
         }
     }
