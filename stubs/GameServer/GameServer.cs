@@ -54,6 +54,8 @@ namespace Stubs.GameServer
             RankListCommands.Register(Commands);
             MagnificentMatchCommands.Register(Commands);
             RedEnvelopeCommands.Register(Commands);
+            MailCommands.Register(Commands);
+            ChatCommands.Register(Commands);
         }
 
         public TemplateData Templates { get; private set; }

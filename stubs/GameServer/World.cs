@@ -55,6 +55,7 @@ namespace Stubs.GameServer
             FriendList = new List<Guid>();
             AppliedFriendList = new List<Guid>();
             AwardedLoginPokemonActivityNumbers = new List<int>();
+            Mails = new List<MailEntity>();
         }
 
         public Account Account { get; private set; }
@@ -82,6 +83,11 @@ namespace Stubs.GameServer
 
         /// <summary>The player's shop (ShopCommands), null until the first visit.</summary>
         public ShopEntity Shop { get; set; }
+        /// <summary>The player's mail box (MailCommands).</summary>
+        public List<MailEntity> Mails { get; private set; }
+
+        /// <summary>How many of the world's chat messages the player's polls have been given (ChatCommands).</summary>
+        public int ChatMessagesGiven { get; set; }
     }
 
     /// <summary>
@@ -119,6 +125,19 @@ namespace Stubs.GameServer
         public byte NewPlayerStageNum { get; set; }
         public string NewPlayerItems { get; set; }
         public string NewPlayerEquipments { get; set; }
+
+        /// <summary>The mails a new player finds in the mail box (World.xml Mail rows).</summary>
+        public readonly List<MailEntity> NewPlayerMails = new List<MailEntity>();
+
+        /// <summary>The chat messages sent on this world, oldest first (ChatCommands).</summary>
+        public readonly List<MessageEntity> ChatMessages = new List<MessageEntity>();
+
+        private ulong _lastMailId;
+
+        public ulong NextMailId()
+        {
+            return ++_lastMailId;
+        }
 
         /// <summary>Where the server writes warnings (null: nowhere).</summary>
         public TextWriter Log { get; set; }
@@ -327,6 +346,8 @@ namespace Stubs.GameServer
 
             var player = new PlayerState(account, serverPath, entity);
             player.ApplyFriendCount = NewCoreSetting(null).MaxApplyFriendCount;
+            foreach (var mail in NewPlayerMails)
+                player.Mails.Add(MailCommands.Copy(mail, NextMailId(), now));
             _players[entity.Id] = player;
             return player;
         }
@@ -392,6 +413,9 @@ namespace Stubs.GameServer
                         NewPlayerStageNum = (byte)Math.Max(1, row.GetInt64("stagenum"));
                         NewPlayerItems = row.Get("items", string.Empty);
                         NewPlayerEquipments = row.Get("equipments", string.Empty);
+                        break;
+                    case "Mail":
+                        NewPlayerMails.Add(MailCommands.FromSeed(row));
                         break;
                     case "CoreSetting":
                         foreach (var name in row.Names)
