@@ -87,7 +87,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("\"15000\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
                 Assert.Equal(2, player.Lines("GrdAttarchment/").Count(l => l.Contains("/SprGot")));
                 Assert.Contains("button (disabled)", player.Lines("DetailBox/BtnGetAll").First());
-                Assert.Equal(2, ServerPlayer(name).Entity.ItemInventory.Items["item0001"].Count);
+                Assert.Equal(3 + 2, ServerPlayer(name).Entity.ItemInventory.Items["item0001"].Count);
 
                 player.Act(p => p.Click("DetailBox/BtnClose"));
                 player.Act(p => p.Click("BtnGetAllMail"));

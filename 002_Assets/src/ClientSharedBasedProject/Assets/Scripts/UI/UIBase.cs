@@ -245,9 +245,6 @@ namespace Assets.Scripts.UI
 
         private void OnDestroy()
         {
-            var parent = Parent as UIBase;
-            if (parent != null)
-                parent.Remove(this);
             OnDestroyInternal();
             var parent = Parent as UIBase;
             if (parent != null)
