@@ -45,6 +45,7 @@ namespace Stubs.GameServer
             Commands = new CommandTable();
             AccountCommands.Register(Commands);
             PlayerCommands.Register(Commands);
+            FriendCommands.Register(Commands);
         }
 
         public TemplateData Templates { get; private set; }

@@ -55,6 +55,7 @@ namespace Stubs.GameServer
             FriendList = new List<Guid>();
             AppliedFriendList = new List<Guid>();
             AwardedLoginPokemonActivityNumbers = new List<int>();
+            Tree = new TreeEntity { Id = entity.Id };
         }
 
         public Account Account { get; private set; }
@@ -79,6 +80,10 @@ namespace Stubs.GameServer
         public byte ApplyFriendCount { get; set; }
         public byte DestinyTowerLayer { get; set; }
         public byte DestinyTowerSweepCount { get; set; }
+
+        /// <summary>The player's friend tree (planted by FriendCommands on first use: UniqueTreeId 0 until then).</summary>
+        public TreeEntity Tree { get; private set; }
+        public DateTime TreeRipeTime { get; set; }
     }
 
     /// <summary>
@@ -111,6 +116,7 @@ namespace Stubs.GameServer
         public ushort NewPlayerPokemonBagCellCount { get; set; }
         public ushort NewPlayerEquipmentBagCellCount { get; set; }
         public string NewPlayerPokemonBagExpandId { get; set; }
+        public bool NewPlayerTreeRipe { get; set; }
         public string NewPlayerEquipmentBagExpandId { get; set; }
         public string NewPlayerForgeTemplateId { get; set; }
         public byte NewPlayerStageNum { get; set; }
@@ -380,6 +386,11 @@ namespace Stubs.GameServer
                         NewPlayerEquipmentBagExpandId = row.Get("equipmentbagexpandid", string.Empty);
                         NewPlayerForgeTemplateId = row.Get("forgetemplateid", string.Empty);
                         NewPlayerStageNum = (byte)Math.Max(1, row.GetInt64("stagenum"));
+                        NewPlayerTreeRipe = row.Get("treeripe") == "1";
+                        break;
+                    case "SeedPlayer":
+                        var seed = CreatePlayer(NewAccount(null, null), GameServer.GamePath, row.Get("name"), Templates.Find("Player", row.Get("templateid")));
+                        seed.Entity.Level = row.GetByte("level", 1);
                         break;
                     case "CoreSetting":
                         foreach (var name in row.Names)

@@ -33,7 +33,7 @@ namespace Assets.Scripts.UI.NGuiExtend
             for (var cellIndex = 0; cellIndex < GetCellNum(); cellIndex++)
             {
                 var itemIndex = GetItemIndexByCell(cellIndex);
-                var shown = itemIndex < _itemNum;
+                var shown = itemIndex >= 0;
                 GetChildItem(cellIndex).SetActive(shown);
                 if (shown && ItemUpdateEvent != null)
                     ItemUpdateEvent(cellIndex, itemIndex);
@@ -50,9 +50,10 @@ namespace Assets.Scripts.UI.NGuiExtend
             return transform.GetChild(cellIndex).gameObject;
         }
 
+        /// <summary>The item a cell shows, or -1 if it shows none.</summary>
         public int GetItemIndexByCell(int cellIndex)
         {
-            return _firstItemIndex + cellIndex;
+            return _firstItemIndex + cellIndex < _itemNum ? _firstItemIndex + cellIndex : -1;
         }
 
         public int GetItemIndexMinInView()
