@@ -222,6 +222,8 @@ namespace Assets.Scripts.UI.Friend
         protected override void InitializeComponents()
         {
             InitGameObject();
+            _myFriendToggle.group = _treeToggle.group = _addFriendToggle.group = _blacklistToggle.group = 91;
+            _recommendToggle.group = _requestToggle.group = 92;
             AddUIEventListener();
         }
         protected override void OnStartInternal(IUIParameter param)
