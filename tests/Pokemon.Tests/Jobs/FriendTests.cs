@@ -40,6 +40,28 @@ namespace Pokemon.Tests.Jobs
             });
         }
 
+        /// <summary>
+        /// AccountAndPlayerTests.EnterWithNewPlayer, waiting at each step for the screen it needs (a loaded machine
+        /// can hold a network answer past the 90 still frames).
+        /// </summary>
+        private static GamePlayer Enter(string name)
+        {
+            var player = GamePlayer.Boot();
+            Do(player, p => { }, "btnEnterGame");
+            Do(player, p => p.Click("btnEnterGame"), "PlayerNameInput");
+            player.Act(p => p.Type("PlayerNameInput", name));
+            Do(player, p => p.Click("CreatePlayerButton"), "UI_MainMenu/ButtonFriend");
+            return player;
+        }
+
+        /// <summary>Acts, then runs until a shown line contains <paramref name="shows"/>.</summary>
+        private static void Do(GamePlayer player, Action<GamePlayer> action, string shows)
+        {
+            player.Act(action);
+            for (var i = 0; i < 20 && player.Lines(shows).Length == 0; i++)
+                player.RunUntilStable();
+        }
+
         /// <summary>A tap whose answer is a tip (shown 2 s): the tip's text a few frames later.</summary>
         private static string TipAfter(GamePlayer player, string path)
         {
@@ -55,11 +77,11 @@ namespace Pokemon.Tests.Jobs
         {
             var nameA = AccountAndPlayerTests.NewPlayerName();
             var nameB = AccountAndPlayerTests.NewPlayerName();
-            using (var a = AccountAndPlayerTests.EnterWithNewPlayer(nameA))
-            using (AccountAndPlayerTests.EnterWithNewPlayer(nameB))
+            using (var a = Enter(nameA))
+            using (Enter(nameB))
             {
-                a.Act(p => p.Click("ButtonFriend"));
-                a.Act(p => p.Click("AddFriendTog"));
+                Do(a, p => p.Click("ButtonFriend"), "我的果树");
+                Do(a, p => p.Click("AddFriendTog"), "RecommendPage/Scroll View/Grid/AddFriendItemPrefab(Clone)#2/Name");
                 Assert.Contains(a.Lines("RecommendPage/Scroll View/Grid/"), l => l.EndsWith("/Name  label \"" + nameB + "\""));
                 Assert.Contains(a.Lines("RecommendPage/Scroll View/Grid/"), l => l.EndsWith("/Name  label \"Misty\""));
 
@@ -67,9 +89,9 @@ namespace Pokemon.Tests.Jobs
                 Assert.Empty(a.Lines("SearchResultPage/"));
 
                 a.Act(p => p.Type("SearchInput", nameB));
-                a.Act(p => p.Click("SearchButton"));
+                Do(a, p => p.Click("SearchButton"), "SearchResultPage/ItemPos/AddFriendItemPrefab(Clone)/Name");
                 Assert.Contains("\"" + nameB + "\"", a.Lines("SearchResultPage/ItemPos/AddFriendItemPrefab(Clone)/Name").Single());
-                a.Act(p => p.Click("SearchResultPage/ItemPos/AddFriendItemPrefab(Clone)/ApplyButton"));
+                Do(a, p => p.Click("SearchResultPage/ItemPos/AddFriendItemPrefab(Clone)/ApplyButton"), "已申请");
 
                 Assert.Contains("已申请", a.Lines("SearchResultPage/ItemPos/AddFriendItemPrefab(Clone)/ApplyButton/Label").Single());
                 Assert.Contains(Find(nameB).Id, Find(nameA).AppliedFriendList);
@@ -82,31 +104,33 @@ namespace Pokemon.Tests.Jobs
             var nameA = AccountAndPlayerTests.NewPlayerName();
             var nameB = AccountAndPlayerTests.NewPlayerName();
             var nameC = AccountAndPlayerTests.NewPlayerName();
-            using (var a = AccountAndPlayerTests.EnterWithNewPlayer(nameA))
-            using (var b = AccountAndPlayerTests.EnterWithNewPlayer(nameB))
-            using (var c = AccountAndPlayerTests.EnterWithNewPlayer(nameC))
+            using (var a = Enter(nameA))
+            using (var b = Enter(nameB))
+            using (var c = Enter(nameC))
             {
                 foreach (var applicant in new[] { b, c })
                 {
-                    applicant.Act(p => p.Click("ButtonFriend"));
+                    Do(applicant, p => p.Click("ButtonFriend"), "我的果树");
                     applicant.Act(p => p.Click("AddFriendTog"));
                     applicant.Act(p => p.Type("SearchInput", nameA));
-                    applicant.Act(p => p.Click("SearchButton"));
-                    applicant.Act(p => p.Click("SearchResultPage/ItemPos/AddFriendItemPrefab(Clone)/ApplyButton"));
+                    Do(applicant, p => p.Click("SearchButton"), "SearchResultPage/ItemPos/AddFriendItemPrefab(Clone)/ApplyButton");
+                    Do(applicant, p => p.Click("SearchResultPage/ItemPos/AddFriendItemPrefab(Clone)/ApplyButton"), "已申请");
                 }
 
-                a.Act(p => p.Click("ButtonFriend"));
+                Do(a, p => p.Click("ButtonFriend"), "我的果树");
                 a.Act(p => p.Click("AddFriendTog"));
-                a.Act(p => p.Click("RequestTog"));
+                Do(a, p => p.Click("RequestTog"), Requests + "AddFriendItemPrefab(Clone)#2/Name");
                 Assert.Equal(new[] { nameB, nameC }, a.Lines(Requests).Where(l => l.Contains("/Name  ")).Select(l => l.Split('"')[1]));
-                a.Act(p => p.Click(Requests + "AddFriendItemPrefab(Clone)#1/AgreeButton"));
+                Do(a, p => p.Click(Requests + "AddFriendItemPrefab(Clone)#1/AgreeButton"), Requests + "AddFriendItemPrefab(Clone)/Name");
                 a.Act(p => p.Click(Requests + "AddFriendItemPrefab(Clone)/DeleteButton"));
+                for (var i = 0; i < 20 && a.Lines(Requests).Length > 0; i++)
+                    a.RunUntilStable();
                 Assert.Empty(a.Lines(Requests));
 
                 Assert.Equal(new[] { Find(nameB).Id }, Find(nameA).FriendList);
                 Assert.Equal(new[] { Find(nameA).Id }, Find(nameB).FriendList);
                 Assert.Empty(Find(nameC).AppliedFriendList);
-                a.Act(p => p.Click("MyFriendTog"));
+                Do(a, p => p.Click("MyFriendTog"), "MyFriendItem1/Name");
                 Assert.Contains("\"" + nameB + "\"", a.Lines("MyFriendContent/Scroll View/Grid/MyFriendItem1/Name").Single());
                 Assert.Empty(a.Lines("MyFriendItem2/Name"));
             }
@@ -117,12 +141,12 @@ namespace Pokemon.Tests.Jobs
         {
             var nameA = AccountAndPlayerTests.NewPlayerName();
             var nameB = AccountAndPlayerTests.NewPlayerName();
-            using (var a = AccountAndPlayerTests.EnterWithNewPlayer(nameA))
-            using (AccountAndPlayerTests.EnterWithNewPlayer(nameB))
+            using (var a = Enter(nameA))
+            using (Enter(nameB))
             {
                 MakeFriends(nameA, nameB);
-                a.Act(p => p.Click("ButtonFriend"));
-                a.Act(p => p.Click("MyFriendTog"));
+                Do(a, p => p.Click("ButtonFriend"), "我的果树");
+                Do(a, p => p.Click("MyFriendTog"), "MyFriendItem1/Name");
                 a.Act(p => p.Click("MyFriendItem1/ViewButton"));
                 Assert.Contains("\"" + nameB + "\"", a.Lines("UI_ViewPlayerDetails/Name").Single());
                 Assert.Contains("\"1\"", a.Lines("UI_ViewPlayerDetails/LevelValue").Single());
@@ -131,7 +155,9 @@ namespace Pokemon.Tests.Jobs
 
                 a.Act(p => p.Click("UI_ViewPlayerDetails/DeleteFriendButton"));
                 Assert.Contains("确认删除此好友", a.Lines("MessageBox/Message").Single());
-                a.Act(p => p.Click("MessageBox/BtnOK"));
+                Do(a, p => p.Click("MessageBox/BtnOK"), "UI_Friend/MyFriendTog");
+                for (var i = 0; i < 20 && a.Lines("UI_ViewPlayerDetails").Length > 0; i++)
+                    a.RunUntilStable();
 
                 Assert.Empty(a.Lines("UI_ViewPlayerDetails"));
                 Assert.Empty(a.Lines("MyFriendItem1/Name"));
@@ -144,12 +170,12 @@ namespace Pokemon.Tests.Jobs
         public void GatheringTheRipeOwnTreeGivesBerriesAndMoneyThenTheOwnerWatersItOnce()
         {
             var name = AccountAndPlayerTests.NewPlayerName();
-            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
+            using (var player = Enter(name))
             {
-                player.Act(p => p.Click("ButtonFriend"));
+                Do(player, p => p.Click("ButtonFriend"), "我的果树");
                 Assert.Contains("\"3/3\"", player.Lines("TreeContent/ProgressBar/Label").Single());
 
-                player.Act(p => p.Click("HarvestButton"));
+                Do(player, p => p.Click("HarvestButton"), "HarvestFruitDetails/Scroll View/Content");
                 var gathered = player.Lines("HarvestFruitDetails/Scroll View/Content").Single();
                 Assert.Contains("获得了2个樱桃果", gathered);
                 Assert.Contains("获得了1个橙橙果", gathered);
@@ -157,9 +183,9 @@ namespace Pokemon.Tests.Jobs
                 Assert.Equal(10500ul, Find(name).Entity.GameMoney);
                 Assert.Equal(2, Find(name).Entity.ItemInventory.GetItemCount("item0090"));
 
-                player.Act(p => p.Click("HarvestFruitDetails/EnterButton"));
+                Do(player, p => p.Click("HarvestFruitDetails/EnterButton"), "0/5");
                 Assert.Contains("\"0/5\"", player.Lines("TreeContent/ProgressBar/Label").Single());
-                player.Act(p => p.Click("WaterButton"));
+                Do(player, p => p.Click("WaterButton"), "WaterTip");
                 Assert.Contains("\"1/5\"", player.Lines("TreeContent/ProgressBar/Label").Single());
                 Assert.Equal(name, Find(name).Tree.BeWateredHistory.Single().PlayerName);
                 Assert.Contains("快去呼唤好友们帮忙浇水", player.Lines("TreeContent/WaterTip").Single());
@@ -172,38 +198,38 @@ namespace Pokemon.Tests.Jobs
         {
             var nameA = AccountAndPlayerTests.NewPlayerName();
             var nameB = AccountAndPlayerTests.NewPlayerName();
-            using (var a = AccountAndPlayerTests.EnterWithNewPlayer(nameA))
-            using (var b = AccountAndPlayerTests.EnterWithNewPlayer(nameB))
+            using (var a = Enter(nameA))
+            using (var b = Enter(nameB))
             {
                 MakeFriends(nameA, nameB);
                 _game.Server.WithWorld(world => Find(nameA).Tree.TodayStealCount = 5);
-                a.Act(p => p.Click("ButtonFriend"));
+                Do(a, p => p.Click("ButtonFriend"), "我的果树");
                 Assert.Contains("\"" + nameB + "\"", a.Lines("TreeContent/FriendList/Scroll View/Grid/Item0/Label").Single());
-                a.Act(p => p.Click("Grid/Item0"));
+                Do(a, p => p.Click("Grid/Item0"), "StealButton");
                 Assert.Contains("剩余偷取次数0/5", a.Lines("TreeContent/SurplusStealTimes").Single());
                 Assert.Contains("PlayerStealTreeOverMax", TipAfter(a, "StealButton"));
                 Assert.Empty(Find(nameB).Tree.BeStolenHistory);
 
                 _game.Server.WithWorld(world => Find(nameA).Tree.TodayStealCount = 0);
-                a.Act(p => p.Click("MyTreeButton"));
-                a.Act(p => p.Click("Grid/Item0"));
-                a.Act(p => p.Click("StealButton"));
+                Do(a, p => p.Click("MyTreeButton"), "我的果树");
+                Do(a, p => p.Click("Grid/Item0"), "StealButton");
+                Do(a, p => p.Click("StealButton"), "HarvestFruitDetails/Scroll View/Content");
                 Assert.Contains("成功偷取1个", a.Lines("HarvestFruitDetails/Scroll View/Content").Single());
                 Assert.Contains("\"2/3\"", a.Lines("TreeContent/ProgressBar/Label").Single());
                 Assert.Contains("button (disabled)", a.Lines("TreeContent/StealButton  ").Single());
                 Assert.Equal(nameA, Find(nameB).Tree.BeStolenHistory.Single().PlayerName);
 
-                b.Act(p => p.Click("ButtonFriend"));
-                b.Act(p => p.Click("HarvestButton"));
+                Do(b, p => p.Click("ButtonFriend"), "我的果树");
+                Do(b, p => p.Click("HarvestButton"), "HarvestFruitDetails/Scroll View/Content");
                 Assert.Contains("获得了1个樱桃果", b.Lines("HarvestFruitDetails/Scroll View/Content").Single());
                 b.Act(p => p.Click("HarvestFruitDetails/EnterButton"));
 
                 a.Act(p => p.Click("HarvestFruitDetails/EnterButton"));
-                a.Act(p => p.Click("Grid/Item0"));
-                a.Act(p => p.Click("WaterButton"));
+                Do(a, p => p.Click("Grid/Item0"), "WaterButton");
+                Do(a, p => p.Click("WaterButton"), "已浇灌");
                 Assert.Contains("\"1/5\"", a.Lines("TreeContent/ProgressBar/Label").Single());
 
-                b.Act(p => p.Click("GrowthRecordButton"));
+                Do(b, p => p.Click("GrowthRecordButton"), "GrowthRecordDetails/Scroll View/Table/");
                 var record = b.Lines("GrowthRecordDetails/Scroll View/Table/").Single();
                 Assert.Contains(nameA + "[-]:", record);
                 Assert.Contains("浇水", record);
