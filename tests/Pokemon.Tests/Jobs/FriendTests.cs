@@ -160,6 +160,7 @@ namespace Pokemon.Tests.Jobs
                     a.RunUntilStable();
 
                 Assert.Empty(a.Lines("UI_ViewPlayerDetails"));
+                Assert.Empty(a.Lines("MessageBox/"));
                 Assert.Empty(a.Lines("MyFriendItem1/Name"));
                 Assert.Empty(Find(nameA).FriendList);
                 Assert.Empty(Find(nameB).FriendList);

@@ -94,8 +94,7 @@ namespace Assets.Scripts.UI
 
         private void CloseMessageBox(Action callback)
         {
-            if (_closeAsOKOrCancel || callback == null)
-                _messageBox.SetActive(false);
+            _messageBox.SetActive(false);
             if (callback != null)
                 callback();
         }
