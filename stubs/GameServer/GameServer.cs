@@ -46,6 +46,11 @@ namespace Stubs.GameServer
             AccountCommands.Register(Commands);
             PlayerCommands.Register(Commands);
             FriendCommands.Register(Commands);
+            DestinyTowerCommands.Register(Commands);
+            GuildCommands.Register(Commands);
+            BackpackCommands.Register(Commands);
+            ShopCommands.Register(Commands);
+            RechargeCommands.Register(Commands);
         }
 
         public TemplateData Templates { get; private set; }

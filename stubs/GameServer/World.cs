@@ -84,6 +84,8 @@ namespace Stubs.GameServer
         /// <summary>The player's friend tree (planted by FriendCommands on first use: UniqueTreeId 0 until then).</summary>
         public TreeEntity Tree { get; private set; }
         public DateTime TreeRipeTime { get; set; }
+        /// <summary>The player's shop (ShopCommands), null until the first visit.</summary>
+        public ShopEntity Shop { get; set; }
     }
 
     /// <summary>
@@ -120,6 +122,8 @@ namespace Stubs.GameServer
         public string NewPlayerEquipmentBagExpandId { get; set; }
         public string NewPlayerForgeTemplateId { get; set; }
         public byte NewPlayerStageNum { get; set; }
+        public string NewPlayerItems { get; set; }
+        public string NewPlayerEquipments { get; set; }
 
         /// <summary>Where the server writes warnings (null: nowhere).</summary>
         public TextWriter Log { get; set; }
@@ -133,6 +137,9 @@ namespace Stubs.GameServer
         {
             get { return _players.Values; }
         }
+
+        /// <summary>The guilds of all servers (GuildCommands).</summary>
+        public readonly List<GuildState> Guilds = new List<GuildState>();
 
         #region Accounts and sessions
 
@@ -321,6 +328,8 @@ namespace Stubs.GameServer
                 entity.PokemonCount = 1;
             }
 
+            BackpackCommands.GiveNewPlayerItems(this, entity);
+
             var player = new PlayerState(account, serverPath, entity);
             player.ApplyFriendCount = NewCoreSetting(null).MaxApplyFriendCount;
             _players[entity.Id] = player;
@@ -391,6 +400,8 @@ namespace Stubs.GameServer
                     case "SeedPlayer":
                         var seed = CreatePlayer(NewAccount(null, null), GameServer.GamePath, row.Get("name"), Templates.Find("Player", row.Get("templateid")));
                         seed.Entity.Level = row.GetByte("level", 1);
+                        NewPlayerItems = row.Get("items", string.Empty);
+                        NewPlayerEquipments = row.Get("equipments", string.Empty);
                         break;
                     case "CoreSetting":
                         foreach (var name in row.Names)
