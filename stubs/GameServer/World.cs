@@ -84,6 +84,7 @@ namespace Stubs.GameServer
         /// <summary>The player's friend tree (planted by FriendCommands on first use: UniqueTreeId 0 until then).</summary>
         public TreeEntity Tree { get; private set; }
         public DateTime TreeRipeTime { get; set; }
+
         /// <summary>The player's shop (ShopCommands), null until the first visit.</summary>
         public ShopEntity Shop { get; set; }
     }
@@ -395,13 +396,13 @@ namespace Stubs.GameServer
                         NewPlayerEquipmentBagExpandId = row.Get("equipmentbagexpandid", string.Empty);
                         NewPlayerForgeTemplateId = row.Get("forgetemplateid", string.Empty);
                         NewPlayerStageNum = (byte)Math.Max(1, row.GetInt64("stagenum"));
+                        NewPlayerItems = row.Get("items", string.Empty);
+                        NewPlayerEquipments = row.Get("equipments", string.Empty);
                         NewPlayerTreeRipe = row.Get("treeripe") == "1";
                         break;
                     case "SeedPlayer":
                         var seed = CreatePlayer(NewAccount(null, null), GameServer.GamePath, row.Get("name"), Templates.Find("Player", row.Get("templateid")));
                         seed.Entity.Level = row.GetByte("level", 1);
-                        NewPlayerItems = row.Get("items", string.Empty);
-                        NewPlayerEquipments = row.Get("equipments", string.Empty);
                         break;
                     case "CoreSetting":
                         foreach (var name in row.Names)

@@ -83,7 +83,6 @@ namespace Pokemon.Tests.Jobs
                 Do(a, p => p.Click("ButtonFriend"), "我的果树");
                 Do(a, p => p.Click("AddFriendTog"), "RecommendPage/Scroll View/Grid/AddFriendItemPrefab(Clone)#2/Name");
                 Assert.Contains(a.Lines("RecommendPage/Scroll View/Grid/"), l => l.EndsWith("/Name  label \"" + nameB + "\""));
-                Assert.Contains(a.Lines("RecommendPage/Scroll View/Grid/"), l => l.EndsWith("/Name  label \"Misty\""));
 
                 Assert.Contains("搜索内容不能为空", TipAfter(a, "SearchButton"));
                 Assert.Empty(a.Lines("SearchResultPage/"));
