@@ -56,6 +56,7 @@ namespace Stubs.GameServer
             AppliedFriendList = new List<Guid>();
             AwardedLoginPokemonActivityNumbers = new List<int>();
             Mails = new List<MailEntity>();
+            Tree = new TreeEntity { Id = entity.Id };
         }
 
         public Account Account { get; private set; }
@@ -80,6 +81,10 @@ namespace Stubs.GameServer
         public byte ApplyFriendCount { get; set; }
         public byte DestinyTowerLayer { get; set; }
         public byte DestinyTowerSweepCount { get; set; }
+
+        /// <summary>The player's friend tree (planted by FriendCommands on first use: UniqueTreeId 0 until then).</summary>
+        public TreeEntity Tree { get; private set; }
+        public DateTime TreeRipeTime { get; set; }
 
         /// <summary>The player's shop (ShopCommands), null until the first visit.</summary>
         public ShopEntity Shop { get; set; }
@@ -120,6 +125,7 @@ namespace Stubs.GameServer
         public ushort NewPlayerPokemonBagCellCount { get; set; }
         public ushort NewPlayerEquipmentBagCellCount { get; set; }
         public string NewPlayerPokemonBagExpandId { get; set; }
+        public bool NewPlayerTreeRipe { get; set; }
         public string NewPlayerEquipmentBagExpandId { get; set; }
         public string NewPlayerForgeTemplateId { get; set; }
         public byte NewPlayerStageNum { get; set; }
@@ -413,6 +419,11 @@ namespace Stubs.GameServer
                         NewPlayerStageNum = (byte)Math.Max(1, row.GetInt64("stagenum"));
                         NewPlayerItems = row.Get("items", string.Empty);
                         NewPlayerEquipments = row.Get("equipments", string.Empty);
+                        NewPlayerTreeRipe = row.Get("treeripe") == "1";
+                        break;
+                    case "SeedPlayer":
+                        var seed = CreatePlayer(NewAccount(null, null), GameServer.GamePath, row.Get("name"), Templates.Find("Player", row.Get("templateid")));
+                        seed.Entity.Level = row.GetByte("level", 1);
                         break;
                     case "Mail":
                         NewPlayerMails.Add(MailCommands.FromSeed(row));
