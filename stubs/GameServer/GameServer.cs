@@ -24,7 +24,7 @@ namespace Stubs.GameServer
     /// </list>
     /// Requests are answered one at a time.
     /// </summary>
-    public sealed class GameServer : IDisposable
+    public sealed partial class GameServer : IDisposable
     {
         public const string GamePath = "/game";
         public const string UpdatePath = "/update/";
@@ -54,6 +54,7 @@ namespace Stubs.GameServer
             RankListCommands.Register(Commands);
             MagnificentMatchCommands.Register(Commands);
             RedEnvelopeCommands.Register(Commands);
+            PlatformCommands.Register(Commands);
         }
 
         public TemplateData Templates { get; private set; }
@@ -126,6 +127,7 @@ namespace Stubs.GameServer
             listener.Start();
             _listener = listener;
             Port = port;
+            World.BaseUri = BaseUri;
             _loop = Task.Run(() => Loop(listener));
         }
 
@@ -191,6 +193,8 @@ namespace Stubs.GameServer
                     ServeStatus(http);
                 else if (method == "POST" && IsGamePath(path))
                     ServePacket(http, path);
+                else if ((method == "GET" || method == "HEAD") && ServeAvatar(http, path))
+                    return;
                 else
                     Answer(http, 404, "text/plain", System.Text.Encoding.UTF8.GetBytes("Not found"));
             }

@@ -353,7 +353,7 @@ namespace Stubs.GameServer
             if (entity.RefreshArenaShopHours == null)
                 entity.RefreshArenaShopHours = new List<byte>();
             entity.ServerId = serverId ?? entity.ServerId ?? string.Empty;
-            entity.MapServer = entity.MapServer ?? string.Empty;
+            entity.MapServer = ResolveMapServer(entity.MapServer);
             entity.NormalGachaItemTemplateId = entity.NormalGachaItemTemplateId ?? string.Empty;
             entity.RareGachaItemTemplateId = entity.RareGachaItemTemplateId ?? string.Empty;
             entity.MaleGenerateItem = entity.MaleGenerateItem ?? string.Empty;

@@ -48,12 +48,17 @@ namespace UnityEngine
             get { return _className; }
         }
 
+        /// <summary>An object of a Java class that has a stand-in: the call reaches the stand-in's static method of that name.</summary>
         public void Call(string methodName, params object[] args)
         {
+            AndroidJavaStandIns.CallStatic(_className, methodName, args);
         }
 
         public T Call<T>(string methodName, params object[] args)
         {
+            object result;
+            if (AndroidJavaStandIns.CallStatic(_className, methodName, args, out result))
+                return Convert<T>(result);
             return PlainAnswer<T>();
         }
 

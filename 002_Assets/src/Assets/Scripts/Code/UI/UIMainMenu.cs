@@ -766,6 +766,9 @@ namespace Assets.Scripts.UI
             _lblTitle = transform.Find("CdKeyPopup/Window/TitleBg/lblTitle").GetComponent<UILabel>();
             _iptCdkey.defaultText = @"请输入兑换码".@_();
             _lblTitle.text = @"礼包兑换".@_();
+            // the handlers the popup's prefab wired
+            EventDelegate.Set(transform.Find("CdKeyPopup/Window/btnOk").GetComponent<UIButton>().onClick, OnCdkeyOk);
+            EventDelegate.Set(transform.Find("CdKeyPopup/Window/btnCancel").GetComponent<UIButton>().onClick, OnCdkeyCancel);
             _lbfightBtn = transform.Find("BottomArea/Bottom1/ButtonCircle/Label").GetComponent<UILabel>();
             _activityBanner = transform.Find("TopBg/AdvBg/Texture").GetComponent<UITexture>();
             _activityBanner.GetComponent<UIEventListener>().onClick += o => ButtonActivity_Click(ButtonActivity.gameObject);
