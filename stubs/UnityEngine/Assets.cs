@@ -178,13 +178,19 @@ namespace UnityEngine
         Fill = 3
     }
 
-    /// <summary>The handheld device: movies are not played (the call returns at once, as when the player skips it).</summary>
+    /// <summary>
+    /// The handheld device's movie player. Nothing is shown: the movie "plays" and the call returns once it has
+    /// ended, as on the device; with CancelOnInput the player's tap that ends it comes at once. The log says so.
+    /// </summary>
     public static class Handheld
     {
         public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode,
             FullScreenMovieScalingMode scalingMode)
         {
-            return false;
+            Debug.Log("Handheld: movie " + path + (controlMode == FullScreenMovieControlMode.CancelOnInput
+                ? " played full screen, ended by a tap"
+                : " played full screen to its end"));
+            return true;
         }
     }
 

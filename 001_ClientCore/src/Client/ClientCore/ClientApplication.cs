@@ -122,6 +122,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core
             _cameraManager.Init();
             _audioManager.Init();
             _networkManager.Init(localMode);
+            AttachDebugHud();
         }
 
         #endregion

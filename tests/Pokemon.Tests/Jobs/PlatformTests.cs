@@ -1,0 +1,113 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityPlayer;
+using Xunit;
+
+namespace Pokemon.Tests.Jobs
+{
+    [Collection("game")]
+    public class PlatformTests
+    {
+        private readonly GameFixture _game;
+
+        public PlatformTests(GameFixture game)
+        {
+            _game = game;
+        }
+
+        private static object Instance(GamePlayer player, string typeName)
+        {
+            return player.Get(player.GameType(typeName), "Instance");
+        }
+
+        /// <summary>Clicks and runs a few frames: the 2 s tip is still up.</summary>
+        private static string TipAfterClick(GamePlayer player, string path)
+        {
+            player.Click(path);
+            player.Frames(20);
+            var tip = player.Lines("TipBox/Label").Single();
+            player.RunUntilStable();
+            return tip;
+        }
+
+        private static bool Logged(GamePlayer player, string text)
+        {
+            return player.Log.Any(line => line.Message.Contains(text));
+        }
+
+        [Fact]
+        public void AnAvatarPickedFromTheAlbumIsUploadedSavedAndShownAgainFromItsCache()
+        {
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(AccountAndPlayerTests.NewPlayerName()))
+            {
+                var id = (Guid)player.Get(player.GameType("Dalnolio.Pokemon.ClientLibrary.Core.ClientApplication"), "Instance.CurrentPlayer.Id");
+                var iconId = "1_" + id + ".png";
+                player.Act(p => p.Click("AvatorUITexture"));
+                Assert.Contains("texture icon_player01", player.Lines("UI_ViewPlayerDetails/Texture").Single());
+
+                player.Act(p => p.Click("ChangePhotoButton"));
+                Assert.Contains("texture 1_" + id, player.Lines("UI_ViewPlayerDetails/Texture").Single());
+                Assert.Contains("texture 1_" + id, player.Lines("UI_MainMenu/AvatorUITexture").Single());
+                Assert.Equal(iconId, player.Get(player.GameType("Dalnolio.Pokemon.ClientLibrary.Core.ClientApplication"), "Instance.CurrentPlayer.AvatarIconId"));
+                var saved = _game.Server.WithWorld(world => world.FindPlayer(id).Entity.AvatarIconId);
+                Assert.Equal(iconId, saved);
+                Assert.True(File.Exists(player.Get(player.GameType("Dalnolio.Pokemon.ClientLibrary.Core.Utilities.GamePath"), "AssetBundlePath") + "/PlayerIconCache/" + iconId));
+
+                // the server no longer has the picture: the screen shows it from the cache
+                _game.Server.WithWorld(world => world.Avatars.Remove(iconId));
+                player.Act(p => p.Click("CloseDetailsButton"));
+                Assert.Empty(player.Lines("UI_ViewPlayerDetails"));
+                player.Act(p => p.Click("AvatorUITexture"));
+                Assert.Contains("texture 1_" + id, player.Lines("UI_ViewPlayerDetails/Texture").Single());
+            }
+        }
+
+        [Fact]
+        public void ACdKeyIsExchangedOnceAndAnEmptyOrWrongKeyIsRefused()
+        {
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(AccountAndPlayerTests.NewPlayerName()))
+            {
+                player.Act(p => p.Click("ButtonGift"));
+                Assert.Contains("\"礼包兑换\"", player.Lines("CdKeyPopup/Window/TitleBg/lblTitle").Single());
+
+                Assert.Contains("请先输入兑换码", TipAfterClick(player, "CdKeyPopup/Window/btnOk"));
+                player.Act(p => p.Type("iptCDKey", "PIKA2016"));
+                Assert.Contains("兑换码错误", TipAfterClick(player, "CdKeyPopup/Window/btnOk"));
+                Assert.Empty(player.Lines("CdKeyPopup"));
+
+                player.Act(p => p.Click("ButtonGift"));
+                player.Act(p => p.Type("iptCDKey", " PIKA2015 "));
+                Assert.Contains("兑换成功，请检查邮件领取", TipAfterClick(player, "CdKeyPopup/Window/btnOk"));
+
+                player.Act(p => p.Click("ButtonGift"));
+                player.Act(p => p.Type("iptCDKey", "pika2015"));
+                Assert.Contains("兑换码已被使用", TipAfterClick(player, "CdKeyPopup/Window/btnOk"));
+                player.Act(p => p.Click("ButtonGift"));
+                player.Act(p => p.Click("CdKeyPopup/Window/btnCancel"));
+                Assert.Empty(player.Lines("CdKeyPopup"));
+            }
+        }
+
+        [Fact]
+        public void TheSoundToggleSwitchesTheMusicAndTheSettingIsKept()
+        {
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(AccountAndPlayerTests.NewPlayerName()))
+            {
+                var audio = Instance(player, "Dalnolio.Pokemon.ClientLibrary.Core.Managers.AudioManager");
+                Assert.Contains("toggle on", player.Lines("UI_MainMenu/ChkAudio").Single());
+
+                player.Act(p => p.Click("UI_MainMenu/ChkAudio"));
+                Assert.Contains("toggle off", player.Lines("UI_MainMenu/ChkAudio").Single());
+                Assert.Equal(false, player.Invoke(audio, "GetMusicIsOpen"));
+                Assert.Equal(0, player.InvokeStatic("UnityEngine.PlayerPrefs", "GetInt", "MusicState", 1));
+                Assert.Equal(0f, player.Get(player.PluginsAssembly.GetType("NGUITools"), "soundVolume"));
+
+                player.Act(p => p.Click("UI_MainMenu/ChkAudio"));
+                Assert.Contains("toggle on", player.Lines("UI_MainMenu/ChkAudio").Single());
+                Assert.Equal(true, player.Invoke(audio, "GetMusicIsOpen"));
+                Assert.Equal(1f, player.Get(player.PluginsAssembly.GetType("NGUITools"), "soundVolume"));
+            }
+        }
+    }
+}
