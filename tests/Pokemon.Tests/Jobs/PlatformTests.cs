@@ -109,5 +109,85 @@ namespace Pokemon.Tests.Jobs
                 Assert.Equal(1f, player.Get(player.PluginsAssembly.GetType("NGUITools"), "soundVolume"));
             }
         }
+
+        [Fact]
+        public void AVideoPlaysFullScreenUntilTappedAndItsPlayerGoesAway()
+        {
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(AccountAndPlayerTests.NewPlayerName()))
+            {
+                var platform = Instance(player, "Assets.Scripts.Platform.PlatformFunctions");
+                var url = (string)player.Invoke(platform, "GetUrlForWWW", "/sdcard/intro.mp4");
+                Assert.Equal("file:///sdcard/intro.mp4", url);
+                player.Invoke(platform, "PlayVideo", url, null);
+                player.Frames(1);
+                Assert.True(Logged(player, "Handheld: movie file:///sdcard/intro.mp4 played full screen, ended by a tap"));
+                var go = player.InvokeStatic("UnityEngine.GameObject", "Find", "VideoPlayer");
+                Assert.NotNull(go);
+                Assert.Null(player.Invoke(go, "GetComponent", player.GameType("Assets.Scripts.Platform.VideoPlayer")));
+            }
+        }
+
+        [Fact]
+        public void TheCameraManagerFindsTheUiCameraAndAScenesCameraCarriesTheAudioListener()
+        {
+            using (var player = GamePlayerExtensions.BootToFirstScreen())
+            {
+                var cameras = Instance(player, "Dalnolio.Pokemon.ClientLibrary.Core.Managers.CameraManager");
+                var uiCamera = player.Get(cameras, "UICamera");
+                Assert.NotNull(uiCamera);
+                Assert.Equal("Camera", player.Get(uiCamera, "gameObject.name"));
+
+                var scenes = Instance(player, "Dalnolio.Pokemon.ClientLibrary.Core.Managers.SceneManager");
+                var scene = Activator.CreateInstance(player.GameType("Dalnolio.Pokemon.ClientLibrary.Core.Scenes.MainScene"));
+                var listener = player.Get(Instance(player, "Dalnolio.Pokemon.ClientLibrary.Core.Managers.AudioManager"), "_audioListenerObject.transform");
+                player.Invoke(player.Get(scenes, "SceneInitializing"), "Invoke", scene);
+                var main = player.Get(cameras, "MainCamera");
+                Assert.Same(uiCamera, main);
+                Assert.Same(player.Get(main, "transform"), player.Get(listener, "parent"));
+                player.Invoke(player.Get(scenes, "SceneUnloading"), "Invoke", scene);
+                Assert.Null(player.Get(listener, "parent"));
+            }
+        }
+
+        [Fact]
+        public void TheSdksLogoutLoginSwitchUserAndExitCallbacksReachTheGamesHandling()
+        {
+            using (var player = GamePlayerExtensions.BootToFirstScreen())
+            {
+                Assert.True(Logged(player, "InitSDK result: init success"));
+                var user = player.Lines("NormalLogin/lblCurrentUser").Single();
+                player.ClearLog();
+                player.Act(p => p.Click("btnChangeUser"));
+                Assert.True(Logged(player, "Logout result: logout success"));
+                Assert.True(Logged(player, "Login result: login success"));
+                Assert.Equal(user, player.Lines("NormalLogin/lblCurrentUser").Single());
+
+                // the player switches accounts in the SDK's own menu: the SDK tells the game, which restarts
+                player.InvokeStatic("UnityEngine.Engine", "UnitySendMessage", "SdkCallbackObject", "OnSdkCallback",
+                    "{\"callbackType\":\"SwitchUser\",\"code\":0,\"data\":\"switch\"}");
+                player.Frames(1);
+                Assert.True(Logged(player, "SwitcheUser result: switch"));
+                Assert.True(Logged(player, "Calling Restart..."));
+
+                Assert.Equal(false, player.Get(player.GameType("UnityEngine.Engine"), "QuitRequested"));
+                player.Invoke(Instance(player, "Assets.Scripts.Platform.PlatformFunctions"), "ShowNativeQuitPrompt");
+                player.Frames(1);
+                Assert.True(Logged(player, "ExitSDK result: exit"));
+                Assert.Equal(true, player.Get(player.GameType("UnityEngine.Engine"), "QuitRequested"));
+            }
+        }
+
+        [Fact]
+        public void TheDevelopmentBuildShowsFramesPerSecondAndMemoryInTheDebugHud()
+        {
+            using (var player = GamePlayerExtensions.BootToFirstScreen())
+            {
+                var hud = Instance(player, "Dalnolio.Pokemon.ClientLibrary.Core.DebugTools.DebugInfoHUD");
+                Assert.Equal("Scripts/Singletons", player.Get(hud, "transform.parent.parent.name") + "/" + player.Get(hud, "transform.parent.name"));
+                player.Frames(70);
+                Assert.InRange((int)player.Get(hud, "_lastFps"), 30, 32);
+                Assert.StartsWith("Code ", (string)player.Get(hud, "_memSize"));
+            }
+        }
     }
 }
