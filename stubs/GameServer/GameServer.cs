@@ -24,7 +24,7 @@ namespace Stubs.GameServer
     /// </list>
     /// Requests are answered one at a time.
     /// </summary>
-    public sealed class GameServer : IDisposable
+    public sealed partial class GameServer : IDisposable
     {
         public const string GamePath = "/game";
         public const string UpdatePath = "/update/";
@@ -57,6 +57,7 @@ namespace Stubs.GameServer
             RedEnvelopeCommands.Register(Commands);
             MailCommands.Register(Commands);
             ChatCommands.Register(Commands);
+            PlatformCommands.Register(Commands);
         }
 
         public TemplateData Templates { get; private set; }
@@ -129,6 +130,7 @@ namespace Stubs.GameServer
             listener.Start();
             _listener = listener;
             Port = port;
+            World.BaseUri = BaseUri;
             _loop = Task.Run(() => Loop(listener));
         }
 
@@ -194,6 +196,8 @@ namespace Stubs.GameServer
                     ServeStatus(http);
                 else if (method == "POST" && IsGamePath(path))
                     ServePacket(http, path);
+                else if ((method == "GET" || method == "HEAD") && ServeAvatar(http, path))
+                    return;
                 else
                     Answer(http, 404, "text/plain", System.Text.Encoding.UTF8.GetBytes("Not found"));
             }
