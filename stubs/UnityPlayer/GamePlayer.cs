@@ -176,7 +176,10 @@ namespace UnityPlayer
         {
             const int batch = 10;
             var last = Show();
-            var seen = new List<string>();
+            // what the click or typing itself showed (a tip shown at once) counts as shown meanwhile too
+            var before = (_beforeAction ?? string.Empty).Split('\n');
+            var seen = last.Split('\n').Where(line => !before.Contains(line)).ToList();
+            _beforeAction = null;
             var quiet = 0;
             var ran = 0;
             while (ran < maxFrames && (quiet < quietFrames || last.Length == 0))
@@ -199,7 +202,9 @@ namespace UnityPlayer
             return ran;
         }
 
-        /// <summary>The lines shown during the last RunUntilStable that are gone at its end (a tip box that faded).</summary>
+        private string _beforeAction;
+
+        /// <summary>The lines shown during the last RunUntilStable (or by the click or typing before it) that are gone at its end (a tip box that faded).</summary>
         public string[] ShownMeanwhile { get; private set; } = new string[0];
 
         // ---- reaching the game -------------------------------------------------------------------
