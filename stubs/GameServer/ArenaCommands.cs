@@ -85,14 +85,7 @@ namespace Stubs.GameServer
             place.Records.Add(new ArenaRecord { At = now, Entity = Record(enemyEntity, true, true, rank, world.ArenaRankOf(place)) });
             enemy.Records.Add(new ArenaRecord { At = now, Entity = Record(BasePlayer(world, place), false, false, enemyRank, world.ArenaRankOf(enemy)) });
 
-            var fight = new Dalnolio.Pokemon.ServerClientShared.Entities.Entity.Record { Win = true, EnemeyName = enemyEntity.Name };
-            foreach (var id in player.Entity.FightPokemons)
-            {
-                PokemonEntity pokemon;
-                if (player.Entity.PokemonInventoryEntity.Pokemons.TryGetValue(id, out pokemon))
-                    fight.PlayerFightPokemonInfos.Add(FightInfo(world, pokemon.Id, pokemon.TemplateId, pokemon.Level, GroupTypes.Player, true));
-            }
-            fight.EnemyFightPokemonsInfos.AddRange(EnemyFightInfos(world, enemy));
+            var fight = FightRecords.Won(world, player, enemyEntity.Name, 0, EnemyFightInfos(world, enemy));
 
             var response = new FightWithPlayerResponse
             {
@@ -311,32 +304,8 @@ namespace Stubs.GameServer
         private static IEnumerable<FightPokemonInfo> EnemyFightInfos(World world, ArenaPlace enemy)
         {
             if (enemy.Player == null)
-            {
-                yield return FightInfo(world, Guid.NewGuid(), enemy.RobotPokemonId, enemy.RobotPokemonLevel, GroupTypes.Robot, false);
-                yield break;
-            }
-            foreach (var id in enemy.Player.Entity.FightPokemons)
-            {
-                PokemonEntity pokemon;
-                if (enemy.Player.Entity.PokemonInventoryEntity.Pokemons.TryGetValue(id, out pokemon))
-                    yield return FightInfo(world, pokemon.Id, pokemon.TemplateId, pokemon.Level, GroupTypes.Player, false);
-            }
-        }
-
-        private static FightPokemonInfo FightInfo(World world, Guid id, string templateId, byte level, GroupTypes group, bool isPlayer)
-        {
-            var template = world.Templates.Find("Pokemon", templateId);
-            return new FightPokemonInfo
-            {
-                Id = id,
-                GroupType = group,
-                MaxHp = 100,
-                Ismale = true,
-                Level = level,
-                Name = template == null ? string.Empty : template.Get("name", string.Empty),
-                AvatarId = template == null ? string.Empty : template.Get("picturelittle", string.Empty),
-                IsPlayer = isPlayer
-            };
+                return new[] { FightRecords.Info(world, Guid.NewGuid(), enemy.RobotPokemonId, enemy.RobotPokemonLevel, GroupTypes.Robot, false) };
+            return FightRecords.FightPokemons(world, enemy.Player, false);
         }
 
         /// <summary>A shop of the ArenaShop.xml rows, one slot each, refreshed now.</summary>

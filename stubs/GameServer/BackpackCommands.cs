@@ -32,10 +32,7 @@ namespace Stubs.GameServer
             }
             foreach (var templateId in Split(world.NewPlayerEquipments))
             {
-                var equipment = PlayerEquipmentEntity.CreateForNet();
-                equipment.Id = Guid.NewGuid();
-                equipment.TemplateId = templateId;
-                entity.PlayerEquipmentInventory.Equipments.Add(equipment.Id, equipment);
+                world.AddNewEquipment(entity, templateId);
             }
         }
 
@@ -166,19 +163,7 @@ namespace Stubs.GameServer
             var random = new Random();
             for (var i = 0; i < request.Count * Math.Max(1, egg.GetInt32("lootcount", 1)); i++)
             {
-                var pokemon = PokemonEntity.CreateForNet();
-                pokemon.Id = Guid.NewGuid();
-                pokemon.TemplateId = loot[random.Next(loot.Length)];
-                pokemon.Level = 1;
-                pokemon.IsMale = random.Next(2) == 0;
-                pokemon.CreateTime = DateTime.Now;
-                var pokemonTemplate = context.World.Templates.Find("Pokemon", pokemon.TemplateId);
-                var skillCount = pokemonTemplate == null ? 0 : pokemonTemplate.GetByte("skillcount");
-                for (var s = 0; s < skillCount; s++)
-                    pokemon.SkillLevels.Add(0);
-                entity.PokemonInventoryEntity.Pokemons.Add(pokemon.Id, pokemon);
-                entity.PokemonCount++;
-                response.Pokemons.Add(pokemon);
+                response.Pokemons.Add(context.World.AddNewPokemon(entity, loot[random.Next(loot.Length)], 1));
             }
             return response;
         }

@@ -49,26 +49,13 @@ namespace Stubs.GameServer
 
         private static Record Fight(CommandContext context, TemplateRow boss)
         {
-            var record = new Record { Win = true, EnemeyName = boss.Get("bossname", string.Empty), StageOrDestinyId = byte.Parse(boss.Get("layer")) };
-            var entity = context.Player.Entity;
-            foreach (var id in entity.FightPokemons)
+            var name = boss.Get("bossname", string.Empty);
+            var enemy = new FightPokemonInfo
             {
-                PokemonEntity pokemon;
-                if (!entity.PokemonInventoryEntity.Pokemons.TryGetValue(id, out pokemon)) continue;
-                var template = context.World.Templates.Find("Pokemon", pokemon.TemplateId);
-                record.PlayerFightPokemonInfos.Add(new FightPokemonInfo
-                {
-                    Id = pokemon.Id, GroupType = GroupTypes.Player, Level = pokemon.Level, IsPlayer = true,
-                    Name = template == null ? pokemon.TemplateId : template.Get("name", pokemon.TemplateId),
-                    AvatarId = template == null ? string.Empty : template.Get("picture", string.Empty)
-                });
-            }
-            record.EnemyFightPokemonsInfos.Add(new FightPokemonInfo
-            {
-                Id = Guid.NewGuid(), GroupType = GroupTypes.DestinyTowerAi, Name = boss.Get("bossname", string.Empty),
+                Id = Guid.NewGuid(), GroupType = GroupTypes.DestinyTowerAi, Name = name,
                 Level = byte.Parse(boss.Get("bosslevel", "1")), MaxHp = int.Parse(boss.Get("bosshp", "1"))
-            });
-            return record;
+            };
+            return FightRecords.Won(context.World, context.Player, name, byte.Parse(boss.Get("layer")), new[] { enemy });
         }
 
         private static List<string> Drops(TemplateRow boss)

@@ -54,6 +54,8 @@ namespace Stubs.GameServer
             RankListCommands.Register(Commands);
             MagnificentMatchCommands.Register(Commands);
             RedEnvelopeCommands.Register(Commands);
+            StageCommands.Register(Commands);
+            ActivityCommands.Register(Commands);
         }
 
         public TemplateData Templates { get; private set; }

@@ -304,23 +304,14 @@ namespace Stubs.GameServer
             entity.PlayerEquipmentInventory.ForgeTemplateId = NewPlayerForgeTemplateId;
             entity.MaxStageNum = NewPlayerStageNum;
             entity.CurrentStageNum = NewPlayerStageNum;
+            entity.AwardedStageNum = NewPlayerStageNum;
 
             var pokemonId = template.Get("initpokemonid");
             if (!string.IsNullOrEmpty(pokemonId))
             {
-                var pokemon = PokemonEntity.CreateForNet();
-                pokemon.Id = Guid.NewGuid();
-                pokemon.TemplateId = pokemonId;
-                pokemon.Level = Math.Max((byte)1, template.GetByte("initpokemonlevel", 1));
+                var pokemon = AddNewPokemon(entity, pokemonId, Math.Max((byte)1, template.GetByte("initpokemonlevel", 1)));
                 pokemon.IsMale = entity.IsMale;
-                pokemon.CreateTime = now;
-                var pokemonTemplate = Templates.Find("Pokemon", pokemonId);
-                var skillCount = pokemonTemplate == null ? 0 : pokemonTemplate.GetByte("skillcount");
-                for (var i = 0; i < skillCount; i++)
-                    pokemon.SkillLevels.Add(0);
-                entity.PokemonInventoryEntity.Pokemons.Add(pokemon.Id, pokemon);
                 entity.FightPokemons.Add(pokemon.Id);
-                entity.PokemonCount = 1;
             }
 
             BackpackCommands.GiveNewPlayerItems(this, entity);
@@ -329,6 +320,34 @@ namespace Stubs.GameServer
             player.ApplyFriendCount = NewCoreSetting(null).MaxApplyFriendCount;
             _players[entity.Id] = player;
             return player;
+        }
+
+        /// <summary>A new pokemon of a Pokemon.xml row (its skills at level 0) put in the player's bag.</summary>
+        public PokemonEntity AddNewPokemon(PlayerEntity entity, string templateId, byte level)
+        {
+            var pokemon = PokemonEntity.CreateForNet();
+            pokemon.Id = Guid.NewGuid();
+            pokemon.TemplateId = templateId;
+            pokemon.Level = level;
+            pokemon.IsMale = new Random().Next(2) == 0;
+            pokemon.CreateTime = DateTime.Now;
+            var pokemonTemplate = Templates.Find("Pokemon", templateId);
+            var skillCount = pokemonTemplate == null ? 0 : pokemonTemplate.GetByte("skillcount");
+            for (var i = 0; i < skillCount; i++)
+                pokemon.SkillLevels.Add(0);
+            entity.PokemonInventoryEntity.Pokemons.Add(pokemon.Id, pokemon);
+            entity.PokemonCount++;
+            return pokemon;
+        }
+
+        /// <summary>A new equipment of a PlayerEquipment.xml row put in the player's equipment bag.</summary>
+        public PlayerEquipmentEntity AddNewEquipment(PlayerEntity entity, string templateId)
+        {
+            var equipment = PlayerEquipmentEntity.CreateForNet();
+            equipment.Id = Guid.NewGuid();
+            equipment.TemplateId = templateId;
+            entity.PlayerEquipmentInventory.Equipments.Add(equipment.Id, equipment);
+            return equipment;
         }
 
         #endregion

@@ -1,0 +1,223 @@
+// Part of the game server stand-in: the stages (change stage, the online fight, the stage boss, sweep, quick fight,
+// fight settings and statistics, first-blood awards).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Dalnolio.Pokemon.ServerClientShared.Definations;
+using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
+using Dalnolio.Pokemon.ServerClientShared.Net;
+using Dalnolio.Pokemon.ServerClientShared.Net.Request;
+using Dalnolio.Pokemon.ServerClientShared.Net.Response;
+
+namespace Stubs.GameServer
+{
+    /// <summary>
+    /// The stages of Stage.xml. A fight is not played here (FightRecords): the player wins against the stage's
+    /// minions (Minion row) or its boss (BossInfo row) and gets what the row gives for it. A boss fight beyond the
+    /// free ones of the day is one bought: it costs the RealMoneyForBuyFightWithBoss diamonds the client asked for.
+    /// </summary>
+    public static class StageCommands
+    {
+        /// <summary>The seconds a quick fight stands for, and the seconds of one online fight.</summary>
+        private const int QuickFightSeconds = 2 * 3600, FightSeconds = 10;
+
+        public static void Register(CommandTable table)
+        {
+            table.Add(CommandCodes.CMD_CHANGE_STAGE, ChangeStage);
+            table.Add(CommandCodes.CMD_ONLINE_STAGE_FIGHT_RECORD, OnlineFight);
+            table.Add(CommandCodes.CMD_FIGHT_WITH_STAGE_BOSS, FightWithBoss);
+            table.Add(CommandCodes.CMD_SWEEP_STAGE_BOSS, SweepBoss);
+            table.Add(CommandCodes.CMD_QUICK_FIGHT_IN_STAGE, QuickFight);
+            table.Add(CommandCodes.CMD_SET_ONLINE_FIGHT_SELL_EQUIPMENT_CONFIG, SetSellEquipment);
+            table.Add(CommandCodes.CMD_QUEST_STAGE_STATUS, StageStatus);
+            table.Add(CommandCodes.CMD_FRIST_FIGHT_WITH_BOSS_AWARD, FirstBloodAward);
+        }
+
+        private static TemplateRow Stage(CommandContext context, byte serialNum)
+        {
+            return context.World.Templates.Rows("Stage").FirstOrDefault(row => row.GetByte("serialnum") == serialNum);
+        }
+
+        private static byte RequestedStage(CommandContext context)
+        {
+            var request = context.RequestAs<ChangeStageRequest>();
+            return request == null ? (byte)0 : request.StageNum;
+        }
+
+        /// <summary>What winning COUNT fights of the row's part (Minion or BossInfo) gives, given to the player.</summary>
+        private static PlayerChangesAfterFight Award(PlayerState player, TemplateRow stage, string part, int count)
+        {
+            var award = new PlayerChangesAfterFight();
+            award.PlayerAddExp.AddExp = (uint)(stage.GetInt64(part + ".playerexp") * count);
+            award.PlayerIncreaseGameMoney.AddGameMoney = (ulong)(stage.GetInt64(part + ".gamemoney") * count);
+            player.Entity.Exp += award.PlayerAddExp.AddExp;
+            player.Entity.GameMoney += award.PlayerIncreaseGameMoney.AddGameMoney;
+            award.PlayerIncreaseGameMoney.GameMoney = player.Entity.GameMoney;
+            player.Entity.StageWinCount += count;
+            return award;
+        }
+
+        private static ResponseBodyBase ChangeStage(CommandContext context)
+        {
+            if (!context.RequireAccount() || context.Player == null)
+                return null;
+            var num = RequestedStage(context);
+            if (Stage(context, num) == null || num > context.Player.Entity.MaxStageNum)
+                return CommandContext.Fail<ErrorCodeResponse>(GameErrorCode.NoWinTheBossOfTheStage);
+            context.Player.Entity.CurrentStageNum = num;
+            return new ErrorCodeResponse { Result = GameErrorCode.Success };
+        }
+
+        /// <summary>The next fight of the current stage: against its minions.</summary>
+        private static ResponseBodyBase OnlineFight(CommandContext context)
+        {
+            if (!context.RequireAccount() || context.Player == null)
+                return null;
+            var player = context.Player;
+            var stage = Stage(context, player.Entity.CurrentStageNum);
+            if (stage == null)
+                return CommandContext.Fail<FightInStageResponse>(GameErrorCode.ArgumentInvalid);
+            var level = stage.GetByte("Minion.levellowerlimit", 1);
+            var minions = stage.Get("Minion.minionsstr", string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(id => FightRecords.Info(context.World, Guid.NewGuid(), id, level, GroupTypes.Minion, false)).ToList();
+            return new FightInStageResponse
+            {
+                Result = GameErrorCode.Success,
+                FightRecord = FightRecords.Won(context.World, player, stage.Get("name", string.Empty), stage.GetByte("serialnum"), minions),
+                PlayerChangesAfterFight = Award(player, stage, "Minion", 1),
+                MaxStageNum = player.Entity.MaxStageNum,
+                GameMoney = player.Entity.GameMoney
+            };
+        }
+
+        /// <summary>Takes one boss fight of the day (a bought one beyond the free ones).</summary>
+        private static void UseBossFight(CommandContext context)
+        {
+            var entity = context.Player.Entity;
+            var setting = context.World.NewCoreSetting(null);
+            if (entity.FightWithStageBossTime.Date < DateTime.Now.Date)
+                entity.FightWithBossCount = 0;
+            entity.FightWithStageBossTime = DateTime.Now;
+            if (entity.FightWithBossCount >= setting.FreeFightWithBossCount)
+                entity.RealMoney -= Math.Min(entity.RealMoney, setting.RealMoneyForBuyFightWithBoss);
+            entity.FightWithBossCount += 1;
+        }
+
+        /// <summary>The boss of the requested stage, beaten: the next stage opens.</summary>
+        private static ResponseBodyBase FightWithBoss(CommandContext context)
+        {
+            if (!context.RequireAccount() || context.Player == null)
+                return null;
+            var player = context.Player;
+            var num = RequestedStage(context);
+            var stage = Stage(context, num);
+            if (stage == null || num > player.Entity.MaxStageNum)
+                return CommandContext.Fail<FightInStageResponse>(GameErrorCode.NoWinTheBossOfTheStage);
+            var boss = FightRecords.Info(context.World, Guid.NewGuid(), string.Empty, stage.GetByte("level", 1), GroupTypes.Boss, false);
+            boss.Name = stage.Get("BossInfo.name", string.Empty);
+            var response = new FightInStageResponse
+            {
+                Result = GameErrorCode.Success,
+                FightRecord = FightRecords.Won(context.World, player, boss.Name, num, new[] { boss }),
+                PlayerChangesAfterFight = Award(player, stage, "BossInfo", 1)
+            };
+            if (num == player.Entity.MaxStageNum && Stage(context, (byte)(num + 1)) != null)
+                player.Entity.MaxStageNum = (byte)(num + 1);
+            response.MaxStageNum = player.Entity.MaxStageNum;
+            response.GameMoney = player.Entity.GameMoney;
+            return response;
+        }
+
+        private static ResponseBodyBase SweepBoss(CommandContext context)
+        {
+            if (!context.RequireAccount() || context.Player == null)
+                return null;
+            var player = context.Player;
+            var num = RequestedStage(context);
+            var stage = Stage(context, num);
+            if (stage == null || num >= player.Entity.MaxStageNum)
+                return CommandContext.Fail<SweepStageBossResponse>(GameErrorCode.NoWinTheBossOfTheStage);
+            UseBossFight(context);
+            var response = new SweepStageBossResponse { Result = GameErrorCode.Success, PlayerChangesAfterFight = Award(player, stage, "BossInfo", 1) };
+            response.GameMoney = response.PlayerChangesAfterFight.PlayerIncreaseGameMoney.AddGameMoney;
+            return response;
+        }
+
+        /// <summary>Two hours of the current stage's fights at once; the day's first is free, each next costs 20 more diamonds.</summary>
+        private static ResponseBodyBase QuickFight(CommandContext context)
+        {
+            if (!context.RequireAccount() || context.Player == null)
+                return null;
+            var entity = context.Player.Entity;
+            var stage = Stage(context, entity.CurrentStageNum);
+            if (stage == null)
+                return CommandContext.Fail<QuickFightResponse>(GameErrorCode.ArgumentInvalid);
+            var now = DateTime.Now;
+            if (entity.LastUseQuickFightTime.Date < now.Date)
+                entity.UseQuickFightCount = 0;
+            var cost = (uint)(20 * entity.UseQuickFightCount);
+            entity.RealMoney -= Math.Min(entity.RealMoney, cost);
+            entity.UseQuickFightCount += 1;
+            entity.LastUseQuickFightTime = now;
+            var fights = QuickFightSeconds / FightSeconds;
+            return new QuickFightResponse
+            {
+                Result = GameErrorCode.Success,
+                MutipleFightRecord = new MutipleFightRecord { WinCount = fights, TimeInSecond = QuickFightSeconds },
+                PlayerChangesAfterFight = Award(context.Player, stage, "Minion", fights),
+                UseRealMoney = cost,
+                RealMoney = entity.RealMoney,
+                UseQuickFightCount = entity.UseQuickFightCount,
+                LastUseQuickFightTime = now
+            };
+        }
+
+        private static ResponseBodyBase SetSellEquipment(CommandContext context)
+        {
+            if (!context.RequireAccount() || context.Player == null)
+                return null;
+            var request = context.RequestAs<SimpleByteRequest>();
+            if (request == null)
+                return CommandContext.Fail<ErrorCodeResponse>(GameErrorCode.ArgumentInvalid);
+            context.Player.Entity.OnlineFightSellEquipmentSettings = request.Value;
+            return new ErrorCodeResponse { Result = GameErrorCode.Success };
+        }
+
+        private static ResponseBodyBase StageStatus(CommandContext context)
+        {
+            if (!context.RequireAccount() || context.Player == null)
+                return null;
+            var entity = context.Player.Entity;
+            return new ViewStageStatusResponse { Result = GameErrorCode.Success, StageWinCount = entity.StageWinCount, StageLossCount = entity.StageLossCount };
+        }
+
+        /// <summary>
+        /// The first-blood award of stage AwardedStageNum (the first whose award is not taken), once its boss is beaten
+        /// (NoWinTheBossOfTheStage otherwise): the row's fristaward game money, diamonds and pokemons.
+        /// </summary>
+        private static ResponseBodyBase FirstBloodAward(CommandContext context)
+        {
+            if (!context.RequireAccount() || context.Player == null)
+                return null;
+            var player = context.Player;
+            var entity = player.Entity;
+            var stage = Stage(context, entity.AwardedStageNum);
+            if (stage == null || entity.AwardedStageNum >= entity.MaxStageNum)
+                return CommandContext.Fail<FristFightWithBossAwardResponse>(GameErrorCode.NoWinTheBossOfTheStage);
+            var response = new FristFightWithBossAwardResponse
+            {
+                Result = GameErrorCode.Success,
+                AddGameMoney = (ulong)stage.GetInt64("fristawardgamemoney"),
+                AddRealMoney = (uint)stage.GetInt64("fristawardrealmoney")
+            };
+            foreach (var id in stage.Get("fristawardpokemon", string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                response.AddPokemon.PokemonEntities.Add(context.World.AddNewPokemon(entity, id, 1));
+            entity.GameMoney += response.AddGameMoney;
+            entity.RealMoney += response.AddRealMoney;
+            entity.AwardedStageNum += 1;
+            response.GameMoney = entity.GameMoney;
+            response.RealMoney = entity.RealMoney;
+            return response;
+        }
+    }
+}
