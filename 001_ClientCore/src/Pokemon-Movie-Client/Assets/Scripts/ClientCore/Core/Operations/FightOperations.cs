@@ -25,9 +25,9 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         private int testTime = 0;
 
         /// <summary>
-        /// Seconds between two requests of the stage fight being shown.
+        /// Seconds between two steps of the stage fight being shown (the Timer counts them down between fights).
         /// </summary>
-        public int StageFightTime = 10;
+        public int StageFightTime = 1;
 
         private Entity.MutipleFightRecord _mutipleFightRecord;
         /// <summary>
