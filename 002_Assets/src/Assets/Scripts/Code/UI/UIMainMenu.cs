@@ -769,6 +769,8 @@ namespace Assets.Scripts.UI
             _lbfightBtn = transform.Find("BottomArea/Bottom1/ButtonCircle/Label").GetComponent<UILabel>();
             _activityBanner = transform.Find("TopBg/AdvBg/Texture").GetComponent<UITexture>();
             _activityBanner.GetComponent<UIEventListener>().onClick += o => ButtonActivity_Click(ButtonActivity.gameObject);
+            // the handler the screen's prefab wired
+            UIEventListener.Get(BossAwardBtn).onClick = go => OnClickBtnBoss();
 
             BindEvent();
         }
