@@ -16,6 +16,7 @@ namespace Stubs.GameServer
             table.Add(CommandCodes.CreatePlayer, CreatePlayer);
             table.Add(CommandCodes.SelectPlayer, SelectPlayer);
             table.Add(CommandCodes.UpdatePlayerStatus, UpdatePlayerStatus);
+            table.Add(CommandCodes.FinishWelcome, FinishWelcome);
         }
 
         /// <summary>The session account's players on this server.</summary>
@@ -65,9 +66,20 @@ namespace Stubs.GameServer
             if (player == null || player.Account != context.Account ||
                 !string.Equals(player.ServerPath, context.ServerPath, StringComparison.OrdinalIgnoreCase))
                 return CommandContext.Fail<SelectPlayerResponse>(GameErrorCode.PlayerNotFound);
+            var response = Selected(player);
+            StageCommands.FightOffLine(context.World, player, response);
             player.Entity.LastActiveTime = DateTime.Now;
             context.Account.SelectedPlayers[context.ServerPath] = player.Id;
-            return Selected(player);
+            return response;
+        }
+
+        /// <summary>The main menu's welcome of a new player is through: its award process is finished.</summary>
+        private static ResponseBodyBase FinishWelcome(CommandContext context)
+        {
+            if (!context.RequireAccount() || context.Player == null)
+                return null;
+            context.Player.Entity.FinishAwardProcess = true;
+            return new ErrorCodeResponse { Result = GameErrorCode.Success };
         }
 
         /// <summary>The 30 s status poll: nothing changed in the background (the stand-in runs nothing on its own).</summary>

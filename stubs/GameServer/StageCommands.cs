@@ -35,7 +35,12 @@ namespace Stubs.GameServer
 
         private static TemplateRow Stage(CommandContext context, byte serialNum)
         {
-            return context.World.Templates.Rows("Stage").FirstOrDefault(row => row.GetByte("serialnum") == serialNum);
+            return Stage(context.World, serialNum);
+        }
+
+        private static TemplateRow Stage(World world, byte serialNum)
+        {
+            return world.Templates.Rows("Stage").FirstOrDefault(row => row.GetByte("serialnum") == serialNum);
         }
 
         private static byte RequestedStage(CommandContext context)
@@ -55,6 +60,21 @@ namespace Stubs.GameServer
             award.PlayerIncreaseGameMoney.GameMoney = player.Entity.GameMoney;
             player.Entity.StageWinCount += count;
             return award;
+        }
+
+        /// <summary>
+        /// The fights of the current stage the player fought while away (since its last activity, at most
+        /// MaxOutlineTimeInSecond): won, given, and told in the response that selects it.
+        /// </summary>
+        internal static void FightOffLine(World world, PlayerState player, SelectPlayerResponse response)
+        {
+            var stage = Stage(world, player.Entity.CurrentStageNum);
+            var seconds = (long)Math.Min((DateTime.Now - player.Entity.LastActiveTime).TotalSeconds, world.NewCoreSetting(null).MaxOutLineTimeInSecond);
+            var fights = (int)(seconds / FightSeconds);
+            if (stage == null || fights <= 0)
+                return;
+            response.Record = new MutipleFightRecord { WinCount = fights, TimeInSecond = seconds };
+            response.PlayerChangesAfterFight = Award(player, stage, "Minion", fights);
         }
 
         private static ResponseBodyBase ChangeStage(CommandContext context)

@@ -9,8 +9,8 @@ using UnityEngine;
 /// static methods (AndroidJavaStandIn). Like the SDK, it answers through UnitySendMessage: the callback
 /// object SdkProvider made ("SdkCallbackObject") gets OnSdkCallback with
 /// {"callbackType": ..., "code": ..., "data": ...} at the start of the next frame.
-/// Init succeeds; ShowLogin logs in at once (a user id made on this machine for the process, a new token
-/// per login); Logout and ShowQuit succeed. Pay always answers Failed (not paid), unless a test has set
+/// Init succeeds; ShowLogin logs in at once (a user id made on this machine once and remembered in the
+/// player's data folder, as the SDK remembers its user on the device; a new token per login); Logout and ShowQuit succeed. Pay always answers Failed (not paid), unless a test has set
 /// PayAnswersPaid.
 /// </summary>
 [AndroidJavaStandIn("com.dalnolio.unity.sdkinterface.UnityThirdPartySdk")]
@@ -19,7 +19,7 @@ public static class UnityThirdPartySdk
     private const string CallbackObject = "SdkCallbackObject";
     private const string CallbackMethod = "OnSdkCallback";
 
-    private static readonly string UserId = Guid.NewGuid().ToString("N");
+    private const string UserIdKey = "ThirdPartySdkUserId";
     private static string _token = string.Empty;
     private static bool _loggedIn;
 
@@ -41,7 +41,19 @@ public static class UnityThirdPartySdk
 
     public static string GetUserId()
     {
-        return _loggedIn ? UserId : string.Empty;
+        return _loggedIn ? UserId() : string.Empty;
+    }
+
+    private static string UserId()
+    {
+        var id = PlayerPrefs.GetString(UserIdKey, string.Empty);
+        if (id.Length == 0)
+        {
+            id = Guid.NewGuid().ToString("N");
+            PlayerPrefs.SetString(UserIdKey, id);
+            PlayerPrefs.Save();
+        }
+        return id;
     }
 
     public static string GetAccessToken()
