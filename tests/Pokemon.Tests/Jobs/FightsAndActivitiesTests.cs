@@ -1,0 +1,230 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityPlayer;
+using Xunit;
+
+namespace Pokemon.Tests.Jobs
+{
+    [Collection("game")]
+    public class FightsAndActivitiesTests
+    {
+        private readonly GameFixture _game;
+
+        public FightsAndActivitiesTests(GameFixture game)
+        {
+            _game = game;
+        }
+
+        /// <summary>A new player on the main menu, the countdown gift screen it opens on entering closed.</summary>
+        private static GamePlayer Enter()
+        {
+            var player = AccountAndPlayerTests.EnterWithNewPlayer(AccountAndPlayerTests.NewPlayerName());
+            player.Act(p => p.Click("UI_CountdwonGiftDetails/BtnExit"));
+            return player;
+        }
+
+        private static object CurrentPlayer(GamePlayer player)
+        {
+            return player.Get(player.GameType("Dalnolio.Pokemon.ClientLibrary.Core.ClientApplication"), "Instance.CurrentPlayer");
+        }
+
+        /// <summary>A tap, and the tip it shows (read while it is up).</summary>
+        private static string ClickForTip(GamePlayer player, string path)
+        {
+            player.Click(path);
+            string tip = null;
+            for (var i = 0; i < 30 && tip == null; i++)
+            {
+                player.Frames(10);
+                tip = player.Lines("UIRoot/TipBox/Label").FirstOrDefault();
+            }
+            player.RunUntilStable();
+            return tip ?? string.Empty;
+        }
+
+        /// <summary>The fight screen from the main menu's fight button, its introduction closed, and the stage map opened.</summary>
+        private static void OpenStageMap(GamePlayer player)
+        {
+            player.Act(p => p.Click("ButtonCircle"));
+            player.Act(p => p.Click("TutorialInfo/btnOK"));
+            player.Act(p => p.Click("ChangeMapButton"));
+        }
+
+        [Fact]
+        public void TheFightScreenPlaysTheStageFightsAndTheBossOfTheFirstStageOpensTheSecond()
+        {
+            using (var player = Enter())
+            {
+                player.Act(p => p.Click("ButtonCircle"));
+                player.Act(p => p.Click("TutorialInfo/btnOK"));
+                Assert.Contains("常青森林", player.Lines("UI_Fight/EnemyName").Single());
+                Assert.Contains("小火龙", player.Lines("Pokemons/MyPokemon/pokemon0/NameLevel").Single());
+                Assert.Contains("鲤鱼王", player.Lines("Pokemons/EnemyPokemon/pokemon0/NameLevel").Single());
+                player.Frames(300);
+                Assert.True(player.Lines("FightRecordText/Table/Label").Single().Contains("战斗胜利"), player.Show());
+
+                player.Act(p => p.Click("ChangeMapButton"));
+                player.Act(p => p.Click("FightMapItemPrefab(Clone)#1/FightBossButton"));
+                Assert.Equal((byte)2, player.Get(CurrentPlayer(player), "MaxStageNum"));
+                var shown = false;
+                for (var i = 0; i < 60 && !shown; i++)
+                {
+                    player.Frames(30);
+                    shown = player.Lines("FightRecordText/Table/Label").Single().Contains("正在准备挑战BOSS");
+                }
+                Assert.True(shown, "the boss fight is played after the fight being shown");
+
+                // the second stage's boss wants level 5
+                player.Act(p => p.Click("ChangeMapButton"));
+                Assert.Contains("5级开放", player.Lines("FightMapItemPrefab(Clone)#2/OpenStageLevel").Single());
+                Assert.Contains("未达到等级", ClickForTip(player, "FightMapItemPrefab(Clone)#2/FightBossButton"));
+                Assert.Equal((byte)2, player.Get(CurrentPlayer(player), "MaxStageNum"));
+            }
+        }
+
+        [Fact]
+        public void ABeatenBossIsSweptFreeFiveTimesThenForDiamondsAndAQuickFightIsFreeOnceADay()
+        {
+            using (var player = Enter())
+            {
+                OpenStageMap(player);
+                player.Act(p => p.Click("FightMapItemPrefab(Clone)#1/FightBossButton"));
+                for (var i = 0; i < 5; i++)
+                {
+                    player.Act(p => p.Click("ChangeMapButton"));
+                    player.Act(p => p.Click("FightMapItemPrefab(Clone)#1/FightBossButton"));
+                    Assert.Contains("获得金币：500", player.Lines("TutorialInfo/Scroll View/Text").Single());
+                }
+                Assert.Contains("免费挑战BOSS次数:0", player.Lines("ChangeMap/FightWithBossTimes").Single());
+
+                player.Act(p => p.Click("ChangeMapButton"));
+                player.Act(p => p.Click("FightMapItemPrefab(Clone)#1/FightBossButton"));
+                Assert.Contains("是否花费10钻石进行BOSS挑战", player.Lines("MessageBox/Message").Single());
+                player.Act(p => p.Click("MessageBox/BtnOK"));
+                Assert.Equal(90u, player.Get(CurrentPlayer(player), "RealMoney"));
+                var name = (string)player.Get(CurrentPlayer(player), "Name");
+                Assert.Equal(90u, _game.Server.WithWorld(world => world.Players.Single(p => p.Entity.Name == name).Entity.RealMoney));
+
+                player.Act(p => p.Click("QucikFightButton"));
+                Assert.Contains("本次免费", player.Lines("MessageBox/Message").Single());
+                player.Act(p => p.Click("MessageBox/BtnOK"));
+                Assert.Contains("胜利：720次", player.Lines("QuickFightResultPage/Scroll View/Table/Text").Single());
+            }
+        }
+
+        [Fact]
+        public void APlayerBackAfterAnHourSeesTheFightsOfTheTimeAway()
+        {
+            var dataDir = Path.Combine(Path.GetTempPath(), "offline-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dataDir);
+            try
+            {
+                var name = AccountAndPlayerTests.NewPlayerName();
+                using (var player = GamePlayer.Boot(dataDir))
+                {
+                    player.RunUntilStable();
+                    player.Act(p => p.Click("btnEnterGame"));
+                    player.Act(p => p.Type("PlayerNameInput", name));
+                    player.Act(p => p.Click("CreatePlayerButton"));
+                }
+                _game.Server.WithWorld(world =>
+                {
+                    var entity = world.Players.Single(p => p.Entity.Name == name).Entity;
+                    entity.FinishAwardProcess = true;
+                    entity.LastActiveTime = DateTime.Now.AddHours(-1);
+                    return entity;
+                });
+                using (var player = GamePlayer.Boot(dataDir))
+                {
+                    player.RunUntilStable();
+                    player.Act(p => p.Click("btnEnterGame"));
+                    var text = player.Lines("UI_OffLineFight/TextContent").Single();
+                    Assert.Contains("1小时", text);
+                    Assert.Contains("战斗了 [0cd5ed]360[-] 次", text);
+                    Assert.Contains("获得金币： [0cd5ed]7200[-]", text);
+                    Assert.Contains("\"17200\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
+                    player.Act(p => p.Click("UI_OffLineFight/EnterButton"));
+                    Assert.Empty(player.Lines("UI_OffLineFight"));
+                }
+            }
+            finally
+            {
+                Directory.Delete(dataDir, true);
+            }
+        }
+
+        [Fact]
+        public void TheFirstBloodAwardOfABeatenStageIsTakenOnce()
+        {
+            using (var player = Enter())
+            {
+                player.Act(p => p.Click("UI_MainMenu/BossAwardBtn"));
+                Assert.Contains("通过常青森林，可获得以下奖励", player.Lines("UI_FirstBlood/LblStageAward").Single());
+                Assert.Contains("战斗", player.Lines("BtnGetJump/Label").Single());
+                player.Act(p => p.Click("UI_FirstBlood/BtnGetJump"));
+                player.Act(p => p.Click("TutorialInfo/btnOK"));
+                player.Act(p => p.Click("FightMapItemPrefab(Clone)#1/FightBossButton"));
+                player.Act(p => p.Click("ButtonMainPage"));
+
+                player.Act(p => p.Click("UI_MainMenu/BossAwardBtn"));
+                Assert.Contains("恭喜通过常青森林", player.Lines("UI_FirstBlood/LblStageAward").Single());
+                Assert.Contains("×1000", player.Lines("GrdEntry/Item0/LblNum").Single());
+                var tip = ClickForTip(player, "UI_FirstBlood/BtnGetJump");
+                Assert.Contains("恭喜获得20钻石", tip);
+                Assert.Contains("恭喜获得鲤鱼王", tip);
+                Assert.Equal((byte)2, player.Get(CurrentPlayer(player), "AwardedStageNum"));
+                Assert.Contains("尼比道馆", player.Lines("UI_MainMenu/BossBtnTip").Single());
+            }
+        }
+
+        [Fact]
+        public void TheCountdownGiftIsTakenWhenItsTimeIsOutAndTheLoginGiftFromTheSecondDay()
+        {
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(AccountAndPlayerTests.NewPlayerName()))
+            {
+                Assert.Contains("金币袋 x1", player.Lines("UI_CountdwonGiftDetails/LblCountdownGift").Single());
+                Assert.Contains("可领取", player.Lines("UI_CountdwonGiftDetails/LblCountdownTime").Single());
+                player.Act(p => p.Click("BtnGetCountdownGift"));
+                Assert.Contains("初级经验药水 x5", player.Lines("UI_CountdwonGiftDetails/LblCountdownGift").Single());
+                var name = (string)player.Get(CurrentPlayer(player), "Name");
+                Assert.Equal(1, _game.Server.WithWorld(world => world.Players.Single(p => p.Entity.Name == name).Entity.ItemInventory.GetItemCount("item0001")) - 3);
+
+                Assert.Contains("EzActivityCountdownGiftInvalidTime", ClickForTip(player, "BtnGetCountdownGift"));
+                Assert.Contains("还没到领奖时间", ClickForTip(player, "BtnGetLoginGift"));
+                Assert.Contains("皮卡丘 x1", player.Lines("UI_CountdwonGiftDetails/LblLoginGift").Single());
+            }
+        }
+
+        [Fact]
+        public void TheActivityScreenFetchesTheActivitiesData()
+        {
+            using (var player = Enter())
+            {
+                var activity = player.Get(player.GameType("Dalnolio.Pokemon.ClientLibrary.Core.Managers.GameManager"), "Instance.ActivityLogic");
+                Assert.Equal(string.Empty, player.Get(activity, "StrJson"));
+                player.Act(p => p.Click("ButtonActivity"));
+                Assert.Equal("{}", player.Get(activity, "StrJson"));
+                var manager = player.Get(player.GameType("Dalnolio.Pokemon.ClientLibrary.Core.Managers.UIManager"), "Instance");
+                Assert.Equal(true, player.Invoke(manager, "IsUIExistByName", "UIActivity"));
+            }
+        }
+
+        [Fact]
+        public void TheMorePlayMenuOpensTheGroupMatchAndCloses()
+        {
+            using (var player = Enter())
+            {
+                player.Act(p => p.Click("ButtonTower"));
+                Assert.NotEmpty(player.Lines("UI_MorePlay/Btn1"));
+                player.Act(p => p.Click("UI_MorePlay/Btn2"));
+                Assert.Empty(player.Lines("UI_MorePlay"));
+                Assert.NotEmpty(player.Lines("UI_MagnificentMatch/MeEntry"));
+
+                player.Act(p => p.Click("ButtonTower"));
+                player.Act(p => p.Click("UI_MorePlay/BtnClose"));
+                Assert.Empty(player.Lines("UI_MorePlay"));
+            }
+        }
+    }
+}
