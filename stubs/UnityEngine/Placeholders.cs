@@ -19,7 +19,8 @@ namespace UnityEngine
     ///    blank; GetComponent on such a blank child adds a blank component; a component's public or
     ///    [SerializeField] field of a UnityEngine.Object type is filled, before Awake, with a blank child
     ///    named after the field carrying that type (a GameObject field gets the child, a Transform field
-    ///    its transform, an asset type a blank asset); an unset array of objects is empty, as Unity leaves it.
+    ///    its transform, an asset type a blank asset); an unset array of objects is empty, as Unity leaves it,
+    ///    and the unset elements of one the script sized are blank children FIELD0, FIELD1, ...
     /// </summary>
     internal static class Placeholders
     {
@@ -202,6 +203,11 @@ namespace UnityEngine
                 // Unity never leaves a serialized array of objects null: an unset one is empty
                 if (fieldType.IsArray && typeof(Object).IsAssignableFrom(fieldType.GetElementType()) && field.GetValue(c) == null)
                     field.SetValue(c, Array.CreateInstance(fieldType.GetElementType(), 0));
+                // an array the script sized (new UIToggle[4]) is one whose elements the prefab wires: blank children FIELD0..
+                var array = fieldType.IsArray && typeof(Object).IsAssignableFrom(fieldType.GetElementType()) ? field.GetValue(c) as Array : null;
+                for (var i = 0; array != null && i < array.Length; i++)
+                    if (!Object.IsAlive(array.GetValue(i) as Object))
+                        array.SetValue(MakeFieldValue(go, field.Name + i, fieldType.GetElementType()), i);
                 if (!typeof(Object).IsAssignableFrom(fieldType)) continue;
                 if (Object.IsAlive(field.GetValue(c) as Object)) continue;
                 var value = MakeFieldValue(go, field.Name, fieldType);
