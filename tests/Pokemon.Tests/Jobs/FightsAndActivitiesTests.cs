@@ -52,7 +52,7 @@ namespace Pokemon.Tests.Jobs
         }
 
         [Fact]
-        public void TheFightScreenPlaysTheStageFightsAndTheBossOfTheFirstStageOpensTheSecond()
+        public void TheFightScreenPlaysTheStageFightsAndTheFirstStagesBossOpensTheSecondStage()
         {
             using (var player = Enter())
             {
@@ -79,7 +79,11 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("ChangeMapButton"));
                 Assert.Contains("5级开放", player.Lines("FightMapItemPrefab(Clone)#2/OpenStageLevel").Single());
                 Assert.Contains("未达到等级", ClickForTip(player, "FightMapItemPrefab(Clone)#2/FightBossButton"));
-                Assert.Equal((byte)2, player.Get(CurrentPlayer(player), "MaxStageNum"));
+                Assert.Contains("战胜前一关BOSS后才可进入", ClickForTip(player, "FightMapItemPrefab(Clone)#3/MapBgTexture"));
+                player.Act(p => p.Click("FightMapItemPrefab(Clone)#2/MapBgTexture"));
+                Assert.Equal((byte)2, player.Get(CurrentPlayer(player), "CurrentStageNum"));
+                var name = (string)player.Get(CurrentPlayer(player), "Name");
+                Assert.Equal((byte)2, _game.Server.WithWorld(world => world.Players.Single(p => p.Entity.Name == name).Entity.CurrentStageNum));
             }
         }
 
@@ -110,6 +114,12 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("本次免费", player.Lines("MessageBox/Message").Single());
                 player.Act(p => p.Click("MessageBox/BtnOK"));
                 Assert.Contains("胜利：720次", player.Lines("QuickFightResultPage/Scroll View/Table/Text").Single());
+
+                // the fight settings: sell green equipment found in fights
+                player.Act(p => p.Click("FightButton"));
+                player.Act(p => p.Click("UI_Fight/SetItemToggles1"));
+                Assert.Contains("保存成功", ClickForTip(player, "SaveFightSettingButton"));
+                Assert.Equal((byte)2, _game.Server.WithWorld(world => world.Players.Single(p => p.Entity.Name == name).Entity.OnlineFightSellEquipmentSettings));
             }
         }
 
