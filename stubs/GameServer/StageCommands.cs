@@ -2,7 +2,9 @@
 // fight settings and statistics, first-blood awards).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Xml;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
 using Dalnolio.Pokemon.ServerClientShared.Net;
@@ -41,6 +43,15 @@ namespace Stubs.GameServer
         private static TemplateRow Stage(World world, byte serialNum)
         {
             return world.Templates.Rows("Stage").FirstOrDefault(row => row.GetByte("serialnum") == serialNum);
+        }
+
+        /// <summary>The StageBoss.xml row of the stage's BossList (its pokemon and level), or null.</summary>
+        private static TemplateRow Boss(World world, byte serialNum)
+        {
+            var document = new XmlDocument();
+            document.Load(Path.Combine(world.Templates.Directory, "Stage.xml"));
+            var item = document.SelectSingleNode("/Root/Stage[@serialnum='" + serialNum + "']/BossList/Item") as XmlElement;
+            return item == null ? null : world.Templates.Find("StageBoss", item.GetAttribute("id"));
         }
 
         private static byte RequestedStage(CommandContext context)
@@ -133,7 +144,9 @@ namespace Stubs.GameServer
             var stage = Stage(context, num);
             if (stage == null || num > player.Entity.MaxStageNum)
                 return CommandContext.Fail<FightInStageResponse>(GameErrorCode.NoWinTheBossOfTheStage);
-            var boss = FightRecords.Info(context.World, Guid.NewGuid(), string.Empty, stage.GetByte("level", 1), GroupTypes.Boss, false);
+            var bossRow = Boss(context.World, num);
+            var boss = FightRecords.Info(context.World, Guid.NewGuid(), bossRow == null ? string.Empty : bossRow.Get("character"),
+                bossRow == null ? stage.GetByte("level", 1) : bossRow.GetByte("level", 1), GroupTypes.Boss, false);
             boss.Name = stage.Get("BossInfo.name", string.Empty);
             var response = new FightInStageResponse
             {
