@@ -58,6 +58,8 @@ namespace Stubs.GameServer
             MailCommands.Register(Commands);
             ChatCommands.Register(Commands);
             PlatformCommands.Register(Commands);
+            StageCommands.Register(Commands);
+            ActivityCommands.Register(Commands);
         }
 
         public TemplateData Templates { get; private set; }
