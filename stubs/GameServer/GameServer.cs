@@ -24,7 +24,7 @@ namespace Stubs.GameServer
     /// </list>
     /// Requests are answered one at a time.
     /// </summary>
-    public sealed class GameServer : IDisposable
+    public sealed partial class GameServer : IDisposable
     {
         public const string GamePath = "/game";
         public const string UpdatePath = "/update/";
@@ -45,6 +45,7 @@ namespace Stubs.GameServer
             Commands = new CommandTable();
             AccountCommands.Register(Commands);
             PlayerCommands.Register(Commands);
+            FriendCommands.Register(Commands);
             DestinyTowerCommands.Register(Commands);
             GuildCommands.Register(Commands);
             BackpackCommands.Register(Commands);
@@ -56,6 +57,11 @@ namespace Stubs.GameServer
             RedEnvelopeCommands.Register(Commands);
             PlayerEquipmentCommands.Register(Commands);
             PokemonCommands.Register(Commands);
+            MailCommands.Register(Commands);
+            ChatCommands.Register(Commands);
+            PlatformCommands.Register(Commands);
+            StageCommands.Register(Commands);
+            ActivityCommands.Register(Commands);
         }
 
         public TemplateData Templates { get; private set; }
@@ -128,6 +134,7 @@ namespace Stubs.GameServer
             listener.Start();
             _listener = listener;
             Port = port;
+            World.BaseUri = BaseUri;
             _loop = Task.Run(() => Loop(listener));
         }
 
@@ -193,6 +200,8 @@ namespace Stubs.GameServer
                     ServeStatus(http);
                 else if (method == "POST" && IsGamePath(path))
                     ServePacket(http, path);
+                else if ((method == "GET" || method == "HEAD") && ServeAvatar(http, path))
+                    return;
                 else
                     Answer(http, 404, "text/plain", System.Text.Encoding.UTF8.GetBytes("Not found"));
             }

@@ -55,6 +55,8 @@ namespace Stubs.GameServer
             FriendList = new List<Guid>();
             AppliedFriendList = new List<Guid>();
             AwardedLoginPokemonActivityNumbers = new List<int>();
+            Mails = new List<MailEntity>();
+            Tree = new TreeEntity { Id = entity.Id };
         }
 
         public Account Account { get; private set; }
@@ -80,8 +82,17 @@ namespace Stubs.GameServer
         public byte DestinyTowerLayer { get; set; }
         public byte DestinyTowerSweepCount { get; set; }
 
+        /// <summary>The player's friend tree (planted by FriendCommands on first use: UniqueTreeId 0 until then).</summary>
+        public TreeEntity Tree { get; private set; }
+        public DateTime TreeRipeTime { get; set; }
+
         /// <summary>The player's shop (ShopCommands), null until the first visit.</summary>
         public ShopEntity Shop { get; set; }
+        /// <summary>The player's mail box (MailCommands).</summary>
+        public List<MailEntity> Mails { get; private set; }
+
+        /// <summary>How many of the world's chat messages the player's polls have been given (ChatCommands).</summary>
+        public int ChatMessagesGiven { get; set; }
     }
 
     /// <summary>
@@ -114,6 +125,7 @@ namespace Stubs.GameServer
         public ushort NewPlayerPokemonBagCellCount { get; set; }
         public ushort NewPlayerEquipmentBagCellCount { get; set; }
         public string NewPlayerPokemonBagExpandId { get; set; }
+        public bool NewPlayerTreeRipe { get; set; }
         public string NewPlayerEquipmentBagExpandId { get; set; }
         public string NewPlayerForgeTemplateId { get; set; }
         public byte NewPlayerStageNum { get; set; }
@@ -125,6 +137,19 @@ namespace Stubs.GameServer
 
         /// <summary>A pokemon's skill slots (the team screen shows six, the locked ones too).</summary>
         private const int SkillSlotCount = 6;
+
+        /// <summary>The mails a new player finds in the mail box (World.xml Mail rows).</summary>
+        public readonly List<MailEntity> NewPlayerMails = new List<MailEntity>();
+
+        /// <summary>The chat messages sent on this world, oldest first (ChatCommands).</summary>
+        public readonly List<MessageEntity> ChatMessages = new List<MessageEntity>();
+
+        private ulong _lastMailId;
+
+        public ulong NextMailId()
+        {
+            return ++_lastMailId;
+        }
 
         /// <summary>Where the server writes warnings (null: nowhere).</summary>
         public TextWriter Log { get; set; }
@@ -310,37 +335,20 @@ namespace Stubs.GameServer
             entity.PlayerEquipmentInventory.ForgeTemplateId = NewPlayerForgeTemplateId;
             entity.MaxStageNum = NewPlayerStageNum;
             entity.CurrentStageNum = NewPlayerStageNum;
+            entity.AwardedStageNum = NewPlayerStageNum;
 
             var pokemonId = template.Get("initpokemonid");
             if (!string.IsNullOrEmpty(pokemonId))
             {
-                var pokemon = PokemonEntity.CreateForNet();
-                pokemon.Id = Guid.NewGuid();
-                pokemon.TemplateId = pokemonId;
-                pokemon.Level = Math.Max((byte)1, template.GetByte("initpokemonlevel", 1));
+                var pokemon = AddNewPokemon(entity, pokemonId, Math.Max((byte)1, template.GetByte("initpokemonlevel", 1)));
                 pokemon.IsMale = entity.IsMale;
-                pokemon.CreateTime = now;
-                var pokemonTemplate = Templates.Find("Pokemon", pokemonId);
-                var skillCount = pokemonTemplate == null ? 0 : pokemonTemplate.GetByte("skillcount");
-                for (var i = 0; i < Math.Max(skillCount, SkillSlotCount); i++)
-                    pokemon.SkillLevels.Add(0);
-                entity.PokemonInventoryEntity.Pokemons.Add(pokemon.Id, pokemon);
                 entity.FightPokemons.Add(pokemon.Id);
-                entity.PokemonCount = 1;
             }
             foreach (var start in (NewPlayerPokemons ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 var parts = start.Split('|');
-                var pokemon = PokemonEntity.CreateForNet();
-                pokemon.Id = Guid.NewGuid();
-                pokemon.TemplateId = parts[0];
-                pokemon.Level = parts.Length > 1 ? byte.Parse(parts[1], CultureInfo.InvariantCulture) : (byte)1;
+                var pokemon = AddNewPokemon(entity, parts[0], parts.Length > 1 ? byte.Parse(parts[1], CultureInfo.InvariantCulture) : (byte)1);
                 pokemon.IsMale = entity.IsMale;
-                pokemon.CreateTime = now;
-                for (var i = 0; i < SkillSlotCount; i++)
-                    pokemon.SkillLevels.Add(0);
-                entity.PokemonInventoryEntity.Pokemons.Add(pokemon.Id, pokemon);
-                entity.PokemonCount++;
             }
 
             BackpackCommands.GiveNewPlayerItems(this, entity);
@@ -348,8 +356,38 @@ namespace Stubs.GameServer
 
             var player = new PlayerState(account, serverPath, entity);
             player.ApplyFriendCount = NewCoreSetting(null).MaxApplyFriendCount;
+            foreach (var mail in NewPlayerMails)
+                player.Mails.Add(MailCommands.Copy(mail, NextMailId(), now));
             _players[entity.Id] = player;
             return player;
+        }
+
+        /// <summary>A new pokemon of a Pokemon.xml row (its skills at level 0) put in the player's bag.</summary>
+        public PokemonEntity AddNewPokemon(PlayerEntity entity, string templateId, byte level)
+        {
+            var pokemon = PokemonEntity.CreateForNet();
+            pokemon.Id = Guid.NewGuid();
+            pokemon.TemplateId = templateId;
+            pokemon.Level = level;
+            pokemon.IsMale = new Random().Next(2) == 0;
+            pokemon.CreateTime = DateTime.Now;
+            var pokemonTemplate = Templates.Find("Pokemon", templateId);
+            var skillCount = pokemonTemplate == null ? 0 : pokemonTemplate.GetByte("skillcount");
+            for (var i = 0; i < Math.Max(skillCount, SkillSlotCount); i++)
+                pokemon.SkillLevels.Add(0);
+            entity.PokemonInventoryEntity.Pokemons.Add(pokemon.Id, pokemon);
+            entity.PokemonCount++;
+            return pokemon;
+        }
+
+        /// <summary>A new equipment of a PlayerEquipment.xml row put in the player's equipment bag.</summary>
+        public PlayerEquipmentEntity AddNewEquipment(PlayerEntity entity, string templateId)
+        {
+            var equipment = PlayerEquipmentCommands.NewEquipment(this, templateId) ?? PlayerEquipmentEntity.CreateForNet();
+            equipment.Id = Guid.NewGuid();
+            equipment.TemplateId = templateId;
+            entity.PlayerEquipmentInventory.Equipments.Add(equipment.Id, equipment);
+            return equipment;
         }
 
         #endregion
@@ -374,7 +412,7 @@ namespace Stubs.GameServer
             if (entity.RefreshArenaShopHours == null)
                 entity.RefreshArenaShopHours = new List<byte>();
             entity.ServerId = serverId ?? entity.ServerId ?? string.Empty;
-            entity.MapServer = entity.MapServer ?? string.Empty;
+            entity.MapServer = ResolveMapServer(entity.MapServer);
             entity.NormalGachaItemTemplateId = entity.NormalGachaItemTemplateId ?? string.Empty;
             entity.RareGachaItemTemplateId = entity.RareGachaItemTemplateId ?? string.Empty;
             entity.MaleGenerateItem = entity.MaleGenerateItem ?? string.Empty;
@@ -414,6 +452,14 @@ namespace Stubs.GameServer
                         NewPlayerItems = row.Get("items", string.Empty);
                         NewPlayerEquipments = row.Get("equipments", string.Empty);
                         NewPlayerPokemons = row.Get("pokemons", string.Empty);
+                        NewPlayerTreeRipe = row.Get("treeripe") == "1";
+                        break;
+                    case "SeedPlayer":
+                        var seed = CreatePlayer(NewAccount(null, null), GameServer.GamePath, row.Get("name"), Templates.Find("Player", row.Get("templateid")));
+                        seed.Entity.Level = row.GetByte("level", 1);
+                        break;
+                    case "Mail":
+                        NewPlayerMails.Add(MailCommands.FromSeed(row));
                         break;
                     case "CoreSetting":
                         foreach (var name in row.Names)
