@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Xml;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
 
@@ -108,8 +107,8 @@ namespace Stubs.GameServer
             return match;
         }
 
-        private List<ArenaPlace> _arenaRanking;
-        private List<RedEnvelopeState> _redEnvelopes;
+        private readonly List<ArenaPlace> _arenaRanking = new List<ArenaPlace>();
+        private readonly List<RedEnvelopeState> _redEnvelopes = new List<RedEnvelopeState>();
         private readonly Dictionary<Guid, uint> _redEnvelopeGrabs = new Dictionary<Guid, uint>();
 
         /// <summary>The honor a player has on first entering the arena (World.xml Arena honor).</summary>
@@ -118,20 +117,12 @@ namespace Stubs.GameServer
         /// <summary>The arena ranking: index + 1 is the rank. The robots of World.xml first, then players as they enter.</summary>
         public List<ArenaPlace> ArenaRanking
         {
-            get
-            {
-                ReadArenaSeed();
-                return _arenaRanking;
-            }
+            get { return _arenaRanking; }
         }
 
         public List<RedEnvelopeState> RedEnvelopes
         {
-            get
-            {
-                ReadArenaSeed();
-                return _redEnvelopes;
-            }
+            get { return _redEnvelopes; }
         }
 
         /// <summary>The diamonds each player got from red envelopes (the red envelope rank list).</summary>
@@ -160,72 +151,55 @@ namespace Stubs.GameServer
             return place;
         }
 
-        private void ReadArenaSeed()
+        /// <summary>A World.xml row of the arena's seed (Arena, ArenaRobot, RedEnvelope); World.ReadSeed hands them on.</summary>
+        private void ReadArenaSeedRow(string name, TemplateRow row)
         {
-            if (_arenaRanking != null)
-                return;
-            _arenaRanking = new List<ArenaPlace>();
-            _redEnvelopes = new List<RedEnvelopeState>();
-            var document = new XmlDocument();
-            using (var stream = typeof(World).Assembly.GetManifestResourceStream("Stubs.GameServer.World.xml"))
+            switch (name)
             {
-                if (stream == null)
-                    return;
-                document.Load(stream);
-            }
-            foreach (XmlNode node in document.DocumentElement.ChildNodes)
-            {
-                var element = node as XmlElement;
-                if (element == null)
-                    continue;
-                var row = TemplateData.ToRow(element);
-                switch (element.Name)
-                {
-                    case "Arena":
-                        NewArenaHonor = (uint)Math.Max(0, row.GetInt64("honor"));
-                        break;
-                    case "ArenaRobot":
-                        var robot = BasePlayerEntity.CreateForNet();
-                        robot.Id = Guid.NewGuid();
-                        robot.Name = row.Get("name", string.Empty);
-                        robot.TemplateId = row.Get("template", string.Empty);
-                        robot.IsMale = true;
-                        robot.Level = row.GetByte("level", 1);
-                        robot.AvatarIconId = row.Get("icon", string.Empty);
-                        robot.UploadAvatarTime = DateTime.MinValue;
-                        robot.Title = string.Empty;
-                        robot.GuildName = string.Empty;
-                        robot.FightPoint = (uint)Math.Max(0, row.GetInt64("fightpoint"));
-                        robot.LastActiveTime = DateTime.MinValue;
-                        var robotArena = ArenaEntity.CreateForNet();
-                        robotArena.LastFightTime = DateTime.MinValue;
-                        _arenaRanking.Add(new ArenaPlace
-                        {
-                            Robot = robot,
-                            RobotPokemonId = row.Get("pokemon", string.Empty),
-                            RobotPokemonLevel = row.GetByte("pokemonlevel", 1),
-                            RobotMedals = row.GetInt32("medals"),
-                            Arena = robotArena,
-                            Records = new List<ArenaRecord>()
-                        });
-                        robot.ArenaRank = _arenaRanking.Count;
-                        break;
-                    case "RedEnvelope":
-                        var envelope = RedEnvelopEntity.CreateForNet();
-                        envelope.PlayerName = row.Get("sender", string.Empty);
-                        envelope.TemplateId = row.Get("template", string.Empty);
-                        envelope.SendCount = row.GetInt32("sendcount");
-                        envelope.Content = (RedEnvelopeContentTypes)Enum.Parse(typeof(RedEnvelopeContentTypes), row.Get("content", "Money"), true);
-                        envelope.Trigger = (RedEnvelopeTriggers)Enum.Parse(typeof(RedEnvelopeTriggers), row.Get("trigger", "FirstGiftForNewbie"), true);
-                        _redEnvelopes.Add(new RedEnvelopeState
-                        {
-                            Entity = envelope,
-                            GameMoney = (ulong)Math.Max(0, row.GetInt64("gamemoney")),
-                            RealMoney = (uint)Math.Max(0, row.GetInt64("realmoney")),
-                            GrabbedBy = new HashSet<Guid>()
-                        });
-                        break;
-                }
+                case "Arena":
+                    NewArenaHonor = (uint)Math.Max(0, row.GetInt64("honor"));
+                    break;
+                case "ArenaRobot":
+                    var robot = BasePlayerEntity.CreateForNet();
+                    robot.Id = Guid.NewGuid();
+                    robot.Name = row.Get("name", string.Empty);
+                    robot.TemplateId = row.Get("template", string.Empty);
+                    robot.IsMale = true;
+                    robot.Level = row.GetByte("level", 1);
+                    robot.AvatarIconId = row.Get("icon", string.Empty);
+                    robot.UploadAvatarTime = DateTime.MinValue;
+                    robot.Title = string.Empty;
+                    robot.GuildName = string.Empty;
+                    robot.FightPoint = (uint)Math.Max(0, row.GetInt64("fightpoint"));
+                    robot.LastActiveTime = DateTime.MinValue;
+                    var robotArena = ArenaEntity.CreateForNet();
+                    robotArena.LastFightTime = DateTime.MinValue;
+                    _arenaRanking.Add(new ArenaPlace
+                    {
+                        Robot = robot,
+                        RobotPokemonId = row.Get("pokemon", string.Empty),
+                        RobotPokemonLevel = row.GetByte("pokemonlevel", 1),
+                        RobotMedals = row.GetInt32("medals"),
+                        Arena = robotArena,
+                        Records = new List<ArenaRecord>()
+                    });
+                    robot.ArenaRank = _arenaRanking.Count;
+                    break;
+                case "RedEnvelope":
+                    var envelope = RedEnvelopEntity.CreateForNet();
+                    envelope.PlayerName = row.Get("sender", string.Empty);
+                    envelope.TemplateId = row.Get("template", string.Empty);
+                    envelope.SendCount = row.GetInt32("sendcount");
+                    envelope.Content = (RedEnvelopeContentTypes)Enum.Parse(typeof(RedEnvelopeContentTypes), row.Get("content", "Money"), true);
+                    envelope.Trigger = (RedEnvelopeTriggers)Enum.Parse(typeof(RedEnvelopeTriggers), row.Get("trigger", "FirstGiftForNewbie"), true);
+                    _redEnvelopes.Add(new RedEnvelopeState
+                    {
+                        Entity = envelope,
+                        GameMoney = (ulong)Math.Max(0, row.GetInt64("gamemoney")),
+                        RealMoney = (uint)Math.Max(0, row.GetInt64("realmoney")),
+                        GrabbedBy = new HashSet<Guid>()
+                    });
+                    break;
             }
         }
     }

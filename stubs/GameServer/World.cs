@@ -465,6 +465,9 @@ namespace Stubs.GameServer
                         foreach (var name in row.Names)
                             _coreSetting[name] = row.Get(name);
                         break;
+                    default:
+                        ReadArenaSeedRow(element.Name, row);
+                        break;
                 }
             }
         }
