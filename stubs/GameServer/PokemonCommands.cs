@@ -2,6 +2,7 @@
 // training, evolution, skills, experience potions) and the gallery.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
 using Dalnolio.Pokemon.ServerClientShared.Net;
@@ -23,6 +24,7 @@ namespace Stubs.GameServer
             table.Add(CommandCodes.ExpandBag, ExpandBag);
             table.Add(CommandCodes.LockForWonder, context => Lock(context, true));
             table.Add(CommandCodes.UnLockForWonder, context => Lock(context, false));
+            table.Add(CommandCodes.WonderTradePokemon, WonderTrade);
             table.Add(CommandCodes.AddPokemonIntoAttackQueue, AddToAttackQueue);
             table.Add(CommandCodes.ChangePokemonInAttackQueue, ChangeInAttackQueue);
             table.Add(CommandCodes.CRefreshEffortByGameMoney, TrainByGameMoney);
@@ -61,6 +63,27 @@ namespace Stubs.GameServer
             if (pokemon == null) return CommandContext.Fail<ErrorCodeResponse>(GameErrorCode.PokemonNotFound);
             pokemon.ForbiddenWonder = forbidden;
             return new ErrorCodeResponse { Result = GameErrorCode.Success };
+        }
+
+        /// <summary>
+        /// The consumed pokemons go; the new one (level 1) is drawn from the PokemonWonderTrade.xml row of their rarity
+        /// (its list holds pokemons of the next rarity).
+        /// </summary>
+        private static ResponseBodyBase WonderTrade(CommandContext context)
+        {
+            var request = context.RequestAs<SimpleGuidListRequest>();
+            var first = request == null || request.Ids == null || request.Ids.Count == 0 ? null : FindPokemon(context.Player, request.Ids[0]);
+            var template = first == null ? null : context.World.Templates.Find("Pokemon", first.TemplateId);
+            var rarity = template == null ? 0 : template.GetInt32("rarity");
+            var row = context.World.Templates.Rows("PokemonWonderTrade").FirstOrDefault(r => r.GetInt32("rarity") == rarity);
+            var pokemons = row == null ? new string[0] : row.Get("tradepokemonsstr", string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            if (pokemons.Length == 0) return CommandContext.Fail<WonderTradePokemonResponse>(GameErrorCode.WonderTradeConsumptionNotMatched);
+            var entity = context.Player.Entity;
+            foreach (var id in request.Ids)
+                if (entity.PokemonInventoryEntity.Pokemons.Remove(id))
+                    entity.PokemonCount--;
+            var pokemon = context.World.AddNewPokemon(entity, pokemons[Random.Next(pokemons.Length)].Trim(), 1);
+            return new WonderTradePokemonResponse { Result = GameErrorCode.Success, Pokemon = pokemon };
         }
 
         private static ResponseBodyBase AddToAttackQueue(CommandContext context)
