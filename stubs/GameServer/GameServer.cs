@@ -57,6 +57,7 @@ namespace Stubs.GameServer
             RedEnvelopeCommands.Register(Commands);
             PlayerEquipmentCommands.Register(Commands);
             PokemonCommands.Register(Commands);
+            GenerateRoomCommands.Register(Commands);
             MailCommands.Register(Commands);
             ChatCommands.Register(Commands);
             PlatformCommands.Register(Commands);

@@ -18,5 +18,13 @@ namespace Dalnolio.Pokemon.ServerClientShared.Core
             }
             return null;
         }
+
+        public static void SetGenerateCountConfig(List<GenerateCountTemplate> generateCounts)
+        {
+            foreach (var template in generateCounts)
+            {
+                GenerateCountTemplates[template.GenerateNum] = template;
+            }
+        }
     }
 }

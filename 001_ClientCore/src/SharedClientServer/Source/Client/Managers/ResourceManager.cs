@@ -64,6 +64,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Managers
                 var pokemonLevelUpTemplates =
                     SingletonMonoBehaviourBase<TemplateManager>.Instance.FindTemplateFromCache<PokemonLevelUpTemplate>().ToList();
                 PokemonConfig.SetPokemonConfig(pokemonLevelUpTemplates);
+                GenerateCountConfig.SetGenerateCountConfig(SingletonMonoBehaviourBase<TemplateManager>.Instance.FindTemplateFromCache<GenerateCountTemplate>().ToList());
 
                 completeCallback();
             }

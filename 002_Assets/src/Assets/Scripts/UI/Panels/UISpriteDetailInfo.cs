@@ -12,7 +12,7 @@ namespace Assets.Scripts.UI
 {
     /// <summary>
     ///     The pokemon's detail page (prefab UI_SpriteDetailInfo, opened from the team screen's pokemon info):
-    ///     its name and level, the wonder-trade lock, and the ways to its training, evolution and potions.
+    ///     its name and level, the wonder-trade lock, and the ways to its training, evolution, potions and generate room.
     /// </summary>
     internal class UISpriteDetailInfo : UIBase
     {
@@ -34,12 +34,14 @@ namespace Assets.Scripts.UI
             transform.Find("Bg/BtnTrain/Label").GetComponent<UILabel>().text = _("培养");
             transform.Find("Bg/BtnEvolve/Label").GetComponent<UILabel>().text = _("进化");
             transform.Find("Bg/BtnFeed/Label").GetComponent<UILabel>().text = _("经验药水");
+            transform.Find("Bg/BtnGenerate/Label").GetComponent<UILabel>().text = _("孵化");
 
             transform.Find("Bg/BtnClose").GetComponent<UIButton>().onClick.Add(new EventDelegate(() => Manager.HideUI(Id)));
             transform.Find("Bg/BtnLock").GetComponent<UIButton>().onClick.Add(new EventDelegate(OnLockClicked));
             transform.Find("Bg/BtnTrain").GetComponent<UIButton>().onClick.Add(new EventDelegate(OnTrainClicked));
             transform.Find("Bg/BtnEvolve").GetComponent<UIButton>().onClick.Add(new EventDelegate(OnEvolveClicked));
             transform.Find("Bg/BtnFeed").GetComponent<UIButton>().onClick.Add(new EventDelegate(OnFeedClicked));
+            transform.Find("Bg/BtnGenerate").GetComponent<UIButton>().onClick.Add(new EventDelegate(OnGenerateClicked));
         }
 
         protected override void OnStartInternal(IUIParameter param)
@@ -104,6 +106,11 @@ namespace Assets.Scripts.UI
             }
 
             StartCoroutine(Manager.CoShowUI("UI_PokemonEvolution", this, new UIParameters.EvolovePokemonUiParameter { Entity = _pokemon }));
+        }
+
+        private void OnGenerateClicked()
+        {
+            StartCoroutine(Manager.CoShowUI("UI_GenerateRoom", this, new UIParameters.CreateGenerateRoomParameter { IsFromPokemonDetails = true, Pokemon = _pokemon }));
         }
 
         /// <summary>
