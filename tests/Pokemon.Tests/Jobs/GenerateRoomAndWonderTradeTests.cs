@@ -28,9 +28,8 @@ namespace Pokemon.Tests.Jobs
         {
             var dataDir = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dataDir);
-            using (var player = GamePlayer.Boot(dataDir))
+            using (var player = Boot(dataDir))
             {
-                player.RunUntilStable();
                 player.Act(p => p.Click("btnEnterGame"));
                 if (female)
                     player.Act(p => p.Click("Role02"));
@@ -40,10 +39,22 @@ namespace Pokemon.Tests.Jobs
             return dataDir;
         }
 
-        private static GamePlayer Enter(string dataDir)
+        /// <summary>Boots on the data folder and runs to the first screen (as BootToFirstScreen does).</summary>
+        private static GamePlayer Boot(string dataDir)
         {
             var player = GamePlayer.Boot(dataDir);
             player.RunUntilStable();
+            for (var i = 0; i < 50 && player.Show().Length == 0; i++)
+            {
+                System.Threading.Thread.Sleep(100);
+                player.RunUntilStable();
+            }
+            return player;
+        }
+
+        private static GamePlayer Enter(string dataDir)
+        {
+            var player = Boot(dataDir);
             player.Act(p => p.Click("btnEnterGame"));
             return player;
         }
@@ -99,6 +110,115 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("\"退房\"", player.Lines("GenerateRoomDetails/btnCheckOut/Label").Single());
                 Assert.DoesNotContain("(disabled)", player.Lines("UI_GenerateRoom/btnMyRoom ").Single());
             }
+        }
+
+        [Fact]
+        public void TheRecommendedRoomsListAnotherPlayersRoomWhichTheSecondPlayerEnters()
+        {
+            string creatorDir;
+            var creator = PlayerWithARoom(out creatorDir);
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = Enter(CreatePlayerInDataDir(name, false)))
+            {
+                // his pokemons are male: a room of his own needs a generate item he has not got
+                OpenGenerateRoomFromADepotPokemon(player);
+                Assert.Contains("PlayerInventoryItemNotEnough", string.Join("\n", player.ShownMeanwhile.Concat(player.Lines("TipBox/Label"))));
+                Assert.Empty(player.Lines("GenerateRoomDetails/pdlPokemoInfo"));
+
+                var entry = player.Lines("grdRoomList/Entry").Where(l => l.Contains("lblName") && l.Contains("\"" + creator + "\"")).SingleOrDefault();
+                Assert.True(entry != null, string.Join("\n", player.Lines("UI_GenerateRoom")));
+                var path = entry.Substring(0, entry.IndexOf("/lblName", StringComparison.Ordinal));
+                player.Act(p => p.Click(path));
+
+                Assert.Contains("\"" + creator + "\"", player.Lines("GenerateRoomDetails/pdlPokemoInfo/lblPlayerName").Single());
+                Assert.Contains("等待房主确认孵化", player.Lines("GenerateRoomDetails/pdrPokemoInfo/lblRequesterHint").Single());
+                Assert.Empty(player.Lines("GenerateRoomDetails/btnCheckOut"));
+            }
+        }
+
+        /// <summary>A male player with one generate item (given on the server, brought by his next login).</summary>
+        private string MalePlayerWithAGenerateItem(out string dataDir)
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            dataDir = CreatePlayerInDataDir(name, false);
+            ServerPlayer(name).Entity.ItemInventory.AddItem("item0040", 1);
+            return name;
+        }
+
+        /// <summary>Opens the generate rooms from a depot pokemon and enters the creator's room from the list.</summary>
+        private static void EnterTheRoomOf(GamePlayer player, string creator)
+        {
+            OpenGenerateRoomFromADepotPokemon(player);
+            player.Act(p => p.Click("btnCancelGenerateHint"));
+            var entry = player.Lines("grdRoomList/Entry").Where(l => l.Contains("lblName") && l.Contains("\"" + creator + "\"")).Single();
+            player.Act(p => p.Click(entry.Substring(0, entry.IndexOf("/lblName", StringComparison.Ordinal)).Trim()));
+        }
+
+        /// <summary>The depot's pick of a pokemon for the room (what the depot would hand to GenerateRoomAddPokemonAction; no screen of the first commit does).</summary>
+        private static void AddRequestedPokemon(GamePlayer player)
+        {
+            var client = player.Get(player.GameType("Dalnolio.Pokemon.ClientLibrary.Core.ClientApplication"), "Instance.CurrentPlayer");
+            var fighting = (IList)player.Get(client, "FightPokemons");
+            var pokemon = ((IDictionary)player.Get(client, "PokemonInventory.Pokemons")).Values.Cast<object>()
+                .First(p => !fighting.Contains(player.Get(p, "Id")));
+            var action = player.Get(player.GameType("Dalnolio.Pokemon.ClientLibrary.Core.Managers.GameManager"), "Instance.DepotLogic.GenerateRoomAddPokemonAction");
+            player.Act(p => p.Invoke(action, "Invoke", pokemon));
+        }
+
+        [Fact]
+        public void ARequestedPokemonJoinsTheRoomWithItsItemAndIsTakenBack()
+        {
+            string creatorDir, dataDir;
+            var creator = PlayerWithARoom(out creatorDir);
+            var name = MalePlayerWithAGenerateItem(out dataDir);
+            using (var player = Enter(dataDir))
+            {
+                EnterTheRoomOf(player, creator);
+                AddRequestedPokemon(player);
+                Assert.Contains("雄性精灵孵化需要提供1个孵化道具", player.Lines("GenerateRoomHint/lblHint").Single());
+                player.Act(p => p.Click("btnEnsureGenerateHint"));
+
+                var room = _game.Server.WithWorld(world => world.GenerateRooms.Values.Single(r => r.Creator.Entity.Name == creator));
+                Assert.Equal(name, room.Requested.Single().Key.Entity.Name);
+                Assert.Equal(0, ServerPlayer(name).Entity.ItemInventory.GetItemCount("item0040"));
+                Assert.Contains("\"" + name + "\"", player.Lines("GenerateRoomDetails/pdrPokemoInfo/lblPlayerName").Single());
+                Assert.Contains("\"取回精灵\"", player.Lines("GenerateRoomDetails/btnGetBackPokemon/Label").Single());
+
+                player.Act(p => p.Click("GenerateRoomDetails/btnGetBackPokemon"));
+                Assert.Empty(room.Requested);
+                Assert.Equal(1, ServerPlayer(name).Entity.ItemInventory.GetItemCount("item0040"));
+                Assert.Empty(player.Lines("GenerateRoomDetails/btnGetBackPokemon"));
+                Assert.Contains("等待房主确认孵化", player.Lines("GenerateRoomDetails/pdrPokemoInfo/lblRequesterHint").Single());
+            }
+        }
+
+        [Fact]
+        public void TheCreatorSeesTheRequestedPokemonAndChecksOutGivingEveryPokemonBack()
+        {
+            string creatorDir, dataDir;
+            var creator = PlayerWithARoom(out creatorDir);
+            var name = MalePlayerWithAGenerateItem(out dataDir);
+            using (var player = Enter(dataDir))
+            {
+                EnterTheRoomOf(player, creator);
+                AddRequestedPokemon(player);
+                player.Act(p => p.Click("btnEnsureGenerateHint"));
+            }
+            using (var player = Enter(creatorDir))
+            {
+                OpenGenerateRoomFromADepotPokemon(player);
+                player.Act(p => p.Click("UI_GenerateRoom/btnMyRoom"));
+                Assert.Contains("\"" + name + "\"", player.Lines("GenerateRoomDetails/pdrPokemoInfo/lblPlayerName").Single());
+                Assert.Contains("\"确认孵化\"", player.Lines("GenerateRoomDetails/btnVerifyGenerate/Label").Single());
+
+                player.Act(p => p.Click("GenerateRoomDetails/btnCheckOut"));
+                player.Act(p => p.Click("MessageBox/BtnOK"));
+                Assert.Contains("退房成功", string.Join("\n", player.ShownMeanwhile.Concat(player.Lines("TipBox/Label"))));
+                Assert.Contains("(disabled)", player.Lines("UI_GenerateRoom/btnMyRoom ").Single());
+            }
+            Assert.Empty(_game.Server.WithWorld(world => world.GenerateRooms.Values.Where(r => r.Creator.Entity.Name == creator).ToList()));
+            Assert.Equal(0ul, ServerPlayer(name).Entity.GenerateRoomId);
+            Assert.Equal(1, ServerPlayer(name).Entity.ItemInventory.GetItemCount("item0040"));
         }
     }
 }
