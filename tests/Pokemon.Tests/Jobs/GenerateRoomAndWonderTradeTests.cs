@@ -220,5 +220,35 @@ namespace Pokemon.Tests.Jobs
             Assert.Equal(0ul, ServerPlayer(name).Entity.GenerateRoomId);
             Assert.Equal(1, ServerPlayer(name).Entity.ItemInventory.GetItemCount("item0040"));
         }
+
+        [Fact]
+        public void AWonderTradeTakesSixPokemonsOfOneRarityForOneOfTheNextRarity()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            var dataDir = CreatePlayerInDataDir(name, false);
+            using (var player = Enter(dataDir))
+            {
+                player.Act(p => p.Click("ButtonExchange"));
+                player.Act(p => p.Click("AutoFilterButton"));
+                Assert.Contains("没有六只相同星级的精灵", string.Join("\n", player.ShownMeanwhile.Concat(player.Lines("TipBox/Label"))));
+            }
+
+            // four more of the two depot pokemons' rarity (2), on the server: the next login brings them
+            _game.Server.WithWorld(world => Enumerable.Range(0, 4).Select(i => world.AddNewPokemon(ServerPlayer(name).Entity, "pm001", 1)).ToList());
+            using (var player = Enter(dataDir))
+            {
+                player.Act(p => p.Click("ButtonExchange"));
+                player.Act(p => p.Click("AutoFilterButton"));
+                Assert.Contains("当前可获得3星精灵", player.Lines("UI_TradeSprite/canGetPmLabel").Single());
+                Assert.Equal(6, player.Lines("UI_TradeSprite/Pokemons/Pokemon").Count(l => l.Contains("/Name  label")));
+
+                player.Act(p => p.Click("TradeButton"));
+                Assert.Contains("获得3星", string.Join("\n", player.ShownMeanwhile.Concat(player.Lines("AttributeTipBox/Label"))));
+                Assert.Equal("", player.Lines("UI_TradeSprite/canGetPmLabel").Single().Split('"')[1]);
+            }
+            var pokemons = ServerPlayer(name).Entity.PokemonInventoryEntity.Pokemons.Values.ToList();
+            Assert.Equal(2, pokemons.Count);
+            Assert.Contains(pokemons, p => new[] { "pm002", "pm005", "pm008", "pm019" }.Contains(p.TemplateId));
+        }
     }
 }
