@@ -2,6 +2,7 @@
 // fusion, forge, jewels, relics) and player skills. The client's PlayerEquipmentOperations and the shared operators
 // check and compute; the stand-in answers Success and keeps where each equipment is (bag or worn).
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -27,6 +28,7 @@ namespace Stubs.GameServer
             table.Add(CommandCodes.FastChangePlayerEquipment, FastChangePlayerEquipment);
             table.Add(CommandCodes.LevelUpPlayerEquipmentRequest, LevelUpPlayerEquipment);
             table.Add(CommandCodes.FusionPlayerEquipmentRequest, FusionPlayerEquipment);
+            table.Add(CommandCodes.RefreshPlatePlayerEquipmentRequest, RefreshPlayerEquipment);
             table.Add(CommandCodes.LearnSkill, LearnPlayerSkill);
             table.Add(CommandCodes.LevelUpPlayerSkill, LevelUpPlayerSkill);
         }
@@ -277,6 +279,42 @@ namespace Stubs.GameServer
                 Result = GameErrorCode.Success,
                 FusionPoint = bag.FusionPoint,
                 Equipments = new List<PlayerEquipmentEntity>()
+            };
+        }
+
+        /// <summary>Refresh the plate: each random attribute not locked (the tag holds their type bits) moves one up within the template's limits, past the upper limit back to the lower.</summary>
+        private static ResponseBodyBase RefreshPlayerEquipment(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<RefreshPlayerEquipmentResponse>(GameErrorCode.PlayerNotFound);
+            var request = context.RequestAs<RefreshPlayerEquipmentRequest>();
+            var equipment = request == null ? null : FindEquipment(player.Entity, request.EquipmentId);
+            if (equipment == null)
+                return CommandContext.Fail<RefreshPlayerEquipmentResponse>(GameErrorCode.CanNotFindPlayerEquipment);
+            var randomAttributes = EquipmentElement(context.World, equipment.TemplateId)["RandomAttributes"];
+            foreach (XmlNode node in randomAttributes == null ? (IEnumerable)new XmlNode[0] : randomAttributes.ChildNodes)
+            {
+                var item = node as XmlElement;
+                FightAttributeTypes type;
+                PlayerEquipmentAttribute attribute;
+                if (item == null || !Enum.TryParse(item.GetAttribute("attributetype"), true, out type)
+                    || !equipment.RandomAttributes.TryGetValue(type, out attribute) || ((byte)type & request.LockedAttributeTag) == (byte)type)
+                    continue;
+                var value = attribute.BaseAttributeValue + 1;
+                if (value > int.Parse(item.GetAttribute("upperlimit"), CultureInfo.InvariantCulture))
+                    value = int.Parse(item.GetAttribute("lowerlimit"), CultureInfo.InvariantCulture);
+                equipment.BaseFightPoint = (uint)(equipment.BaseFightPoint + value - attribute.BaseAttributeValue);
+                attribute.BaseAttributeValue = (ushort)value;
+            }
+            return new RefreshPlayerEquipmentResponse
+            {
+                Result = GameErrorCode.Success,
+                RandomAttributes = new Dictionary<FightAttributeTypes, PlayerEquipmentAttribute>(equipment.RandomAttributes),
+                RealMoney = player.Entity.RealMoney,
+                GameMoney = player.Entity.GameMoney,
+                BaseFightPoint = equipment.BaseFightPoint,
+                EnhanceFightPoint = equipment.EnhanceFightPoint
             };
         }
     }

@@ -180,5 +180,27 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("请添加物品后熔炼！", player.Show());
             }
         }
+
+        [Fact]
+        public void RefreshingThePlateRerollsTheUnlockedAttributeAndLockingEveryOneIsRefused()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = EnterAndOpenSlot(name, 9))
+            {
+                player.Act(p => p.Click("DetailPage(Clone)/BtnRefreshGameObject"));
+                Assert.Contains("生命加成 +10", player.Lines("RefreshPage(Clone)/grdPlayerEquipmentAttribute/Entry0/lblProperty").Single());
+
+                player.Act(p => p.Click("RefreshPage(Clone)/btnRefresh"));
+
+                Assert.Contains("生命加成 +11", player.Lines("RefreshPage(Clone)/grdPlayerEquipmentAttribute/Entry0/lblProperty").Single());
+                Assert.Equal(9995UL, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
+                Assert.Equal(11, ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].RandomAttributes[FightAttributeTypes.Hp].BaseAttributeValue);
+
+                player.Act(p => p.Click("RefreshPage(Clone)/grdPlayerEquipmentAttribute/Entry0/chkSelect"));
+                player.Click("RefreshPage(Clone)/btnRefresh");
+                player.Frames(5);
+                Assert.Contains("EquipmentAttributeIsLocked", player.Show());
+            }
+        }
     }
 }
