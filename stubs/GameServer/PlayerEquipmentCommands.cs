@@ -29,6 +29,9 @@ namespace Stubs.GameServer
             table.Add(CommandCodes.LevelUpPlayerEquipmentRequest, LevelUpPlayerEquipment);
             table.Add(CommandCodes.FusionPlayerEquipmentRequest, FusionPlayerEquipment);
             table.Add(CommandCodes.RefreshPlatePlayerEquipmentRequest, RefreshPlayerEquipment);
+            table.Add(CommandCodes.GetForgePlayerEquipmentRequest, GetForgePlayerEquipment);
+            table.Add(CommandCodes.RefreshForgePlayerEquipmentRequest, RefreshForgePlayerEquipment);
+            table.Add(CommandCodes.ForgePlayerEquipmentRequest, ForgePlayerEquipment);
             table.Add(CommandCodes.LearnSkill, LearnPlayerSkill);
             table.Add(CommandCodes.LevelUpPlayerSkill, LevelUpPlayerSkill);
         }
@@ -316,6 +319,83 @@ namespace Stubs.GameServer
                 BaseFightPoint = equipment.BaseFightPoint,
                 EnhanceFightPoint = equipment.EnhanceFightPoint
             };
+        }
+
+        /// <summary>The equipment the player may forge now: the bag's forge template (World.xml NewPlayer forgetemplateid), its random attributes made once.</summary>
+        private static ResponseBodyBase GetForgePlayerEquipment(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<GetForgePlayerEquipmentTemplateResponse>(GameErrorCode.PlayerNotFound);
+            return ForgeResponse(context.World, player.Entity.PlayerEquipmentInventory, new GetForgePlayerEquipmentTemplateResponse());
+        }
+
+        /// <summary>Refresh the forge: the next equipment of the PlayerEquipmentForge row for the player's level; the refresh count one up.</summary>
+        private static ResponseBodyBase RefreshForgePlayerEquipment(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<RefreshForgePlayerEquipmentTemplateResponse>(GameErrorCode.PlayerNotFound);
+            var bag = player.Entity.PlayerEquipmentInventory;
+            NextForgeTemplate(context.World, player.Entity);
+            bag.RefreshForgeTemplateCount++;
+            return ForgeResponse(context.World, bag, new RefreshForgePlayerEquipmentTemplateResponse { RealMoney = player.Entity.RealMoney });
+        }
+
+        /// <summary>Forge: the forge template's equipment with its random attributes into the bag, its normalforgeconsumefusionpoint taken; then the next one to forge.</summary>
+        private static ResponseBodyBase ForgePlayerEquipment(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<ForgePlayerEquipmentResponse>(GameErrorCode.PlayerNotFound);
+            var bag = player.Entity.PlayerEquipmentInventory;
+            var equipment = string.IsNullOrEmpty(bag.ForgeTemplateId) ? null : NewEquipment(context.World, bag.ForgeTemplateId);
+            if (equipment == null)
+                return CommandContext.Fail<ForgePlayerEquipmentResponse>(GameErrorCode.CanNotFindPlayerEquipment);
+            var row = context.World.Templates.Find("PlayerEquipment", bag.ForgeTemplateId);
+            bag.FusionPoint -= Math.Min(bag.FusionPoint, (uint)row.GetInt64("normalforgeconsumefusionpoint"));
+            if (bag.ForgeRandomAttributes.Count > 0)
+            {
+                foreach (var attribute in equipment.RandomAttributes.Values)
+                    equipment.BaseFightPoint -= attribute.BaseAttributeValue;
+                equipment.RandomAttributes = bag.ForgeRandomAttributes;
+                foreach (var attribute in equipment.RandomAttributes.Values)
+                    equipment.BaseFightPoint += attribute.BaseAttributeValue;
+            }
+            bag.Equipments[equipment.Id] = equipment;
+            NextForgeTemplate(context.World, player.Entity);
+            return ForgeResponse(context.World, bag, new ForgePlayerEquipmentResponse { FusionPoint = bag.FusionPoint, Equipment = equipment });
+        }
+
+        /// <summary>The next id of the normalforgestr of the first PlayerEquipmentForge row whose levelupperlimit reaches the player's level (after the current one), with new random attributes.</summary>
+        private static void NextForgeTemplate(World world, PlayerEntity entity)
+        {
+            var bag = entity.PlayerEquipmentInventory;
+            foreach (var row in world.Templates.Rows("PlayerEquipmentForgeTemplate"))
+            {
+                if (row.GetInt64("levelupperlimit") < entity.Level)
+                    continue;
+                var ids = (row.Get("normalforgestr") ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                if (ids.Length == 0)
+                    break;
+                bag.ForgeTemplateId = ids[(Array.IndexOf(ids, bag.ForgeTemplateId) + 1) % ids.Length];
+                bag.ForgeRandomAttributes = new Dictionary<FightAttributeTypes, PlayerEquipmentAttribute>();
+                break;
+            }
+        }
+
+        private static T ForgeResponse<T>(World world, PlayerEquipmentInventoryEntity bag, T response) where T : GetForgePlayerEquipmentTemplateResponse
+        {
+            if (bag.ForgeRandomAttributes.Count == 0 && !string.IsNullOrEmpty(bag.ForgeTemplateId))
+            {
+                var equipment = NewEquipment(world, bag.ForgeTemplateId);
+                if (equipment != null)
+                    bag.ForgeRandomAttributes = equipment.RandomAttributes;
+            }
+            response.Result = GameErrorCode.Success;
+            response.EquipmentTemplateId = bag.ForgeTemplateId ?? string.Empty;
+            response.RandomAttributes = bag.ForgeRandomAttributes;
+            return response;
         }
     }
 }

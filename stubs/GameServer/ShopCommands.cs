@@ -185,13 +185,7 @@ namespace Stubs.GameServer
             else if (equipmentRow != null)
             {
                 for (var i = 0; i < count; i++)
-                {
-                    var equipment = PlayerEquipmentEntity.CreateForNet();
-                    DefaultBodies.Fill(equipment, 0);
-                    equipment.Id = Guid.NewGuid();
-                    equipment.TemplateId = itemId;
-                    response.PlayerEquipments.Add(equipment);
-                }
+                    response.PlayerEquipments.Add(world.AddNewEquipment(player.Entity, itemId));
             }
         }
 

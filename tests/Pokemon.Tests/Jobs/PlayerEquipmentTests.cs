@@ -202,5 +202,37 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("EquipmentAttributeIsLocked", player.Show());
             }
         }
+
+        [Fact]
+        public void ForgeShowsTheEquipmentToForgeRefreshesItAndForgesItForFusionPoints()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
+            {
+                player.Act(p => p.Click("ButtonShop"));
+                player.Act(p => p.Click("Item5/BtnBuy"));
+                player.Act(p => p.Click("UI_Shop/BtnExit"));
+                player.Act(p => p.Click("ButtonSmelt"));
+                player.Act(p => p.Click("FusionPage(Clone)/EquipFusion/FusionButton"));
+                player.Act(p => p.Click("FusionPage(Clone)/EquipFusion/ForgeButton"));
+                Assert.Contains("\"LV1 木剑\"", player.Lines("FusionPage(Clone)/Forge/EquipName").Single());
+                Assert.Contains("(当前拥有：50)", player.Lines("FusionPage(Clone)/Forge/NeedFusionPoint").Single());
+
+                player.Act(p => p.Click("FusionPage(Clone)/Forge/RefreshButton"));
+                Assert.Contains("\"LV1 布衣\"", player.Lines("FusionPage(Clone)/Forge/EquipName").Single());
+                Assert.Contains("今日免费刷新次数：4", player.Lines("FusionPage(Clone)/Forge/FreeRefreshCount").Single());
+
+                player.Act(p => p.Click("FusionPage(Clone)/Forge/ForgeButton"));
+                Assert.Contains("\"LV1 布帽\"", player.Lines("FusionPage(Clone)/Forge/EquipName").Single());
+                Assert.Contains("(当前拥有：0)", player.Lines("FusionPage(Clone)/Forge/NeedFusionPoint").Single());
+                var bag = ServerPlayer(name).Entity.PlayerEquipmentInventory;
+                Assert.Equal(new[] { "equip002" }, bag.Equipments.Values.Select(e => e.TemplateId));
+                Assert.Equal(0u, bag.FusionPoint);
+
+                player.Click("FusionPage(Clone)/Forge/ForgeButton");
+                player.Frames(5);
+                Assert.Contains("熔炼值不足！", player.Show());
+            }
+        }
     }
 }
