@@ -32,6 +32,8 @@ namespace Stubs.GameServer
             table.Add(CommandCodes.GetForgePlayerEquipmentRequest, GetForgePlayerEquipment);
             table.Add(CommandCodes.RefreshForgePlayerEquipmentRequest, RefreshForgePlayerEquipment);
             table.Add(CommandCodes.ForgePlayerEquipmentRequest, ForgePlayerEquipment);
+            table.Add(CommandCodes.GetArenaInfoRequest, GetArenaInfoForHonor);
+            table.Add(CommandCodes.HonorForgePlayerEquipmentRequest, HonorForgePlayerEquipment);
             table.Add(CommandCodes.LearnSkill, LearnPlayerSkill);
             table.Add(CommandCodes.LevelUpPlayerSkill, LevelUpPlayerSkill);
         }
@@ -396,6 +398,40 @@ namespace Stubs.GameServer
             response.EquipmentTemplateId = bag.ForgeTemplateId ?? string.Empty;
             response.RandomAttributes = bag.ForgeRandomAttributes;
             return response;
+        }
+
+        /// <summary>The player's arena entity (its honor), asked by the honor forge page.</summary>
+        private static ResponseBodyBase GetArenaInfoForHonor(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<GetArenaInfoResponse>(GameErrorCode.PlayerNotFound);
+            var place = context.World.ArenaPlaceOf(player);
+            place.Arena.Rank = context.World.ArenaRankOf(place);
+            return new GetArenaInfoResponse { Result = GameErrorCode.Success, ArenaInfo = place.Arena };
+        }
+
+        /// <summary>Honor forge: the request's equipment into the bag, its honorforgeconsumefusionpoint and honorforgeconsumehonorpoint taken.</summary>
+        private static ResponseBodyBase HonorForgePlayerEquipment(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<HonorForgePlayerEquipmentResponse>(GameErrorCode.PlayerNotFound);
+            var request = context.RequestAs<SimpleTemplateIdRequest>();
+            var row = request == null ? null : context.World.Templates.Find("PlayerEquipment", request.TemplateId);
+            if (row == null)
+                return CommandContext.Fail<HonorForgePlayerEquipmentResponse>(GameErrorCode.CanNotFindPlayerEquipment);
+            var bag = player.Entity.PlayerEquipmentInventory;
+            var arena = context.World.ArenaPlaceOf(player).Arena;
+            bag.FusionPoint -= Math.Min(bag.FusionPoint, (uint)row.GetInt64("honorforgeconsumefusionpoint"));
+            arena.Honor -= Math.Min(arena.Honor, (uint)row.GetInt64("honorforgeconsumehonorpoint"));
+            return new HonorForgePlayerEquipmentResponse
+            {
+                Result = GameErrorCode.Success,
+                Honor = arena.Honor,
+                FusionPoint = bag.FusionPoint,
+                Equipment = context.World.AddNewEquipment(player.Entity, request.TemplateId)
+            };
         }
     }
 }

@@ -234,5 +234,33 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("熔炼值不足！", player.Show());
             }
         }
+
+        [Fact]
+        public void HonorForgeMakesTheChosenRelicForFusionAndHonorPointsAndRefusesTooFewFusionPoints()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
+            {
+                player.Act(p => p.Click("ButtonSmelt"));
+                player.Act(p => p.Click("FusionPage(Clone)/EquipFusion/HonorForgeButton"));
+                Assert.Contains("\"LV10 精钢剑\"", player.Lines("HonorForgeItem(Clone)#1/EquipName").Single());
+                player.Act(p => p.Click("HonorForgeItem(Clone)#1/ForgeButton"));
+                player.Click("MessageBox/BtnOK");
+                player.Frames(5);
+                Assert.Contains("熔炼值不足！", player.Show());
+
+                // 100 fusion points, as smelting ten equipments would give
+                _game.Server.WithWorld(world => world.FindPlayerByName(GamePath, name).Entity.PlayerEquipmentInventory.FusionPoint = 100);
+                player.Set(player.Get(ClientPlayer(player), "PlayerEquipmentInventory"), "FusionPoint", 100u);
+                player.Act(p => p.Click("HonorForgeItem(Clone)#1/ForgeButton"));
+                player.Act(p => p.Click("MessageBox/BtnOK"));
+
+                Assert.Contains("\"LV10 精钢剑\"", player.Lines("FusionPage(Clone)/HonorForgeDetail/DetailEquipName").Single());
+                var entity = ServerPlayer(name).Entity;
+                Assert.Equal(0u, entity.PlayerEquipmentInventory.FusionPoint);
+                Assert.Contains(entity.PlayerEquipmentInventory.Equipments.Values, e => e.TemplateId == "equip011");
+                Assert.Equal(100u, _game.Server.WithWorld(world => world.ArenaPlaceOf(world.FindPlayerByName(GamePath, name)).Arena.Honor));
+            }
+        }
     }
 }
