@@ -34,6 +34,8 @@ namespace Stubs.GameServer
             table.Add(CommandCodes.ForgePlayerEquipmentRequest, ForgePlayerEquipment);
             table.Add(CommandCodes.GetArenaInfoRequest, GetArenaInfoForHonor);
             table.Add(CommandCodes.HonorForgePlayerEquipmentRequest, HonorForgePlayerEquipment);
+            table.Add(CommandCodes.LevelUpRelicPlayerEquipmentRequest, LevelUpRelic);
+            table.Add(CommandCodes.InheritRelicPlayerEquipmentRequest, InheritRelic);
             table.Add(CommandCodes.LearnSkill, LearnPlayerSkill);
             table.Add(CommandCodes.LevelUpPlayerSkill, LevelUpPlayerSkill);
         }
@@ -411,7 +413,7 @@ namespace Stubs.GameServer
             return new GetArenaInfoResponse { Result = GameErrorCode.Success, ArenaInfo = place.Arena };
         }
 
-        /// <summary>Honor forge: the request's equipment into the bag, its honorforgeconsumefusionpoint and honorforgeconsumehonorpoint taken.</summary>
+        /// <summary>Honor forge: the request's equipment into the bag with the first relic attribute of its relicattributeliststr at level 1, its honorforgeconsumefusionpoint and honorforgeconsumehonorpoint taken.</summary>
         private static ResponseBodyBase HonorForgePlayerEquipment(CommandContext context)
         {
             var player = PlayerOf(context);
@@ -425,13 +427,57 @@ namespace Stubs.GameServer
             var arena = context.World.ArenaPlaceOf(player).Arena;
             bag.FusionPoint -= Math.Min(bag.FusionPoint, (uint)row.GetInt64("honorforgeconsumefusionpoint"));
             arena.Honor -= Math.Min(arena.Honor, (uint)row.GetInt64("honorforgeconsumehonorpoint"));
+            var equipment = context.World.AddNewEquipment(player.Entity, request.TemplateId);
+            var relicId = (row.Get("relicattributeliststr") ?? string.Empty).Split(',')[0];
+            var relicRow = context.World.Templates.Find("RelicAttribute", relicId);
+            if (relicRow != null)
+                equipment.RelicAttributes[relicId] = new RelicAttribute { TemplateId = relicId, Level = 1, AttributeValue = (ushort)relicRow.GetInt32("value") };
             return new HonorForgePlayerEquipmentResponse
             {
                 Result = GameErrorCode.Success,
                 Honor = arena.Honor,
                 FusionPoint = bag.FusionPoint,
-                Equipment = context.World.AddNewEquipment(player.Entity, request.TemplateId)
+                Equipment = equipment
             };
+        }
+
+        /// <summary>Relic level up: the bag's equipments of the request are eaten (the client's operator levels the relic up).</summary>
+        private static ResponseBodyBase LevelUpRelic(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<LevelUpRelicResponse>(GameErrorCode.PlayerNotFound);
+            var request = context.RequestAs<LevelUpRelicRequest>();
+            var equipment = request == null ? null : FindEquipment(player.Entity, request.EquipmentId);
+            var bag = player.Entity.PlayerEquipmentInventory;
+            if (equipment == null || request.ConsumeEquipmentIds == null || !request.ConsumeEquipmentIds.TrueForAll(bag.Equipments.ContainsKey))
+                return CommandContext.Fail<LevelUpRelicResponse>(GameErrorCode.CanNotFindPlayerEquipment);
+            foreach (var id in request.ConsumeEquipmentIds)
+                bag.Equipments.Remove(id);
+            return new LevelUpRelicResponse
+            {
+                Result = GameErrorCode.Success,
+                RelicExp = equipment.RelicExp,
+                GameMoney = player.Entity.GameMoney,
+                RelicAttributes = new List<RelicAttribute>(equipment.RelicAttributes.Values)
+            };
+        }
+
+        /// <summary>Relic inherit: the relic attributes of the one equipment move to the other.</summary>
+        private static ResponseBodyBase InheritRelic(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<InheritRelicResponse>(GameErrorCode.PlayerNotFound);
+            var request = context.RequestAs<InheritRelicRequest>();
+            var from = request == null ? null : FindEquipment(player.Entity, request.FromEquipmentId);
+            var to = request == null ? null : FindEquipment(player.Entity, request.ToEquipmentId);
+            if (from == null || to == null)
+                return CommandContext.Fail<InheritRelicResponse>(GameErrorCode.CanNotFindPlayerEquipment);
+            foreach (var relic in from.RelicAttributes.Values)
+                to.RelicAttributes[relic.TemplateId] = relic;
+            from.RelicAttributes.Clear();
+            return new InheritRelicResponse { Result = GameErrorCode.Success, FromEquipment = from, ToEquipment = to, GameMoney = player.Entity.GameMoney };
         }
     }
 }

@@ -262,5 +262,51 @@ namespace Pokemon.Tests.Jobs
                 Assert.Equal(100u, _game.Server.WithWorld(world => world.ArenaPlaceOf(world.FindPlayerByName(GamePath, name)).Arena.Honor));
             }
         }
+
+        /// <summary>Gives the new player FUSION fusion points and HONOR arena honor (client and server), as smelting and the arena would.</summary>
+        private void GivePoints(GamePlayer player, string name, uint fusion, uint honor)
+        {
+            _game.Server.WithWorld(world =>
+            {
+                var state = world.FindPlayerByName(GamePath, name);
+                state.Entity.PlayerEquipmentInventory.FusionPoint = fusion;
+                world.ArenaPlaceOf(state).Arena.Honor = honor;
+                return state;
+            });
+            player.Set(player.Get(ClientPlayer(player), "PlayerEquipmentInventory"), "FusionPoint", fusion);
+        }
+
+        [Fact]
+        public void ARelicWornEatsTheBagsRelicForRelicExpAndAnEmptyChoiceIsRefused()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
+            {
+                GivePoints(player, name, 200, 1000);
+                player.Act(p => p.Click("ButtonSmelt"));
+                player.Act(p => p.Click("FusionPage(Clone)/EquipFusion/HonorForgeButton"));
+                player.Act(p => p.Click("HonorForgeItem(Clone)#1/ForgeButton"));
+                player.Act(p => p.Click("MessageBox/BtnOK"));
+                player.Act(p => p.Click("FusionPage(Clone)/HonorForgeDetail/DetailCloseButton"));
+                player.Act(p => p.Click("HonorForgeItem(Clone)#1/ForgeButton"));
+                player.Act(p => p.Click("MessageBox/BtnOK"));
+                player.Act(p => p.Click("FusionPage(Clone)/HonorForgeDetail/DetailCloseButton"));
+                player.Act(p => p.Click("FusionPage(Clone)/HonorForge/CloseHonorForgeButton"));
+                player.Act(p => p.Click("FusionPage(Clone)/EquipFusion/CloseButton"));
+                player.Act(p => p.Click("ButtonBag"));
+                player.Act(p => p.Click("WcieItemList/Item0"));
+                player.Act(p => p.Click("DetailPage(Clone)/BtnEatGameObject"));
+                player.Click("DivineLevelUpPage(Clone)/BtnEat");
+                player.Frames(5);
+                Assert.Contains("请选择被吞噬神器!", player.Show());
+
+                player.Act(p => p.Click("DivineLevelUpPage(Clone)/BtnFilter"));
+                player.Act(p => p.Click("DivineLevelUpPage(Clone)/BtnEat"));
+
+                Assert.Contains("\"经验： 1/4\"", player.Lines("DivineLevelUpPage(Clone)/ExpUILabel").Single());
+                Assert.Equal(9000UL, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
+                Assert.Single(ServerPlayer(name).Entity.PlayerEquipmentInventory.Equipments.Values, e => e.TemplateId == "equip011");
+            }
+        }
     }
 }

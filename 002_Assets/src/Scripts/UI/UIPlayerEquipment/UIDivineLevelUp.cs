@@ -574,6 +574,10 @@ namespace Assets.Scripts.UI.UIPlayerEquipment
 
         protected override void InitializeComponents()
         {
+            // the handlers the page's prefab wired
+            UIEventListener.Get(transform.Find("BtnClose").gameObject).onClick = go => OnClickBtnClose();
+            UIEventListener.Get(transform.Find("BtnFilter").gameObject).onClick = go => OnClickBtnFilter();
+            UIEventListener.Get(transform.Find("BtnEat").gameObject).onClick = go => OnClickBtnEat();
         }
 
         public override IEnumerator CoOnLoad(IUIParameter paramter)

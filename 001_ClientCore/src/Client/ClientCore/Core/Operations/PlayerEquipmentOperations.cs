@@ -45,7 +45,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
             NotRelic,
             Normal = NotRelic,
             AfterRelic = NotRelic,
-            EquipmentEat = NotRelic,
+            EquipmentEat = IsRelic,
         }
         private readonly Color _greenColor = new Color(0, 0.7921569f, 0.09411765f);
 

@@ -443,7 +443,7 @@ namespace Assets.Scripts.UI.UIPlayerEquipment
 
         public void OnClickBtnEat()
         {
-            _showOtherPageCallback(new PlayerEquipmentUIParameter() { ShowPage = PlayerEquipmentUIPages.UnitEatChoose, PreviousPage = PlayerEquipmentUIPages.List, Equipment = _dataPlayerEquipment });
+            _showOtherPageCallback(new PlayerEquipmentUIParameter() { ShowPage = PlayerEquipmentUIPages.UnitEatChoose, PreviousPage = PlayerEquipmentUIPages.DivineList, Equipment = _dataPlayerEquipment });
         }
 
         public void OnClickBtnInherit()
