@@ -36,6 +36,12 @@ namespace Stubs.GameServer
             table.Add(CommandCodes.HonorForgePlayerEquipmentRequest, HonorForgePlayerEquipment);
             table.Add(CommandCodes.LevelUpRelicPlayerEquipmentRequest, LevelUpRelic);
             table.Add(CommandCodes.InheritRelicPlayerEquipmentRequest, InheritRelic);
+            table.Add(CommandCodes.DrillPlayerEquipmentRequest, DrillPlayerEquipment);
+            table.Add(CommandCodes.InlayJewelPlayerEquipmentRequest, InlayJewel);
+            table.Add(CommandCodes.DigoutJewelPlayerEquipmentRequest, DigoutJewel);
+            table.Add(CommandCodes.LevelUpEquippedJewelRequest, LevelUpEquippedJewel);
+            table.Add(CommandCodes.LevelUpJewelRequest, LevelUpJewel);
+            table.Add(CommandCodes.DisassembleJewelRequest, DisassembleJewel);
             table.Add(CommandCodes.LearnSkill, LearnPlayerSkill);
             table.Add(CommandCodes.LevelUpPlayerSkill, LevelUpPlayerSkill);
         }
@@ -478,6 +484,102 @@ namespace Stubs.GameServer
                 to.RelicAttributes[relic.TemplateId] = relic;
             from.RelicAttributes.Clear();
             return new InheritRelicResponse { Result = GameErrorCode.Success, FromEquipment = from, ToEquipment = to, GameMoney = player.Entity.GameMoney };
+        }
+
+        /// <summary>Drill: the jewel position of the request opened.</summary>
+        private static ResponseBodyBase DrillPlayerEquipment(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<SimpleGameMoneyResponse>(GameErrorCode.PlayerNotFound);
+            var request = context.RequestAs<DrillPlayerEquipmentRequest>();
+            var jewel = request == null ? null : JewelAt(player.Entity, request.EquipmentId, request.Position);
+            if (jewel == null)
+                return CommandContext.Fail<SimpleGameMoneyResponse>(GameErrorCode.CanNotFindPlayerEquipment);
+            jewel.IsOpened = true;
+            return new SimpleGameMoneyResponse { Result = GameErrorCode.Success, GameMoney = player.Entity.GameMoney };
+        }
+
+        /// <summary>Inlay: the jewel of the request set in its position.</summary>
+        private static ResponseBodyBase InlayJewel(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<FightPointResponse>(GameErrorCode.PlayerNotFound);
+            var request = context.RequestAs<InlayJewelRequest>();
+            var jewel = request == null ? null : JewelAt(player.Entity, request.EquipmentId, request.Position);
+            if (jewel == null || string.IsNullOrEmpty(request.JewelId))
+                return CommandContext.Fail<FightPointResponse>(GameErrorCode.CanNotFindPlayerEquipment);
+            jewel.JewelItemId = request.JewelId;
+            return new FightPointResponse { Result = GameErrorCode.Success, FightPoint = player.Entity.FightPoint };
+        }
+
+        /// <summary>Dig out: the jewels of the request's positions taken out.</summary>
+        private static ResponseBodyBase DigoutJewel(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<FightPointResponse>(GameErrorCode.PlayerNotFound);
+            var request = context.RequestAs<DigoutJewelRequest>();
+            var equipment = request == null ? null : FindEquipment(player.Entity, request.EquipmentId);
+            if (equipment == null || request.Positions == null)
+                return CommandContext.Fail<FightPointResponse>(GameErrorCode.CanNotFindPlayerEquipment);
+            foreach (var position in request.Positions)
+            {
+                PlayerEquipmentJewelInfo jewel;
+                if (equipment.JewelList.TryGetValue(position, out jewel))
+                    jewel.JewelItemId = string.Empty;
+            }
+            return new FightPointResponse { Result = GameErrorCode.Success, FightPoint = player.Entity.FightPoint };
+        }
+
+        /// <summary>Level up an inlaid jewel: it succeeds, the position holds the Jewel.xml row's leveluptargetitemid.</summary>
+        private static ResponseBodyBase LevelUpEquippedJewel(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<LevelUpEquippedJewelResponse>(GameErrorCode.PlayerNotFound);
+            var request = context.RequestAs<LevelUpEquippedJewelRequest>();
+            var jewel = request == null ? null : JewelAt(player.Entity, request.EquipmentId, request.Position);
+            if (jewel == null || string.IsNullOrEmpty(jewel.JewelItemId))
+                return CommandContext.Fail<LevelUpEquippedJewelResponse>(GameErrorCode.CanNotFindPlayerEquipment);
+            var item = context.World.Templates.Find("PokemonItem", jewel.JewelItemId);
+            var row = item == null ? null : context.World.Templates.Find("Jewel", item.Get("jewelid"));
+            if (row != null && !string.IsNullOrEmpty(row.Get("leveluptargetitemid")))
+                jewel.JewelItemId = row.Get("leveluptargetitemid");
+            var equipment = FindEquipment(player.Entity, request.EquipmentId);
+            return new LevelUpEquippedJewelResponse { Result = GameErrorCode.Success, IsSuccess = true, GameMoney = player.Entity.GameMoney, EnhanceFightPoint = equipment.EnhanceFightPoint };
+        }
+
+        /// <summary>Level up a jewel of the bag: it succeeds (the client's BackpackOperations changes the items).</summary>
+        private static ResponseBodyBase LevelUpJewel(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<LevelUpJewelResponse>(GameErrorCode.PlayerNotFound);
+            var request = context.RequestAs<SimpleTemplateIdRequest>();
+            if (request == null || context.World.Templates.Find("PokemonItem", request.TemplateId) == null)
+                return CommandContext.Fail<LevelUpJewelResponse>(GameErrorCode.ArgumentInvalid);
+            return new LevelUpJewelResponse { Result = GameErrorCode.Success, IsSuccess = true, GameMoney = player.Entity.GameMoney };
+        }
+
+        /// <summary>Disassemble jewels of the bag (the client's operations change the items).</summary>
+        private static ResponseBodyBase DisassembleJewel(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<DisassembleJewelResponse>(GameErrorCode.PlayerNotFound);
+            var request = context.RequestAs<DisassembleJewelRequest>();
+            if (request == null || context.World.Templates.Find("PokemonItem", request.JewelItemId) == null)
+                return CommandContext.Fail<DisassembleJewelResponse>(GameErrorCode.ArgumentInvalid);
+            return new DisassembleJewelResponse { Result = GameErrorCode.Success, GameMoney = player.Entity.GameMoney, RealMoney = player.Entity.RealMoney };
+        }
+
+        private static PlayerEquipmentJewelInfo JewelAt(PlayerEntity entity, Guid equipmentId, byte position)
+        {
+            var equipment = FindEquipment(entity, equipmentId);
+            PlayerEquipmentJewelInfo jewel;
+            return equipment != null && equipment.JewelList.TryGetValue(position, out jewel) ? jewel : null;
         }
     }
 }

@@ -15,6 +15,7 @@ namespace UnityEngine
     ///    Further lines "PATH: Type, Type" name what the prefab's children carry where a script reads them
     ///    before it could make them (a list's cells); "Grid/Item[4]: Type" stands for the cells Item0..Item3.
     ///    A field named as the last part of such a line's path ("Root/TexIcon: UITexture") is that child.
+    ///    "-name" among a line's types names a field of its object's components that the prefab leaves unwired (null).
     /// 2. On an object built from it (and its clones and descendants), Transform.Find makes missing children
     ///    blank; GetComponent on such a blank child adds a blank component; a component's public or
     ///    [SerializeField] field of a UnityEngine.Object type is filled, before Awake, with a blank child
@@ -33,6 +34,10 @@ namespace UnityEngine
         private static int _assembliesScanned;
         private static readonly Dictionary<Type, List<FieldInfo>> FieldsByType = new Dictionary<Type, List<FieldInfo>>();
         private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, object> LineChildren =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, object>();
+
+        /// <summary>The fields a prefab line ("PATH: Type, -field") says its object's prefab leaves unwired.</summary>
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, object> UnwiredFields =
             new System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, object>();
 
         private static string ResourcesDirectory
@@ -126,7 +131,9 @@ namespace UnityEngine
                 var colon = line.IndexOf(':');
                 if (colon < 0) continue;
                 var path = line.Substring(0, colon).Trim();
-                var childTypes = ReadTypes(line.Substring(colon + 1), file);
+                var typeParts = line.Substring(colon + 1).Split(',').Select(part => part.Trim()).ToList();
+                var unwired = typeParts.Where(part => part.StartsWith("-")).Select(part => part.Substring(1)).ToList();
+                var childTypes = ReadTypes(string.Join(",", typeParts.Where(part => !part.StartsWith("-"))), file);
                 var count = 1;
                 var bracket = path.IndexOf('[');
                 if (bracket > 0)
@@ -140,6 +147,8 @@ namespace UnityEngine
                     foreach (var part in (bracket > 0 ? path + i : path).Split('/'))
                         child = ChildFor(child, part);
                     LineChildren.AddOrUpdate(child, null);
+                    if (unwired.Count > 0)
+                        UnwiredFields.AddOrUpdate(child, new HashSet<string>(unwired));
                     foreach (var t in childTypes)
                     {
                         var c = Engine.AddComponent(child, t, false);
@@ -197,8 +206,12 @@ namespace UnityEngine
         {
             var go = c.GameObjectRef;
             if (ReferenceEquals(go, null) || !go.IsPlaceholder || go.PlaceholderDepth >= MaxDepth) return;
+            object unwiredFields;
+            UnwiredFields.TryGetValue(go, out unwiredFields);
             foreach (var field in SerializedFields(c.GetType()))
             {
+                // "-field" on the object's prefab line: a field the prefab leaves unwired (null, as Unity leaves it)
+                if (unwiredFields != null && ((HashSet<string>)unwiredFields).Contains(field.Name)) continue;
                 var fieldType = field.FieldType;
                 // Unity never leaves a serialized array of objects null: an unset one is empty
                 if (fieldType.IsArray && typeof(Object).IsAssignableFrom(fieldType.GetElementType()) && field.GetValue(c) == null)

@@ -277,7 +277,7 @@ namespace Pokemon.Tests.Jobs
         }
 
         [Fact]
-        public void ARelicWornEatsTheBagsRelicForRelicExpAndAnEmptyChoiceIsRefused()
+        public void ARelicEatsAnotherRelicOfTheBagForRelicExpAndAnEmptyChoiceIsRefused()
         {
             var name = AccountAndPlayerTests.NewPlayerName();
             using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
@@ -306,6 +306,83 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("\"经验： 1/4\"", player.Lines("DivineLevelUpPage(Clone)/ExpUILabel").Single());
                 Assert.Equal(9000UL, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
                 Assert.Single(ServerPlayer(name).Entity.PlayerEquipmentInventory.Equipments.Values, e => e.TemplateId == "equip011");
+            }
+        }
+
+        private static int ClientItemCount(GamePlayer player, string itemId)
+        {
+            return Convert.ToInt32(player.Invoke(player.Get(ClientPlayer(player), "ItemInventory"), "GetItemCount", itemId));
+        }
+
+        /// <summary>The worn weapon's jewel page, its first hole drilled (confirming the 20 gold).</summary>
+        private static GamePlayer EnterAndDrillTheWeapon(string name)
+        {
+            var player = EnterAndOpenSlot(name, 9);
+            player.Act(p => p.Click("DetailPage(Clone)/BtnJewelInlayGameObject"));
+            player.Act(p => p.Click("JewelInlayPage(Clone)/grdJewels/Jewel0"));
+            player.Act(p => p.Click("MessageBox/BtnOK"));
+            return player;
+        }
+
+        [Fact]
+        public void DrillingOpensTheWeaponsHolesForGoldAndThenForAHammer()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = EnterAndDrillTheWeapon(name))
+            {
+                Assert.Equal(9980UL, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
+                player.Act(p => p.Click("JewelInlayPage(Clone)/grdJewels/Jewel1"));
+                Assert.Contains("确认使用[ff0000]铜钻头[-]打孔？", player.Lines("MessageBox/Message").Single());
+                player.Act(p => p.Click("MessageBox/BtnOK"));
+
+                Assert.Contains("\"\"", player.Lines("JewelInlayPage(Clone)/grdJewels/Jewel1/lblName").Single());
+                Assert.Contains("\"点击钻孔\"", player.Lines("JewelInlayPage(Clone)/grdJewels/Jewel2/lblName").Single());
+                Assert.Equal(4, ClientItemCount(player, "item0157"));
+                var jewels = ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].JewelList;
+                Assert.Equal(new[] { true, true, false, false }, jewels.Values.OrderBy(j => j.Position).Select(j => j.IsOpened));
+            }
+        }
+
+        [Fact]
+        public void InlayingSetsTheJewelInTheHoleAndASecondOfItsTypeIsRefused()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = EnterAndDrillTheWeapon(name))
+            {
+                player.Act(p => p.Click("JewelInlayPage(Clone)/grdJewels/Jewel0"));
+                Assert.Contains("\"红宝石(1级)\"", player.Lines("JewelInlayPage(Clone)/wcieContent/Item1/lblName").Single());
+                player.Act(p => p.Click("JewelInlayPage(Clone)/wcieContent/Item1"));
+
+                Assert.Contains("红宝石(1级)", player.Lines("JewelInlayPage(Clone)/grdJewels/Jewel0/lblName").Single());
+                Assert.Equal(4, ClientItemCount(player, "item0060"));
+                Assert.Equal("item0060", ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].JewelList[0].JewelItemId);
+
+                player.Act(p => p.Click("JewelInlayPage(Clone)/grdJewels/Jewel1"));
+                player.Act(p => p.Click("MessageBox/BtnOK"));
+                player.Act(p => p.Click("JewelInlayPage(Clone)/grdJewels/Jewel1"));
+                player.Click("JewelInlayPage(Clone)/wcieContent/Item0");
+                player.Frames(5);
+                Assert.Contains("EquipmentAlreadyExistLessJewelType", player.Show());
+            }
+        }
+
+        [Fact]
+        public void DiggingOutPutsTheInlaidJewelsBackInTheBagAndNothingToDigOutIsRefused()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = EnterAndDrillTheWeapon(name))
+            {
+                player.Act(p => p.Click("JewelInlayPage(Clone)/grdJewels/Jewel0"));
+                player.Act(p => p.Click("JewelInlayPage(Clone)/wcieContent/Item1"));
+
+                player.Act(p => p.Click("JewelInlayPage(Clone)/btnUnload"));
+
+                Assert.Contains("\"\"", player.Lines("JewelInlayPage(Clone)/grdJewels/Jewel0/lblName").Single());
+                Assert.Equal(5, ClientItemCount(player, "item0060"));
+                Assert.Equal(string.Empty, ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].JewelList[0].JewelItemId);
+                player.Click("JewelInlayPage(Clone)/btnUnload");
+                player.Frames(5);
+                Assert.Contains("JewelNotSelect", player.Show());
             }
         }
     }
