@@ -385,5 +385,83 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("JewelNotSelect", player.Show());
             }
         }
+
+        [Fact]
+        public void LevellingUpAnInlaidJewelTurnsItIntoTheNextLevelUntilTheTopLevelIsRefused()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = EnterAndDrillTheWeapon(name))
+            {
+                player.Act(p => p.Click("JewelInlayPage(Clone)/grdJewels/Jewel0"));
+                player.Act(p => p.Click("JewelInlayPage(Clone)/wcieContent/Item1"));
+                player.Act(p => p.Click("JewelInlayPage(Clone)/btnExit"));
+                player.Act(p => p.Click("DetailPage(Clone)/BtnJewelUpGameObject"));
+                player.Act(p => p.Click("JewelInlayPage(Clone)/grdJewels/Jewel0/BtnLevelup"));
+                Assert.Contains("金币：1000（当前拥有：9980）", player.Lines("JewelLevelUpPage(Clone)/lblCost").Single());
+
+                player.Act(p => p.Click("JewelLevelUpPage(Clone)/btnLevelup"));
+
+                Assert.Contains("\"红宝石(2级)\"", player.Lines("JewelLevelUpPage(Clone)/PlayerEquJewelData/lblName").Single());
+                Assert.Equal(17, ClientItemCount(player, "item0063"));
+                Assert.Equal("item0061", ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].JewelList[0].JewelItemId);
+                player.Act(p => p.Click("JewelLevelUpPage(Clone)/btnLevelup"));
+                player.Click("JewelLevelUpPage(Clone)/btnLevelup");
+                player.Frames(5);
+                Assert.Contains("EquipmentJewelIsTopLevel", player.Show());
+            }
+        }
+
+        private static GamePlayer EnterAndOpenTheBagsJewel(string name, string jewelName)
+        {
+            var player = AccountAndPlayerTests.EnterWithNewPlayer(name);
+            player.Act(p => p.Click("ButtonBag"));
+            player.Act(p => p.Click("TglGoods"));
+            var line = player.Lines("WcieItemList/").Single(l => l.Contains("/lblName") && l.Contains("\"" + jewelName + "\""));
+            var cell = line.Substring(line.IndexOf("WcieItemList/", StringComparison.Ordinal)).Split('/')[1];
+            player.Act(p => p.Click("WcieItemList/" + cell));
+            return player;
+        }
+
+        [Fact]
+        public void LevellingUpAJewelOfTheBagMakesOneOfTheNextLevelUntilNoneIsLeft()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = EnterAndOpenTheBagsJewel(name, "红宝石(2级)"))
+            {
+                player.Act(p => p.Click("UI_BackpackGoodsDetails/BtnLevelup"));
+                Assert.Contains("\"红宝石(2级)\"", player.Lines("JewelLevelUpPage(Clone)/PlayerEquJewelData/lblName").Single());
+
+                player.Act(p => p.Click("JewelLevelUpPage(Clone)/btnLevelup"));
+
+                Assert.Equal(1, ClientItemCount(player, "item0061"));
+                Assert.Equal(1, ClientItemCount(player, "item0062"));
+                Assert.Equal(14, ClientItemCount(player, "item0063"));
+                player.Act(p => p.Click("JewelLevelUpPage(Clone)/btnLevelup"));
+                player.Click("JewelLevelUpPage(Clone)/btnLevelup");
+                player.Frames(5);
+                Assert.Contains("无法升级", player.Show());
+                Assert.Equal(2, ClientItemCount(player, "item0062"));
+            }
+        }
+
+        [Fact]
+        public void DisassemblingAJewelGivesItsFragmentsAndALevelOneJewelIsRefused()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = EnterAndOpenTheBagsJewel(name, "红宝石(1级)"))
+            {
+                player.Click("UI_BackpackGoodsDetails/BtnSplit");
+                player.Frames(5);
+                Assert.Contains("ItemCantBeDisassemble", player.Show());
+                player.Act(p => p.Click("UI_BackpackGoodsDetails/BtnExitDetails"));
+                var line = player.Lines("WcieItemList/").Single(l => l.Contains("/lblName") && l.Contains("\"红宝石(2级)\""));
+                player.Act(p => p.Click("WcieItemList/" + line.Substring(line.IndexOf("WcieItemList/", StringComparison.Ordinal)).Split('/')[1]));
+
+                player.Act(p => p.Click("UI_BackpackGoodsDetails/BtnSplit"));
+
+                Assert.Equal(1, ClientItemCount(player, "item0061"));
+                Assert.Equal(24, ClientItemCount(player, "item0063"));
+            }
+        }
     }
 }
