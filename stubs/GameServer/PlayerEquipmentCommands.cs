@@ -42,6 +42,7 @@ namespace Stubs.GameServer
             table.Add(CommandCodes.LevelUpEquippedJewelRequest, LevelUpEquippedJewel);
             table.Add(CommandCodes.LevelUpJewelRequest, LevelUpJewel);
             table.Add(CommandCodes.DisassembleJewelRequest, DisassembleJewel);
+            table.Add(CommandCodes.ExpandPlayerEquipmentBag, ExpandPlayerEquipmentBag);
             table.Add(CommandCodes.LearnSkill, LearnPlayerSkill);
             table.Add(CommandCodes.LevelUpPlayerSkill, LevelUpPlayerSkill);
         }
@@ -580,6 +581,22 @@ namespace Stubs.GameServer
             var equipment = FindEquipment(entity, equipmentId);
             PlayerEquipmentJewelInfo jewel;
             return equipment != null && equipment.JewelList.TryGetValue(position, out jewel) ? jewel : null;
+        }
+
+        /// <summary>Expand the equipment bag: it grows to the EquipmentBagExpand row's limit for its real money.</summary>
+        private static ResponseBodyBase ExpandPlayerEquipmentBag(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<ExpandBagResponse>(GameErrorCode.PlayerNotFound);
+            var bag = player.Entity.PlayerEquipmentInventory;
+            var row = context.World.Templates.Find("EquipmentBagExpand", bag.EquipmentBagExpandId);
+            if (row == null)
+                return CommandContext.Fail<ExpandBagResponse>(GameErrorCode.PlayerEquipmentBagExpandTopLimited);
+            player.Entity.RealMoney -= Math.Min(player.Entity.RealMoney, (uint)row.GetInt64("consumerealmoney"));
+            bag.EquipmentBagCellCount = (ushort)row.GetInt32("bagtoplimit");
+            bag.EquipmentBagExpandId = row.Get("nextid", string.Empty);
+            return new ExpandBagResponse { Result = GameErrorCode.Success, RealMoney = player.Entity.RealMoney, BagCellCount = bag.EquipmentBagCellCount };
         }
     }
 }

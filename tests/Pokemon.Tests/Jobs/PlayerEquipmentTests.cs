@@ -463,5 +463,27 @@ namespace Pokemon.Tests.Jobs
                 Assert.Equal(24, ClientItemCount(player, "item0063"));
             }
         }
+
+        [Fact]
+        public void ExpandingTheEquipmentBagPaysDiamondsForTenCellsAndTooFewDiamondsAreRefused()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
+            {
+                player.Act(p => p.Click("ButtonBag"));
+                player.Act(p => p.Click("UI_Backpack/BtnEnlarge"));
+                Assert.Contains("是否花费50钻石将背包容量扩展至60？", player.Lines("MessageBox/Message").Single());
+
+                player.Act(p => p.Click("MessageBox/BtnOK"));
+
+                Assert.Contains("\"4/60\"", player.Lines("UI_Backpack/LblCapacity").Single());
+                var entity = ServerPlayer(name).Entity;
+                Assert.Equal(60, entity.PlayerEquipmentInventory.EquipmentBagCellCount);
+                Assert.Equal(50u, entity.RealMoney);
+                player.Click("UI_Backpack/BtnEnlarge");
+                player.Frames(5);
+                Assert.Contains("无法扩充背包", player.Show());
+            }
+        }
     }
 }
