@@ -2,6 +2,7 @@
 // fusion, forge, jewels, relics) and player skills. The client's PlayerEquipmentOperations and the shared operators
 // check and compute; the stand-in answers Success and keeps where each equipment is (bag or worn).
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -27,6 +28,21 @@ namespace Stubs.GameServer
             table.Add(CommandCodes.FastChangePlayerEquipment, FastChangePlayerEquipment);
             table.Add(CommandCodes.LevelUpPlayerEquipmentRequest, LevelUpPlayerEquipment);
             table.Add(CommandCodes.FusionPlayerEquipmentRequest, FusionPlayerEquipment);
+            table.Add(CommandCodes.RefreshPlatePlayerEquipmentRequest, RefreshPlayerEquipment);
+            table.Add(CommandCodes.GetForgePlayerEquipmentRequest, GetForgePlayerEquipment);
+            table.Add(CommandCodes.RefreshForgePlayerEquipmentRequest, RefreshForgePlayerEquipment);
+            table.Add(CommandCodes.ForgePlayerEquipmentRequest, ForgePlayerEquipment);
+            table.Add(CommandCodes.GetArenaInfoRequest, GetArenaInfoForHonor);
+            table.Add(CommandCodes.HonorForgePlayerEquipmentRequest, HonorForgePlayerEquipment);
+            table.Add(CommandCodes.LevelUpRelicPlayerEquipmentRequest, LevelUpRelic);
+            table.Add(CommandCodes.InheritRelicPlayerEquipmentRequest, InheritRelic);
+            table.Add(CommandCodes.DrillPlayerEquipmentRequest, DrillPlayerEquipment);
+            table.Add(CommandCodes.InlayJewelPlayerEquipmentRequest, InlayJewel);
+            table.Add(CommandCodes.DigoutJewelPlayerEquipmentRequest, DigoutJewel);
+            table.Add(CommandCodes.LevelUpEquippedJewelRequest, LevelUpEquippedJewel);
+            table.Add(CommandCodes.LevelUpJewelRequest, LevelUpJewel);
+            table.Add(CommandCodes.DisassembleJewelRequest, DisassembleJewel);
+            table.Add(CommandCodes.ExpandPlayerEquipmentBag, ExpandPlayerEquipmentBag);
             table.Add(CommandCodes.LearnSkill, LearnPlayerSkill);
             table.Add(CommandCodes.LevelUpPlayerSkill, LevelUpPlayerSkill);
         }
@@ -278,6 +294,309 @@ namespace Stubs.GameServer
                 FusionPoint = bag.FusionPoint,
                 Equipments = new List<PlayerEquipmentEntity>()
             };
+        }
+
+        /// <summary>Refresh the plate: each random attribute not locked (the tag holds their type bits) moves one up within the template's limits, past the upper limit back to the lower.</summary>
+        private static ResponseBodyBase RefreshPlayerEquipment(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<RefreshPlayerEquipmentResponse>(GameErrorCode.PlayerNotFound);
+            var request = context.RequestAs<RefreshPlayerEquipmentRequest>();
+            var equipment = request == null ? null : FindEquipment(player.Entity, request.EquipmentId);
+            if (equipment == null)
+                return CommandContext.Fail<RefreshPlayerEquipmentResponse>(GameErrorCode.CanNotFindPlayerEquipment);
+            var randomAttributes = EquipmentElement(context.World, equipment.TemplateId)["RandomAttributes"];
+            foreach (XmlNode node in randomAttributes == null ? (IEnumerable)new XmlNode[0] : randomAttributes.ChildNodes)
+            {
+                var item = node as XmlElement;
+                FightAttributeTypes type;
+                PlayerEquipmentAttribute attribute;
+                if (item == null || !Enum.TryParse(item.GetAttribute("attributetype"), true, out type)
+                    || !equipment.RandomAttributes.TryGetValue(type, out attribute) || ((byte)type & request.LockedAttributeTag) == (byte)type)
+                    continue;
+                var value = attribute.BaseAttributeValue + 1;
+                if (value > int.Parse(item.GetAttribute("upperlimit"), CultureInfo.InvariantCulture))
+                    value = int.Parse(item.GetAttribute("lowerlimit"), CultureInfo.InvariantCulture);
+                equipment.BaseFightPoint = (uint)(equipment.BaseFightPoint + value - attribute.BaseAttributeValue);
+                attribute.BaseAttributeValue = (ushort)value;
+            }
+            return new RefreshPlayerEquipmentResponse
+            {
+                Result = GameErrorCode.Success,
+                RandomAttributes = new Dictionary<FightAttributeTypes, PlayerEquipmentAttribute>(equipment.RandomAttributes),
+                RealMoney = player.Entity.RealMoney,
+                GameMoney = player.Entity.GameMoney,
+                BaseFightPoint = equipment.BaseFightPoint,
+                EnhanceFightPoint = equipment.EnhanceFightPoint
+            };
+        }
+
+        /// <summary>The equipment the player may forge now: the bag's forge template (World.xml NewPlayer forgetemplateid), its random attributes made once.</summary>
+        private static ResponseBodyBase GetForgePlayerEquipment(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<GetForgePlayerEquipmentTemplateResponse>(GameErrorCode.PlayerNotFound);
+            return ForgeResponse(context.World, player.Entity.PlayerEquipmentInventory, new GetForgePlayerEquipmentTemplateResponse());
+        }
+
+        /// <summary>Refresh the forge: the next equipment of the PlayerEquipmentForge row for the player's level; the refresh count one up.</summary>
+        private static ResponseBodyBase RefreshForgePlayerEquipment(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<RefreshForgePlayerEquipmentTemplateResponse>(GameErrorCode.PlayerNotFound);
+            var bag = player.Entity.PlayerEquipmentInventory;
+            NextForgeTemplate(context.World, player.Entity);
+            bag.RefreshForgeTemplateCount++;
+            return ForgeResponse(context.World, bag, new RefreshForgePlayerEquipmentTemplateResponse { RealMoney = player.Entity.RealMoney });
+        }
+
+        /// <summary>Forge: the forge template's equipment with its random attributes into the bag, its normalforgeconsumefusionpoint taken; then the next one to forge.</summary>
+        private static ResponseBodyBase ForgePlayerEquipment(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<ForgePlayerEquipmentResponse>(GameErrorCode.PlayerNotFound);
+            var bag = player.Entity.PlayerEquipmentInventory;
+            var equipment = string.IsNullOrEmpty(bag.ForgeTemplateId) ? null : NewEquipment(context.World, bag.ForgeTemplateId);
+            if (equipment == null)
+                return CommandContext.Fail<ForgePlayerEquipmentResponse>(GameErrorCode.CanNotFindPlayerEquipment);
+            var row = context.World.Templates.Find("PlayerEquipment", bag.ForgeTemplateId);
+            bag.FusionPoint -= Math.Min(bag.FusionPoint, (uint)row.GetInt64("normalforgeconsumefusionpoint"));
+            if (bag.ForgeRandomAttributes.Count > 0)
+            {
+                foreach (var attribute in equipment.RandomAttributes.Values)
+                    equipment.BaseFightPoint -= attribute.BaseAttributeValue;
+                equipment.RandomAttributes = bag.ForgeRandomAttributes;
+                foreach (var attribute in equipment.RandomAttributes.Values)
+                    equipment.BaseFightPoint += attribute.BaseAttributeValue;
+            }
+            bag.Equipments[equipment.Id] = equipment;
+            NextForgeTemplate(context.World, player.Entity);
+            return ForgeResponse(context.World, bag, new ForgePlayerEquipmentResponse { FusionPoint = bag.FusionPoint, Equipment = equipment });
+        }
+
+        /// <summary>The next id of the normalforgestr of the first PlayerEquipmentForge row whose levelupperlimit reaches the player's level (after the current one), with new random attributes.</summary>
+        private static void NextForgeTemplate(World world, PlayerEntity entity)
+        {
+            var bag = entity.PlayerEquipmentInventory;
+            foreach (var row in world.Templates.Rows("PlayerEquipmentForgeTemplate"))
+            {
+                if (row.GetInt64("levelupperlimit") < entity.Level)
+                    continue;
+                var ids = (row.Get("normalforgestr") ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                if (ids.Length == 0)
+                    break;
+                bag.ForgeTemplateId = ids[(Array.IndexOf(ids, bag.ForgeTemplateId) + 1) % ids.Length];
+                bag.ForgeRandomAttributes = new Dictionary<FightAttributeTypes, PlayerEquipmentAttribute>();
+                break;
+            }
+        }
+
+        private static T ForgeResponse<T>(World world, PlayerEquipmentInventoryEntity bag, T response) where T : GetForgePlayerEquipmentTemplateResponse
+        {
+            if (bag.ForgeRandomAttributes.Count == 0 && !string.IsNullOrEmpty(bag.ForgeTemplateId))
+            {
+                var equipment = NewEquipment(world, bag.ForgeTemplateId);
+                if (equipment != null)
+                    bag.ForgeRandomAttributes = equipment.RandomAttributes;
+            }
+            response.Result = GameErrorCode.Success;
+            response.EquipmentTemplateId = bag.ForgeTemplateId ?? string.Empty;
+            response.RandomAttributes = bag.ForgeRandomAttributes;
+            return response;
+        }
+
+        /// <summary>The player's arena entity (its honor), asked by the honor forge page.</summary>
+        private static ResponseBodyBase GetArenaInfoForHonor(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<GetArenaInfoResponse>(GameErrorCode.PlayerNotFound);
+            var place = context.World.ArenaPlaceOf(player);
+            place.Arena.Rank = context.World.ArenaRankOf(place);
+            return new GetArenaInfoResponse { Result = GameErrorCode.Success, ArenaInfo = place.Arena };
+        }
+
+        /// <summary>Honor forge: the request's equipment into the bag with the first relic attribute of its relicattributeliststr at level 1, its honorforgeconsumefusionpoint and honorforgeconsumehonorpoint taken.</summary>
+        private static ResponseBodyBase HonorForgePlayerEquipment(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<HonorForgePlayerEquipmentResponse>(GameErrorCode.PlayerNotFound);
+            var request = context.RequestAs<SimpleTemplateIdRequest>();
+            var row = request == null ? null : context.World.Templates.Find("PlayerEquipment", request.TemplateId);
+            if (row == null)
+                return CommandContext.Fail<HonorForgePlayerEquipmentResponse>(GameErrorCode.CanNotFindPlayerEquipment);
+            var bag = player.Entity.PlayerEquipmentInventory;
+            var arena = context.World.ArenaPlaceOf(player).Arena;
+            bag.FusionPoint -= Math.Min(bag.FusionPoint, (uint)row.GetInt64("honorforgeconsumefusionpoint"));
+            arena.Honor -= Math.Min(arena.Honor, (uint)row.GetInt64("honorforgeconsumehonorpoint"));
+            var equipment = context.World.AddNewEquipment(player.Entity, request.TemplateId);
+            var relicId = (row.Get("relicattributeliststr") ?? string.Empty).Split(',')[0];
+            var relicRow = context.World.Templates.Find("RelicAttribute", relicId);
+            if (relicRow != null)
+                equipment.RelicAttributes[relicId] = new RelicAttribute { TemplateId = relicId, Level = 1, AttributeValue = (ushort)relicRow.GetInt32("value") };
+            return new HonorForgePlayerEquipmentResponse
+            {
+                Result = GameErrorCode.Success,
+                Honor = arena.Honor,
+                FusionPoint = bag.FusionPoint,
+                Equipment = equipment
+            };
+        }
+
+        /// <summary>Relic level up: the bag's equipments of the request are eaten (the client's operator levels the relic up).</summary>
+        private static ResponseBodyBase LevelUpRelic(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<LevelUpRelicResponse>(GameErrorCode.PlayerNotFound);
+            var request = context.RequestAs<LevelUpRelicRequest>();
+            var equipment = request == null ? null : FindEquipment(player.Entity, request.EquipmentId);
+            var bag = player.Entity.PlayerEquipmentInventory;
+            if (equipment == null || request.ConsumeEquipmentIds == null || !request.ConsumeEquipmentIds.TrueForAll(bag.Equipments.ContainsKey))
+                return CommandContext.Fail<LevelUpRelicResponse>(GameErrorCode.CanNotFindPlayerEquipment);
+            foreach (var id in request.ConsumeEquipmentIds)
+                bag.Equipments.Remove(id);
+            return new LevelUpRelicResponse
+            {
+                Result = GameErrorCode.Success,
+                RelicExp = equipment.RelicExp,
+                GameMoney = player.Entity.GameMoney,
+                RelicAttributes = new List<RelicAttribute>(equipment.RelicAttributes.Values)
+            };
+        }
+
+        /// <summary>Relic inherit: the relic attributes of the one equipment move to the other.</summary>
+        private static ResponseBodyBase InheritRelic(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<InheritRelicResponse>(GameErrorCode.PlayerNotFound);
+            var request = context.RequestAs<InheritRelicRequest>();
+            var from = request == null ? null : FindEquipment(player.Entity, request.FromEquipmentId);
+            var to = request == null ? null : FindEquipment(player.Entity, request.ToEquipmentId);
+            if (from == null || to == null)
+                return CommandContext.Fail<InheritRelicResponse>(GameErrorCode.CanNotFindPlayerEquipment);
+            foreach (var relic in from.RelicAttributes.Values)
+                to.RelicAttributes[relic.TemplateId] = relic;
+            from.RelicAttributes.Clear();
+            return new InheritRelicResponse { Result = GameErrorCode.Success, FromEquipment = from, ToEquipment = to, GameMoney = player.Entity.GameMoney };
+        }
+
+        /// <summary>Drill: the jewel position of the request opened.</summary>
+        private static ResponseBodyBase DrillPlayerEquipment(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<SimpleGameMoneyResponse>(GameErrorCode.PlayerNotFound);
+            var request = context.RequestAs<DrillPlayerEquipmentRequest>();
+            var jewel = request == null ? null : JewelAt(player.Entity, request.EquipmentId, request.Position);
+            if (jewel == null)
+                return CommandContext.Fail<SimpleGameMoneyResponse>(GameErrorCode.CanNotFindPlayerEquipment);
+            jewel.IsOpened = true;
+            return new SimpleGameMoneyResponse { Result = GameErrorCode.Success, GameMoney = player.Entity.GameMoney };
+        }
+
+        /// <summary>Inlay: the jewel of the request set in its position.</summary>
+        private static ResponseBodyBase InlayJewel(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<FightPointResponse>(GameErrorCode.PlayerNotFound);
+            var request = context.RequestAs<InlayJewelRequest>();
+            var jewel = request == null ? null : JewelAt(player.Entity, request.EquipmentId, request.Position);
+            if (jewel == null || string.IsNullOrEmpty(request.JewelId))
+                return CommandContext.Fail<FightPointResponse>(GameErrorCode.CanNotFindPlayerEquipment);
+            jewel.JewelItemId = request.JewelId;
+            return new FightPointResponse { Result = GameErrorCode.Success, FightPoint = player.Entity.FightPoint };
+        }
+
+        /// <summary>Dig out: the jewels of the request's positions taken out.</summary>
+        private static ResponseBodyBase DigoutJewel(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<FightPointResponse>(GameErrorCode.PlayerNotFound);
+            var request = context.RequestAs<DigoutJewelRequest>();
+            var equipment = request == null ? null : FindEquipment(player.Entity, request.EquipmentId);
+            if (equipment == null || request.Positions == null)
+                return CommandContext.Fail<FightPointResponse>(GameErrorCode.CanNotFindPlayerEquipment);
+            foreach (var position in request.Positions)
+            {
+                PlayerEquipmentJewelInfo jewel;
+                if (equipment.JewelList.TryGetValue(position, out jewel))
+                    jewel.JewelItemId = string.Empty;
+            }
+            return new FightPointResponse { Result = GameErrorCode.Success, FightPoint = player.Entity.FightPoint };
+        }
+
+        /// <summary>Level up an inlaid jewel: it succeeds, the position holds the Jewel.xml row's leveluptargetitemid.</summary>
+        private static ResponseBodyBase LevelUpEquippedJewel(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<LevelUpEquippedJewelResponse>(GameErrorCode.PlayerNotFound);
+            var request = context.RequestAs<LevelUpEquippedJewelRequest>();
+            var jewel = request == null ? null : JewelAt(player.Entity, request.EquipmentId, request.Position);
+            if (jewel == null || string.IsNullOrEmpty(jewel.JewelItemId))
+                return CommandContext.Fail<LevelUpEquippedJewelResponse>(GameErrorCode.CanNotFindPlayerEquipment);
+            var item = context.World.Templates.Find("PokemonItem", jewel.JewelItemId);
+            var row = item == null ? null : context.World.Templates.Find("Jewel", item.Get("jewelid"));
+            if (row != null && !string.IsNullOrEmpty(row.Get("leveluptargetitemid")))
+                jewel.JewelItemId = row.Get("leveluptargetitemid");
+            var equipment = FindEquipment(player.Entity, request.EquipmentId);
+            return new LevelUpEquippedJewelResponse { Result = GameErrorCode.Success, IsSuccess = true, GameMoney = player.Entity.GameMoney, EnhanceFightPoint = equipment.EnhanceFightPoint };
+        }
+
+        /// <summary>Level up a jewel of the bag: it succeeds (the client's BackpackOperations changes the items).</summary>
+        private static ResponseBodyBase LevelUpJewel(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<LevelUpJewelResponse>(GameErrorCode.PlayerNotFound);
+            var request = context.RequestAs<SimpleTemplateIdRequest>();
+            if (request == null || context.World.Templates.Find("PokemonItem", request.TemplateId) == null)
+                return CommandContext.Fail<LevelUpJewelResponse>(GameErrorCode.ArgumentInvalid);
+            return new LevelUpJewelResponse { Result = GameErrorCode.Success, IsSuccess = true, GameMoney = player.Entity.GameMoney };
+        }
+
+        /// <summary>Disassemble jewels of the bag (the client's operations change the items).</summary>
+        private static ResponseBodyBase DisassembleJewel(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<DisassembleJewelResponse>(GameErrorCode.PlayerNotFound);
+            var request = context.RequestAs<DisassembleJewelRequest>();
+            if (request == null || context.World.Templates.Find("PokemonItem", request.JewelItemId) == null)
+                return CommandContext.Fail<DisassembleJewelResponse>(GameErrorCode.ArgumentInvalid);
+            return new DisassembleJewelResponse { Result = GameErrorCode.Success, GameMoney = player.Entity.GameMoney, RealMoney = player.Entity.RealMoney };
+        }
+
+        private static PlayerEquipmentJewelInfo JewelAt(PlayerEntity entity, Guid equipmentId, byte position)
+        {
+            var equipment = FindEquipment(entity, equipmentId);
+            PlayerEquipmentJewelInfo jewel;
+            return equipment != null && equipment.JewelList.TryGetValue(position, out jewel) ? jewel : null;
+        }
+
+        /// <summary>Expand the equipment bag: it grows to the EquipmentBagExpand row's limit for its real money.</summary>
+        private static ResponseBodyBase ExpandPlayerEquipmentBag(CommandContext context)
+        {
+            var player = PlayerOf(context);
+            if (player == null)
+                return context.Account == null ? null : CommandContext.Fail<ExpandBagResponse>(GameErrorCode.PlayerNotFound);
+            var bag = player.Entity.PlayerEquipmentInventory;
+            var row = context.World.Templates.Find("EquipmentBagExpand", bag.EquipmentBagExpandId);
+            if (row == null)
+                return CommandContext.Fail<ExpandBagResponse>(GameErrorCode.PlayerEquipmentBagExpandTopLimited);
+            player.Entity.RealMoney -= Math.Min(player.Entity.RealMoney, (uint)row.GetInt64("consumerealmoney"));
+            bag.EquipmentBagCellCount = (ushort)row.GetInt32("bagtoplimit");
+            bag.EquipmentBagExpandId = row.Get("nextid", string.Empty);
+            return new ExpandBagResponse { Result = GameErrorCode.Success, RealMoney = player.Entity.RealMoney, BagCellCount = bag.EquipmentBagCellCount };
         }
     }
 }

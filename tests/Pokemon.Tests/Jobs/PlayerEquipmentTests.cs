@@ -180,5 +180,310 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("请添加物品后熔炼！", player.Show());
             }
         }
+
+        [Fact]
+        public void RefreshingThePlateRerollsTheUnlockedAttributeAndLockingEveryOneIsRefused()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = EnterAndOpenSlot(name, 9))
+            {
+                player.Act(p => p.Click("DetailPage(Clone)/BtnRefreshGameObject"));
+                Assert.Contains("生命加成 +10", player.Lines("RefreshPage(Clone)/grdPlayerEquipmentAttribute/Entry0/lblProperty").Single());
+
+                player.Act(p => p.Click("RefreshPage(Clone)/btnRefresh"));
+
+                Assert.Contains("生命加成 +11", player.Lines("RefreshPage(Clone)/grdPlayerEquipmentAttribute/Entry0/lblProperty").Single());
+                Assert.Equal(9995UL, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
+                Assert.Equal(11, ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].RandomAttributes[FightAttributeTypes.Hp].BaseAttributeValue);
+
+                player.Act(p => p.Click("RefreshPage(Clone)/grdPlayerEquipmentAttribute/Entry0/chkSelect"));
+                player.Click("RefreshPage(Clone)/btnRefresh");
+                player.Frames(5);
+                Assert.Contains("EquipmentAttributeIsLocked", player.Show());
+            }
+        }
+
+        [Fact]
+        public void ForgeShowsTheEquipmentToForgeRefreshesItAndForgesItForFusionPoints()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
+            {
+                player.Act(p => p.Click("ButtonShop"));
+                player.Act(p => p.Click("Item5/BtnBuy"));
+                player.Act(p => p.Click("UI_Shop/BtnExit"));
+                player.Act(p => p.Click("ButtonSmelt"));
+                player.Act(p => p.Click("FusionPage(Clone)/EquipFusion/FusionButton"));
+                player.Act(p => p.Click("FusionPage(Clone)/EquipFusion/ForgeButton"));
+                Assert.Contains("\"LV1 木剑\"", player.Lines("FusionPage(Clone)/Forge/EquipName").Single());
+                Assert.Contains("(当前拥有：50)", player.Lines("FusionPage(Clone)/Forge/NeedFusionPoint").Single());
+
+                player.Act(p => p.Click("FusionPage(Clone)/Forge/RefreshButton"));
+                Assert.Contains("\"LV1 布衣\"", player.Lines("FusionPage(Clone)/Forge/EquipName").Single());
+                Assert.Contains("今日免费刷新次数：4", player.Lines("FusionPage(Clone)/Forge/FreeRefreshCount").Single());
+
+                player.Act(p => p.Click("FusionPage(Clone)/Forge/ForgeButton"));
+                Assert.Contains("\"LV1 布帽\"", player.Lines("FusionPage(Clone)/Forge/EquipName").Single());
+                Assert.Contains("(当前拥有：0)", player.Lines("FusionPage(Clone)/Forge/NeedFusionPoint").Single());
+                var bag = ServerPlayer(name).Entity.PlayerEquipmentInventory;
+                Assert.Equal(new[] { "equip002" }, bag.Equipments.Values.Select(e => e.TemplateId));
+                Assert.Equal(0u, bag.FusionPoint);
+
+                player.Click("FusionPage(Clone)/Forge/ForgeButton");
+                player.Frames(5);
+                Assert.Contains("熔炼值不足！", player.Show());
+            }
+        }
+
+        [Fact]
+        public void HonorForgeMakesTheChosenRelicForFusionAndHonorPointsAndRefusesTooFewFusionPoints()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
+            {
+                player.Act(p => p.Click("ButtonSmelt"));
+                player.Act(p => p.Click("FusionPage(Clone)/EquipFusion/HonorForgeButton"));
+                Assert.Contains("\"LV10 精钢剑\"", player.Lines("HonorForgeItem(Clone)#1/EquipName").Single());
+                player.Act(p => p.Click("HonorForgeItem(Clone)#1/ForgeButton"));
+                player.Click("MessageBox/BtnOK");
+                player.Frames(5);
+                Assert.Contains("熔炼值不足！", player.Show());
+
+                // 100 fusion points, as smelting ten equipments would give
+                _game.Server.WithWorld(world => world.FindPlayerByName(GamePath, name).Entity.PlayerEquipmentInventory.FusionPoint = 100);
+                player.Set(player.Get(ClientPlayer(player), "PlayerEquipmentInventory"), "FusionPoint", 100u);
+                player.Act(p => p.Click("HonorForgeItem(Clone)#1/ForgeButton"));
+                player.Act(p => p.Click("MessageBox/BtnOK"));
+
+                Assert.Contains("\"LV10 精钢剑\"", player.Lines("FusionPage(Clone)/HonorForgeDetail/DetailEquipName").Single());
+                var entity = ServerPlayer(name).Entity;
+                Assert.Equal(0u, entity.PlayerEquipmentInventory.FusionPoint);
+                Assert.Contains(entity.PlayerEquipmentInventory.Equipments.Values, e => e.TemplateId == "equip011");
+                Assert.Equal(100u, _game.Server.WithWorld(world => world.ArenaPlaceOf(world.FindPlayerByName(GamePath, name)).Arena.Honor));
+            }
+        }
+
+        /// <summary>Gives the new player FUSION fusion points and HONOR arena honor (client and server), as smelting and the arena would.</summary>
+        private void GivePoints(GamePlayer player, string name, uint fusion, uint honor)
+        {
+            _game.Server.WithWorld(world =>
+            {
+                var state = world.FindPlayerByName(GamePath, name);
+                state.Entity.PlayerEquipmentInventory.FusionPoint = fusion;
+                world.ArenaPlaceOf(state).Arena.Honor = honor;
+                return state;
+            });
+            player.Set(player.Get(ClientPlayer(player), "PlayerEquipmentInventory"), "FusionPoint", fusion);
+        }
+
+        [Fact]
+        public void ARelicEatsAnotherRelicOfTheBagForRelicExpAndAnEmptyChoiceIsRefused()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
+            {
+                GivePoints(player, name, 200, 1000);
+                player.Act(p => p.Click("ButtonSmelt"));
+                player.Act(p => p.Click("FusionPage(Clone)/EquipFusion/HonorForgeButton"));
+                player.Act(p => p.Click("HonorForgeItem(Clone)#1/ForgeButton"));
+                player.Act(p => p.Click("MessageBox/BtnOK"));
+                player.Act(p => p.Click("FusionPage(Clone)/HonorForgeDetail/DetailCloseButton"));
+                player.Act(p => p.Click("HonorForgeItem(Clone)#1/ForgeButton"));
+                player.Act(p => p.Click("MessageBox/BtnOK"));
+                player.Act(p => p.Click("FusionPage(Clone)/HonorForgeDetail/DetailCloseButton"));
+                player.Act(p => p.Click("FusionPage(Clone)/HonorForge/CloseHonorForgeButton"));
+                player.Act(p => p.Click("FusionPage(Clone)/EquipFusion/CloseButton"));
+                player.Act(p => p.Click("ButtonBag"));
+                player.Act(p => p.Click("WcieItemList/Item0"));
+                player.Act(p => p.Click("DetailPage(Clone)/BtnEatGameObject"));
+                player.Click("DivineLevelUpPage(Clone)/BtnEat");
+                player.Frames(5);
+                Assert.Contains("请选择被吞噬神器!", player.Show());
+
+                player.Act(p => p.Click("DivineLevelUpPage(Clone)/BtnFilter"));
+                player.Act(p => p.Click("DivineLevelUpPage(Clone)/BtnEat"));
+
+                Assert.Contains("\"经验： 1/4\"", player.Lines("DivineLevelUpPage(Clone)/ExpUILabel").Single());
+                Assert.Equal(9000UL, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
+                Assert.Single(ServerPlayer(name).Entity.PlayerEquipmentInventory.Equipments.Values, e => e.TemplateId == "equip011");
+            }
+        }
+
+        private static int ClientItemCount(GamePlayer player, string itemId)
+        {
+            return Convert.ToInt32(player.Invoke(player.Get(ClientPlayer(player), "ItemInventory"), "GetItemCount", itemId));
+        }
+
+        /// <summary>The worn weapon's jewel page, its first hole drilled (confirming the 20 gold).</summary>
+        private static GamePlayer EnterAndDrillTheWeapon(string name)
+        {
+            var player = EnterAndOpenSlot(name, 9);
+            player.Act(p => p.Click("DetailPage(Clone)/BtnJewelInlayGameObject"));
+            player.Act(p => p.Click("JewelInlayPage(Clone)/grdJewels/Jewel0"));
+            player.Act(p => p.Click("MessageBox/BtnOK"));
+            return player;
+        }
+
+        [Fact]
+        public void DrillingOpensTheWeaponsHolesForGoldAndThenForAHammer()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = EnterAndDrillTheWeapon(name))
+            {
+                Assert.Equal(9980UL, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
+                player.Act(p => p.Click("JewelInlayPage(Clone)/grdJewels/Jewel1"));
+                Assert.Contains("确认使用[ff0000]铜钻头[-]打孔？", player.Lines("MessageBox/Message").Single());
+                player.Act(p => p.Click("MessageBox/BtnOK"));
+
+                Assert.Contains("\"\"", player.Lines("JewelInlayPage(Clone)/grdJewels/Jewel1/lblName").Single());
+                Assert.Contains("\"点击钻孔\"", player.Lines("JewelInlayPage(Clone)/grdJewels/Jewel2/lblName").Single());
+                Assert.Equal(4, ClientItemCount(player, "item0157"));
+                var jewels = ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].JewelList;
+                Assert.Equal(new[] { true, true, false, false }, jewels.Values.OrderBy(j => j.Position).Select(j => j.IsOpened));
+            }
+        }
+
+        [Fact]
+        public void InlayingSetsTheJewelInTheHoleAndASecondOfItsTypeIsRefused()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = EnterAndDrillTheWeapon(name))
+            {
+                player.Act(p => p.Click("JewelInlayPage(Clone)/grdJewels/Jewel0"));
+                Assert.Contains("\"红宝石(1级)\"", player.Lines("JewelInlayPage(Clone)/wcieContent/Item1/lblName").Single());
+                player.Act(p => p.Click("JewelInlayPage(Clone)/wcieContent/Item1"));
+
+                Assert.Contains("红宝石(1级)", player.Lines("JewelInlayPage(Clone)/grdJewels/Jewel0/lblName").Single());
+                Assert.Equal(4, ClientItemCount(player, "item0060"));
+                Assert.Equal("item0060", ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].JewelList[0].JewelItemId);
+
+                player.Act(p => p.Click("JewelInlayPage(Clone)/grdJewels/Jewel1"));
+                player.Act(p => p.Click("MessageBox/BtnOK"));
+                player.Act(p => p.Click("JewelInlayPage(Clone)/grdJewels/Jewel1"));
+                player.Click("JewelInlayPage(Clone)/wcieContent/Item0");
+                player.Frames(5);
+                Assert.Contains("EquipmentAlreadyExistLessJewelType", player.Show());
+            }
+        }
+
+        [Fact]
+        public void DiggingOutPutsTheInlaidJewelsBackInTheBagAndNothingToDigOutIsRefused()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = EnterAndDrillTheWeapon(name))
+            {
+                player.Act(p => p.Click("JewelInlayPage(Clone)/grdJewels/Jewel0"));
+                player.Act(p => p.Click("JewelInlayPage(Clone)/wcieContent/Item1"));
+
+                player.Act(p => p.Click("JewelInlayPage(Clone)/btnUnload"));
+
+                Assert.Contains("\"\"", player.Lines("JewelInlayPage(Clone)/grdJewels/Jewel0/lblName").Single());
+                Assert.Equal(5, ClientItemCount(player, "item0060"));
+                Assert.Equal(string.Empty, ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].JewelList[0].JewelItemId);
+                player.Click("JewelInlayPage(Clone)/btnUnload");
+                player.Frames(5);
+                Assert.Contains("JewelNotSelect", player.Show());
+            }
+        }
+
+        [Fact]
+        public void LevellingUpAnInlaidJewelTurnsItIntoTheNextLevelUntilTheTopLevelIsRefused()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = EnterAndDrillTheWeapon(name))
+            {
+                player.Act(p => p.Click("JewelInlayPage(Clone)/grdJewels/Jewel0"));
+                player.Act(p => p.Click("JewelInlayPage(Clone)/wcieContent/Item1"));
+                player.Act(p => p.Click("JewelInlayPage(Clone)/btnExit"));
+                player.Act(p => p.Click("DetailPage(Clone)/BtnJewelUpGameObject"));
+                player.Act(p => p.Click("JewelInlayPage(Clone)/grdJewels/Jewel0/BtnLevelup"));
+                Assert.Contains("金币：1000（当前拥有：9980）", player.Lines("JewelLevelUpPage(Clone)/lblCost").Single());
+
+                player.Act(p => p.Click("JewelLevelUpPage(Clone)/btnLevelup"));
+
+                Assert.Contains("\"红宝石(2级)\"", player.Lines("JewelLevelUpPage(Clone)/PlayerEquJewelData/lblName").Single());
+                Assert.Equal(17, ClientItemCount(player, "item0063"));
+                Assert.Equal("item0061", ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].JewelList[0].JewelItemId);
+                player.Act(p => p.Click("JewelLevelUpPage(Clone)/btnLevelup"));
+                player.Click("JewelLevelUpPage(Clone)/btnLevelup");
+                player.Frames(5);
+                Assert.Contains("EquipmentJewelIsTopLevel", player.Show());
+            }
+        }
+
+        private static GamePlayer EnterAndOpenTheBagsJewel(string name, string jewelName)
+        {
+            var player = AccountAndPlayerTests.EnterWithNewPlayer(name);
+            player.Act(p => p.Click("ButtonBag"));
+            player.Act(p => p.Click("TglGoods"));
+            var line = player.Lines("WcieItemList/").Single(l => l.Contains("/lblName") && l.Contains("\"" + jewelName + "\""));
+            var cell = line.Substring(line.IndexOf("WcieItemList/", StringComparison.Ordinal)).Split('/')[1];
+            player.Act(p => p.Click("WcieItemList/" + cell));
+            return player;
+        }
+
+        [Fact]
+        public void LevellingUpAJewelOfTheBagMakesOneOfTheNextLevelUntilNoneIsLeft()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = EnterAndOpenTheBagsJewel(name, "红宝石(2级)"))
+            {
+                player.Act(p => p.Click("UI_BackpackGoodsDetails/BtnLevelup"));
+                Assert.Contains("\"红宝石(2级)\"", player.Lines("JewelLevelUpPage(Clone)/PlayerEquJewelData/lblName").Single());
+
+                player.Act(p => p.Click("JewelLevelUpPage(Clone)/btnLevelup"));
+
+                Assert.Equal(1, ClientItemCount(player, "item0061"));
+                Assert.Equal(1, ClientItemCount(player, "item0062"));
+                Assert.Equal(14, ClientItemCount(player, "item0063"));
+                player.Act(p => p.Click("JewelLevelUpPage(Clone)/btnLevelup"));
+                player.Click("JewelLevelUpPage(Clone)/btnLevelup");
+                player.Frames(5);
+                Assert.Contains("无法升级", player.Show());
+                Assert.Equal(2, ClientItemCount(player, "item0062"));
+            }
+        }
+
+        [Fact]
+        public void DisassemblingAJewelGivesItsFragmentsAndALevelOneJewelIsRefused()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = EnterAndOpenTheBagsJewel(name, "红宝石(1级)"))
+            {
+                player.Click("UI_BackpackGoodsDetails/BtnSplit");
+                player.Frames(5);
+                Assert.Contains("ItemCantBeDisassemble", player.Show());
+                player.Act(p => p.Click("UI_BackpackGoodsDetails/BtnExitDetails"));
+                var line = player.Lines("WcieItemList/").Single(l => l.Contains("/lblName") && l.Contains("\"红宝石(2级)\""));
+                player.Act(p => p.Click("WcieItemList/" + line.Substring(line.IndexOf("WcieItemList/", StringComparison.Ordinal)).Split('/')[1]));
+
+                player.Act(p => p.Click("UI_BackpackGoodsDetails/BtnSplit"));
+
+                Assert.Equal(1, ClientItemCount(player, "item0061"));
+                Assert.Equal(24, ClientItemCount(player, "item0063"));
+            }
+        }
+
+        [Fact]
+        public void ExpandingTheEquipmentBagPaysDiamondsForTenCellsAndTooFewDiamondsAreRefused()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
+            {
+                player.Act(p => p.Click("ButtonBag"));
+                player.Act(p => p.Click("UI_Backpack/BtnEnlarge"));
+                Assert.Contains("是否花费50钻石将背包容量扩展至60？", player.Lines("MessageBox/Message").Single());
+
+                player.Act(p => p.Click("MessageBox/BtnOK"));
+
+                Assert.Contains("\"4/60\"", player.Lines("UI_Backpack/LblCapacity").Single());
+                var entity = ServerPlayer(name).Entity;
+                Assert.Equal(60, entity.PlayerEquipmentInventory.EquipmentBagCellCount);
+                Assert.Equal(50u, entity.RealMoney);
+                player.Click("UI_Backpack/BtnEnlarge");
+                player.Frames(5);
+                Assert.Contains("无法扩充背包", player.Show());
+            }
+        }
     }
 }
