@@ -33,12 +33,9 @@ namespace UnityEngine
         private static readonly Dictionary<Type, Type> ConcreteTypes = new Dictionary<Type, Type>();
         private static int _assembliesScanned;
         private static readonly Dictionary<Type, List<FieldInfo>> FieldsByType = new Dictionary<Type, List<FieldInfo>>();
-        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, object> LineChildren =
-            new System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, object>();
-
-        /// <summary>The fields a prefab line ("PATH: Type, -field") says its object's prefab leaves unwired.</summary>
-        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, object> UnwiredFields =
-            new System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, object>();
+        /// <summary>The children prefab lines made, each with the fields its line ("PATH: Type, -field") says the prefab leaves unwired.</summary>
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, HashSet<string>> LineChildren =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, HashSet<string>>();
 
         private static string ResourcesDirectory
         {
@@ -146,9 +143,7 @@ namespace UnityEngine
                     var child = go;
                     foreach (var part in (bracket > 0 ? path + i : path).Split('/'))
                         child = ChildFor(child, part);
-                    LineChildren.AddOrUpdate(child, null);
-                    if (unwired.Count > 0)
-                        UnwiredFields.AddOrUpdate(child, new HashSet<string>(unwired));
+                    LineChildren.AddOrUpdate(child, new HashSet<string>(unwired));
                     foreach (var t in childTypes)
                     {
                         var c = Engine.AddComponent(child, t, false);
@@ -206,21 +201,25 @@ namespace UnityEngine
         {
             var go = c.GameObjectRef;
             if (ReferenceEquals(go, null) || !go.IsPlaceholder || go.PlaceholderDepth >= MaxDepth) return;
-            object unwiredFields;
-            UnwiredFields.TryGetValue(go, out unwiredFields);
+            HashSet<string> unwiredFields;
+            LineChildren.TryGetValue(go, out unwiredFields);
             foreach (var field in SerializedFields(c.GetType()))
             {
                 // "-field" on the object's prefab line: a field the prefab leaves unwired (null, as Unity leaves it)
-                if (unwiredFields != null && ((HashSet<string>)unwiredFields).Contains(field.Name)) continue;
+                if (unwiredFields != null && unwiredFields.Contains(field.Name)) continue;
                 var fieldType = field.FieldType;
-                // Unity never leaves a serialized array of objects null: an unset one is empty
-                if (fieldType.IsArray && typeof(Object).IsAssignableFrom(fieldType.GetElementType()) && field.GetValue(c) == null)
-                    field.SetValue(c, Array.CreateInstance(fieldType.GetElementType(), 0));
-                // an array the script sized (new UIToggle[4]) is one whose elements the prefab wires: blank children FIELD0..
-                var array = fieldType.IsArray && typeof(Object).IsAssignableFrom(fieldType.GetElementType()) ? field.GetValue(c) as Array : null;
-                for (var i = 0; array != null && i < array.Length; i++)
-                    if (!Object.IsAlive(array.GetValue(i) as Object))
-                        array.SetValue(MakeFieldValue(go, field.Name + i, fieldType.GetElementType()), i);
+                if (fieldType.IsArray && typeof(Object).IsAssignableFrom(fieldType.GetElementType()))
+                {
+                    var array = field.GetValue(c) as Array;
+                    // Unity never leaves a serialized array of objects null: an unset one is empty
+                    if (array == null)
+                        field.SetValue(c, Array.CreateInstance(fieldType.GetElementType(), 0));
+                    // an array the script sized (new UIToggle[4]) is one whose elements the prefab wires: blank children FIELD0..
+                    for (var i = 0; array != null && i < array.Length; i++)
+                        if (!Object.IsAlive(array.GetValue(i) as Object))
+                            array.SetValue(MakeFieldValue(go, field.Name + i, fieldType.GetElementType()), i);
+                    continue;
+                }
                 if (!typeof(Object).IsAssignableFrom(fieldType)) continue;
                 if (Object.IsAlive(field.GetValue(c) as Object)) continue;
                 var value = MakeFieldValue(go, field.Name, fieldType);
@@ -257,7 +256,7 @@ namespace UnityEngine
                 while (queue.Count > 0)
                 {
                     var t = queue.Dequeue();
-                    object unused;
+                    HashSet<string> unused;
                     if (t.GameObjectRef.name == fieldName && LineChildren.TryGetValue(t.GameObjectRef, out unused))
                         return t.GameObjectRef;
                     foreach (var c in t.Children) queue.Enqueue(c);
