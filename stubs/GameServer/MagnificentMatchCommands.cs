@@ -105,6 +105,26 @@ namespace Stubs.GameServer
         }
 
         /// <summary>
+        /// The player's match, its own member and the other member the request names; or the failure to answer
+        /// (PlayerNotInGroupCompetition, EnemyNotFoundOrNotInSameTeam).
+        /// </summary>
+        private static PvpInGroupCompetitionResponse FindEnemy(CommandContext context, out GroupMatch match,
+            out GroupMemberMemoryData me, out GroupMemberMemoryData enemy)
+        {
+            match = null;
+            me = enemy = null;
+            var request = context.RequestAs<SimpleGuidRequest>();
+            var player = context.Player;
+            if (player == null || request == null)
+                return CommandContext.Fail<PvpInGroupCompetitionResponse>(GameErrorCode.PlayerNotInGroupCompetition);
+            match = context.World.GroupMatchOf(player);
+            var self = match.Members.First(m => m.MemberId == player.Id);
+            me = self;
+            enemy = match.Members.FirstOrDefault(m => m.MemberId == request.Id && m != self);
+            return enemy == null ? CommandContext.Fail<PvpInGroupCompetitionResponse>(GameErrorCode.EnemyNotFoundOrNotInSameTeam) : null;
+        }
+
+        /// <summary>
         /// A fight for another member's medals (EnemyNotFoundOrNotInSameTeam, EnemyNotHavePoint; NotGetTheTurnTime
         /// within the PvP interval of the last one): won, it takes a tenth of them, at least one.
         /// </summary>
@@ -112,15 +132,12 @@ namespace Stubs.GameServer
         {
             if (!context.RequireAccount())
                 return null;
-            var request = context.RequestAs<SimpleGuidRequest>();
             var player = context.Player;
-            if (player == null || request == null)
-                return CommandContext.Fail<PvpInGroupCompetitionResponse>(GameErrorCode.PlayerNotInGroupCompetition);
-            var match = context.World.GroupMatchOf(player);
-            var me = match.Members.First(m => m.MemberId == player.Id);
-            var enemy = match.Members.FirstOrDefault(m => m.MemberId == request.Id && m != me);
-            if (enemy == null)
-                return CommandContext.Fail<PvpInGroupCompetitionResponse>(GameErrorCode.EnemyNotFoundOrNotInSameTeam);
+            GroupMatch match;
+            GroupMemberMemoryData me, enemy;
+            var failure = FindEnemy(context, out match, out me, out enemy);
+            if (failure != null)
+                return failure;
             if (enemy.Point <= 0)
                 return CommandContext.Fail<PvpInGroupCompetitionResponse>(GameErrorCode.EnemyNotHavePoint);
             if (DateTime.Now - match.LastPvpTime < PvpInterval)
@@ -139,15 +156,12 @@ namespace Stubs.GameServer
         {
             if (!context.RequireAccount())
                 return null;
-            var request = context.RequestAs<SimpleGuidRequest>();
             var player = context.Player;
-            if (player == null || request == null)
-                return CommandContext.Fail<PvpInGroupCompetitionResponse>(GameErrorCode.PlayerNotInGroupCompetition);
-            var match = context.World.GroupMatchOf(player);
-            var me = match.Members.First(m => m.MemberId == player.Id);
-            var enemy = match.Members.FirstOrDefault(m => m.MemberId == request.Id && m != me);
-            if (enemy == null)
-                return CommandContext.Fail<PvpInGroupCompetitionResponse>(GameErrorCode.EnemyNotFoundOrNotInSameTeam);
+            GroupMatch match;
+            GroupMemberMemoryData me, enemy;
+            var failure = FindEnemy(context, out match, out me, out enemy);
+            if (failure != null)
+                return failure;
             int hatred;
             match.Revenge[me.MemberId].TryGetValue(enemy.MemberId, out hatred);
             if (hatred >= 0)
