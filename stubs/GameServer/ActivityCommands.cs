@@ -1,7 +1,6 @@
 // Part of the game server stand-in: the activities (their basic data, the countdown gift, the login pokemon gift).
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Xml;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
@@ -88,9 +87,7 @@ namespace Stubs.GameServer
         /// <summary>The rows of ActivityLoginPokemonGift.xml as elements (their awards are grandchildren).</summary>
         private static IEnumerable<XmlElement> LoginGifts(World world)
         {
-            var document = new XmlDocument();
-            document.Load(Path.Combine(world.Templates.Directory, "ActivityLoginPokemonGift.xml"));
-            return document.DocumentElement.ChildNodes.OfType<XmlElement>();
+            return world.Templates.Rows("ActivityLoginPokemonGift").Select(row => row.Element);
         }
     }
 }

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using System.Xml;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Net;
 using Dalnolio.Pokemon.ServerClientShared.Net.Request;
@@ -81,7 +80,6 @@ namespace Stubs.GameServer
 
     public sealed partial class World
     {
-        private Dictionary<string, string> _cdKeys;
 
         /// <summary>The pictures uploaded and not yet saved, by player.</summary>
         public readonly Dictionary<Guid, KeyValuePair<DateTime, byte[]>> PendingAvatars = new Dictionary<Guid, KeyValuePair<DateTime, byte[]>>();
@@ -96,29 +94,7 @@ namespace Stubs.GameServer
         public string BaseUri { get; set; }
 
         /// <summary>World.xml's CdKey rows: code -> gift name.</summary>
-        public Dictionary<string, string> CdKeys
-        {
-            get
-            {
-                if (_cdKeys != null)
-                    return _cdKeys;
-                _cdKeys = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-                var document = new XmlDocument();
-                using (var stream = typeof(World).Assembly.GetManifestResourceStream("Stubs.GameServer.World.xml"))
-                {
-                    if (stream == null)
-                        return _cdKeys;
-                    document.Load(stream);
-                }
-                foreach (XmlNode node in document.DocumentElement.ChildNodes)
-                {
-                    var element = node as XmlElement;
-                    if (element != null && element.Name == "CdKey")
-                        _cdKeys[element.GetAttribute("code")] = element.GetAttribute("giftname");
-                }
-                return _cdKeys;
-            }
-        }
+        public readonly Dictionary<string, string> CdKeys = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>The MapServer a client gets: World.xml's, under the server's own address when it starts with "/".</summary>
         internal string ResolveMapServer(string mapServer)

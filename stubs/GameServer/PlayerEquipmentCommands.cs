@@ -5,7 +5,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Xml;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
@@ -107,32 +106,10 @@ namespace Stubs.GameServer
             return equipment;
         }
 
-        private static Dictionary<string, XmlElement> _equipmentElements;
-        private static string _equipmentElementsDirectory;
-
         private static XmlElement EquipmentElement(World world, string templateId)
         {
-            var directory = world.Templates.Directory;
-            if (_equipmentElements == null || _equipmentElementsDirectory != directory)
-            {
-                var elements = new Dictionary<string, XmlElement>(StringComparer.OrdinalIgnoreCase);
-                var path = Path.Combine(directory ?? string.Empty, "PlayerEquipment.xml");
-                if (File.Exists(path))
-                {
-                    var document = new XmlDocument();
-                    document.Load(path);
-                    foreach (XmlNode node in document.DocumentElement.ChildNodes)
-                    {
-                        var element = node as XmlElement;
-                        if (element != null)
-                            elements[element.GetAttribute("id")] = element;
-                    }
-                }
-                _equipmentElements = elements;
-                _equipmentElementsDirectory = directory;
-            }
-            XmlElement found;
-            return _equipmentElements.TryGetValue(templateId ?? string.Empty, out found) ? found : null;
+            var row = world.Templates.Find("PlayerEquipment", templateId);
+            return row == null ? null : row.Element;
         }
 
         private static PlayerEquipmentPart Part(World world, string templateId)

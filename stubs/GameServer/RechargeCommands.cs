@@ -1,7 +1,6 @@
 // Part of the game server stand-in: recharge and VIP (month card days, VIP boxes, exchanging paid orders).
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Xml;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
@@ -87,19 +86,14 @@ namespace Stubs.GameServer
             };
         }
 
-        /// <summary>The Items of a VipBox.xml row (child elements, which TemplateRow does not keep).</summary>
+        /// <summary>The Items of a VipBox.xml row (its child elements).</summary>
         private static List<TemplateWithCount> BoxItems(World world, string vipBoxId)
         {
             var items = new List<TemplateWithCount>();
-            var document = new XmlDocument();
-            document.Load(Path.Combine(world.Templates.Directory, "VipBox.xml"));
-            foreach (XmlElement box in document.DocumentElement.GetElementsByTagName("VipBox"))
-            {
-                if (box.GetAttribute("id") != vipBoxId)
-                    continue;
-                foreach (XmlElement item in box.GetElementsByTagName("Item"))
+            var box = world.Templates.Find("VipBox", vipBoxId);
+            if (box != null)
+                foreach (XmlElement item in box.Element.GetElementsByTagName("Item"))
                     items.Add(new TemplateWithCount { TemplateId = item.GetAttribute("templateid"), Count = int.Parse(item.GetAttribute("count")) });
-            }
             return items;
         }
     }

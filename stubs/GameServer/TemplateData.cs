@@ -8,16 +8,20 @@ using System.Xml;
 namespace Stubs.GameServer
 {
     /// <summary>
-    /// One row of a template file: its attributes by (lower-case) name.
+    /// One row of a template file: its attributes by (lower-case) name, and its element for what lies deeper
+    /// (lists of child rows).
     /// </summary>
     public sealed class TemplateRow
     {
         private readonly Dictionary<string, string> _attributes;
 
-        internal TemplateRow(Dictionary<string, string> attributes)
+        internal TemplateRow(Dictionary<string, string> attributes, XmlElement element)
         {
             _attributes = attributes;
+            Element = element;
         }
+
+        public XmlElement Element { get; private set; }
 
         public string Id
         {
@@ -133,7 +137,7 @@ namespace Stubs.GameServer
                     foreach (XmlAttribute attribute in child.Attributes)
                         if (!attributes.ContainsKey(child.Name + "." + attribute.Name))
                             attributes[child.Name + "." + attribute.Name] = attribute.Value;
-            return new TemplateRow(attributes);
+            return new TemplateRow(attributes, element);
         }
 
         /// <summary>

@@ -465,6 +465,9 @@ namespace Stubs.GameServer
                         foreach (var name in row.Names)
                             _coreSetting[name] = row.Get(name);
                         break;
+                    case "CdKey":
+                        CdKeys[row.Get("code")] = row.Get("giftname");
+                        break;
                     default:
                         ReadArenaSeedRow(element.Name, row);
                         break;
