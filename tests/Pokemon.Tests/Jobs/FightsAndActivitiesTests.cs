@@ -24,10 +24,6 @@ namespace Pokemon.Tests.Jobs
             return player;
         }
 
-        private static object CurrentPlayer(GamePlayer player)
-        {
-            return player.Get(player.GameType("Dalnolio.Pokemon.ClientLibrary.Core.ClientApplication"), "Instance.CurrentPlayer");
-        }
 
         /// <summary>A tap, and the tip it shows (read while it is up).</summary>
         private static string ClickForTip(GamePlayer player, string path)
@@ -66,7 +62,7 @@ namespace Pokemon.Tests.Jobs
 
                 player.Act(p => p.Click("ChangeMapButton"));
                 player.Act(p => p.Click("FightMapItemPrefab(Clone)#1/FightBossButton"));
-                Assert.Equal((byte)2, player.Get(CurrentPlayer(player), "MaxStageNum"));
+                Assert.Equal((byte)2, player.Get(player.CurrentPlayer(), "MaxStageNum"));
                 var shown = false;
                 for (var i = 0; i < 60 && !shown; i++)
                 {
@@ -81,8 +77,8 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("未达到等级", ClickForTip(player, "FightMapItemPrefab(Clone)#2/FightBossButton"));
                 Assert.Contains("战胜前一关BOSS后才可进入", ClickForTip(player, "FightMapItemPrefab(Clone)#3/MapBgTexture"));
                 player.Act(p => p.Click("FightMapItemPrefab(Clone)#2/MapBgTexture"));
-                Assert.Equal((byte)2, player.Get(CurrentPlayer(player), "CurrentStageNum"));
-                var name = (string)player.Get(CurrentPlayer(player), "Name");
+                Assert.Equal((byte)2, player.Get(player.CurrentPlayer(), "CurrentStageNum"));
+                var name = (string)player.Get(player.CurrentPlayer(), "Name");
                 Assert.Equal((byte)2, _game.Server.WithWorld(world => world.Players.Single(p => p.Entity.Name == name).Entity.CurrentStageNum));
             }
         }
@@ -106,8 +102,8 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("FightMapItemPrefab(Clone)#1/FightBossButton"));
                 Assert.Contains("是否花费10钻石进行BOSS挑战", player.Lines("MessageBox/Message").Single());
                 player.Act(p => p.Click("MessageBox/BtnOK"));
-                Assert.Equal(90u, player.Get(CurrentPlayer(player), "RealMoney"));
-                var name = (string)player.Get(CurrentPlayer(player), "Name");
+                Assert.Equal(90u, player.Get(player.CurrentPlayer(), "RealMoney"));
+                var name = (string)player.Get(player.CurrentPlayer(), "Name");
                 Assert.Equal(90u, _game.Server.WithWorld(world => world.Players.Single(p => p.Entity.Name == name).Entity.RealMoney));
 
                 player.Act(p => p.Click("QucikFightButton"));
@@ -183,7 +179,7 @@ namespace Pokemon.Tests.Jobs
                 var tip = ClickForTip(player, "UI_FirstBlood/BtnGetJump");
                 Assert.Contains("恭喜获得20钻石", tip);
                 Assert.Contains("恭喜获得鲤鱼王", tip);
-                Assert.Equal((byte)2, player.Get(CurrentPlayer(player), "AwardedStageNum"));
+                Assert.Equal((byte)2, player.Get(player.CurrentPlayer(), "AwardedStageNum"));
                 Assert.Contains("尼比道馆", player.Lines("UI_MainMenu/BossBtnTip").Single());
             }
         }
@@ -197,7 +193,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("可领取", player.Lines("UI_CountdwonGiftDetails/LblCountdownTime").Single());
                 player.Act(p => p.Click("BtnGetCountdownGift"));
                 Assert.Contains("初级经验药水 x5", player.Lines("UI_CountdwonGiftDetails/LblCountdownGift").Single());
-                var name = (string)player.Get(CurrentPlayer(player), "Name");
+                var name = (string)player.Get(player.CurrentPlayer(), "Name");
                 Assert.Equal(1, _game.Server.WithWorld(world => world.Players.Single(p => p.Entity.Name == name).Entity.ItemInventory.GetItemCount("item0001")) - 3);
 
                 Assert.Contains("EzActivityCountdownGiftInvalidTime", ClickForTip(player, "BtnGetCountdownGift"));

@@ -52,6 +52,12 @@ namespace Pokemon.Tests.Jobs
             return player;
         }
 
+        /// <summary>The client's current player (ClientApplication.Instance.CurrentPlayer).</summary>
+        public static object CurrentPlayer(this GamePlayer player)
+        {
+            return player.Get(player.GameType("Dalnolio.Pokemon.ClientLibrary.Core.ClientApplication"), "Instance.CurrentPlayer");
+        }
+
         /// <summary>The shown lines whose path contains <paramref name="part"/>.</summary>
         public static string[] Lines(this GamePlayer player, string part)
         {

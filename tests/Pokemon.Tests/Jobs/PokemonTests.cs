@@ -16,10 +16,6 @@ namespace Pokemon.Tests.Jobs
             _game = game;
         }
 
-        private static object CurrentPlayer(GamePlayer player)
-        {
-            return player.Get(player.GameType("Dalnolio.Pokemon.ClientLibrary.Core.ClientApplication"), "Instance.CurrentPlayer");
-        }
 
         private Stubs.GameServer.PlayerState ServerPlayer(string name)
         {
@@ -99,7 +95,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Empty(player.Lines("UI_Depot"));
 
                 player.Act(p => p.Click("UI_EquipTeam/BackButton"));
-                player.Set(CurrentPlayer(player), "Level", (byte)10);
+                player.Set(player.CurrentPlayer(), "Level", (byte)10);
                 player.Act(p => p.Click("ButtonTeam"));
                 player.Act(p => p.Click("Team/Item2/TeamItem"));
                 player.Act(p => p.Click("WrapContent/Item1/Texture"));
@@ -114,7 +110,7 @@ namespace Pokemon.Tests.Jobs
                 var inventory = ServerPlayer(name).Entity.PokemonInventoryEntity.Pokemons;
                 Assert.NotEqual(first, fight[0]);
                 Assert.Equal(new[] { "pm001", "pm004" }, fight.Select(id => inventory[id].TemplateId).ToArray());
-                Assert.Equal(fight, ((System.Collections.Generic.IEnumerable<Guid>)player.Get(CurrentPlayer(player), "FightPokemons")).ToList());
+                Assert.Equal(fight, ((System.Collections.Generic.IEnumerable<Guid>)player.Get(player.CurrentPlayer(), "FightPokemons")).ToList());
             }
         }
 
@@ -128,10 +124,10 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("ReachMaxLevel", TipAfterClick(player, "BtnFeed"));
                 var server = ServerPlayer(name).Entity;
                 Assert.Equal(5, server.ItemInventory.GetItemCount("item0010"));
-                player.Set(CurrentPlayer(player), "Level", (byte)10);
+                player.Set(player.CurrentPlayer(), "Level", (byte)10);
                 player.Act(p => p.Click("BtnFeed"));
                 Assert.Equal(4, server.ItemInventory.GetItemCount("item0010"));
-                Assert.Equal(4, player.Invoke(player.Get(CurrentPlayer(player), "ItemInventory"), "GetItemCount", "item0010"));
+                Assert.Equal(4, player.Invoke(player.Get(player.CurrentPlayer(), "ItemInventory"), "GetItemCount", "item0010"));
                 var pokemonId = server.FightPokemons[0];
 
                 player.Act(p => p.Click("BtnEvolve"));
@@ -170,7 +166,7 @@ namespace Pokemon.Tests.Jobs
 
                 Assert.Contains("VipNotAllowRefreshPokemon", TipAfterClick(player, "BtnRare"));
                 Assert.Equal(100u, server.RealMoney);
-                player.Set(CurrentPlayer(player), "VipLevel", (byte)2);
+                player.Set(player.CurrentPlayer(), "VipLevel", (byte)2);
                 player.Act(p => p.Click("BtnRare"));
                 Assert.Equal(90u, server.RealMoney);
                 Assert.Single(player.Lines("AdvancedTrainResultButtons/BtnSave/Label"));
@@ -231,8 +227,8 @@ namespace Pokemon.Tests.Jobs
             {
                 var depot = player.Get(player.Get(player.GameType("Dalnolio.Pokemon.ClientLibrary.Core.Managers.GameManager"), "Instance"), "DepotLogic");
                 var parameterType = player.GameType("Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters.SpriteDepotParameter");
-                var inventory = (System.Collections.IDictionary)player.Get(CurrentPlayer(player), "PokemonInventory.Pokemons");
-                var fightId = ((System.Collections.Generic.IList<Guid>)player.Get(CurrentPlayer(player), "FightPokemons"))[0];
+                var inventory = (System.Collections.IDictionary)player.Get(player.CurrentPlayer(), "PokemonInventory.Pokemons");
+                var fightId = ((System.Collections.Generic.IList<Guid>)player.Get(player.CurrentPlayer(), "FightPokemons"))[0];
                 var fighting = inventory[fightId];
                 Func<string, string[]> list = mode =>
                 {

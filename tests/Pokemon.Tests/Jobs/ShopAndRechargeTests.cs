@@ -16,10 +16,6 @@ namespace Pokemon.Tests.Jobs
             _game = game;
         }
 
-        private static object CurrentPlayer(GamePlayer player)
-        {
-            return player.Get(player.Get(player.GameType("Dalnolio.Pokemon.ClientLibrary.Core.ClientApplication"), "Instance"), "CurrentPlayer");
-        }
 
         private static object Logic(GamePlayer player, string name)
         {
@@ -55,7 +51,7 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("Item0/BtnBuy"));
                 Assert.Contains("\"8000\"", player.Lines("UI_Shop/LblGameMoney").Single());
                 Assert.Contains("(disabled)", player.Lines("Item0/BtnBuy ").Single());
-                Assert.Equal(1 + 3, player.Invoke(player.Get(CurrentPlayer(player), "ItemInventory"), "GetItemCount", "item0001"));
+                Assert.Equal(1 + 3, player.Invoke(player.Get(player.CurrentPlayer(), "ItemInventory"), "GetItemCount", "item0001"));
 
                 player.Act(p => p.Click("Item3/BtnBuy"));
                 Assert.Contains("\"金币不足，是否前往购买金币？\"", player.Lines("MessageBox/Message").Single());
@@ -72,7 +68,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.DoesNotContain("(disabled)", player.Lines("Item0/BtnBuy ").Single());
 
                 Assert.Contains("无法刷新商店", TipAfterClick(player, "UI_Shop/BtnRefresh"));
-                player.Set(CurrentPlayer(player), "VipLevel", (byte)1);
+                player.Set(player.CurrentPlayer(), "VipLevel", (byte)1);
                 player.Act(p => p.Click("Item0/BtnBuy"));
                 player.Act(p => p.Click("UI_Shop/BtnRefresh"));
                 Assert.Contains("\"60\"", player.Lines("UI_Shop/LblRealMoney").Single());
@@ -98,7 +94,7 @@ namespace Pokemon.Tests.Jobs
 
                 Assert.Contains("TodayBuyGameMoneyOverVipLevelLimit", TipAfterClick(player, "UI_BuyGameMoney/BtnBuy"));
                 Assert.Contains("\"56800\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
-                var onServer = _game.Server.WithWorld(world => world.Players.Single(p => p.Entity.Name == (string)player.Get(CurrentPlayer(player), "Name")));
+                var onServer = _game.Server.WithWorld(world => world.Players.Single(p => p.Entity.Name == (string)player.Get(player.CurrentPlayer(), "Name")));
                 Assert.Equal(60u, onServer.Entity.RealMoney);
             }
         }
@@ -122,7 +118,7 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("BtnBuyBoxUIButton"));
                 Assert.Contains("\"90\"", player.Lines("UI_MainMenu/DiamondUILabel").Single());
                 Assert.Contains("(disabled)", player.Lines("_uiVip/BtnBuyBoxUIButton").Single());
-                Assert.Equal(2 + 3, player.Invoke(player.Get(CurrentPlayer(player), "ItemInventory"), "GetItemCount", "item0001"));
+                Assert.Equal(2 + 3, player.Invoke(player.Get(player.CurrentPlayer(), "ItemInventory"), "GetItemCount", "item0001"));
             }
         }
 
@@ -153,7 +149,7 @@ namespace Pokemon.Tests.Jobs
                 var recharge = Logic(player, "RechargeLogic");
                 Assert.Equal(GameErrorCode.Success, Code(player.Invoke(recharge, "CheckBuyVipBox", "vipbox00")));
                 Assert.Equal(GameErrorCode.VipCanNotRefreshShop, Code(player.Invoke(recharge, "CheckBuyVipBox", "vipbox01")));
-                player.Set(CurrentPlayer(player), "VipLevel", (byte)2);
+                player.Set(player.CurrentPlayer(), "VipLevel", (byte)2);
                 Assert.Equal(GameErrorCode.Success, Code(player.Invoke(shop, "CheckCanBuyGameMoney", (byte)5)));
                 Assert.Equal(GameErrorCode.NotEnoughRealMoneyConsume, Code(player.Invoke(shop, "CheckCanBuyGameMoney", (byte)6)));
                 Assert.Equal(GameErrorCode.TodayBuyGameMoneyOverVipLevelLimit, Code(player.Invoke(shop, "CheckCanBuyGameMoney", (byte)9)));
