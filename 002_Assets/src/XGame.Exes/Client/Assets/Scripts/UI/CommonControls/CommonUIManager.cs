@@ -18,6 +18,8 @@ namespace Assets.Scripts.UI
         private UILabel _message;
         private UIButton _okButton;
         private UIButton _cancelButton;
+        private UILabel _okCaption;
+        private UILabel _cancelCaption;
         private Action _confirmCallback;
         private Action _cancelCallback;
         private bool _closeAsOKOrCancel;
@@ -37,6 +39,8 @@ namespace Assets.Scripts.UI
             _message = transform.Find("MessageBox/Message").GetComponent<UILabel>();
             _okButton = transform.Find("MessageBox/BtnOK").GetComponent<UIButton>();
             _cancelButton = transform.Find("MessageBox/BtnCancel").GetComponent<UIButton>();
+            _okCaption = _okButton.GetComponentInChildren<UILabel>();
+            _cancelCaption = _cancelButton.GetComponentInChildren<UILabel>();
             EventDelegate.Set(_okButton.onClick, OnOkClicked);
             EventDelegate.Set(_cancelButton.onClick, OnCancelClicked);
             UIEventListener.Get(transform.Find("MessageBox/Mask").gameObject).onClick = OnMaskClicked;
@@ -66,8 +70,8 @@ namespace Assets.Scripts.UI
         {
             _title.text = title;
             _message.text = message;
-            _okButton.GetComponentInChildren<UILabel>().text = okButtonCaption;
-            _cancelButton.GetComponentInChildren<UILabel>().text = cancelButtonCaption;
+            _okCaption.text = okButtonCaption;
+            _cancelCaption.text = cancelButtonCaption;
             _cancelButton.gameObject.SetActive(!isOKOnly);
             _closeAsOKOrCancel = closeAsOKOrCancel;
             _outsideClickAsClose = outsideClickAsClose;
