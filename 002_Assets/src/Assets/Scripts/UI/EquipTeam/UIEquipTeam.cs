@@ -105,8 +105,7 @@ namespace Assets.Scripts.UI.EquipTeam
             }
             else
             {
-                foreach (var id in CurrentPlayer.FightPokemons)
-                    _pokemons.Add(CurrentPlayer.PokemonInventory.Pokemons[id]);
+                _pokemons.AddRange(GetTeamPokemons());
             }
 
             _equipments = _viewMode ? parameter.EquippedEquipmentEntities : CurrentPlayer.PlayerEquipments;
@@ -120,6 +119,8 @@ namespace Assets.Scripts.UI.EquipTeam
             SelectPokemon(_pokemons.Count > 0 ? 0 : -1);
 
             EventCenter.LogicEvents.PlayerEquipmentChanged += OnPlayerEquipmentChanged;
+            EventCenter.LogicEvents.PlayerEquipmentBattlePointChanged += OnPlayerEquipmentBattlePointChanged;
+            EventCenter.LogicEvents.PokemonLevelChanged += OnPokemonLevelChanged;
             EventCenter.LogicEvents.PokemonSkillChanged += UpdateSkills;
             EventCenter.UiEvents.SelectPokemonFinished += OnSelectPokemonFinished;
         }
@@ -137,6 +138,8 @@ namespace Assets.Scripts.UI.EquipTeam
             if (EventCenter.LogicEvents != null)
             {
                 EventCenter.LogicEvents.PlayerEquipmentChanged -= OnPlayerEquipmentChanged;
+                EventCenter.LogicEvents.PlayerEquipmentBattlePointChanged -= OnPlayerEquipmentBattlePointChanged;
+                EventCenter.LogicEvents.PokemonLevelChanged -= OnPokemonLevelChanged;
                 EventCenter.LogicEvents.PokemonSkillChanged -= UpdateSkills;
             }
             if (EventCenter.UiEvents != null)
@@ -186,6 +189,23 @@ namespace Assets.Scripts.UI.EquipTeam
             return index >= 0 && index < _pokemons.Count ? _pokemons[index] : null;
         }
 
+        /// <summary>
+        ///     the real team's slot of the pokemon shown at <paramref name="index"/>, or -1 when it is not in the team
+        /// </summary>
+        private int GetTeamSlot(int index)
+        {
+            var pokemon = GetPokemonByIndex(index);
+            return pokemon == null ? -1 : CurrentPlayer.FightPokemons.IndexOf(pokemon.Id);
+        }
+
+        private List<Pokemon> GetTeamPokemons()
+        {
+            var pokemons = new List<Pokemon>();
+            foreach (var id in CurrentPlayer.FightPokemons)
+                pokemons.Add(CurrentPlayer.PokemonInventory.Pokemons[id]);
+            return pokemons;
+        }
+
         private void SelectPokemon(int index)
         {
             if (GetPokemonByIndex(index) == null) return;
@@ -218,7 +238,7 @@ namespace Assets.Scripts.UI.EquipTeam
 
         private void OpenDepot(OperationType operation)
         {
-            if (_viewMode || (operation == OperationType.Replace && GetPokemonByIndex(_selectedPokemonIndex) == null)) return;
+            if (_viewMode || (operation == OperationType.Replace && GetTeamSlot(_selectedPokemonIndex) < 0)) return;
 
             var parameter = new SpriteDepotParameter
             {
@@ -237,8 +257,9 @@ namespace Assets.Scripts.UI.EquipTeam
             }
             else
             {
-                var slot = (byte)_selectedPokemonIndex;
-                GameLogic.PokemonLogic.ReplacePokemon(slot, _pokemons, e.Pokemon);
+                var slot = (byte)GetTeamSlot(_selectedPokemonIndex);
+                _selectedPokemonIndex = slot;
+                GameLogic.PokemonLogic.ReplacePokemon(slot, GetTeamPokemons(), e.Pokemon);
                 StartCoroutine(GameLogic.PokemonLogic.CoSendReplacePokemon(slot, e.Pokemon.Id, TeamChangedCallback));
             }
         }
@@ -249,8 +270,7 @@ namespace Assets.Scripts.UI.EquipTeam
                 Manager.ShowTipBox(GameLogic.GetGameErrorCodeString(err), 2f);
 
             _pokemons.Clear();
-            foreach (var id in CurrentPlayer.FightPokemons)
-                _pokemons.Add(CurrentPlayer.PokemonInventory.Pokemons[id]);
+            _pokemons.AddRange(GetTeamPokemons());
             UpdateTeam();
             SelectPokemon(Math.Max(0, _selectedPokemonIndex));
         }
@@ -311,6 +331,24 @@ namespace Assets.Scripts.UI.EquipTeam
         {
             if (!_viewMode)
                 UpdateEquipments();
+        }
+
+        /// <summary>
+        ///     an equipment levelled up, refreshed or its jewels changed: its slot shows the new "+N"
+        /// </summary>
+        private void OnPlayerEquipmentBattlePointChanged(PlayerEquipment playerEquipment)
+        {
+            if (!_viewMode)
+                UpdateEquipments();
+        }
+
+        /// <summary>
+        ///     a pokemon levelled up (an experience potion): the team cells and the selected one show the new level
+        /// </summary>
+        private void OnPokemonLevelChanged(GuidEventArgs e)
+        {
+            UpdateTeam();
+            SelectPokemon(_selectedPokemonIndex);
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
 using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
+using Dalnolio.Pokemon.ClientLibrary.Core.Events;
 using static Dalnolio.Pokemon.ClientLibrary.Core.Events.EventSenders;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
@@ -55,6 +56,13 @@ namespace Assets.Scripts.UI
 
             _pokemon = parameter.Entity;
             UpdateInfo();
+            EventCenter.UiEvents.EvolvedSuccess += OnEvolvedSuccess;
+        }
+
+        private void OnEvolvedSuccess(Dalnolio.Pokemon.ClientLibrary.Core.Events.EventArgs.GuidEventArgs e)
+        {
+            if (e.Id == _pokemon.Id)
+                UpdateInfo();
         }
 
         private void UpdateInfo()
@@ -159,6 +167,8 @@ namespace Assets.Scripts.UI
 
         protected override void OnDestroyInternal()
         {
+            if (EventCenter.UiEvents != null)
+                EventCenter.UiEvents.EvolvedSuccess -= OnEvolvedSuccess;
         }
 
         public override IEnumerator CoOnLoad(IUIParameter paramter)
