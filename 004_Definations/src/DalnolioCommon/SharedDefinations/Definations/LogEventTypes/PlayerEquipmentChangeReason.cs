@@ -53,7 +53,6 @@ namespace Dalnolio.Pokemon.ServerClientShared.Definations.LogEventTypes
         PlayerInit,
         MailAward,
         CauseFusion,
-        CauseNone,
         CauseForge,
         SellPlayerEquipment,
         FastReplace,
@@ -61,5 +60,6 @@ namespace Dalnolio.Pokemon.ServerClientShared.Definations.LogEventTypes
         PlayerEquipmentRemove,
         PlayerEquipmentAdd,
         PlayerEquipmentChange,
+        CauseNone = None,
     }
 }
