@@ -10,11 +10,8 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters
         DivineList,
         EquipSelect,
         DivineLevelUp,
-        SelfPokemon,
-        CanSmelt,
         CanCombine,
         EquipPool,
-        SelfPokemonDetail,
         PlayerEquipmentDetail,
         PlayerEquipmentEnhance,
         PlayerEquipmentRefresh,
@@ -28,10 +25,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters
         PlayerEquipmentJewelInlay,
         PlayerEquipmentJewelLevelUp,
         PlayerJewelDetail,
-        RelicChoose,
-        RelicInherit,
         Equip,
-        ListOptional,
         MainMenu,
 
         // the names the pages and their openers use for the group's pages (UIPlayerEquipmentGroup)
@@ -59,5 +53,12 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters
         JewelDetail = PlayerJewelDetail,
         JewelInlayDetail = PlayerJewelDetail,
         TeamSetup = EquipPool,
+        // the relic inherit page and its target chooser (UIEquipInheritRelic, UIEquipSelectExt), the fusion page and its chooser
+        RelicInherit = PlayerEquipmentDivine,
+        SelfPokemon = PlayerEquipmentDivine,
+        RelicChoose = PlayerEquipmentSelectForEquipExt,
+        SelfPokemonDetail = PlayerEquipmentSelectForEquipExt,
+        CanSmelt = PlayerEquipmentFusion,
+        ListOptional = PlayerEquipmentFusion,
     }
 }

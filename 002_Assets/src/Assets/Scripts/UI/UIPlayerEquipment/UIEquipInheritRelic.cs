@@ -328,6 +328,10 @@ namespace Assets.Scripts.UI.UIPlayerEquipment
 
         protected override void InitializeComponents()
         {
+            // the handlers the page's prefab wired
+            UIEventListener.Get(transform.Find("ItemDes").gameObject).onClick = go => OnClickItemDes();
+            UIEventListener.Get(transform.Find("BtnInherit").gameObject).onClick = go => OnClickBtnInherit();
+            UIEventListener.Get(transform.Find("BtnClose").gameObject).onClick = go => OnClickBtnClose();
         }
 
         public override IEnumerator CoOnLoad(IUIParameter paramter)

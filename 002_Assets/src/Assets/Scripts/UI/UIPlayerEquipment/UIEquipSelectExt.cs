@@ -96,6 +96,8 @@ namespace Assets.Scripts.UI.UIPlayerEquipment
 
         protected override void InitializeComponents()
         {
+            // the handler the page's prefab wired
+            UIEventListener.Get(transform.Find("BtnClose").gameObject).onClick = go => OnClickBtnClose();
         }
 
 
