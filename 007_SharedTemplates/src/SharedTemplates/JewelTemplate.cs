@@ -29,11 +29,11 @@ namespace Dalnolio.Pokemon.ServerClientShared.Templates
         }
 
         /// <summary>
-        /// One line per attribute the jewel adds ("Attack +10").
+        /// One line per attribute the jewel adds ("物攻 +10"), named as the screens name fight attributes.
         /// </summary>
         public List<string> AttributeDescriptions
         {
-            get { return AttributeDictionary.Where(pair => pair.Value > 0).Select(pair => pair.Key + " +" + pair.Value).ToList(); }
+            get { return AttributeDictionary.Where(pair => pair.Value > 0).Select(pair => Assets.Scripts.UI.CommonUtility.GetFightAttributeName(pair.Key) + " +" + pair.Value).ToList(); }
         }
     }
 }
