@@ -122,7 +122,7 @@ namespace Pokemon.Tests.Jobs
             {
                 // his pokemons are male: a room of his own needs a generate item he has not got
                 OpenGenerateRoomFromADepotPokemon(player);
-                Assert.Contains("PlayerInventoryItemNotEnough", string.Join("\n", player.ShownMeanwhile.Concat(player.Lines("TipBox/Label"))));
+                Assert.Contains("道具不足", string.Join("\n", player.ShownMeanwhile.Concat(player.Lines("TipBox/Label"))));
                 Assert.Empty(player.Lines("GenerateRoomDetails/pdlPokemoInfo"));
 
                 var entry = player.Lines("grdRoomList/Entry").Where(l => l.Contains("lblName") && l.Contains("\"" + creator + "\"")).SingleOrDefault();

@@ -116,6 +116,7 @@ namespace Pokemon.Tests.Jobs
 
                 Assert.Contains("\"LV1 木剑+1\"", player.Lines("EnhancePage(Clone)/EquipName").Single());
                 Assert.Contains("强化战斗力 4", player.Lines("EnhancePage(Clone)/AttributeTable/FightPoint").Single());
+                Assert.Contains("\"+1\"", player.Lines("UI_EquipTeam/Equipments/Item9/EnhanceLevel").Single());
             }
         }
 
@@ -168,6 +169,12 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("ButtonSmelt"));
                 Assert.Contains("\"当前熔炼值：0\"", player.Lines("FusionPage(Clone)/EquipFusion/CurrentFusionValueLabel").Single());
 
+                // the first cell emptied, then filled again from the chooser
+                player.Act(p => p.Click("FusionPage(Clone)/EquipFusion/ChooseItemList/Item0"));
+                player.Act(p => p.Click("FusionPage(Clone)/EquipFusion/ChooseItemList/Item0"));
+                Assert.Single(player.Lines("SelectForEquipExtPage(Clone)/uiwc/Item").Where(l => l.Contains("/Name ") && l.Contains("LV1")));
+                player.Act(p => p.Click("SelectForEquipExtPage(Clone)/uiwc/Item0"));
+
                 player.Act(p => p.Click("FusionPage(Clone)/EquipFusion/FusionButton"));
 
                 Assert.Contains("\"当前熔炼值：40\"", player.Lines("FusionPage(Clone)/EquipFusion/CurrentFusionValueLabel").Single());
@@ -217,6 +224,7 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("FusionPage(Clone)/EquipFusion/ForgeButton"));
                 Assert.Contains("\"LV1 木剑\"", player.Lines("FusionPage(Clone)/Forge/EquipName").Single());
                 Assert.Contains("(当前拥有：50)", player.Lines("FusionPage(Clone)/Forge/NeedFusionPoint").Single());
+                Assert.Contains("物攻 +10", player.Lines("FusionPage(Clone)/Forge/AttributeTable/FixedAttribute").Single());
 
                 player.Act(p => p.Click("FusionPage(Clone)/Forge/RefreshButton"));
                 Assert.Contains("\"LV1 布衣\"", player.Lines("FusionPage(Clone)/Forge/EquipName").Single());
@@ -309,6 +317,40 @@ namespace Pokemon.Tests.Jobs
             }
         }
 
+        [Fact]
+        public void ARelicInheritsItsAttributeToTheChosenEquipmentOfItsPartForGold()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
+            {
+                GivePoints(player, name, 100, 1000);
+                player.Act(p => p.Click("ButtonSmelt"));
+                player.Act(p => p.Click("FusionPage(Clone)/EquipFusion/HonorForgeButton"));
+                player.Act(p => p.Click("HonorForgeItem(Clone)#1/ForgeButton"));
+                player.Act(p => p.Click("MessageBox/BtnOK"));
+                player.Act(p => p.Click("FusionPage(Clone)/HonorForgeDetail/DetailCloseButton"));
+                player.Act(p => p.Click("FusionPage(Clone)/HonorForge/CloseHonorForgeButton"));
+                player.Act(p => p.Click("FusionPage(Clone)/EquipFusion/CloseButton"));
+                player.Act(p => p.Click("ButtonBag"));
+                player.Act(p => p.Click("WcieItemList/Item0"));
+                player.Act(p => p.Click("DetailPage(Clone)/BtnInheritGameObject"));
+                player.Click("DivineInheritPage(Clone)/BtnInherit");
+                player.Frames(5);
+                Assert.Contains("请选择神器传承对象!", player.Show());
+
+                player.Act(p => p.Click("DivineInheritPage(Clone)/ItemDes"));
+                Assert.Contains("\"LV1 木剑 +0\"", player.Lines("SelectForEquipExtPage(Clone)/uiwc/Item0/Name").Single());
+                player.Act(p => p.Click("SelectForEquipExtPage(Clone)/uiwc/Item0"));
+                player.Act(p => p.Click("DivineInheritPage(Clone)/BtnInherit"));
+
+                var entity = ServerPlayer(name).Entity;
+                var all = entity.PlayerEquipmentInventory.Equipments.Values.Concat(entity.PlayerEquipments.Values).ToList();
+                Assert.Single(all, e => e.TemplateId == "equip001" && e.RelicAttributes.Count == 1);
+                Assert.Empty(all.Single(e => e.TemplateId == "equip011").RelicAttributes);
+                Assert.Equal(9000UL, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
+            }
+        }
+
         private static int ClientItemCount(GamePlayer player, string itemId)
         {
             return Convert.ToInt32(player.Invoke(player.Get(ClientPlayer(player), "ItemInventory"), "GetItemCount", itemId));
@@ -353,7 +395,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("\"红宝石(1级)\"", player.Lines("JewelInlayPage(Clone)/wcieContent/Item1/lblName").Single());
                 player.Act(p => p.Click("JewelInlayPage(Clone)/wcieContent/Item1"));
 
-                Assert.Contains("红宝石(1级)", player.Lines("JewelInlayPage(Clone)/grdJewels/Jewel0/lblName").Single());
+                Assert.Contains("红宝石(1级)\\n[ff0000]物攻 +20", player.Lines("JewelInlayPage(Clone)/grdJewels/Jewel0/lblName").Single());
                 Assert.Equal(4, ClientItemCount(player, "item0060"));
                 Assert.Equal("item0060", ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].JewelList[0].JewelItemId);
 

@@ -111,6 +111,19 @@ namespace Pokemon.Tests.Jobs
                 Assert.NotEqual(first, fight[0]);
                 Assert.Equal(new[] { "pm001", "pm004" }, fight.Select(id => inventory[id].TemplateId).ToArray());
                 Assert.Equal(fight, ((System.Collections.Generic.IEnumerable<Guid>)player.Get(player.CurrentPlayer(), "FightPokemons")).ToList());
+
+                // from the depot's 杰尼龟 (the team's second): Change replaces that slot, not the first
+                var kept = fight[0];
+                player.Act(p => p.Click("UI_EquipTeam/BackButton"));
+                player.Act(p => p.Click("ButtonPet"));
+                var squirtle = player.Lines("UI_Depot/ItemListBG/ScrollView/WrapContent/Item").Single(l => l.Contains("/Name ") && l.Contains("杰尼龟"));
+                player.Act(p => p.Click(squirtle.Substring(0, squirtle.IndexOf("/Name ", StringComparison.Ordinal)) + "/Texture"));
+                player.Act(p => p.Click("ChangeButton"));
+                player.Act(p => p.Click("UI_Depot#2/ItemListBG/ScrollView/WrapContent/Item0/Texture"));
+                var changed = ServerPlayer(name).Entity.FightPokemons;
+                Assert.Equal(kept, changed[0]);
+                Assert.Equal("pm001", inventory[changed[1]].TemplateId);
+                Assert.Contains("\"火\"", player.Lines("Team/Item2/AttribName").Single());
             }
         }
 
@@ -128,6 +141,9 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("BtnFeed"));
                 Assert.Equal(4, server.ItemInventory.GetItemCount("item0010"));
                 Assert.Equal(4, player.Invoke(player.Get(player.CurrentPlayer(), "ItemInventory"), "GetItemCount", "item0010"));
+                player.Act(p => p.Click("BtnFeed"));
+                player.Act(p => p.Click("BtnFeed"));
+                Assert.Contains("\"LV 6\"", player.Lines("UI_EquipTeam/Team/Item1/Level ").Single());
                 var pokemonId = server.FightPokemons[0];
 
                 player.Act(p => p.Click("BtnEvolve"));
@@ -140,6 +156,7 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("btnEnvole"));
 
                 Assert.Contains("火恐龙", player.Lines("OldPokemonInfo/LblLevelName").Single());
+                Assert.Contains("\"火恐龙\"", player.Lines("UI_SpriteDetailInfo/Bg/lblName").Single());
                 Assert.Equal("pm002", server.PokemonInventoryEntity.Pokemons[pokemonId].TemplateId);
                 Assert.Equal(2, server.PokemonInventoryEntity.Pokemons.Count);
                 Assert.Contains("\"8000\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
