@@ -22,6 +22,9 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("UI_Tower/Fight"));
                 Assert.Contains("第2层", player.Lines("UI_Tower/TittleTowerLayer").Single());
                 Assert.Contains("第1层奖励", player.Lines("UI_Tower/Scroll View/Label").Single());
+
+                player.Act(p => p.Click("UI_Tower/AutoFight"));
+                Assert.Contains("VIP等级达到1后开启自动挑战", player.Lines("MessageBox/Message").Single());
             }
         }
     }

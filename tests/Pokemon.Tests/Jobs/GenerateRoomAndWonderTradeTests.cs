@@ -231,6 +231,8 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("ButtonExchange"));
                 player.Act(p => p.Click("AutoFilterButton"));
                 Assert.Contains("没有六只相同星级的精灵", string.Join("\n", player.ShownMeanwhile.Concat(player.Lines("TipBox/Label"))));
+                player.Act(p => p.Click("TradeButton"));
+                Assert.Contains("必须选择6只精灵进行兑换", string.Join("\n", player.ShownMeanwhile.Concat(player.Lines("TipBox/Label"))));
             }
 
             // four more of the two depot pokemons' rarity (2), on the server: the next login brings them

@@ -117,6 +117,10 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("\"LV1 木剑+1\"", player.Lines("EnhancePage(Clone)/EquipName").Single());
                 Assert.Contains("强化战斗力 4", player.Lines("EnhancePage(Clone)/AttributeTable/FightPoint").Single());
                 Assert.Contains("\"+1\"", player.Lines("UI_EquipTeam/Equipments/Item9/EnhanceLevel").Single());
+                player.Set(ClientPlayer(player), "GameMoney", 0UL);
+                player.Click("EnhancePage(Clone)/IntensifyButton");
+                player.Frames(5);
+                Assert.Contains("金币不足！", player.Show());
             }
         }
 
@@ -151,6 +155,11 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("PlayerSkillButton"));
                 Assert.Contains("\"1000\"", player.Lines("PlayerSkillEntry(Clone)#1/LblCost").Single());
                 Assert.Contains("\"5级解锁\"", player.Lines("PlayerSkillEntry(Clone)#2/LblLock").Single());
+                player.Set(ClientPlayer(player), "GameMoney", 0UL);
+                player.Act(p => p.Click("PlayerSkillEntry(Clone)#1/BtnLearn"));
+                Assert.Contains("\"金币不足，是否前往购买金币？\"", player.Lines("MessageBox/Message").Single());
+                player.Act(p => p.Click("MessageBox/BtnCancel"));
+                player.Set(ClientPlayer(player), "GameMoney", 10000UL);
 
                 player.Act(p => p.Click("PlayerSkillEntry(Clone)#1/BtnLearn"));
 

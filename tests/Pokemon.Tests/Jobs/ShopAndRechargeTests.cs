@@ -48,6 +48,14 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("\"10000\"", player.Lines("UI_Shop/GrdEntry/Item3/LblPrice").Single());
                 Assert.Equal(6, player.Lines("/BtnBuy/Label").Count(l => l.Contains("GrdEntry")));
 
+                // a diamond item without the diamonds: the recharge screen
+                Assert.Contains("\"铜钥匙\"", player.Lines("UI_Shop/GrdEntry/Item2/LblName").Single());
+                player.Set(player.CurrentPlayer(), "RealMoney", 0u);
+                player.Act(p => p.Click("Item2/BtnBuy"));
+                Assert.NotEmpty(player.Lines("UI_RechargeVip/BtnRecharge"));
+                player.Act(p => p.Click("UI_RechargeVip/BtnClose"));
+                player.Set(player.CurrentPlayer(), "RealMoney", 100u);
+
                 player.Act(p => p.Click("Item0/BtnBuy"));
                 Assert.Contains("\"8000\"", player.Lines("UI_Shop/LblGameMoney").Single());
                 Assert.Contains("(disabled)", player.Lines("Item0/BtnBuy ").Single());
@@ -115,10 +123,23 @@ namespace Pokemon.Tests.Jobs
 
                 player.Act(p => p.Click("BtnViewVip"));
                 Assert.Contains("\"0\"", player.Lines("_uiVip/VipUILabel").Single());
+                // an OK-only box (the VIP 1 box refused) leaves later boxes whole
+                player.Act(p => p.Click("BtnArrowRight"));
+                player.Act(p => p.Click("BtnBuyBoxUIButton"));
+                Assert.Contains("\"购买失败\"", player.Lines("MessageBox/Title").Single());
+                Assert.Empty(player.Lines("MessageBox/BtnCancel"));
+                player.Act(p => p.Click("MessageBox/BtnOK"));
+                player.Act(p => p.Click("BtnArrowLeft"));
                 player.Act(p => p.Click("BtnBuyBoxUIButton"));
                 Assert.Contains("\"90\"", player.Lines("UI_MainMenu/DiamondUILabel").Single());
                 Assert.Contains("(disabled)", player.Lines("_uiVip/BtnBuyBoxUIButton").Single());
                 Assert.Equal(2 + 3, player.Invoke(player.Get(player.CurrentPlayer(), "ItemInventory"), "GetItemCount", "item0001"));
+
+                player.Act(p => p.Click("UI_RechargeVip/BtnClose"));
+                player.Act(p => p.Click("ButtonPet"));
+                player.Act(p => p.Click("btnEnlarge"));
+                Assert.Contains("50钻石", player.Lines("MessageBox/Message").Single());
+                Assert.Contains("\"取消\"", player.Lines("MessageBox/BtnCancel/Label").Single());
             }
         }
 
