@@ -293,25 +293,31 @@ namespace Pokemon.Tests.Jobs
             player.Set(player.Get(ClientPlayer(player), "PlayerEquipmentInventory"), "FusionPoint", fusion);
         }
 
+        /// <summary>Honor forges FORGES relics (for the points it gives first), then opens the bag's first equipment's detail.</summary>
+        private void ForgeRelicsAndOpenTheFirst(GamePlayer player, string name, int forges)
+        {
+            GivePoints(player, name, (uint)(100 * forges), 1000);
+            player.Act(p => p.Click("ButtonSmelt"));
+            player.Act(p => p.Click("FusionPage(Clone)/EquipFusion/HonorForgeButton"));
+            for (var i = 0; i < forges; i++)
+            {
+                player.Act(p => p.Click("HonorForgeItem(Clone)#1/ForgeButton"));
+                player.Act(p => p.Click("MessageBox/BtnOK"));
+                player.Act(p => p.Click("FusionPage(Clone)/HonorForgeDetail/DetailCloseButton"));
+            }
+            player.Act(p => p.Click("FusionPage(Clone)/HonorForge/CloseHonorForgeButton"));
+            player.Act(p => p.Click("FusionPage(Clone)/EquipFusion/CloseButton"));
+            player.Act(p => p.Click("ButtonBag"));
+            player.Act(p => p.Click("WcieItemList/Item0"));
+        }
+
         [Fact]
         public void ARelicEatsAnotherRelicOfTheBagForRelicExpAndAnEmptyChoiceIsRefused()
         {
             var name = AccountAndPlayerTests.NewPlayerName();
             using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
             {
-                GivePoints(player, name, 200, 1000);
-                player.Act(p => p.Click("ButtonSmelt"));
-                player.Act(p => p.Click("FusionPage(Clone)/EquipFusion/HonorForgeButton"));
-                player.Act(p => p.Click("HonorForgeItem(Clone)#1/ForgeButton"));
-                player.Act(p => p.Click("MessageBox/BtnOK"));
-                player.Act(p => p.Click("FusionPage(Clone)/HonorForgeDetail/DetailCloseButton"));
-                player.Act(p => p.Click("HonorForgeItem(Clone)#1/ForgeButton"));
-                player.Act(p => p.Click("MessageBox/BtnOK"));
-                player.Act(p => p.Click("FusionPage(Clone)/HonorForgeDetail/DetailCloseButton"));
-                player.Act(p => p.Click("FusionPage(Clone)/HonorForge/CloseHonorForgeButton"));
-                player.Act(p => p.Click("FusionPage(Clone)/EquipFusion/CloseButton"));
-                player.Act(p => p.Click("ButtonBag"));
-                player.Act(p => p.Click("WcieItemList/Item0"));
+                ForgeRelicsAndOpenTheFirst(player, name, 2);
                 player.Act(p => p.Click("DetailPage(Clone)/BtnEatGameObject"));
                 player.Click("DivineLevelUpPage(Clone)/BtnEat");
                 player.Frames(5);
@@ -332,16 +338,7 @@ namespace Pokemon.Tests.Jobs
             var name = AccountAndPlayerTests.NewPlayerName();
             using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
             {
-                GivePoints(player, name, 100, 1000);
-                player.Act(p => p.Click("ButtonSmelt"));
-                player.Act(p => p.Click("FusionPage(Clone)/EquipFusion/HonorForgeButton"));
-                player.Act(p => p.Click("HonorForgeItem(Clone)#1/ForgeButton"));
-                player.Act(p => p.Click("MessageBox/BtnOK"));
-                player.Act(p => p.Click("FusionPage(Clone)/HonorForgeDetail/DetailCloseButton"));
-                player.Act(p => p.Click("FusionPage(Clone)/HonorForge/CloseHonorForgeButton"));
-                player.Act(p => p.Click("FusionPage(Clone)/EquipFusion/CloseButton"));
-                player.Act(p => p.Click("ButtonBag"));
-                player.Act(p => p.Click("WcieItemList/Item0"));
+                ForgeRelicsAndOpenTheFirst(player, name, 1);
                 player.Act(p => p.Click("DetailPage(Clone)/BtnInheritGameObject"));
                 player.Click("DivineInheritPage(Clone)/BtnInherit");
                 player.Frames(5);
