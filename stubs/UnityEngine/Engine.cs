@@ -57,6 +57,22 @@ namespace UnityEngine
             get { return _frame * (double)FrameStep; }
         }
 
+        /// <summary>Real time since the start (or the last Reset), whatever the frames: Time.realtimeSinceStartup.</summary>
+        private static readonly System.Diagnostics.Stopwatch RealClock = System.Diagnostics.Stopwatch.StartNew();
+
+        private static double _idled;
+
+        internal static double RealTime
+        {
+            get { return RealClock.Elapsed.TotalSeconds + _idled; }
+        }
+
+        /// <summary>For tests only: as if the player had waited so many seconds without a frame (the real clock skips ahead).</summary>
+        public static void Idle(double seconds)
+        {
+            _idled += seconds;
+        }
+
         /// <summary>
         /// Runs one frame: advances Time by FrameStep, finishes the WWW requests started before it,
         /// delivers the messages device plugins sent (UnitySendMessage), calls Start (before a behaviour's
@@ -125,6 +141,8 @@ namespace UnityEngine
             _quitRequested = false;
             Random.Reseed();
             _frame = 0;
+            RealClock.Restart();
+            _idled = 0;
             Placeholders.ClearCache();
             PlayerPrefs.Unload();
             SystemInfo.Forget();

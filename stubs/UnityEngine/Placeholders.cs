@@ -15,7 +15,11 @@ namespace UnityEngine
     ///    Further lines "PATH: Type, Type" name what the prefab's children carry where a script reads them
     ///    before it could make them (a list's cells); "Grid/Item[4]: Type" stands for the cells Item0..Item3.
     ///    A field named as the last part of such a line's path ("Root/TexIcon: UITexture") is that child.
-    ///    "-name" among a line's types names a field of its object's components that the prefab leaves unwired (null).
+    ///    "-name" among a line's types names a field of its object's components that the prefab leaves unwired (null);
+    ///    "name=value" gives a serialized field of its object's components the value the prefab held (a toggle's
+    ///    group=2), "#" in the value standing for the cell's number on a "[N]" line (index=#); "prefab" makes the
+    ///    line's object a prefab of its own that the root's field of its name holds (not a child: Instantiate of
+    ///    the root leaves it out, as a reference to another prefab).
     /// 2. On an object built from it (and its clones and descendants), Transform.Find makes missing children
     ///    blank; GetComponent on such a blank child adds a blank component; a component's public or
     ///    [SerializeField] field of a UnityEngine.Object type is filled, before Awake, with a blank child
@@ -36,6 +40,10 @@ namespace UnityEngine
         /// <summary>The children prefab lines made, each with the fields its line ("PATH: Type, -field") says the prefab leaves unwired.</summary>
         private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, HashSet<string>> LineChildren =
             new System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, HashSet<string>>();
+
+        /// <summary>The prefabs of their own that a placeholder's lines made ("PATH: Type, prefab"), by name, for its root.</summary>
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, Dictionary<string, GameObject>> OwnPrefabs =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, Dictionary<string, GameObject>>();
 
         private static string ResourcesDirectory
         {
@@ -123,6 +131,7 @@ namespace UnityEngine
                 var c = Engine.AddComponent(go, t, false);
                 if (!ReferenceEquals(c, null)) added.Add(c);
             }
+            var prefabs = new List<GameObject>();
             foreach (var line in lines.Skip(1))
             {
                 var colon = line.IndexOf(':');
@@ -130,7 +139,9 @@ namespace UnityEngine
                 var path = line.Substring(0, colon).Trim();
                 var typeParts = line.Substring(colon + 1).Split(',').Select(part => part.Trim()).ToList();
                 var unwired = typeParts.Where(part => part.StartsWith("-")).Select(part => part.Substring(1)).ToList();
-                var childTypes = ReadTypes(string.Join(",", typeParts.Where(part => !part.StartsWith("-"))), file);
+                var values = typeParts.Where(part => part.Contains('=')).ToList();
+                var ownPrefab = typeParts.Remove("prefab");
+                var childTypes = ReadTypes(string.Join(",", typeParts.Where(part => !part.StartsWith("-") && !part.Contains('='))), file);
                 var count = 1;
                 var bracket = path.IndexOf('[');
                 if (bracket > 0)
@@ -149,11 +160,37 @@ namespace UnityEngine
                         var c = Engine.AddComponent(child, t, false);
                         if (!ReferenceEquals(c, null)) added.Add(c);
                     }
+                    foreach (var value in values)
+                        SetValue(child, value.Replace("#", i.ToString()), file);
+                    if (ownPrefab) prefabs.Add(child);
                 }
             }
+            // "prefab": a prefab of its own that the root's field names, not a child (Instantiate of the root leaves it out)
+            if (prefabs.Count > 0)
+                OwnPrefabs.AddOrUpdate(go, prefabs.ToDictionary(p => p.name));
+            foreach (var p in prefabs)
+                p.TransformRef.AttachTo(null);
             foreach (var c in added)
                 FillFields(c);
             return go;
+        }
+
+        /// <summary>"field=value" on a prefab line: the serialized field of that name on the object's components gets the value the prefab held.</summary>
+        private static void SetValue(GameObject go, string assignment, string file)
+        {
+            var name = assignment.Substring(0, assignment.IndexOf('=')).Trim();
+            var text = assignment.Substring(assignment.IndexOf('=') + 1).Trim();
+            var set = false;
+            foreach (var c in go.Components)
+            {
+                var field = SerializedFields(c.GetType()).FirstOrDefault(f => f.Name == name);
+                if (field == null) continue;
+                field.SetValue(c, field.FieldType.IsEnum
+                    ? Enum.Parse(field.FieldType, text)
+                    : Convert.ChangeType(text, field.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+                set = true;
+            }
+            if (!set) Debug.LogError("Placeholder " + file + " gives a value to no serialized field: " + assignment);
         }
 
         /// <summary>A blank asset of an art type (Texture2D, ...), or null for types that are not assets.</summary>
@@ -250,6 +287,10 @@ namespace UnityEngine
         /// <summary>The child a field stands for: the direct child of its name, else one a prefab line made below, else a blank one.</summary>
         private static GameObject FieldChild(GameObject go, string fieldName)
         {
+            Dictionary<string, GameObject> prefabs;
+            GameObject prefab;
+            if (OwnPrefabs.TryGetValue(go, out prefabs) && prefabs.TryGetValue(fieldName, out prefab))
+                return prefab;
             if (ReferenceEquals(go.TransformRef.FindDirectChild(fieldName), null))
             {
                 var queue = new Queue<Transform>(go.TransformRef.Children);

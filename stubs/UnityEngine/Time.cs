@@ -1,7 +1,7 @@
 // Part of the engine stand-in (a stand-in for Unity's UnityEngine assembly).
 namespace UnityEngine
 {
-    /// <summary>Game time: every value advances by Engine.FrameStep per frame, so runs repeat.</summary>
+    /// <summary>Game time: every value advances by Engine.FrameStep per frame, so runs repeat; realtimeSinceStartup is real time, as in Unity.</summary>
     public static class Time
     {
         public static float time
@@ -22,7 +22,7 @@ namespace UnityEngine
 
         public static float realtimeSinceStartup
         {
-            get { return (float)Engine.GameTime; }
+            get { return (float)Engine.RealTime; }
         }
 
         public static float timeSinceLevelLoad

@@ -28,6 +28,7 @@ namespace UnityPlayer
         private readonly MethodInfo _getComponents;
         private readonly MethodInfo _addComponent;
         private readonly MethodInfo _sendMessage;
+        private readonly MethodInfo _sendMessageWith;
         private readonly MethodInfo _notify;
         private readonly PropertyInfo _frameCount;
         private readonly PropertyInfo _dataPath;
@@ -43,6 +44,8 @@ namespace UnityPlayer
         private readonly Dictionary<string, Type> _typesByName = new Dictionary<string, Type>();
 
         public readonly Type GameObjectType;
+        /// <summary>Engine.FrameStep: the game time a frame takes.</summary>
+        public readonly float FrameStep;
         public readonly Type ComponentType;
 
         // NGUI (Plugins), by NGUI's own names; null where the stand-in has none.
@@ -84,6 +87,8 @@ namespace UnityPlayer
             _getComponents = GenericMethod(GameObjectType, "GetComponents", 0).MakeGenericMethod(ComponentType);
             _addComponent = GenericMethod(GameObjectType, "AddComponent", 0);
             _sendMessage = RequiredMethod(GameObjectType, "SendMessage", new[] { typeof(string) });
+            _sendMessageWith = RequiredMethod(GameObjectType, "SendMessage", new[] { typeof(string), typeof(object) });
+            FrameStep = (float)_engineType.GetField("FrameStep").GetValue(null);
 
             UILabel = FindType("UILabel");
             UIInput = FindType("UIInput");
@@ -218,13 +223,14 @@ namespace UnityPlayer
         }
 
         /// <summary>
-        /// Sends the message as NGUI's UICamera does: UICamera.Notify(go, message, null) where the NGUI stand-in
-        /// has it, else GameObject.SendMessage(message).
+        /// Sends the message as NGUI's UICamera does: UICamera.Notify(go, message, arg) where the NGUI stand-in
+        /// has it, else GameObject.SendMessage(message[, arg]).
         /// </summary>
-        public void Notify(object go, string message)
+        public void Notify(object go, string message, object arg)
         {
-            if (_notify != null) Call(_notify, null, go, message, null);
-            else Call(_sendMessage, go, message);
+            if (_notify != null) Call(_notify, null, go, message, arg);
+            else if (arg == null) Call(_sendMessage, go, message);
+            else Call(_sendMessageWith, go, message, arg);
         }
 
         /// <summary>Behaviour.enabled (true for components that are not behaviours).</summary>

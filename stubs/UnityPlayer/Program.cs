@@ -18,6 +18,7 @@ namespace UnityPlayer
     ///   show all           prints every active object, widgets or not
     ///   click PATH         GamePlayer.Click(PATH), then frames until stable (as above, at most 900 frames),
     ///                      then prints the screen
+    ///   hold PATH SECONDS  GamePlayer.Hold(PATH, SECONDS): a press held that long (game time), then as click
     ///   type PATH TEXT     GamePlayer.Type(PATH, TEXT), then as click. PATH may be quoted ("UI Root/Name");
     ///                      unquoted, the longest leading words naming exactly one active input are the path
     ///                      and the rest of the line is the text (may be empty)
@@ -112,6 +113,15 @@ namespace UnityPlayer
                     player.RunUntilStable(CommandMaxFrames, QuietFrames);
                     PrintScreen(player, false);
                     break;
+                case "hold":
+                    var last = rest.LastIndexOf(' ');
+                    float seconds;
+                    if (last < 0 || !float.TryParse(rest.Substring(last + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) || seconds < 0)
+                        throw new ArgumentException("hold PATH SECONDS: SECONDS is how long the press is held");
+                    player.Hold(Unquote(rest.Substring(0, last).Trim()), seconds);
+                    player.RunUntilStable(CommandMaxFrames, QuietFrames);
+                    PrintScreen(player, false);
+                    break;
                 case "type":
                     string path, text;
                     SplitTypeArguments(player, rest, out path, out text);
@@ -130,7 +140,7 @@ namespace UnityPlayer
                     foreach (var l in player.Errors) Console.WriteLine(l);
                     break;
                 case "help":
-                    Console.WriteLine("show | show all | click PATH | type PATH TEXT | frames N | log | quit");
+                    Console.WriteLine("show | show all | click PATH | hold PATH SECONDS | type PATH TEXT | frames N | log | quit");
                     break;
                 default:
                     throw new ArgumentException("unknown command '" + command + "' (help lists them)");

@@ -3,8 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// NGUI's UICamera turns touches into messages sent to the touched object. Nothing is touched here:
-/// the host calls Notify(go, "OnClick", null) for a tap, which reaches UIButton (onClick), UIToggle
-/// (value = !value), UIEventListener (onClick) and any script's own OnClick on that object.
+/// the host sends a tap as NGUI does, Notify(go, "OnPress", true), Notify(go, "OnPress", false), then
+/// Notify(go, "OnClick", null), which reach UIButton (onClick), UIToggle (value = !value), UIEventListener
+/// (onPress, onClick) and any script's own OnPress/OnClick on that object.
 /// </summary>
 public class UICamera : MonoBehaviour
 {
@@ -18,6 +19,9 @@ public class UICamera : MonoBehaviour
         // a switched-off button has its collider off: the touch reaches nothing on it
         var button = go.GetComponent<UIButton>();
         if (button != null && !button.isEnabled) return;
+        // a collider switched off: the touch passes through (GetComponents adds nothing to a blank object)
+        foreach (var collider in go.GetComponents<Collider>())
+            if (!collider.enabled) return;
         ++mNotifying;
         try
         {

@@ -10,7 +10,8 @@ using UnityEngine;
 /// object SdkProvider made ("SdkCallbackObject") gets OnSdkCallback with
 /// {"callbackType": ..., "code": ..., "data": ...} at the start of the next frame.
 /// Init succeeds; ShowLogin logs in at once (a user id made on this machine once and remembered in the
-/// player's data folder, as the SDK remembers its user on the device; a new token per login); Logout and ShowQuit succeed. Pay always answers Failed (not paid), unless a test has set
+/// player's data folder, as the SDK remembers its user on the device; a new token per login); Logout forgets
+/// the user, so the next login is another account, as a player choosing another one; ShowQuit succeeds. Pay always answers Failed (not paid), unless a test has set
 /// PayAnswersPaid.
 /// </summary>
 [AndroidJavaStandIn("com.dalnolio.unity.sdkinterface.UnityThirdPartySdk")]
@@ -65,6 +66,8 @@ public static class UnityThirdPartySdk
     {
         _loggedIn = false;
         _token = string.Empty;
+        PlayerPrefs.DeleteKey(UserIdKey);
+        PlayerPrefs.Save();
         Answer("Logout", Code.Success, "logout success");
     }
 

@@ -68,6 +68,9 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("你挑战了" + enemy + "，胜利", player.Lines("RecordScrollView/Grid/Item0/lblRecord").Single());
                 Assert.Contains("排名 " + before + " → " + (before - 1), player.Lines("RecordScrollView/Grid/Item0/lblRank").Single());
                 Assert.Contains("今日剩余挑战次数：[f70200]4[-]次", player.Act(p => p.Click("ChallengeTog")).Lines("BGLabel/ResidueTimes").Single());
+                // the tabs are one group: one content shows, and tapping the open tab keeps it open
+                Assert.Empty(player.Lines("RecordScrollView/Grid/Item0"));
+                Assert.Contains("toggle on", player.Act(p => p.Click("ChallengeTog")).Lines("ChallengeTog  toggle").Single());
             }
         }
 
@@ -166,6 +169,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("图鉴完成度：14/", player.Lines("WciePlayerList/Item0/lblPower").Single());
 
                 player.Act(p => p.Click("TglRedEnvelope"));
+                Assert.Contains("toggle off", player.Lines("TglArena  toggle").Single());
                 Assert.Contains("\"" + name + "\"", player.Lines("WciePlayerList/Item0/lblPlayerName").Single());
                 Assert.Contains("获得钻石：100000", player.Lines("WciePlayerList/Item0/lblPower").Single());
             }
@@ -178,7 +182,7 @@ namespace Pokemon.Tests.Jobs
             using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
             {
                 Assert.Empty(player.Lines("TexGrabRedEnvelope"));
-                player.Frames(31 * 30);
+                player.InvokeStatic("UnityEngine.Engine", "Idle", 31.0);
                 player.RunUntilStable();
                 Assert.Contains("发红包啦！", player.Lines("UI_GrabRedEnvelope/Root/LblCongratulations").Single());
 
@@ -187,7 +191,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("\"120\"", player.Lines("UI_MainMenu/DiamondUILabel").Single());
                 Assert.Empty(player.Lines("TexGrabRedEnvelope"));
 
-                player.Frames(31 * 30);
+                player.InvokeStatic("UnityEngine.Engine", "Idle", 31.0);
                 player.RunUntilStable();
                 Assert.Empty(player.Lines("TexGrabRedEnvelope"));
             }

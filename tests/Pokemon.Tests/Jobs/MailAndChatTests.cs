@@ -65,7 +65,8 @@ namespace Pokemon.Tests.Jobs
             var name = AccountAndPlayerTests.NewPlayerName();
             using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
             {
-                player.Frames(31 * 30);
+                player.InvokeStatic("UnityEngine.Engine", "Idle", 31.0);
+                player.RunUntilStable();
                 Assert.Single(player.Lines("UI_MainMenu/TipMailUISprite"));
 
                 player.Act(p => p.Click("ButtonMail"));
@@ -151,6 +152,27 @@ namespace Pokemon.Tests.Jobs
         }
 
         [Fact]
+        public void AMessageFromAnotherHostShowsAtOnceWhenTheReceiverStoodIdleLongerThanItsDelay()
+        {
+            using (var receiver = AccountAndPlayerTests.EnterWithNewPlayer(AccountAndPlayerTests.NewPlayerName()))
+            {
+                // the receiver runs no frame while the sender enters and sends, nor for 11 s more: its clock goes on
+                var text = "hello from " + AccountAndPlayerTests.NewPlayerName();
+                using (var sender = AccountAndPlayerTests.EnterWithNewPlayer(AccountAndPlayerTests.NewPlayerName()))
+                {
+                    sender.Act(p => p.Click("ButtonChat"));
+                    sender.Act(p => p.Click("tglServer"));
+                    sender.Act(p => p.Type("iptMessage", text));
+                    sender.Act(p => p.Click("btnSendMessage"));
+                }
+                receiver.InvokeStatic("UnityEngine.Engine", "Idle", 11.0);
+                receiver.Act(p => p.Click("ButtonChat"));
+                receiver.Act(p => p.Click("tglServer"));
+                Assert.True(receiver.Lines("/_messageLabel").Any(l => l.Contains("\"" + text + "\"")), receiver.Show());
+            }
+        }
+
+        [Fact]
         public void ATooLongMessageAndOneSentTooSoonAfterTheLastAreRefused()
         {
             var name = AccountAndPlayerTests.NewPlayerName();
@@ -191,6 +213,8 @@ namespace Pokemon.Tests.Jobs
 
                 player.Act(p => p.Click(cell + "Frame"));
                 Assert.Contains("\"已拉黑\"", player.Lines("MoveBlackButton/Label").Single());
+                player.Act(p => p.Click("MoveBlackButton"));
+                Assert.Empty(player.Lines("MessageBox/Message"));
                 player.Act(p => p.Click("RemoveBlackButton"));
                 player.Act(p => p.Click("MessageBox/BtnOK"));
                 Assert.Empty(player.Lines("RemoveBlackButton"));

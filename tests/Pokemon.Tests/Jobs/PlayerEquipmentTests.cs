@@ -160,6 +160,32 @@ namespace Pokemon.Tests.Jobs
         }
 
         [Fact]
+        public void APlayerSkillLevelsUpByOneOnATapAndByHalfSecondsWhileHeldButNotBeyondThePlayersLevel()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
+            {
+                _game.Server.WithWorld(world => world.FindPlayerByName(GamePath, name).Entity.Level = 5);
+                player.Set(ClientPlayer(player), "Level", (byte)5);
+                player.Act(p => p.Click("ButtonTeam"));
+                player.Act(p => p.Click("PlayerSkillButton"));
+                player.Act(p => p.Click("PlayerSkillEntry(Clone)#1/BtnLearn"));
+                const string entry = "PlayerSkillEntry(Clone)#1/";
+
+                player.Act(p => p.Click(entry + "BtnLevelup"));
+                Assert.Contains("\"训练师之怒 LV.2\"", player.Lines(entry + "LblName").Single());
+                player.Act(p => p.Hold(entry + "BtnLevelup", 1.2f));
+                Assert.Contains("\"训练师之怒 LV.4\"", player.Lines(entry + "LblName").Single());
+                // held on, it stops at the player's level
+                player.Act(p => p.Hold(entry + "BtnLevelup", 3f));
+                Assert.Contains("\"训练师之怒 LV.5\"", player.Lines(entry + "LblName").Single());
+                Assert.Contains("\"6级解锁\"", player.Lines(entry + "LblLock").Single());
+                Assert.Equal(9000UL - 100 - 200 - 300 - 400, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
+                Assert.Equal(5, ServerPlayer(name).Entity.PlayerSkills["skill101"]);
+            }
+        }
+
+        [Fact]
         public void SmeltingFusesTheBagsEquipmentIntoFusionPointsAndAnEmptyChoiceIsRefused()
         {
             var name = AccountAndPlayerTests.NewPlayerName();
@@ -167,6 +193,12 @@ namespace Pokemon.Tests.Jobs
             {
                 player.Act(p => p.Click("ButtonSmelt"));
                 Assert.Contains("\"当前熔炼值：0\"", player.Lines("FusionPage(Clone)/EquipFusion/CurrentFusionValueLabel").Single());
+                // tapping a chosen cell takes out its own item
+                player.Act(p => p.Click("ChooseItemList/Item3"));
+                Assert.Contains("label \"\"", player.Lines("ChooseItemList/Item3/LVLabel").Single());
+                Assert.Contains("\"LV1\"", player.Lines("ChooseItemList/Item0/LVLabel").Single());
+                player.Act(p => p.Click("FusionPage(Clone)/EquipFusion/CloseButton"));
+                player.Act(p => p.Click("ButtonSmelt"));
 
                 player.Act(p => p.Click("FusionPage(Clone)/EquipFusion/FusionButton"));
 

@@ -117,7 +117,11 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("\"0\"", player.Lines("_uiVip/VipUILabel").Single());
                 player.Act(p => p.Click("BtnBuyBoxUIButton"));
                 Assert.Contains("\"90\"", player.Lines("UI_MainMenu/DiamondUILabel").Single());
-                Assert.Contains("(disabled)", player.Lines("_uiVip/BtnBuyBoxUIButton").Single());
+                Assert.Contains("(disabled)", player.Lines("BtnBuyBoxGameObject/BtnBuyBoxUIButton").Single());
+                // a higher VIP's page hides its box's buy button
+                player.Act(p => p.Click("BtnArrowRight"));
+                Assert.Contains("\"1\"", player.Lines("_uiVip/VipUILabel").Single());
+                Assert.Empty(player.Lines("BtnBuyBoxUIButton"));
                 Assert.Equal(2 + 3, player.Invoke(player.Get(player.CurrentPlayer(), "ItemInventory"), "GetItemCount", "item0001"));
             }
         }

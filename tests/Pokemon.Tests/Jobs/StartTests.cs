@@ -24,5 +24,26 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("常青森林", servers[1]);
             }
         }
+
+        [Fact]
+        public void HoldingTheLogoFiveSecondsOpensTheDebugMenuWhichClearsTheRecords()
+        {
+            using (var player = GamePlayerExtensions.BootToFirstScreen())
+            {
+                player.Act(p => p.Hold("UI_Login/Logo", 2f));
+                Assert.Empty(player.Lines("DebugMenu/"));
+
+                player.Act(p => p.Hold("UI_Login/Logo", 6f));
+                player.InvokeStatic("UnityEngine.PlayerPrefs", "SetString", "RecentServer#1", "x");
+                player.InvokeStatic("UnityEngine.PlayerPrefs", "SetString", "UpdatedResourceKeys", "x");
+                player.Act(p => p.Click("DebugMenu/btnClearUserRecord"));
+                player.Act(p => p.Click("DebugMenu/btnClearUpdateRecord"));
+                Assert.Equal(string.Empty, player.InvokeStatic("UnityEngine.PlayerPrefs", "GetString", "RecentServer#1"));
+                Assert.Equal(string.Empty, player.InvokeStatic("UnityEngine.PlayerPrefs", "GetString", "UpdatedResourceKeys"));
+
+                player.Act(p => p.Click("DebugMenu/btnClose"));
+                Assert.Empty(player.Lines("DebugMenu/"));
+            }
+        }
     }
 }

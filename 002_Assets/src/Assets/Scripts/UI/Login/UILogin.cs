@@ -126,6 +126,10 @@ namespace Assets.Scripts.UI.Login
             //初始化调试菜单
             _debugMenu = transform.Find("DebugMenu").gameObject;
             _debugMenu.SetActive(false);
+            // the handlers the screen's prefab wired
+            transform.Find("DebugMenu/btnClearUserRecord").GetComponent<UIButton>().onClick.Add(new EventDelegate(OnClearUserRecordClicked));
+            transform.Find("DebugMenu/btnClearUpdateRecord").GetComponent<UIButton>().onClick.Add(new EventDelegate(OnClearUpdateRecordClicked));
+            transform.Find("DebugMenu/btnClose").GetComponent<UIButton>().onClick.Add(new EventDelegate(OnCloseDebugMenuClicked));
             var clearCache = transform.Find("lnkClearCache").gameObject;
             UIEventListener.Get(clearCache).onClick = OnClearUpdateCacheClicked;
             transform.Find("lnkClearCache/lblClearCache").GetComponent<UILabel>().text = ("清除缓存")._();
