@@ -11,7 +11,7 @@ namespace UnityPlayer
     /// Boots the game (GamePlayer.Boot: the data folder is DIR, or a fresh temp folder deleted at exit), then
     /// runs frames until the first screen is stable: in batches of 10 until the screen (Show) is non-empty and
     /// unchanged for 90 frames (3 s of game time), at most 1800 frames (60 s); then prints the screen.
-    /// Time stands still between commands: frames run only as a command says.
+    /// Game time stands still between commands (frames run only as a command says); real time goes on.
     ///
     /// Then reads commands from standard input, one a line (blank lines and lines starting with '#' skipped):
     ///   show               prints the screen (GamePlayer.Show)

@@ -17,9 +17,10 @@ public class UICamera : MonoBehaviour
         if (mNotifying > 10) return;
         if (go == null || !go.activeInHierarchy) return;
         // a switched-off button has its collider off: the touch reaches nothing on it
-        var button = go.GetComponent<UIButton>();
-        if (button != null && !button.isEnabled) return;
-        // a collider switched off: the touch passes through (GetComponents adds nothing to a blank object)
+        // (GetComponents adds nothing to a blank placeholder object)
+        foreach (var button in go.GetComponents<UIButton>())
+            if (!button.isEnabled) return;
+        // a collider switched off: the touch passes through
         foreach (var collider in go.GetComponents<Collider>())
             if (!collider.enabled) return;
         ++mNotifying;

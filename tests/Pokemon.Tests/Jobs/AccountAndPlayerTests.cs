@@ -43,7 +43,8 @@ namespace Pokemon.Tests.Jobs
 
                 var created = _game.Server.WithWorld(world => world.FindPlayerByName(GameServer_GamePath, name));
                 var before = created.Entity.LastActiveTime;
-                player.Frames(31 * 30);
+                player.InvokeStatic("UnityEngine.Engine", "Idle", 31.0);
+                player.Frames(30);
                 Assert.True(created.Entity.LastActiveTime > before, "the 30 s status update reached the server");
             }
         }

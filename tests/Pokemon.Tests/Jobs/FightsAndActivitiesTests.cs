@@ -57,6 +57,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("常青森林", player.Lines("UI_Fight/EnemyName").Single());
                 Assert.Contains("小火龙", player.Lines("Pokemons/MyPokemon/pokemon0/NameLevel").Single());
                 Assert.Contains("鲤鱼王", player.Lines("Pokemons/EnemyPokemon/pokemon0/NameLevel").Single());
+                player.InvokeStatic("UnityEngine.Engine", "Idle", 10.0);
                 player.Frames(300);
                 Assert.True(player.Lines("FightRecordText/Table/Label").Single().Contains("战斗胜利"), player.Show());
 
@@ -66,6 +67,7 @@ namespace Pokemon.Tests.Jobs
                 var shown = false;
                 for (var i = 0; i < 60 && !shown; i++)
                 {
+                    player.InvokeStatic("UnityEngine.Engine", "Idle", 1.0);
                     player.Frames(30);
                     shown = player.Lines("FightRecordText/Table/Label").Single().Contains("正在准备挑战BOSS");
                 }
