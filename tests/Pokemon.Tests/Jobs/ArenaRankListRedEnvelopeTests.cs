@@ -64,7 +64,9 @@ namespace Pokemon.Tests.Jobs
                 Assert.Equal(before - 1, ArenaRank(ServerPlayer(name)));
 
                 player.Act(p => p.Click("ButtonArena"));
+                Assert.Contains("toggle on", player.Lines("ChallengeTog  toggle").Single());
                 player.Act(p => p.Click("RecordTog"));
+                Assert.Empty(player.Lines("ChallengeScrollView/Grid/Item0"));
                 Assert.Contains("你挑战了" + enemy + "，胜利", player.Lines("RecordScrollView/Grid/Item0/lblRecord").Single());
                 Assert.Contains("排名 " + before + " → " + (before - 1), player.Lines("RecordScrollView/Grid/Item0/lblRank").Single());
                 Assert.Contains("今日剩余挑战次数：[f70200]4[-]次", player.Act(p => p.Click("ChallengeTog")).Lines("BGLabel/ResidueTimes").Single());
