@@ -11,13 +11,14 @@ namespace UnityPlayer
     /// Boots the game (GamePlayer.Boot: the data folder is DIR, or a fresh temp folder deleted at exit), then
     /// runs frames until the first screen is stable: in batches of 10 until the screen (Show) is non-empty and
     /// unchanged for 90 frames (3 s of game time), at most 1800 frames (60 s); then prints the screen.
-    /// Time stands still between commands: frames run only as a command says.
+    /// Game time stands still between commands (frames run only as a command says); real time goes on.
     ///
     /// Then reads commands from standard input, one a line (blank lines and lines starting with '#' skipped):
     ///   show               prints the screen (GamePlayer.Show)
     ///   show all           prints every active object, widgets or not
     ///   click PATH         GamePlayer.Click(PATH), then frames until stable (as above, at most 900 frames),
     ///                      then prints the screen
+    ///   hold PATH SECONDS  GamePlayer.Hold(PATH, SECONDS): a press held that long (game time), then as click
     ///   type PATH TEXT     GamePlayer.Type(PATH, TEXT), then as click. PATH may be quoted ("UI Root/Name");
     ///                      unquoted, the longest leading words naming exactly one active input are the path
     ///                      and the rest of the line is the text (may be empty)
@@ -112,6 +113,15 @@ namespace UnityPlayer
                     player.RunUntilStable(CommandMaxFrames, QuietFrames);
                     PrintScreen(player, false);
                     break;
+                case "hold":
+                    var last = rest.LastIndexOf(' ');
+                    float seconds;
+                    if (last < 0 || !float.TryParse(rest.Substring(last + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) || seconds < 0)
+                        throw new ArgumentException("hold PATH SECONDS: SECONDS is how long the press is held");
+                    player.Hold(Unquote(rest.Substring(0, last).Trim()), seconds);
+                    player.RunUntilStable(CommandMaxFrames, QuietFrames);
+                    PrintScreen(player, false);
+                    break;
                 case "type":
                     string path, text;
                     SplitTypeArguments(player, rest, out path, out text);
@@ -130,7 +140,7 @@ namespace UnityPlayer
                     foreach (var l in player.Errors) Console.WriteLine(l);
                     break;
                 case "help":
-                    Console.WriteLine("show | show all | click PATH | type PATH TEXT | frames N | log | quit");
+                    Console.WriteLine("show | show all | click PATH | hold PATH SECONDS | type PATH TEXT | frames N | log | quit");
                     break;
                 default:
                     throw new ArgumentException("unknown command '" + command + "' (help lists them)");
