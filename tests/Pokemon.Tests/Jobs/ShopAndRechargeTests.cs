@@ -123,13 +123,13 @@ namespace Pokemon.Tests.Jobs
 
                 player.Act(p => p.Click("BtnViewVip"));
                 Assert.Contains("\"0\"", player.Lines("_uiVip/VipUILabel").Single());
-                // an OK-only box (the VIP 1 box refused) leaves later boxes whole
-                player.Act(p => p.Click("BtnArrowRight"));
+                // an OK-only box (the VIP 0 box refused for want of diamonds) leaves later boxes whole
+                player.Set(player.CurrentPlayer(), "RealMoney", 5u);
                 player.Act(p => p.Click("BtnBuyBoxUIButton"));
                 Assert.Contains("\"购买失败\"", player.Lines("MessageBox/Title").Single());
                 Assert.Empty(player.Lines("MessageBox/BtnCancel"));
                 player.Act(p => p.Click("MessageBox/BtnOK"));
-                player.Act(p => p.Click("BtnArrowLeft"));
+                player.Set(player.CurrentPlayer(), "RealMoney", 100u);
                 player.Act(p => p.Click("BtnBuyBoxUIButton"));
                 Assert.Contains("\"90\"", player.Lines("UI_MainMenu/DiamondUILabel").Single());
                 Assert.Contains("(disabled)", player.Lines("BtnBuyBoxGameObject/BtnBuyBoxUIButton").Single());
