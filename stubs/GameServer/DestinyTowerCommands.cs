@@ -2,10 +2,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Dalnolio.Pokemon.ServerClientShared.Core;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
+using Dalnolio.Pokemon.ServerClientShared.Entities;
 using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
 using Dalnolio.Pokemon.ServerClientShared.Net;
 using Dalnolio.Pokemon.ServerClientShared.Net.Response;
+using Dalnolio.Pokemon.ServerClientShared.Templates;
 
 namespace Stubs.GameServer
 {
@@ -32,6 +35,8 @@ namespace Stubs.GameServer
             var tower = DestinyTowerEntity.CreateForNet();
             tower.Layer = player.DestinyTowerLayer;
             tower.SweepCount = player.DestinyTowerSweepCount;
+            tower.BuySweepCount = player.DestinyTowerBuySweepCount;
+            tower.LastSweepTime = player.DestinyTowerLastSweepTime;
             return tower;
         }
 
@@ -50,10 +55,12 @@ namespace Stubs.GameServer
         private static Record Fight(CommandContext context, TemplateRow boss)
         {
             var name = boss.Get("bossname", string.Empty);
+            var pokemon = context.World.Templates.Find("Pokemon", boss.Get("bossid"));
             var enemy = new FightPokemonInfo
             {
                 Id = Guid.NewGuid(), GroupType = GroupTypes.DestinyTowerAi, Name = name,
-                Level = byte.Parse(boss.Get("bosslevel", "1")), MaxHp = int.Parse(boss.Get("bosshp", "1"))
+                Level = byte.Parse(boss.Get("bosslevel", "1")), MaxHp = int.Parse(boss.Get("bosshp", "1")),
+                AvatarId = pokemon == null ? string.Empty : pokemon.Get("picturelittle", string.Empty)
             };
             return FightRecords.Won(context.World, context.Player, name, byte.Parse(boss.Get("layer")), new[] { enemy });
         }
@@ -73,6 +80,8 @@ namespace Stubs.GameServer
                 return CommandContext.Fail<FightWithDestinyTowerBossResponse>(GameErrorCode.ArgumentInvalid);
             var response = new FightWithDestinyTowerBossResponse { Result = GameErrorCode.Success, IsPass = true, FightRecord = Fight(context, boss) };
             response.Items.AddRange(Drops(boss));
+            foreach (var item in response.Items)
+                player.Entity.ItemInventory.AddItem(item, 1);
             player.DestinyTowerLayer++;
             response.Layer = player.DestinyTowerLayer;
             return response;
@@ -88,19 +97,39 @@ namespace Stubs.GameServer
             {
                 response.FightRecords[player.DestinyTowerLayer] = Fight(context, boss);
                 response.Items[player.DestinyTowerLayer] = Drops(boss);
+                foreach (var item in response.Items[player.DestinyTowerLayer])
+                    player.Entity.ItemInventory.AddItem(item, 1);
                 player.DestinyTowerLayer++;
             }
             response.EndLayer = player.DestinyTowerLayer;
             return response;
         }
 
+        /// <summary>
+        /// A sweep as the shared DestinyTowerOperator allows and charges it (the day's first free, each next bought);
+        /// the drops of every layer passed, kept in the bag.
+        /// </summary>
         private static ResponseBodyBase Sweep(CommandContext context)
         {
             if (!context.RequireAccount() || context.Player == null)
                 return null;
             var player = context.Player;
+            var tower = Tower(player);
+            var towerOperator = new DestinyTowerOperator(SharedEntityView<IDestinyTowerEntity>.Of(tower));
+            var playerOperator = World.PlayerOperator(player.Entity);
+            var vip = context.World.Templates.Rows("Vip").FirstOrDefault(row => row.GetByte("level") == player.Entity.VipLevel);
+            bool needBuySweepCount;
+            var error = towerOperator.CheckCanSweepDestinyTower(playerOperator,
+                OperatorBase.TemplateManager.FindTemplateFromCache<VipTemplate>(vip == null ? null : vip.Id), DateTime.Now, out needBuySweepCount);
+            if (error != GameErrorCode.Success)
+                return CommandContext.Fail<SweepDestinyTowerResponse>(error);
+            uint realMoney;
+            towerOperator.SweepDestinyTower(playerOperator, DateTime.Now, out realMoney);
+            player.DestinyTowerSweepCount = tower.SweepCount;
+            player.DestinyTowerBuySweepCount = tower.BuySweepCount;
+            player.DestinyTowerLastSweepTime = tower.LastSweepTime;
             var response = new SweepDestinyTowerResponse { Result = GameErrorCode.Success };
-            for (byte layer = 1; layer < Tower(player).Layer; layer++)
+            for (byte layer = 1; layer < tower.Layer; layer++)
             {
                 var boss = LayerRow(context, layer);
                 if (boss == null) continue;
@@ -110,9 +139,9 @@ namespace Stubs.GameServer
                     if (!response.Items.TryGetValue(item, out counted))
                         response.Items[item] = counted = new TemplateWithCount { TemplateId = item };
                     counted.Count++;
+                    player.Entity.ItemInventory.AddItem(item, 1);
                 }
             }
-            player.DestinyTowerSweepCount++;
             return response;
         }
     }

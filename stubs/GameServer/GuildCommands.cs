@@ -65,7 +65,7 @@ namespace Stubs.GameServer
             return player == null ? null : world.Guilds.FirstOrDefault(g => g.MemberIds.Contains(player.Id));
         }
 
-        /// <summary>A guild of the request's name, level 1, the player its president and only member; pays createguildconsume.</summary>
+        /// <summary>A guild of the request's name, level 1, the player its president and only member; pays createguildconsume (NotEnoughRealMoney if short).</summary>
         private static ResponseBodyBase CreateGuild(CommandContext context)
         {
             var player = context.Player;
@@ -74,6 +74,9 @@ namespace Stubs.GameServer
                 return Fail<CreateGuildResponse>(context, GameErrorCode.ArgumentInvalid);
             if (context.World.Guilds.Any(g => g.ServerPath == context.ServerPath && g.Entity.Name == request.Name))
                 return Fail<CreateGuildResponse>(context, GameErrorCode.TheGuildNameHasBeenUsed);
+            var consume = context.World.NewCoreSetting(null).CreateGuildConsume;
+            if (player.Entity.RealMoney < consume)
+                return Fail<CreateGuildResponse>(context, GameErrorCode.NotEnoughRealMoney);
 
             var entity = GuildEntity.CreateForNet();
             entity.Id = Guid.NewGuid();
@@ -86,8 +89,7 @@ namespace Stubs.GameServer
             context.World.Guilds.Add(guild);
             AddMember(guild, player);
 
-            var consume = context.World.NewCoreSetting(null).CreateGuildConsume;
-            player.Entity.RealMoney = player.Entity.RealMoney >= consume ? player.Entity.RealMoney - consume : 0;
+            player.Entity.RealMoney -= consume;
             return new CreateGuildResponse { Result = GameErrorCode.Success, GuildEntity = entity, RealMoney = player.Entity.RealMoney };
         }
 
@@ -128,12 +130,14 @@ namespace Stubs.GameServer
                 g.ServerPath == context.ServerPath && g.Entity.GuildULongId == request.Id));
         }
 
-        /// <summary>The player joins the guild (GuildNotFound if there is none).</summary>
+        /// <summary>The player joins the guild (GuildNotFound if there is none, NotReachTheFightPointLimiteOfGuild below its fight point condition).</summary>
         private static ResponseBodyBase Join(CommandContext context, GuildState guild)
         {
             var player = context.Player;
             if (player == null || guild == null)
                 return Fail<SimpleGuildResponse>(context, GameErrorCode.GuildNotFound);
+            if (player.Entity.TotalFightPoint < guild.Entity.JoinInFightPointLimit)
+                return Fail<SimpleGuildResponse>(context, GameErrorCode.NotReachTheFightPointLimiteOfGuild);
             AddMember(guild, player);
             return new SimpleGuildResponse { Result = GameErrorCode.Success, GuildEntity = guild.Entity };
         }
@@ -228,7 +232,7 @@ namespace Stubs.GameServer
             };
         }
 
-        /// <summary>A donation as the Guild.xml row of the guild's level says: its cost in real money and what it gives.</summary>
+        /// <summary>A donation as the Guild.xml row of the guild's level says: its cost in real money (NotEnoughRealMoney if short) and what it gives.</summary>
         private static ResponseBodyBase GuildDonation(CommandContext context)
         {
             var player = context.Player;
@@ -242,9 +246,11 @@ namespace Stubs.GameServer
 
             var now = DateTime.Now;
             var entity = player.Entity;
+            if (entity.RealMoney < consume)
+                return Fail<GuildDonationResponse>(context, GameErrorCode.NotEnoughRealMoney);
             entity.HasDonatedCountToday = (byte)(entity.LastDonationTime.Date == now.Date ? entity.HasDonatedCountToday + 1 : 1);
             entity.LastDonationTime = now;
-            entity.RealMoney = entity.RealMoney >= consume ? entity.RealMoney - consume : 0;
+            entity.RealMoney -= consume;
             AddContribution(player, guild, addPlayer, addGuild);
             return new GuildDonationResponse
             {

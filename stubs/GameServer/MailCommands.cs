@@ -134,7 +134,7 @@ namespace Stubs.GameServer
             mail.HasRead = true;
             entity.GameMoney += mail.GameMoney;
             entity.RealMoney += mail.RealMoney;
-            entity.Exp += mail.Exp;
+            world.GivePlayerExp(player, mail.Exp);
             foreach (var item in mail.Items.Values)
             {
                 TemplateWithCount held;
@@ -164,6 +164,7 @@ namespace Stubs.GameServer
                 entity.PlayerEquipmentInventory.Equipments.Add(equipment.Id, equipment);
                 equipments.Add(equipment);
             }
+            world.Recount(player);
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
+using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
 using Dalnolio.Pokemon.ServerClientShared.Net;
 using Dalnolio.Pokemon.ServerClientShared.Net.Request;
 using Dalnolio.Pokemon.ServerClientShared.Net.Response;
@@ -59,7 +60,10 @@ namespace Stubs.GameServer
             return new SaveAvatarPlayerInfoResponse { Result = GameErrorCode.Success, UploadServerTime = player.Entity.UploadAvatarTime };
         }
 
-        /// <summary>A CD key of World.xml, once per player (WrongCdKey for an unknown one, CdKeyHasBeenUsed the second time).</summary>
+        /// <summary>
+        /// A CD key of World.xml, once per player (WrongCdKey for an unknown one, CdKeyHasBeenUsed the second time): its
+        /// gift sent as a mail with its attachments.
+        /// </summary>
         private static ResponseBodyBase ExchangeCdKey(CommandContext context)
         {
             if (!context.RequireAccount())
@@ -74,6 +78,7 @@ namespace Stubs.GameServer
                 return CommandContext.Fail<ExChangeCdKeyResponse>(GameErrorCode.WrongCdKey);
             if (!context.World.UsedCdKeys.Add(player.Id + "|" + code.ToLowerInvariant()))
                 return CommandContext.Fail<ExChangeCdKeyResponse>(GameErrorCode.CdKeyHasBeenUsed);
+            player.Mails.Add(MailCommands.Copy(context.World.CdKeyGifts[code], context.World.NextMailId(), DateTime.Now));
             return new ExChangeCdKeyResponse { Result = GameErrorCode.Success, GiftName = giftName, ErrorString = string.Empty };
         }
     }
@@ -95,6 +100,9 @@ namespace Stubs.GameServer
 
         /// <summary>World.xml's CdKey rows: code -> gift name.</summary>
         public readonly Dictionary<string, string> CdKeys = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>World.xml's CdKey rows: code -> the gift's mail.</summary>
+        public readonly Dictionary<string, MailEntity> CdKeyGifts = new Dictionary<string, MailEntity>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>The MapServer a client gets: World.xml's, under the server's own address when it starts with "/".</summary>
         internal string ResolveMapServer(string mapServer)

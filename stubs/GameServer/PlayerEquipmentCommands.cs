@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Xml;
+using Dalnolio.Pokemon.ServerClientShared.Core;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
 using Dalnolio.Pokemon.ServerClientShared.Net;
@@ -168,6 +169,7 @@ namespace Stubs.GameServer
             if (equipment == null)
                 return CommandContext.Fail<ErrorCodeResponse>(GameErrorCode.CanNotFindPlayerEquipment);
             Wear(player.Entity, request.Part, equipment);
+            context.World.Recount(player);
             return new ErrorCodeResponse { Result = GameErrorCode.Success };
         }
 
@@ -180,6 +182,7 @@ namespace Stubs.GameServer
             if (request == null || !player.Entity.PlayerEquipments.ContainsKey(request.Part))
                 return CommandContext.Fail<ErrorCodeResponse>(GameErrorCode.CanNotFindEquipment);
             TakeOff(player.Entity, request.Part);
+            context.World.Recount(player);
             return new ErrorCodeResponse { Result = GameErrorCode.Success };
         }
 
@@ -206,10 +209,11 @@ namespace Stubs.GameServer
                 }
                 Wear(player.Entity, Part(context.World, equipment.TemplateId), equipment);
             }
+            context.World.Recount(player);
             return new ErrorCodeResponse { Result = GameErrorCode.Success };
         }
 
-        /// <summary>Level up: the equipment's enhance level one up (the client's operator computes the rest).</summary>
+        /// <summary>Level up: as the shared PlayerEquipmentOperator allows and does it (its game money and material taken).</summary>
         private static ResponseBodyBase LevelUpPlayerEquipment(CommandContext context)
         {
             var player = PlayerOf(context);
@@ -219,11 +223,18 @@ namespace Stubs.GameServer
             var equipment = request == null ? null : FindEquipment(player.Entity, request.Id);
             if (equipment == null)
                 return CommandContext.Fail<LevelUpPlayerEquipmentResponse>(GameErrorCode.CanNotFindPlayerEquipment);
-            equipment.EnhanceLevel++;
-            return new LevelUpPlayerEquipmentResponse { Result = GameErrorCode.Success, GameMoney = player.Entity.GameMoney };
+            var playerOperator = World.PlayerOperator(player.Entity);
+            var equipmentOperator = new PlayerEquipmentOperator(equipment);
+            var error = equipmentOperator.CheckCanLevelUpPlayerEquipment(playerOperator, player.Entity.ItemInventory);
+            if (error != GameErrorCode.Success)
+                return CommandContext.Fail<LevelUpPlayerEquipmentResponse>(error);
+            int deltaFightPoint;
+            equipmentOperator.LevelUpPlayerEquipment(playerOperator, player.Entity.ItemInventory, out deltaFightPoint);
+            context.World.Recount(player);
+            return new LevelUpPlayerEquipmentResponse { Result = GameErrorCode.Success, GameMoney = player.Entity.GameMoney, EnhanceFightPoint = equipment.EnhanceFightPoint };
         }
 
-        /// <summary>Learn: the skill of the request at level 1.</summary>
+        /// <summary>Learn: the skill of the request at level 1, as the shared PlayerOperator allows and charges it.</summary>
         private static ResponseBodyBase LearnPlayerSkill(CommandContext context)
         {
             var player = PlayerOf(context);
@@ -232,11 +243,17 @@ namespace Stubs.GameServer
             var request = context.RequestAs<SimpleStringRequest>();
             if (request == null || string.IsNullOrEmpty(request.Name))
                 return CommandContext.Fail<SimpleGameMoneyResponse>(GameErrorCode.ArgumentInvalid);
-            player.Entity.PlayerSkills[request.Name] = 1;
+            var playerOperator = World.PlayerOperator(player.Entity);
+            ulong consumeGameMoney;
+            var error = playerOperator.CanLearnPlayerSkill(request.Name, out consumeGameMoney);
+            if (error != GameErrorCode.Success)
+                return CommandContext.Fail<SimpleGameMoneyResponse>(error);
+            playerOperator.LearnPlayerSkill(request.Name, consumeGameMoney);
+            context.World.Recount(player);
             return new SimpleGameMoneyResponse { Result = GameErrorCode.Success, GameMoney = player.Entity.GameMoney };
         }
 
-        /// <summary>Level up: the skill of the request at the level it asks.</summary>
+        /// <summary>Level up: the skill of the request up to the level it asks, each level as the shared PlayerOperator allows and charges it.</summary>
         private static ResponseBodyBase LevelUpPlayerSkill(CommandContext context)
         {
             var player = PlayerOf(context);
@@ -245,7 +262,17 @@ namespace Stubs.GameServer
             var request = context.RequestAs<LevelUpPlayerSkillRequest>();
             if (request == null || string.IsNullOrEmpty(request.SkillName))
                 return CommandContext.Fail<LevelUpPlayerSkillResponse>(GameErrorCode.ArgumentInvalid);
-            player.Entity.PlayerSkills[request.SkillName] = request.RearchLevel;
+            var playerOperator = World.PlayerOperator(player.Entity);
+            while (!player.Entity.PlayerSkills.ContainsKey(request.SkillName) || player.Entity.PlayerSkills[request.SkillName] < request.RearchLevel)
+            {
+                ulong consumeGameMoney;
+                var error = playerOperator.CanLevelUpPlayerSkill(request.SkillName, out consumeGameMoney);
+                if (error != GameErrorCode.Success)
+                    return CommandContext.Fail<LevelUpPlayerSkillResponse>(error);
+                playerOperator.LevelUpPlayerSkill(consumeGameMoney);
+                playerOperator.LevelUpPlayerSkillOnSuccess(request.SkillName);
+            }
+            context.World.Recount(player);
             return new LevelUpPlayerSkillResponse { Result = GameErrorCode.Success };
         }
 
@@ -283,6 +310,12 @@ namespace Stubs.GameServer
             var equipment = request == null ? null : FindEquipment(player.Entity, request.EquipmentId);
             if (equipment == null)
                 return CommandContext.Fail<RefreshPlayerEquipmentResponse>(GameErrorCode.CanNotFindPlayerEquipment);
+            var playerOperator = World.PlayerOperator(player.Entity);
+            int lockedCount;
+            var error = new PlayerEquipmentOperator(equipment).CheckCanRefreshPlayerEquipment(playerOperator, request.LockedAttributeTag, out lockedCount);
+            if (error != GameErrorCode.Success)
+                return CommandContext.Fail<RefreshPlayerEquipmentResponse>(error);
+            new PlayerEquipmentOperator(equipment).RefreshPlayerEquipment(playerOperator, lockedCount);
             var randomAttributes = EquipmentElement(context.World, equipment.TemplateId)["RandomAttributes"];
             foreach (XmlNode node in randomAttributes == null ? (IEnumerable)new XmlNode[0] : randomAttributes.ChildNodes)
             {
@@ -464,7 +497,7 @@ namespace Stubs.GameServer
             return new InheritRelicResponse { Result = GameErrorCode.Success, FromEquipment = from, ToEquipment = to, GameMoney = player.Entity.GameMoney };
         }
 
-        /// <summary>Drill: the jewel position of the request opened.</summary>
+        /// <summary>Drill: the jewel position of the request opened, as the shared PlayerEquipmentOperator allows and charges it.</summary>
         private static ResponseBodyBase DrillPlayerEquipment(CommandContext context)
         {
             var player = PlayerOf(context);
@@ -474,7 +507,13 @@ namespace Stubs.GameServer
             var jewel = request == null ? null : JewelAt(player.Entity, request.EquipmentId, request.Position);
             if (jewel == null)
                 return CommandContext.Fail<SimpleGameMoneyResponse>(GameErrorCode.CanNotFindPlayerEquipment);
-            jewel.IsOpened = true;
+            var playerOperator = World.PlayerOperator(player.Entity);
+            var equipmentOperator = new PlayerEquipmentOperator(FindEquipment(player.Entity, request.EquipmentId));
+            uint realMoneyCost;
+            var error = equipmentOperator.CheckCanDrillPlayerEquipment(playerOperator, request.Position, player.Entity.ItemInventory, out realMoneyCost);
+            if (error != GameErrorCode.Success)
+                return CommandContext.Fail<SimpleGameMoneyResponse>(error);
+            equipmentOperator.DrillPlayerEquipment(playerOperator, request.Position, player.Entity.ItemInventory);
             return new SimpleGameMoneyResponse { Result = GameErrorCode.Success, GameMoney = player.Entity.GameMoney };
         }
 
@@ -511,7 +550,10 @@ namespace Stubs.GameServer
             return new FightPointResponse { Result = GameErrorCode.Success, FightPoint = player.Entity.FightPoint };
         }
 
-        /// <summary>Level up an inlaid jewel: it succeeds, the position holds the Jewel.xml row's leveluptargetitemid.</summary>
+        /// <summary>
+        /// Level up an inlaid jewel: it succeeds, the position holds the Jewel.xml row's leveluptargetitemid; the shared
+        /// PlayerEquipmentOperator checks and charges it.
+        /// </summary>
         private static ResponseBodyBase LevelUpEquippedJewel(CommandContext context)
         {
             var player = PlayerOf(context);
@@ -521,15 +563,18 @@ namespace Stubs.GameServer
             var jewel = request == null ? null : JewelAt(player.Entity, request.EquipmentId, request.Position);
             if (jewel == null || string.IsNullOrEmpty(jewel.JewelItemId))
                 return CommandContext.Fail<LevelUpEquippedJewelResponse>(GameErrorCode.CanNotFindPlayerEquipment);
-            var item = context.World.Templates.Find("PokemonItem", jewel.JewelItemId);
-            var row = item == null ? null : context.World.Templates.Find("Jewel", item.Get("jewelid"));
-            if (row != null && !string.IsNullOrEmpty(row.Get("leveluptargetitemid")))
-                jewel.JewelItemId = row.Get("leveluptargetitemid");
             var equipment = FindEquipment(player.Entity, request.EquipmentId);
+            var playerOperator = World.PlayerOperator(player.Entity);
+            var equipmentOperator = new PlayerEquipmentOperator(equipment);
+            var error = equipmentOperator.CheckCanLevelUpEquippedJewel(playerOperator, player.Entity.ItemInventory, request.Position);
+            if (error != GameErrorCode.Success)
+                return CommandContext.Fail<LevelUpEquippedJewelResponse>(error);
+            equipmentOperator.LevelUpEquippedJewel(playerOperator, player.Entity.ItemInventory, request.Position, true);
+            context.World.Recount(player);
             return new LevelUpEquippedJewelResponse { Result = GameErrorCode.Success, IsSuccess = true, GameMoney = player.Entity.GameMoney, EnhanceFightPoint = equipment.EnhanceFightPoint };
         }
 
-        /// <summary>Level up a jewel of the bag: it succeeds (the client's BackpackOperations changes the items).</summary>
+        /// <summary>Level up a jewel of the bag: it succeeds; the shared ItemOperator checks it, charges it and changes the items (as the client's BackpackOperations does).</summary>
         private static ResponseBodyBase LevelUpJewel(CommandContext context)
         {
             var player = PlayerOf(context);
@@ -538,10 +583,16 @@ namespace Stubs.GameServer
             var request = context.RequestAs<SimpleTemplateIdRequest>();
             if (request == null || context.World.Templates.Find("PokemonItem", request.TemplateId) == null)
                 return CommandContext.Fail<LevelUpJewelResponse>(GameErrorCode.ArgumentInvalid);
+            var playerOperator = World.PlayerOperator(player.Entity);
+            var itemOperator = World.ItemOperator(player.Entity);
+            var error = itemOperator.CheckCanLevelUpJewel(playerOperator, request.TemplateId);
+            if (error != GameErrorCode.Success)
+                return CommandContext.Fail<LevelUpJewelResponse>(error);
+            itemOperator.LevelUpJewel(playerOperator, request.TemplateId, true);
             return new LevelUpJewelResponse { Result = GameErrorCode.Success, IsSuccess = true, GameMoney = player.Entity.GameMoney };
         }
 
-        /// <summary>Disassemble jewels of the bag (the client's operations change the items).</summary>
+        /// <summary>Disassemble jewels of the bag: the shared ItemOperator checks it, charges it and changes the items (as the client's operations do).</summary>
         private static ResponseBodyBase DisassembleJewel(CommandContext context)
         {
             var player = PlayerOf(context);
@@ -550,6 +601,12 @@ namespace Stubs.GameServer
             var request = context.RequestAs<DisassembleJewelRequest>();
             if (request == null || context.World.Templates.Find("PokemonItem", request.JewelItemId) == null)
                 return CommandContext.Fail<DisassembleJewelResponse>(GameErrorCode.ArgumentInvalid);
+            var playerOperator = World.PlayerOperator(player.Entity);
+            var itemOperator = World.ItemOperator(player.Entity);
+            var error = itemOperator.CheckCanDisassembleJewel(playerOperator, request.JewelItemId, request.Count);
+            if (error != GameErrorCode.Success)
+                return CommandContext.Fail<DisassembleJewelResponse>(error);
+            itemOperator.DisassembleJewel(playerOperator, request.JewelItemId, request.Count);
             return new DisassembleJewelResponse { Result = GameErrorCode.Success, GameMoney = player.Entity.GameMoney, RealMoney = player.Entity.RealMoney };
         }
 

@@ -79,6 +79,7 @@ namespace Stubs.GameServer
             var pokemons = row == null ? new string[0] : row.Get("tradepokemonsstr", string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             if (pokemons.Length == 0) return CommandContext.Fail<WonderTradePokemonResponse>(GameErrorCode.WonderTradeConsumptionNotMatched);
             var entity = context.Player.Entity;
+            context.World.Recount(context.Player);
             foreach (var id in request.Ids)
                 if (entity.PokemonInventoryEntity.Pokemons.Remove(id))
                     entity.PokemonCount--;
@@ -92,6 +93,7 @@ namespace Stubs.GameServer
             var pokemon = request == null ? null : FindPokemon(context.Player, request.PokemonId);
             if (pokemon == null) return CommandContext.Fail<ErrorCodeResponse>(GameErrorCode.PokemonNotFound);
             context.Player.Entity.FightPokemons.Add(pokemon.Id);
+            context.World.Recount(context.Player);
             return new ErrorCodeResponse { Result = GameErrorCode.Success };
         }
 
@@ -102,6 +104,7 @@ namespace Stubs.GameServer
             if (pokemon == null || request.Slot >= context.Player.Entity.FightPokemons.Count)
                 return CommandContext.Fail<ErrorCodeResponse>(GameErrorCode.PokemonNotFound);
             context.Player.Entity.FightPokemons[request.Slot] = pokemon.Id;
+            context.World.Recount(context.Player);
             return new ErrorCodeResponse { Result = GameErrorCode.Success };
         }
 
@@ -167,6 +170,7 @@ namespace Stubs.GameServer
                     if (PendingTrain.TryGetValue(pokemon.Id, out changes)) PendingTrain.Remove(pokemon.Id);
             if (changes == null) return CommandContext.Fail<PokemonAttributeResponse>(GameErrorCode.PokemonNotFound);
             ApplyChanges(pokemon, changes);
+            context.World.Recount(context.Player);
             return new PokemonAttributeResponse
             {
                 Result = GameErrorCode.Success, PokemonAttribute = pokemon.EffortAttributes,
@@ -186,6 +190,7 @@ namespace Stubs.GameServer
             context.Player.Entity.RealMoney -= cost;
             var changes = NewChanges(pokemon, request.RefreshCount, setting.MaxEffortAttribute);
             ApplyChanges(pokemon, changes);
+            context.World.Recount(context.Player);
             return new RefreshEffortByRealMoneyResponse
             {
                 Result = GameErrorCode.Success, Changes = changes, PokemonAttribute = pokemon.EffortAttributes,
@@ -203,10 +208,12 @@ namespace Stubs.GameServer
             if (template == null || string.IsNullOrEmpty(template.Get("evolveid")))
                 return CommandContext.Fail<EvolveResponse>(GameErrorCode.PokemonNoEvolve);
             var entity = context.Player.Entity;
+            context.World.Recount(context.Player);
             foreach (var id in request.ConsumePokemonIds ?? new List<Guid>())
                 entity.PokemonInventoryEntity.Pokemons.Remove(id);
             entity.GameMoney -= (ulong)template.GetInt64("evolvegamemoney");
             pokemon.TemplateId = template.Get("evolveid");
+            context.World.Recount(context.Player);
             return new EvolveResponse
             {
                 Result = GameErrorCode.Success, PokeTemplateId = pokemon.TemplateId, PokemonFightPoint = pokemon.PokemonFightPoint,
@@ -214,26 +221,49 @@ namespace Stubs.GameServer
             };
         }
 
-        /// <summary>A skill slot goes one level up (an unlearnt slot counts as level 1); it always succeeds.</summary>
+        /// <summary>
+        /// A skill slot goes one level up (an unlearnt slot counts as level 1) as the shared PokemonOperator allows and
+        /// charges it (game money and skill book); it succeeds at the level's success rate.
+        /// </summary>
         private static ResponseBodyBase LevelUpSkill(CommandContext context)
         {
             var request = context.RequestAs<LearnOrLevelUpSkillRequest>();
             var pokemon = request == null ? null : FindPokemon(context.Player, request.PokemonId);
             if (pokemon == null) return CommandContext.Fail<LevelUpSkillResponse>(GameErrorCode.PokemonNotFound);
-            while (pokemon.SkillLevels.Count <= request.SlotKey) pokemon.SkillLevels.Add(0);
-            pokemon.SkillLevels[request.SlotKey] = (byte)(Math.Max((byte)1, pokemon.SkillLevels[request.SlotKey]) + 1);
-            return new LevelUpSkillResponse { Result = GameErrorCode.Success, Success = true };
+            var pokemonOperator = World.PokemonOperator(pokemon);
+            var playerOperator = World.PlayerOperator(context.Player.Entity);
+            var items = context.Player.Entity.ItemInventory;
+            var error = pokemonOperator.CanLevelUpSkill(request.SlotKey, items, playerOperator, DateTime.Now);
+            if (error != GameErrorCode.Success) return CommandContext.Fail<LevelUpSkillResponse>(error);
+            KeyValuePair<string, int> consumed;
+            float successRate;
+            pokemonOperator.LevelUpSkillConsume(request.SlotKey, items, playerOperator, out consumed, out successRate);
+            bool success;
+            lock (Random) success = Random.NextDouble() < successRate;
+            byte levelUp;
+            if (success) pokemonOperator.LevelUpSkillOnSuccess(request.SlotKey, out levelUp);
+            context.World.Recount(context.Player);
+            return new LevelUpSkillResponse { Result = GameErrorCode.Success, Success = success };
         }
 
-        /// <summary>The potions are taken from the items; the pokemon's level and experience as the world keeps them.</summary>
+        /// <summary>The potions eaten as the shared PokemonOperator allows it: taken from the items, their experience levelling the pokemon up.</summary>
         private static ResponseBodyBase EatExpPotion(CommandContext context)
         {
             var request = context.RequestAs<EatExpPotionRequest>();
             var pokemon = request == null ? null : FindPokemon(context.Player, request.Id);
             if (pokemon == null) return CommandContext.Fail<EatExpPotionResponse>(GameErrorCode.PokemonNotFound);
             var items = context.Player.Entity.ItemInventory;
+            var pokemonOperator = World.PokemonOperator(pokemon);
             foreach (var potion in request.ExpPotions ?? new Dictionary<string, int>())
-                if (items != null) items.ConsumeItem(potion.Key, potion.Value, Dalnolio.Pokemon.ServerClientShared.Definations.LogEventTypes.ItemChangeReason.EatExperiencePotion);
+            {
+                var error = pokemonOperator.CanEatExperiencePotion(context.Player.Entity, potion.Key, items, potion.Value, DateTime.Now);
+                if (error != GameErrorCode.Success) return CommandContext.Fail<EatExpPotionResponse>(error);
+                int detaPlayerFightPoint, detaPlayerDefenseFightPoint, detaExp;
+                byte detaLevel;
+                pokemonOperator.EatExperiencePotion(World.PlayerOperator(context.Player.Entity), potion.Key, items,
+                    out detaPlayerFightPoint, out detaPlayerDefenseFightPoint, out detaExp, out detaLevel, potion.Value);
+            }
+            context.World.Recount(context.Player);
             return new EatExpPotionResponse
             {
                 Result = GameErrorCode.Success, PokemonFightPoint = pokemon.PokemonFightPoint, PokemonLevel = pokemon.Level,
@@ -241,14 +271,13 @@ namespace Stubs.GameServer
             };
         }
 
-        /// <summary>The gallery flags: the serial numbers of the gallery rows whose pokemon the player owns.</summary>
+        /// <summary>The gallery flags: the serial numbers of the gallery rows whose pokemon the player owns or has owned.</summary>
         private static ResponseBodyBase GetGallery(CommandContext context)
         {
             var player = context.Player;
             if (player == null) return CommandContext.Fail<GetGalleryResponse>(GameErrorCode.PlayerNotFound);
-            var owned = new HashSet<string>();
-            foreach (var pokemon in player.Entity.PokemonInventoryEntity.Pokemons.Values)
-                owned.Add(pokemon.TemplateId);
+            context.World.Recount(player);
+            var owned = player.OwnedPokemons;
             var flags = new BigFlags((int)context.World.NewCoreSetting(null).GalleryCount + 1);
             foreach (var row in context.World.Templates.Rows("Gallery"))
                 if (owned.Contains(row.Get("pokemontemplateid")))

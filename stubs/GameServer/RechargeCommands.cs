@@ -48,6 +48,7 @@ namespace Stubs.GameServer
                 if (pokemon == null)
                 {
                     response.Items.Add(item);
+                    player.Entity.ItemInventory.AddItem(item.TemplateId, item.Count);
                     continue;
                 }
                 for (var i = 0; i < item.Count; i++)
@@ -66,6 +67,7 @@ namespace Stubs.GameServer
             }
             player.Entity.RealMoney -= (uint)Math.Min(player.Entity.RealMoney, row.GetInt64("consumerealmoney"));
             player.Recharge.BuyVipBoxList.Add(row.Id);
+            context.World.Recount(player);
             return response;
         }
 

@@ -181,6 +181,7 @@ namespace Stubs.GameServer
             if (itemRow != null)
             {
                 response.ShopItems.Add(new TemplateWithCount { TemplateId = itemId, Count = count });
+                player.Entity.ItemInventory.AddItem(itemId, count);
             }
             else if (equipmentRow != null)
             {

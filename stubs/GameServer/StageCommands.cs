@@ -23,6 +23,8 @@ namespace Stubs.GameServer
         /// <summary>The seconds a quick fight stands for, and the seconds of one online fight.</summary>
         private const int QuickFightSeconds = 2 * 3600, FightSeconds = 10;
 
+        private static readonly Random Random = new Random();
+
         public static void Register(CommandTable table)
         {
             table.Add(CommandCodes.CMD_CHANGE_STAGE, ChangeStage);
@@ -60,17 +62,51 @@ namespace Stubs.GameServer
             return request == null ? (byte)0 : request.StageNum;
         }
 
-        /// <summary>What winning COUNT fights of the row's part (Minion or BossInfo) gives, given to the player.</summary>
-        private static PlayerChangesAfterFight Award(PlayerState player, TemplateRow stage, string part, int count)
+        /// <summary>
+        /// What winning COUNT fights of the row's part (Minion or BossInfo) gives, given to the player: its player exp
+        /// (levelled up), game money, its exp to each pokemon of the team, and per fight its loot (one of lootitemsstr at
+        /// lootrate) and the stage's TreasureDrop items (each at its treasurelootrate).
+        /// </summary>
+        private static PlayerChangesAfterFight Award(World world, PlayerState player, TemplateRow stage, string part, int count)
         {
             var award = new PlayerChangesAfterFight();
-            award.PlayerAddExp.AddExp = (uint)(stage.GetInt64(part + ".playerexp") * count);
+            award.PlayerAddExp = world.GivePlayerExp(player, (uint)(stage.GetInt64(part + ".playerexp") * count));
             award.PlayerIncreaseGameMoney.AddGameMoney = (ulong)(stage.GetInt64(part + ".gamemoney") * count);
-            player.Entity.Exp += award.PlayerAddExp.AddExp;
             player.Entity.GameMoney += award.PlayerIncreaseGameMoney.AddGameMoney;
             award.PlayerIncreaseGameMoney.GameMoney = player.Entity.GameMoney;
             player.Entity.StageWinCount += count;
+            foreach (var id in player.Entity.FightPokemons)
+            {
+                PokemonEntity pokemon;
+                if (player.Entity.PokemonInventoryEntity.Pokemons.TryGetValue(id, out pokemon))
+                    award.PokemonIncreaseExp.Pokemons[id] = world.GivePokemonExp(player, pokemon, (uint)(stage.GetInt64(part + ".exp") * count));
+            }
+            award.PokemonIncreaseExp.FightPoint = player.Entity.FightPoint;
+            var loot = stage.Get(part + ".lootitemsstr", string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            var drops = stage.Element.SelectNodes("TreasureDrop/Item").Cast<XmlElement>().ToList();
+            lock (Random)
+                for (var i = 0; i < count; i++)
+                {
+                    if (loot.Length > 0 && Random.NextDouble() < Rate(stage.Get(part + ".lootrate")))
+                        Loot(player, award, loot[Random.Next(loot.Length)].Trim(), stage.GetInt32(part + ".lootcount", 1));
+                    foreach (var drop in drops)
+                        if (Random.NextDouble() < Rate(drop.GetAttribute("treasurelootrate")))
+                            Loot(player, award, drop.GetAttribute("id"), int.Parse(drop.GetAttribute("treasurelootcount")));
+                }
             return award;
+        }
+
+        private static double Rate(string rate)
+        {
+            return double.Parse(string.IsNullOrEmpty(rate) ? "0" : rate, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        private static void Loot(PlayerState player, PlayerChangesAfterFight award, string itemId, int count)
+        {
+            player.Entity.ItemInventory.AddItem(itemId, count);
+            int held;
+            award.AddItems.Items.TryGetValue(itemId, out held);
+            award.AddItems.Items[itemId] = held + count;
         }
 
         /// <summary>
@@ -85,7 +121,7 @@ namespace Stubs.GameServer
             if (stage == null || fights <= 0)
                 return;
             response.Record = new MutipleFightRecord { WinCount = fights, TimeInSecond = seconds };
-            response.PlayerChangesAfterFight = Award(player, stage, "Minion", fights);
+            response.PlayerChangesAfterFight = Award(world, player, stage, "Minion", fights);
         }
 
         private static ResponseBodyBase ChangeStage(CommandContext context)
@@ -115,7 +151,7 @@ namespace Stubs.GameServer
             {
                 Result = GameErrorCode.Success,
                 FightRecord = FightRecords.Won(context.World, player, stage.Get("name", string.Empty), stage.GetByte("serialnum"), minions),
-                PlayerChangesAfterFight = Award(player, stage, "Minion", 1),
+                PlayerChangesAfterFight = Award(context.World, player, stage, "Minion", 1),
                 MaxStageNum = player.Entity.MaxStageNum,
                 GameMoney = player.Entity.GameMoney
             };
@@ -134,7 +170,7 @@ namespace Stubs.GameServer
             entity.FightWithBossCount += 1;
         }
 
-        /// <summary>The boss of the requested stage, beaten: the next stage opens.</summary>
+        /// <summary>The boss of the requested stage, beaten: the next stage opens and becomes the current one (as the client moves it).</summary>
         private static ResponseBodyBase FightWithBoss(CommandContext context)
         {
             if (!context.RequireAccount() || context.Player == null)
@@ -152,10 +188,10 @@ namespace Stubs.GameServer
             {
                 Result = GameErrorCode.Success,
                 FightRecord = FightRecords.Won(context.World, player, boss.Name, num, new[] { boss }),
-                PlayerChangesAfterFight = Award(player, stage, "BossInfo", 1)
+                PlayerChangesAfterFight = Award(context.World, player, stage, "BossInfo", 1)
             };
             if (num == player.Entity.MaxStageNum && Stage(context, (byte)(num + 1)) != null)
-                player.Entity.MaxStageNum = (byte)(num + 1);
+                player.Entity.MaxStageNum = player.Entity.CurrentStageNum = (byte)(num + 1);
             response.MaxStageNum = player.Entity.MaxStageNum;
             response.GameMoney = player.Entity.GameMoney;
             return response;
@@ -171,7 +207,7 @@ namespace Stubs.GameServer
             if (stage == null || num >= player.Entity.MaxStageNum)
                 return CommandContext.Fail<SweepStageBossResponse>(GameErrorCode.NoWinTheBossOfTheStage);
             UseBossFight(context);
-            var response = new SweepStageBossResponse { Result = GameErrorCode.Success, PlayerChangesAfterFight = Award(player, stage, "BossInfo", 1) };
+            var response = new SweepStageBossResponse { Result = GameErrorCode.Success, PlayerChangesAfterFight = Award(context.World, player, stage, "BossInfo", 1) };
             response.GameMoney = response.PlayerChangesAfterFight.PlayerIncreaseGameMoney.AddGameMoney;
             return response;
         }
@@ -197,7 +233,7 @@ namespace Stubs.GameServer
             {
                 Result = GameErrorCode.Success,
                 MutipleFightRecord = new MutipleFightRecord { WinCount = fights, TimeInSecond = QuickFightSeconds },
-                PlayerChangesAfterFight = Award(context.Player, stage, "Minion", fights),
+                PlayerChangesAfterFight = Award(context.World, context.Player, stage, "Minion", fights),
                 UseRealMoney = cost,
                 RealMoney = entity.RealMoney,
                 UseQuickFightCount = entity.UseQuickFightCount,

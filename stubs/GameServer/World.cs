@@ -81,6 +81,11 @@ namespace Stubs.GameServer
         public byte ApplyFriendCount { get; set; }
         public byte DestinyTowerLayer { get; set; }
         public byte DestinyTowerSweepCount { get; set; }
+        public byte DestinyTowerBuySweepCount { get; set; }
+        public DateTime DestinyTowerLastSweepTime { get; set; }
+
+        /// <summary>The templates of every pokemon the player has owned (its gallery; World.Recount keeps it).</summary>
+        public readonly HashSet<string> OwnedPokemons = new HashSet<string>();
 
         /// <summary>The player's friend tree (planted by FriendCommands on first use: UniqueTreeId 0 until then).</summary>
         public TreeEntity Tree { get; private set; }
@@ -114,7 +119,9 @@ namespace Stubs.GameServer
         {
             Templates = templates;
             Announcement = string.Empty;
+            InitSharedRules();
             ReadSeed();
+            Dalnolio.Pokemon.ServerClientShared.Core.OperatorBase.CoreSetting = NewCoreSetting(null);
         }
 
         public TemplateData Templates { get; private set; }
@@ -359,10 +366,11 @@ namespace Stubs.GameServer
             foreach (var mail in NewPlayerMails)
                 player.Mails.Add(MailCommands.Copy(mail, NextMailId(), now));
             _players[entity.Id] = player;
+            Recount(player);
             return player;
         }
 
-        /// <summary>A new pokemon of a Pokemon.xml row (its skills at level 0) put in the player's bag.</summary>
+        /// <summary>A new pokemon of a Pokemon.xml row (its skills at level 0) put in the player's bag (and counted: Recount).</summary>
         public PokemonEntity AddNewPokemon(PlayerEntity entity, string templateId, byte level)
         {
             var pokemon = PokemonEntity.CreateForNet();
@@ -377,6 +385,8 @@ namespace Stubs.GameServer
                 pokemon.SkillLevels.Add(0);
             entity.PokemonInventoryEntity.Pokemons.Add(pokemon.Id, pokemon);
             entity.PokemonCount++;
+            if (FindPlayer(entity.Id) != null)
+                Recount(FindPlayer(entity.Id));
             return pokemon;
         }
 
@@ -457,6 +467,7 @@ namespace Stubs.GameServer
                     case "SeedPlayer":
                         var seed = CreatePlayer(NewAccount(null, null), GameServer.GamePath, row.Get("name"), Templates.Find("Player", row.Get("templateid")));
                         seed.Entity.Level = row.GetByte("level", 1);
+                        Recount(seed);
                         break;
                     case "Mail":
                         NewPlayerMails.Add(MailCommands.FromSeed(row));
@@ -467,6 +478,7 @@ namespace Stubs.GameServer
                         break;
                     case "CdKey":
                         CdKeys[row.Get("code")] = row.Get("giftname");
+                        CdKeyGifts[row.Get("code")] = MailCommands.FromSeed(row);
                         break;
                     default:
                         ReadArenaSeedRow(element.Name, row);
