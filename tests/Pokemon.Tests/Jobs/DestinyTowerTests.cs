@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using UnityPlayer;
 using Xunit;
 
 namespace Pokemon.Tests.Jobs
@@ -6,8 +8,11 @@ namespace Pokemon.Tests.Jobs
     [Collection("game")]
     public class DestinyTowerTests
     {
+        private readonly GameFixture _game;
+
         public DestinyTowerTests(GameFixture game)
         {
+            _game = game;
         }
 
         [Fact]
@@ -23,6 +28,32 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("第2层", player.Lines("UI_Tower/TittleTowerLayer").Single());
                 Assert.Contains("第1层奖励", player.Lines("UI_Tower/Scroll View/Label").Single());
             }
+        }
+
+        [Fact]
+        public void TheTowersDropsAndTheDaysFreeSweepAreKeptAtTheNextLogin()
+        {
+            string kept = null;
+            _game.PlayTwice(player =>
+            {
+                var name = (string)player.Get(player.CurrentPlayer(), "Name");
+                _game.Server.WithWorld(w => w.FindPlayerByName(Stubs.GameServer.GameServer.GamePath, name).DestinyTowerLayer = 11);
+                player.Act(p => p.Click("ButtonTower"));
+                player.Act(p => p.Click("UI_MorePlay/Btn1"));
+                player.Act(p => p.Click("UI_Tower/Sweep"));
+                Assert.Empty(player.Lines("MessageBox/Message"));
+                kept = player.Kept();
+                Assert.Contains(" item0010:13 ", kept);
+            }, player =>
+            {
+                Assert.Equal(kept, player.Kept());
+                // the day's free sweep is used: the next costs 150 diamonds, more than a new player has
+                player.Act(p => p.Click("ButtonTower"));
+                player.Act(p => p.Click("UI_MorePlay/Btn1"));
+                player.Click("UI_Tower/Sweep");
+                player.Frames(5);
+                Assert.Contains("NotEnoughRealMoneyConsume", player.Lines("TipBox/Label").Single());
+            });
         }
     }
 }

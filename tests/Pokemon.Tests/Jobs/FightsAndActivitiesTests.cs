@@ -232,5 +232,28 @@ namespace Pokemon.Tests.Jobs
                 Assert.Empty(player.Lines("UI_MorePlay"));
             }
         }
+
+        [Fact]
+        public void TheLevelsLootAndStageOfFightsAreKeptAtTheNextLogin()
+        {
+            string kept = null;
+            _game.PlayTwice(player =>
+            {
+                player.Act(p => p.Click("UI_CountdwonGiftDetails/BtnExit"));
+                OpenStageMap(player);
+                player.Act(p => p.Click("FightMapItemPrefab(Clone)#1/FightBossButton"));
+                player.Act(p => p.Click("QucikFightButton"));
+                player.Act(p => p.Click("MessageBox/BtnOK"));
+                Assert.Contains("级升到了12级", player.Lines("QuickFightResultPage/Scroll View/Table/Text").Single());
+                kept = player.Kept();
+                Assert.Contains("Level=12 ", kept);
+                Assert.Contains("CurrentStageNum=2 ", kept);
+                Assert.Contains(" pm001:12 ", kept);
+            }, player =>
+            {
+                Assert.Contains("\"等级: 12\"", player.Lines("UI_MainMenu/LevelUILabel").Single());
+                Assert.Equal(kept, player.Kept());
+            });
+        }
     }
 }

@@ -1,4 +1,7 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityPlayer;
 using Xunit;
@@ -21,6 +24,40 @@ namespace Pokemon.Tests.Jobs
         public void Dispose()
         {
             Server.Stop();
+        }
+
+        /// <summary>
+        /// Plays FIRST as a new player (on the main menu) in a data folder of its own, quits, starts the game again with
+        /// that folder against the same server and plays AGAIN as the same player (the time away not counted: no
+        /// offline fights); the folder is deleted after.
+        /// </summary>
+        public void PlayTwice(Action<GamePlayer> first, Action<GamePlayer> again)
+        {
+            var dataDir = Path.Combine(Path.GetTempPath(), "again-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dataDir);
+            try
+            {
+                var name = AccountAndPlayerTests.NewPlayerName();
+                using (var player = GamePlayer.Boot(dataDir))
+                {
+                    player.RunUntilStable();
+                    player.Act(p => p.Click("btnEnterGame"));
+                    player.Act(p => p.Type("PlayerNameInput", name));
+                    player.Act(p => p.Click("CreatePlayerButton"));
+                    first(player);
+                }
+                Server.WithWorld(world => world.FindPlayerByName(Stubs.GameServer.GameServer.GamePath, name).Entity.LastActiveTime = DateTime.Now.AddHours(1));
+                using (var player = GamePlayer.Boot(dataDir))
+                {
+                    player.RunUntilStable();
+                    player.Act(p => p.Click("btnEnterGame"));
+                    again(player);
+                }
+            }
+            finally
+            {
+                Directory.Delete(dataDir, true);
+            }
         }
     }
 
@@ -56,6 +93,21 @@ namespace Pokemon.Tests.Jobs
         public static object CurrentPlayer(this GamePlayer player)
         {
             return player.Get(player.GameType("Dalnolio.Pokemon.ClientLibrary.Core.ClientApplication"), "Instance.CurrentPlayer");
+        }
+
+        /// <summary>
+        /// What the client's player holds, as one text to compare across logins: level, exp, moneys, stages, fight
+        /// points, items (id:count) and pokemons (template:level).
+        /// </summary>
+        public static string Kept(this GamePlayer player)
+        {
+            var current = player.CurrentPlayer();
+            Func<string, IEnumerable<object>> values = member => ((IDictionary)player.Get(current, member)).Values.Cast<object>();
+            var members = new[] { "Level", "Exp", "GameMoney", "RealMoney", "CurrentStageNum", "MaxStageNum", "FightPoint", "PlayerFightPoint" }
+                .Select(member => member + "=" + player.Get(current, member));
+            var items = values("ItemInventory.Items").Select(item => player.Get(item, "TemplateId") + ":" + player.Get(item, "Count"));
+            var pokemons = values("PokemonInventory.Pokemons").Select(pokemon => player.Get(pokemon, "TemplateId") + ":" + player.Get(pokemon, "Level"));
+            return string.Join(" ", members.Concat(items.OrderBy(s => s)).Concat(pokemons.OrderBy(s => s)));
         }
 
         /// <summary>The shown lines whose path contains <paramref name="part"/>.</summary>

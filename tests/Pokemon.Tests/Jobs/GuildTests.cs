@@ -224,6 +224,8 @@ namespace Pokemon.Tests.Jobs
         {
             using (var player = PlayerWithGuild(NewGuildName()))
             {
+                var name = (string)player.Get(player.CurrentPlayer(), "Name");
+                _game.Server.WithWorld(w => w.FindPlayerByName(Stubs.GameServer.GameServer.GamePath, name).Entity.RealMoney = 20);
                 player.Act(p => p.Click("btnDonate"));
                 Assert.Contains("今日剩余捐献次数:1", player.Lines("DonatePopup/Content/lblCountLeft").Single());
                 player.Act(p => p.Click("Content/btnDonate"));
@@ -289,6 +291,32 @@ namespace Pokemon.Tests.Jobs
             Assert.Equal(GameErrorCode.Success, GuildChecker.CheckGuildNameArgs("abcdef123456"));
             Assert.Equal(GameErrorCode.GuildNameLengthTooLong, GuildChecker.CheckGuildNameArgs("皮卡丘皮卡丘皮"));
             Assert.Equal(GameErrorCode.GuildNameContainSpecialSymbols, GuildChecker.CheckGuildNameArgs("ab cd"));
+        }
+
+        [Fact]
+        public void CreatingShortOfDiamondsAndJoiningBelowTheGuildsFightPointAreRefused()
+        {
+            var guildName = NewGuildName();
+            using (PlayerWithGuild(guildName))
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(AccountAndPlayerTests.NewPlayerName()))
+            {
+                var name = (string)player.Get(player.CurrentPlayer(), "Name");
+                _game.Server.WithWorld(w =>
+                {
+                    w.Guilds.Single(g => g.Entity.Name == guildName).Entity.JoinInFightPointLimit = 100000;
+                    return w.FindPlayerByName(Stubs.GameServer.GameServer.GamePath, name).Entity.RealMoney = 10;
+                });
+                player.Act(p => p.Click("ButtonBattlegroups"));
+                player.Act(p => p.Click("Footer/btnSearch"));
+                player.Act(p => p.Type("txtId", GuildULongId(guildName).ToString()));
+                Assert.Contains("战斗力不足，无法加入战团", TipAfterClick(player, "SearchGuild/Content/btnSearch"));
+
+                player.Act(p => p.Click("Footer/btnCreate"));
+                player.Act(p => p.Type("txtName", NewGuildName()));
+                Assert.Contains("NotEnoughRealMoney", TipAfterClick(player, "Content/btnCreate"));
+                Assert.Equal(10u, _game.Server.WithWorld(w => w.FindPlayerByName(Stubs.GameServer.GameServer.GamePath, name).Entity.RealMoney));
+                Assert.Single(_game.Server.WithWorld(w => w.Guilds.Where(g => g.MemberIds.Count > 0).Select(g => g.Entity.Name).ToList()), guildName);
+            }
         }
     }
 }

@@ -189,5 +189,23 @@ namespace Pokemon.Tests.Jobs
                 Assert.StartsWith("Code ", (string)player.Get(hud, "_memSize"));
             }
         }
+
+        [Fact]
+        public void ACdKeysGiftComesAsAMailWhoseAttachmentsAreKeptAtTheNextLogin()
+        {
+            string kept = null;
+            _game.PlayTwice(player =>
+            {
+                player.Act(p => p.Click("ButtonGift"));
+                player.Act(p => p.Type("iptCDKey", "pika2015"));
+                player.Act(p => p.Click("CdKeyPopup/Window/btnOk"));
+                player.Act(p => p.Click("ButtonMail"));
+                var line = player.Lines("WcieMails/Item").Single(l => l.Contains("/LblName") && l.Contains("礼包兑换"));
+                player.Act(p => p.Click(line.Substring(0, line.IndexOf("/LblName", StringComparison.Ordinal))));
+                player.Act(p => p.Click("DetailBox/BtnGetAll"));
+                kept = player.Kept();
+                Assert.Contains("GameMoney=12000 ", kept);
+            }, player => Assert.Equal(kept, player.Kept()));
+        }
     }
 }

@@ -156,6 +156,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("\"训练师之怒 LV.1\"", player.Lines("PlayerSkillEntry(Clone)#1/LblName").Single());
                 Assert.Equal(9000UL, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
                 Assert.Equal(1, ServerPlayer(name).Entity.PlayerSkills["skill101"]);
+                Assert.Equal(9000UL, ServerPlayer(name).Entity.GameMoney);
             }
         }
 
@@ -194,6 +195,7 @@ namespace Pokemon.Tests.Jobs
 
                 Assert.Contains("生命加成 +11", player.Lines("RefreshPage(Clone)/grdPlayerEquipmentAttribute/Entry0/lblProperty").Single());
                 Assert.Equal(9995UL, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
+                Assert.Equal(9995UL, ServerPlayer(name).Entity.GameMoney);
                 Assert.Equal(11, ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].RandomAttributes[FightAttributeTypes.Hp].BaseAttributeValue);
 
                 player.Act(p => p.Click("RefreshPage(Clone)/grdPlayerEquipmentAttribute/Entry0/chkSelect"));
@@ -338,6 +340,8 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("\"\"", player.Lines("JewelInlayPage(Clone)/grdJewels/Jewel1/lblName").Single());
                 Assert.Contains("\"点击钻孔\"", player.Lines("JewelInlayPage(Clone)/grdJewels/Jewel2/lblName").Single());
                 Assert.Equal(4, ClientItemCount(player, "item0157"));
+                Assert.Equal(4, ServerPlayer(name).Entity.ItemInventory.GetItemCount("item0157"));
+                Assert.Equal(9980UL, ServerPlayer(name).Entity.GameMoney);
                 var jewels = ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].JewelList;
                 Assert.Equal(new[] { true, true, false, false }, jewels.Values.OrderBy(j => j.Position).Select(j => j.IsOpened));
             }
@@ -403,6 +407,7 @@ namespace Pokemon.Tests.Jobs
 
                 Assert.Contains("\"红宝石(2级)\"", player.Lines("JewelLevelUpPage(Clone)/PlayerEquJewelData/lblName").Single());
                 Assert.Equal(17, ClientItemCount(player, "item0063"));
+                Assert.Equal(17, ServerPlayer(name).Entity.ItemInventory.GetItemCount("item0063"));
                 Assert.Equal("item0061", ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].JewelList[0].JewelItemId);
                 player.Act(p => p.Click("JewelLevelUpPage(Clone)/btnLevelup"));
                 player.Click("JewelLevelUpPage(Clone)/btnLevelup");
@@ -436,6 +441,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Equal(1, ClientItemCount(player, "item0061"));
                 Assert.Equal(1, ClientItemCount(player, "item0062"));
                 Assert.Equal(14, ClientItemCount(player, "item0063"));
+                Assert.Equal(new[] { 1, 1, 14 }, new[] { "item0061", "item0062", "item0063" }.Select(ServerPlayer(name).Entity.ItemInventory.GetItemCount));
                 player.Act(p => p.Click("JewelLevelUpPage(Clone)/btnLevelup"));
                 player.Click("JewelLevelUpPage(Clone)/btnLevelup");
                 player.Frames(5);
@@ -461,6 +467,7 @@ namespace Pokemon.Tests.Jobs
 
                 Assert.Equal(1, ClientItemCount(player, "item0061"));
                 Assert.Equal(24, ClientItemCount(player, "item0063"));
+                Assert.Equal(24, ServerPlayer(name).Entity.ItemInventory.GetItemCount("item0063"));
             }
         }
 
@@ -484,6 +491,30 @@ namespace Pokemon.Tests.Jobs
                 player.Frames(5);
                 Assert.Contains("无法扩充背包", player.Show());
             }
+        }
+
+        [Fact]
+        public void TheLevelledUpWeaponAndWhatItCostAreKeptAtTheNextLogin()
+        {
+            string kept = null;
+            Action<GamePlayer> openEnhancePage = player =>
+            {
+                player.Act(p => p.Click("ButtonTeam"));
+                player.Act(p => p.Click("Equipments/Item9/ItemBg"));
+                player.Act(p => p.Click("DetailPage(Clone)/BtnEnhanceGameObject"));
+            };
+            _game.PlayTwice(player =>
+            {
+                openEnhancePage(player);
+                player.Act(p => p.Click("EnhancePage(Clone)/IntensifyButton"));
+                kept = player.Kept();
+                Assert.Contains("GameMoney=9800 ", kept);
+            }, player =>
+            {
+                Assert.Equal(kept, player.Kept());
+                openEnhancePage(player);
+                Assert.Contains("\"LV1 木剑+1\"", player.Lines("EnhancePage(Clone)/EquipName").Single());
+            });
         }
     }
 }

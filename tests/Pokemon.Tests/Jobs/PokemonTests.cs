@@ -125,6 +125,7 @@ namespace Pokemon.Tests.Jobs
                 var server = ServerPlayer(name).Entity;
                 Assert.Equal(5, server.ItemInventory.GetItemCount("item0010"));
                 player.Set(player.CurrentPlayer(), "Level", (byte)10);
+                server.Level = 10;
                 player.Act(p => p.Click("BtnFeed"));
                 Assert.Equal(4, server.ItemInventory.GetItemCount("item0010"));
                 Assert.Equal(4, player.Invoke(player.Get(player.CurrentPlayer(), "ItemInventory"), "GetItemCount", "item0010"));
@@ -193,6 +194,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("\"9000\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
                 var server = ServerPlayer(name).Entity;
                 Assert.Equal(2, server.PokemonInventoryEntity.Pokemons[server.FightPokemons[0]].SkillLevels[0]);
+                Assert.Equal(9000UL, server.GameMoney);
 
                 Assert.Contains("0/2", player.Lines("UI_SkillLevelUp/Material/countbg/lblCount").Single());
                 Assert.NotEmpty(TipAfterClick(player, "UI_SkillLevelUp/BtnLevelUp"));
@@ -250,6 +252,33 @@ namespace Pokemon.Tests.Jobs
                 Assert.Equal(new[] { "pm001" }, list("TradeSprite"));
                 Assert.Equal(new[] { "pm001", "pm004" }, list("FromEvolution"));
             }
+        }
+
+        [Fact]
+        public void APotionsLevelAndTheGalleryOfAnEvolvedPokemonAreKeptAtTheNextLogin()
+        {
+            Func<GamePlayer, string> fed = player => string.Join(" ", player.Kept().Split(' ').Where(s => s.StartsWith("pm") || s.StartsWith("item0010")));
+            string kept = null;
+            _game.PlayTwice(player =>
+            {
+                player.Set(player.CurrentPlayer(), "Level", (byte)10);
+                ServerPlayer((string)player.Get(player.CurrentPlayer(), "Name")).Entity.Level = 10;
+                OpenFirstPokemonDetail(player);
+                for (var i = 0; i < 3; i++)
+                    player.Act(p => p.Click("BtnFeed"));
+                player.Act(p => p.Click("BtnEvolve"));
+                player.Act(p => p.Click("GridEvolutionBGs/Item0"));
+                player.Act(p => p.Click("WrapContent/Item0/Texture"));
+                player.Act(p => p.Click("btnEnvole"));
+                kept = fed(player);
+                Assert.Equal("item0010:2 pm002:6 pm004:5", kept);
+            }, player =>
+            {
+                Assert.Equal(kept, fed(player));
+                player.Act(p => p.Click("ButtonGallery"));
+                Assert.Contains("\"小火龙\"", player.Lines("Container/Item0/Name/lblName").Single());
+                Assert.Contains("\"火恐龙\"", player.Lines("Container/Item1/Name/lblName").Single());
+            });
         }
     }
 }

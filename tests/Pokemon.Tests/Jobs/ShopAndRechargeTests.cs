@@ -156,5 +156,18 @@ namespace Pokemon.Tests.Jobs
                 Assert.Equal(GameErrorCode.NotEnoughRealMoneyConsume, Code(player.Invoke(recharge, "CheckBuyVipBox", "vipbox02")));
             }
         }
+
+        [Fact]
+        public void WhatTheShopSoldIsKeptAtTheNextLogin()
+        {
+            string kept = null;
+            _game.PlayTwice(player =>
+            {
+                player.Act(p => p.Click("ButtonShop"));
+                player.Act(p => p.Click("Item0/BtnBuy"));
+                kept = player.Kept();
+                Assert.Contains(" item0001:4 ", kept);
+            }, player => Assert.Equal(kept, player.Kept()));
+        }
     }
 }
