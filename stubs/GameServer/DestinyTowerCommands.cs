@@ -116,7 +116,7 @@ namespace Stubs.GameServer
             var player = context.Player;
             var tower = Tower(player);
             var towerOperator = new DestinyTowerOperator(SharedEntityView<IDestinyTowerEntity>.Of(tower));
-            var playerOperator = World.PlayerOperator(player.Entity);
+            var playerOperator = context.World.PlayerOperator(player.Entity);
             var vip = context.World.Templates.Rows("Vip").FirstOrDefault(row => row.GetByte("level") == player.Entity.VipLevel);
             bool needBuySweepCount;
             var error = towerOperator.CheckCanSweepDestinyTower(playerOperator,

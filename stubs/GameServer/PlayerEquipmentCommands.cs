@@ -223,7 +223,7 @@ namespace Stubs.GameServer
             var equipment = request == null ? null : FindEquipment(player.Entity, request.Id);
             if (equipment == null)
                 return CommandContext.Fail<LevelUpPlayerEquipmentResponse>(GameErrorCode.CanNotFindPlayerEquipment);
-            var playerOperator = World.PlayerOperator(player.Entity);
+            var playerOperator = context.World.PlayerOperator(player.Entity);
             var equipmentOperator = new PlayerEquipmentOperator(equipment);
             var error = equipmentOperator.CheckCanLevelUpPlayerEquipment(playerOperator, player.Entity.ItemInventory);
             if (error != GameErrorCode.Success)
@@ -243,7 +243,7 @@ namespace Stubs.GameServer
             var request = context.RequestAs<SimpleStringRequest>();
             if (request == null || string.IsNullOrEmpty(request.Name))
                 return CommandContext.Fail<SimpleGameMoneyResponse>(GameErrorCode.ArgumentInvalid);
-            var playerOperator = World.PlayerOperator(player.Entity);
+            var playerOperator = context.World.PlayerOperator(player.Entity);
             ulong consumeGameMoney;
             var error = playerOperator.CanLearnPlayerSkill(request.Name, out consumeGameMoney);
             if (error != GameErrorCode.Success)
@@ -262,7 +262,7 @@ namespace Stubs.GameServer
             var request = context.RequestAs<LevelUpPlayerSkillRequest>();
             if (request == null || string.IsNullOrEmpty(request.SkillName))
                 return CommandContext.Fail<LevelUpPlayerSkillResponse>(GameErrorCode.ArgumentInvalid);
-            var playerOperator = World.PlayerOperator(player.Entity);
+            var playerOperator = context.World.PlayerOperator(player.Entity);
             while (!player.Entity.PlayerSkills.ContainsKey(request.SkillName) || player.Entity.PlayerSkills[request.SkillName] < request.RearchLevel)
             {
                 ulong consumeGameMoney;
@@ -310,7 +310,7 @@ namespace Stubs.GameServer
             var equipment = request == null ? null : FindEquipment(player.Entity, request.EquipmentId);
             if (equipment == null)
                 return CommandContext.Fail<RefreshPlayerEquipmentResponse>(GameErrorCode.CanNotFindPlayerEquipment);
-            var playerOperator = World.PlayerOperator(player.Entity);
+            var playerOperator = context.World.PlayerOperator(player.Entity);
             int lockedCount;
             var error = new PlayerEquipmentOperator(equipment).CheckCanRefreshPlayerEquipment(playerOperator, request.LockedAttributeTag, out lockedCount);
             if (error != GameErrorCode.Success)
@@ -507,7 +507,7 @@ namespace Stubs.GameServer
             var jewel = request == null ? null : JewelAt(player.Entity, request.EquipmentId, request.Position);
             if (jewel == null)
                 return CommandContext.Fail<SimpleGameMoneyResponse>(GameErrorCode.CanNotFindPlayerEquipment);
-            var playerOperator = World.PlayerOperator(player.Entity);
+            var playerOperator = context.World.PlayerOperator(player.Entity);
             var equipmentOperator = new PlayerEquipmentOperator(FindEquipment(player.Entity, request.EquipmentId));
             uint realMoneyCost;
             var error = equipmentOperator.CheckCanDrillPlayerEquipment(playerOperator, request.Position, player.Entity.ItemInventory, out realMoneyCost);
@@ -564,7 +564,7 @@ namespace Stubs.GameServer
             if (jewel == null || string.IsNullOrEmpty(jewel.JewelItemId))
                 return CommandContext.Fail<LevelUpEquippedJewelResponse>(GameErrorCode.CanNotFindPlayerEquipment);
             var equipment = FindEquipment(player.Entity, request.EquipmentId);
-            var playerOperator = World.PlayerOperator(player.Entity);
+            var playerOperator = context.World.PlayerOperator(player.Entity);
             var equipmentOperator = new PlayerEquipmentOperator(equipment);
             var error = equipmentOperator.CheckCanLevelUpEquippedJewel(playerOperator, player.Entity.ItemInventory, request.Position);
             if (error != GameErrorCode.Success)
@@ -583,8 +583,8 @@ namespace Stubs.GameServer
             var request = context.RequestAs<SimpleTemplateIdRequest>();
             if (request == null || context.World.Templates.Find("PokemonItem", request.TemplateId) == null)
                 return CommandContext.Fail<LevelUpJewelResponse>(GameErrorCode.ArgumentInvalid);
-            var playerOperator = World.PlayerOperator(player.Entity);
-            var itemOperator = World.ItemOperator(player.Entity);
+            var playerOperator = context.World.PlayerOperator(player.Entity);
+            var itemOperator = context.World.ItemOperator(player.Entity);
             var error = itemOperator.CheckCanLevelUpJewel(playerOperator, request.TemplateId);
             if (error != GameErrorCode.Success)
                 return CommandContext.Fail<LevelUpJewelResponse>(error);
@@ -601,8 +601,8 @@ namespace Stubs.GameServer
             var request = context.RequestAs<DisassembleJewelRequest>();
             if (request == null || context.World.Templates.Find("PokemonItem", request.JewelItemId) == null)
                 return CommandContext.Fail<DisassembleJewelResponse>(GameErrorCode.ArgumentInvalid);
-            var playerOperator = World.PlayerOperator(player.Entity);
-            var itemOperator = World.ItemOperator(player.Entity);
+            var playerOperator = context.World.PlayerOperator(player.Entity);
+            var itemOperator = context.World.ItemOperator(player.Entity);
             var error = itemOperator.CheckCanDisassembleJewel(playerOperator, request.JewelItemId, request.Count);
             if (error != GameErrorCode.Success)
                 return CommandContext.Fail<DisassembleJewelResponse>(error);

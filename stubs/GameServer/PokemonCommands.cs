@@ -230,8 +230,8 @@ namespace Stubs.GameServer
             var request = context.RequestAs<LearnOrLevelUpSkillRequest>();
             var pokemon = request == null ? null : FindPokemon(context.Player, request.PokemonId);
             if (pokemon == null) return CommandContext.Fail<LevelUpSkillResponse>(GameErrorCode.PokemonNotFound);
-            var pokemonOperator = World.PokemonOperator(pokemon);
-            var playerOperator = World.PlayerOperator(context.Player.Entity);
+            var pokemonOperator = context.World.PokemonOperator(pokemon);
+            var playerOperator = context.World.PlayerOperator(context.Player.Entity);
             var items = context.Player.Entity.ItemInventory;
             var error = pokemonOperator.CanLevelUpSkill(request.SlotKey, items, playerOperator, DateTime.Now);
             if (error != GameErrorCode.Success) return CommandContext.Fail<LevelUpSkillResponse>(error);
@@ -253,14 +253,14 @@ namespace Stubs.GameServer
             var pokemon = request == null ? null : FindPokemon(context.Player, request.Id);
             if (pokemon == null) return CommandContext.Fail<EatExpPotionResponse>(GameErrorCode.PokemonNotFound);
             var items = context.Player.Entity.ItemInventory;
-            var pokemonOperator = World.PokemonOperator(pokemon);
+            var pokemonOperator = context.World.PokemonOperator(pokemon);
             foreach (var potion in request.ExpPotions ?? new Dictionary<string, int>())
             {
                 var error = pokemonOperator.CanEatExperiencePotion(context.Player.Entity, potion.Key, items, potion.Value, DateTime.Now);
                 if (error != GameErrorCode.Success) return CommandContext.Fail<EatExpPotionResponse>(error);
                 int detaPlayerFightPoint, detaPlayerDefenseFightPoint, detaExp;
                 byte detaLevel;
-                pokemonOperator.EatExperiencePotion(World.PlayerOperator(context.Player.Entity), potion.Key, items,
+                pokemonOperator.EatExperiencePotion(context.World.PlayerOperator(context.Player.Entity), potion.Key, items,
                     out detaPlayerFightPoint, out detaPlayerDefenseFightPoint, out detaExp, out detaLevel, potion.Value);
             }
             context.World.Recount(context.Player);

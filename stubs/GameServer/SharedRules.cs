@@ -82,30 +82,42 @@ namespace Stubs.GameServer
 
     public sealed partial class World
     {
-        /// <summary>
-        /// Gives the shared operators (static) their templates and level tables (PlayerLevelUp.xml, PokemonLevelUp.xml);
-        /// their core setting is World.xml's, set once it is read.
-        /// </summary>
+        private SharedTemplates _sharedTemplates;
+        private CoreSettingEntity _sharedCoreSetting;
+
+        /// <summary>Reads the templates of the shared operators and their level tables (PlayerLevelUp.xml, PokemonLevelUp.xml).</summary>
         private void InitSharedRules()
         {
-            var templates = new SharedTemplates(Templates.Directory);
-            OperatorBase.TemplateManager = templates;
-            PlayerConfig.SetPlayerConfig(templates.All<PlayerLevelUpTemplate>().Values.Cast<PlayerLevelUpTemplate>().ToList());
-            PokemonConfig.SetPokemonConfig(templates.All<PokemonLevelUpTemplate>().Values.Cast<PokemonLevelUpTemplate>().ToList());
+            _sharedTemplates = new SharedTemplates(Templates.Directory);
+            PlayerConfig.SetPlayerConfig(_sharedTemplates.All<PlayerLevelUpTemplate>().Values.Cast<PlayerLevelUpTemplate>().ToList());
+            PokemonConfig.SetPokemonConfig(_sharedTemplates.All<PokemonLevelUpTemplate>().Values.Cast<PokemonLevelUpTemplate>().ToList());
         }
 
-        public static PlayerOperator PlayerOperator(PlayerEntity entity)
+        /// <summary>
+        /// Gives the shared operators (static: what else runs in the process may have set them) this world's templates
+        /// and core setting (World.xml's).
+        /// </summary>
+        private void UseSharedRules()
         {
+            OperatorBase.TemplateManager = _sharedTemplates;
+            OperatorBase.CoreSetting = _sharedCoreSetting ?? (_sharedCoreSetting = NewCoreSetting(null));
+        }
+
+        public PlayerOperator PlayerOperator(PlayerEntity entity)
+        {
+            UseSharedRules();
             return new PlayerOperator(SharedEntityView<IPlayerEntity>.Of(entity), SharedEntityView<IBasePlayerEntity>.Of(entity));
         }
 
-        public static ItemOperator ItemOperator(PlayerEntity entity)
+        public ItemOperator ItemOperator(PlayerEntity entity)
         {
+            UseSharedRules();
             return new ItemOperator(SharedEntityView<IItemInventoryEntity>.Of(entity.ItemInventory));
         }
 
-        public static PokemonOperator PokemonOperator(PokemonEntity pokemon)
+        public PokemonOperator PokemonOperator(PokemonEntity pokemon)
         {
+            UseSharedRules();
             return new PokemonOperator(SharedEntityView<IPokemonEntity>.Of(pokemon));
         }
 
@@ -163,7 +175,7 @@ namespace Stubs.GameServer
                 attribute.Hp += (uint)hp; attribute.Attack += (uint)attack; attribute.Defense += (uint)defense;
                 attribute.SpAtk += (uint)spAtk; attribute.SpDef += (uint)spDef; attribute.Speed += (uint)speed;
             };
-            foreach (var level in ((SharedTemplates)OperatorBase.TemplateManager).All<PlayerLevelUpTemplate>().Values.Cast<PlayerLevelUpTemplate>())
+            foreach (var level in _sharedTemplates.All<PlayerLevelUpTemplate>().Values.Cast<PlayerLevelUpTemplate>())
                 if (level.Level < entity.Level)
                     add(level.Hp, level.Attack, level.Defense, level.SpAtk, level.SpDef, level.Speed);
             foreach (var equipment in entity.PlayerEquipments.Values)

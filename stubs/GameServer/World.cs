@@ -121,7 +121,6 @@ namespace Stubs.GameServer
             Announcement = string.Empty;
             InitSharedRules();
             ReadSeed();
-            Dalnolio.Pokemon.ServerClientShared.Core.OperatorBase.CoreSetting = NewCoreSetting(null);
         }
 
         public TemplateData Templates { get; private set; }

@@ -27,6 +27,11 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("UI_Tower/Fight"));
                 Assert.Contains("第2层", player.Lines("UI_Tower/TittleTowerLayer").Single());
                 Assert.Contains("第1层奖励", player.Lines("UI_Tower/Scroll View/Label").Single());
+                var fights = (System.Collections.IList)player.Get(player.CurrentPlayer(), "FightResultInfos");
+                var enemies = (System.Collections.IList)player.Get(fights[fights.Count - 1], "FightRecord.EnemyFightPokemonsInfos");
+                Assert.Equal("icon_pm018", player.Get(enemies[0], "AvatarId"));
+                var name = (string)player.Get(player.CurrentPlayer(), "Name");
+                Assert.Equal(5 + 1, _game.Server.WithWorld(w => w.FindPlayerByName(Stubs.GameServer.GameServer.GamePath, name).Entity.ItemInventory.GetItemCount("item0010")));
             }
         }
 

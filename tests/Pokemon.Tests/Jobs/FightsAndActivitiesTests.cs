@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityPlayer;
 using Xunit;
@@ -122,42 +121,20 @@ namespace Pokemon.Tests.Jobs
         [Fact]
         public void APlayerBackAfterAnHourSeesTheFightsOfTheTimeAway()
         {
-            var dataDir = Path.Combine(Path.GetTempPath(), "offline-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dataDir);
-            try
+            _game.PlayTwice(player => { }, player =>
             {
-                var name = AccountAndPlayerTests.NewPlayerName();
-                using (var player = GamePlayer.Boot(dataDir))
-                {
-                    player.RunUntilStable();
-                    player.Act(p => p.Click("btnEnterGame"));
-                    player.Act(p => p.Type("PlayerNameInput", name));
-                    player.Act(p => p.Click("CreatePlayerButton"));
-                }
-                _game.Server.WithWorld(world =>
-                {
-                    var entity = world.Players.Single(p => p.Entity.Name == name).Entity;
-                    entity.FinishAwardProcess = true;
-                    entity.LastActiveTime = DateTime.Now.AddHours(-1);
-                    return entity;
-                });
-                using (var player = GamePlayer.Boot(dataDir))
-                {
-                    player.RunUntilStable();
-                    player.Act(p => p.Click("btnEnterGame"));
-                    var text = player.Lines("UI_OffLineFight/TextContent").Single();
-                    Assert.Contains("1小时", text);
-                    Assert.Contains("战斗了 [0cd5ed]360[-] 次", text);
-                    Assert.Contains("获得金币： [0cd5ed]7200[-]", text);
-                    Assert.Contains("\"17200\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
-                    player.Act(p => p.Click("UI_OffLineFight/EnterButton"));
-                    Assert.Empty(player.Lines("UI_OffLineFight"));
-                }
-            }
-            finally
+                var text = player.Lines("UI_OffLineFight/TextContent").Single();
+                Assert.Contains("1小时", text);
+                Assert.Contains("战斗了 [0cd5ed]360[-] 次", text);
+                Assert.Contains("获得金币： [0cd5ed]7200[-]", text);
+                Assert.Contains("\"17200\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
+                player.Act(p => p.Click("UI_OffLineFight/EnterButton"));
+                Assert.Empty(player.Lines("UI_OffLineFight"));
+            }, entity =>
             {
-                Directory.Delete(dataDir, true);
-            }
+                entity.FinishAwardProcess = true;
+                entity.LastActiveTime = DateTime.Now.AddHours(-1);
+            });
         }
 
         [Fact]

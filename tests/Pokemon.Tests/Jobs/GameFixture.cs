@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
 using UnityPlayer;
 using Xunit;
 
@@ -28,10 +29,10 @@ namespace Pokemon.Tests.Jobs
 
         /// <summary>
         /// Plays FIRST as a new player (on the main menu) in a data folder of its own, quits, starts the game again with
-        /// that folder against the same server and plays AGAIN as the same player (the time away not counted: no
-        /// offline fights); the folder is deleted after.
+        /// that folder against the same server and plays AGAIN as the same player; the folder is deleted after. AWAY
+        /// changes the server's player in between (by default the time away is not counted: no offline fights).
         /// </summary>
-        public void PlayTwice(Action<GamePlayer> first, Action<GamePlayer> again)
+        public void PlayTwice(Action<GamePlayer> first, Action<GamePlayer> again, Action<PlayerEntity> away = null)
         {
             var dataDir = Path.Combine(Path.GetTempPath(), "again-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dataDir);
@@ -46,7 +47,12 @@ namespace Pokemon.Tests.Jobs
                     player.Act(p => p.Click("CreatePlayerButton"));
                     first(player);
                 }
-                Server.WithWorld(world => world.FindPlayerByName(Stubs.GameServer.GameServer.GamePath, name).Entity.LastActiveTime = DateTime.Now.AddHours(1));
+                Server.WithWorld(world =>
+                {
+                    var entity = world.FindPlayerByName(Stubs.GameServer.GameServer.GamePath, name).Entity;
+                    (away ?? (e => e.LastActiveTime = DateTime.Now.AddHours(1)))(entity);
+                    return entity;
+                });
                 using (var player = GamePlayer.Boot(dataDir))
                 {
                     player.RunUntilStable();

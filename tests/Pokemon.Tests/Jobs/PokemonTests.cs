@@ -164,6 +164,7 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("NormalTrainResultButtons/BtnSave"));
                 var shownHp = player.Lines("UI_PokemonTrain/Bg/Item1/Label1").Single();
                 Assert.Contains("\"" + pokemon.EffortAttributes.Hp + "\"", shownHp);
+                Assert.Contains("\"" + server.TotalFightPoint + "\"", player.Lines("UI_MainMenu/LblFightPoint").Single());
 
                 Assert.Contains("VipNotAllowRefreshPokemon", TipAfterClick(player, "BtnRare"));
                 Assert.Equal(100u, server.RealMoney);

@@ -119,6 +119,8 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("\"90\"", player.Lines("UI_MainMenu/DiamondUILabel").Single());
                 Assert.Contains("(disabled)", player.Lines("_uiVip/BtnBuyBoxUIButton").Single());
                 Assert.Equal(2 + 3, player.Invoke(player.Get(player.CurrentPlayer(), "ItemInventory"), "GetItemCount", "item0001"));
+                var name = (string)player.Get(player.CurrentPlayer(), "Name");
+                Assert.Equal(2 + 3, _game.Server.WithWorld(w => w.FindPlayerByName(Stubs.GameServer.GameServer.GamePath, name).Entity.ItemInventory.GetItemCount("item0001")));
             }
         }
 

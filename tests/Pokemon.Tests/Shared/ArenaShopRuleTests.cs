@@ -9,6 +9,8 @@ using Xunit;
 
 namespace Pokemon.Tests.Shared
 {
+    // the operators' statics it sets are the game server's too: not beside the game's tests
+    [Collection("game")]
     public class ArenaShopRuleTests
     {
         private sealed class Arena : IArenaEntity
