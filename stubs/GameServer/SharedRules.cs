@@ -83,7 +83,6 @@ namespace Stubs.GameServer
     public sealed partial class World
     {
         private SharedTemplates _sharedTemplates;
-        private CoreSettingEntity _sharedCoreSetting;
 
         /// <summary>Reads the templates of the shared operators and their level tables (PlayerLevelUp.xml, PokemonLevelUp.xml).</summary>
         private void InitSharedRules()
@@ -100,7 +99,7 @@ namespace Stubs.GameServer
         private void UseSharedRules()
         {
             OperatorBase.TemplateManager = _sharedTemplates;
-            OperatorBase.CoreSetting = _sharedCoreSetting ?? (_sharedCoreSetting = NewCoreSetting(null));
+            OperatorBase.CoreSetting = NewCoreSetting(null);
         }
 
         public PlayerOperator PlayerOperator(PlayerEntity entity)
