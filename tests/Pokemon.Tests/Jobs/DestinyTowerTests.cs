@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using UnityPlayer;
 using Xunit;
 
 namespace Pokemon.Tests.Jobs
@@ -6,8 +8,11 @@ namespace Pokemon.Tests.Jobs
     [Collection("game")]
     public class DestinyTowerTests
     {
+        private readonly GameFixture _game;
+
         public DestinyTowerTests(GameFixture game)
         {
+            _game = game;
         }
 
         [Fact]
@@ -26,10 +31,41 @@ namespace Pokemon.Tests.Jobs
                 // the strip: the layer reached is open, the next still dark
                 Assert.DoesNotContain("TowerLayers/Layer2/IconBlackBg", player.Show(true));
                 Assert.Contains("TowerLayers/Layer3/IconBlackBg", player.Show(true));
+                var fights = (System.Collections.IList)player.Get(player.CurrentPlayer(), "FightResultInfos");
+                var enemies = (System.Collections.IList)player.Get(fights[fights.Count - 1], "FightRecord.EnemyFightPokemonsInfos");
+                Assert.Equal("icon_pm018", player.Get(enemies[0], "AvatarId"));
+                var name = (string)player.Get(player.CurrentPlayer(), "Name");
+                Assert.Equal(5 + 1, _game.Server.WithWorld(w => w.FindPlayerByName(Stubs.GameServer.GameServer.GamePath, name).Entity.ItemInventory.GetItemCount("item0010")));
 
                 player.Act(p => p.Click("UI_Tower/AutoFight"));
                 Assert.Contains("VIP等级达到1后开启自动挑战", player.Lines("MessageBox/Message").Single());
             }
+        }
+
+        [Fact]
+        public void TheTowersDropsAndTheDaysFreeSweepAreKeptAtTheNextLogin()
+        {
+            string kept = null;
+            _game.PlayTwice(player =>
+            {
+                var name = (string)player.Get(player.CurrentPlayer(), "Name");
+                _game.Server.WithWorld(w => w.FindPlayerByName(Stubs.GameServer.GameServer.GamePath, name).DestinyTowerLayer = 11);
+                player.Act(p => p.Click("ButtonTower"));
+                player.Act(p => p.Click("UI_MorePlay/Btn1"));
+                player.Act(p => p.Click("UI_Tower/Sweep"));
+                Assert.Empty(player.Lines("MessageBox/Message"));
+                kept = player.Kept();
+                Assert.Contains(" item0010:13 ", kept);
+            }, player =>
+            {
+                Assert.Equal(kept, player.Kept());
+                // the day's free sweep is used: the next costs 150 diamonds, more than a new player has
+                player.Act(p => p.Click("ButtonTower"));
+                player.Act(p => p.Click("UI_MorePlay/Btn1"));
+                player.Click("UI_Tower/Sweep");
+                player.Frames(5);
+                Assert.Contains("NotEnoughRealMoneyConsume", player.Lines("TipBox/Label").Single());
+            });
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityPlayer;
 using Xunit;
@@ -124,42 +123,20 @@ namespace Pokemon.Tests.Jobs
         [Fact]
         public void APlayerBackAfterAnHourSeesTheFightsOfTheTimeAway()
         {
-            var dataDir = Path.Combine(Path.GetTempPath(), "offline-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dataDir);
-            try
+            _game.PlayTwice(player => { }, player =>
             {
-                var name = AccountAndPlayerTests.NewPlayerName();
-                using (var player = GamePlayer.Boot(dataDir))
-                {
-                    player.RunUntilStable();
-                    player.Act(p => p.Click("btnEnterGame"));
-                    player.Act(p => p.Type("PlayerNameInput", name));
-                    player.Act(p => p.Click("CreatePlayerButton"));
-                }
-                _game.Server.WithWorld(world =>
-                {
-                    var entity = world.Players.Single(p => p.Entity.Name == name).Entity;
-                    entity.FinishAwardProcess = true;
-                    entity.LastActiveTime = DateTime.Now.AddHours(-1);
-                    return entity;
-                });
-                using (var player = GamePlayer.Boot(dataDir))
-                {
-                    player.RunUntilStable();
-                    player.Act(p => p.Click("btnEnterGame"));
-                    var text = player.Lines("UI_OffLineFight/TextContent").Single();
-                    Assert.Contains("1小时", text);
-                    Assert.Contains("战斗了 [0cd5ed]360[-] 次", text);
-                    Assert.Contains("获得金币： [0cd5ed]7200[-]", text);
-                    Assert.Contains("\"17200\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
-                    player.Act(p => p.Click("UI_OffLineFight/EnterButton"));
-                    Assert.Empty(player.Lines("UI_OffLineFight"));
-                }
-            }
-            finally
+                var text = player.Lines("UI_OffLineFight/TextContent").Single();
+                Assert.Contains("1小时", text);
+                Assert.Contains("战斗了 [0cd5ed]360[-] 次", text);
+                Assert.Contains("获得金币： [0cd5ed]7200[-]", text);
+                Assert.Contains("\"17200\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
+                player.Act(p => p.Click("UI_OffLineFight/EnterButton"));
+                Assert.Empty(player.Lines("UI_OffLineFight"));
+            }, entity =>
             {
-                Directory.Delete(dataDir, true);
-            }
+                entity.FinishAwardProcess = true;
+                entity.LastActiveTime = DateTime.Now.AddHours(-1);
+            });
         }
 
         [Fact]
@@ -233,6 +210,29 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("UI_MorePlay/BtnClose"));
                 Assert.Empty(player.Lines("UI_MorePlay"));
             }
+        }
+
+        [Fact]
+        public void TheLevelsLootAndStageOfFightsAreKeptAtTheNextLogin()
+        {
+            string kept = null;
+            _game.PlayTwice(player =>
+            {
+                player.Act(p => p.Click("UI_CountdwonGiftDetails/BtnExit"));
+                OpenStageMap(player);
+                player.Act(p => p.Click("FightMapItemPrefab(Clone)#1/FightBossButton"));
+                player.Act(p => p.Click("QucikFightButton"));
+                player.Act(p => p.Click("MessageBox/BtnOK"));
+                Assert.Contains("级升到了12级", player.Lines("QuickFightResultPage/Scroll View/Table/Text").Single());
+                kept = player.Kept();
+                Assert.Contains("Level=12 ", kept);
+                Assert.Contains("CurrentStageNum=2 ", kept);
+                Assert.Contains(" pm001:12 ", kept);
+            }, player =>
+            {
+                Assert.Contains("\"等级: 12\"", player.Lines("UI_MainMenu/LevelUILabel").Single());
+                Assert.Equal(kept, player.Kept());
+            });
         }
     }
 }

@@ -138,6 +138,8 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("\"1\"", player.Lines("_uiVip/VipUILabel").Single());
                 Assert.Empty(player.Lines("BtnBuyBoxUIButton"));
                 Assert.Equal(2 + 3, player.Invoke(player.Get(player.CurrentPlayer(), "ItemInventory"), "GetItemCount", "item0001"));
+                var name = (string)player.Get(player.CurrentPlayer(), "Name");
+                Assert.Equal(2 + 3, _game.Server.WithWorld(w => w.FindPlayerByName(Stubs.GameServer.GameServer.GamePath, name).Entity.ItemInventory.GetItemCount("item0001")));
 
                 player.Act(p => p.Click("UI_RechargeVip/BtnClose"));
                 player.Act(p => p.Click("ButtonPet"));
@@ -180,6 +182,19 @@ namespace Pokemon.Tests.Jobs
                 Assert.Equal(GameErrorCode.TodayBuyGameMoneyOverVipLevelLimit, Code(player.Invoke(shop, "CheckCanBuyGameMoney", (byte)9)));
                 Assert.Equal(GameErrorCode.NotEnoughRealMoneyConsume, Code(player.Invoke(recharge, "CheckBuyVipBox", "vipbox02")));
             }
+        }
+
+        [Fact]
+        public void WhatTheShopSoldIsKeptAtTheNextLogin()
+        {
+            string kept = null;
+            _game.PlayTwice(player =>
+            {
+                player.Act(p => p.Click("ButtonShop"));
+                player.Act(p => p.Click("Item0/BtnBuy"));
+                kept = player.Kept();
+                Assert.Contains(" item0001:4 ", kept);
+            }, player => Assert.Equal(kept, player.Kept()));
         }
     }
 }
