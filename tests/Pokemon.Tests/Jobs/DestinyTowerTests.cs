@@ -62,9 +62,8 @@ namespace Pokemon.Tests.Jobs
                 // the day's free sweep is used: the next costs 150 diamonds, more than a new player has
                 player.Act(p => p.Click("ButtonTower"));
                 player.Act(p => p.Click("UI_MorePlay/Btn1"));
-                player.Click("UI_Tower/Sweep");
-                player.Frames(5);
-                Assert.Contains("NotEnoughRealMoneyConsume", player.Lines("TipBox/Label").Single());
+                player.Act(p => p.Click("UI_Tower/Sweep"));
+                Assert.Contains("是否话费150钻石", player.Lines("MessageBox/Message").Single());
             });
         }
     }
