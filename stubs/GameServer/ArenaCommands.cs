@@ -3,6 +3,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml;
+using Dalnolio.Pokemon.ServerClientShared.Core;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Entities;
 using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
@@ -47,6 +49,8 @@ namespace Stubs.GameServer
         /// A fight with one of the offered places (PlayerArenaNotFound otherwise). The stand-in runs no fight: the
         /// attacker wins, and takes the enemy's rank where it is better. Both sides get a record. A fight beyond the
         /// free ones of the day is one bought: it costs the BuyFightCountCost diamonds the client asked the player for.
+        /// A won fight gives the honor of the shared ArenaOperator.CalculateHonor for the enemy's rank and the minutes
+        /// since the player's last fight (or its entering the arena).
         /// </summary>
         private static ResponseBodyBase FightWithPlayer(CommandContext context)
         {
@@ -72,6 +76,7 @@ namespace Stubs.GameServer
                 SetRank(enemy, rank);
                 SetRank(place, enemyRank);
             }
+            var minutes = (now - place.Arena.LastFightTime).TotalMinutes;
             place.Arena.LastFightTime = now;
             var setting = world.NewCoreSetting(null);
             if (place.Arena.FightCountOfToday < setting.MaxFreeFightWithPlayerCount)
@@ -86,6 +91,8 @@ namespace Stubs.GameServer
             enemy.Records.Add(new ArenaRecord { At = now, Entity = Record(BasePlayer(world, place), false, false, enemyRank, world.ArenaRankOf(enemy)) });
 
             var fight = FightRecords.Won(world, player, enemyEntity.Name, 0, EnemyFightInfos(world, enemy));
+            if (fight.Win)
+                place.Arena.Honor += ArenaOperator.CalculateHonor(enemyRank, minutes);
 
             var response = new FightWithPlayerResponse
             {
@@ -119,7 +126,11 @@ namespace Stubs.GameServer
             return response;
         }
 
-        /// <summary>The settling time's request: answered for a player who has an arena rank (NoArenaRank otherwise).</summary>
+        /// <summary>
+        /// The settling time's request: a player who has an arena rank (NoArenaRank otherwise) gets, once per settling
+        /// (AwardHasReceived), the ArenaDaily.xml row of its rank (NoAward if none) by mail: its diamonds, honor and the
+        /// item of the week day.
+        /// </summary>
         private static ResponseBodyBase GetRankAward(CommandContext context)
         {
             if (!context.RequireAccount())
@@ -127,6 +138,35 @@ namespace Stubs.GameServer
             var player = context.Player;
             if (player == null || context.World.ArenaRanking.All(p => p.Player != player))
                 return CommandContext.Fail<ErrorCodeResponse>(GameErrorCode.NoArenaRank);
+            var place = context.World.ArenaPlaceOf(player);
+            var now = DateTime.Now;
+            var settled = now.Date.AddHours(context.World.NewCoreSetting(null).ArenaRankSettlingClock);
+            if (settled > now)
+                settled = settled.AddDays(-1);
+            if (place.LastRankAwardTime >= settled)
+                return CommandContext.Fail<ErrorCodeResponse>(GameErrorCode.AwardHasReceived);
+            var rank = context.World.ArenaRankOf(place);
+            var row = context.World.Templates.Rows("ArenaDaily").FirstOrDefault(r =>
+                r.GetInt64("arenaranklowerlimit") <= rank && rank <= r.GetInt64("arenarankupperlimit"));
+            if (row == null)
+                return CommandContext.Fail<ErrorCodeResponse>(GameErrorCode.NoAward);
+            place.LastRankAwardTime = now;
+            var mail = new MailEntity
+            {
+                Id = context.World.NextMailId(),
+                Title = "竞技场排名奖励",
+                Content = "竞技场排名第" + rank + "名的每日奖励。",
+                Sender = "系统",
+                SenderType = SenderType.Server,
+                MailType = "System",
+                SendTime = now,
+                RealMoney = (uint)row.GetInt64("realmoney"),
+                Honor = (uint)row.GetInt64("honor")
+            };
+            var item = row.Element.SelectSingleNode("AwardsByWeekDay/Item[@weekday='" + (int)now.DayOfWeek + "']") as XmlElement;
+            if (item != null)
+                mail.Items[item.GetAttribute("itemid")] = new TemplateWithCount { TemplateId = item.GetAttribute("itemid"), Count = int.Parse(item.GetAttribute("itemcount")) };
+            player.Mails.Add(mail);
             return new ErrorCodeResponse { Result = GameErrorCode.Success };
         }
 

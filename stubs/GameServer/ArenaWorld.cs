@@ -27,6 +27,9 @@ namespace Stubs.GameServer
         public ArenaShopEntity Shop { get; set; }
         public List<ArenaRecord> Records { get; set; }
 
+        /// <summary>When the player last got the daily rank award (ArenaCommands).</summary>
+        public DateTime LastRankAwardTime { get; set; }
+
         public Guid Id
         {
             get { return Player != null ? Player.Id : Robot.Id; }
@@ -60,6 +63,9 @@ namespace Stubs.GameServer
 
         public Dictionary<Guid, int> MaxPoint { get; set; }
         public DateTime LastPvpTime { get; set; }
+
+        /// <summary>The turn up to which the robots have fought the player (MagnificentMatchCommands).</summary>
+        public int RobotPvpTurn { get; set; }
     }
 
     public sealed partial class World
@@ -144,7 +150,7 @@ namespace Stubs.GameServer
                 return place;
             var arena = ArenaEntity.CreateForNet();
             arena.Honor = NewArenaHonor;
-            arena.LastFightTime = DateTime.MinValue;
+            arena.LastFightTime = DateTime.Now;
             place = new ArenaPlace { Player = player, Arena = arena, Records = new List<ArenaRecord>() };
             _arenaRanking.Add(place);
             player.Entity.ArenaRank = _arenaRanking.Count;

@@ -87,7 +87,7 @@ namespace Stubs.GameServer
 
         /// <summary>
         /// Opens COUNT boxes of the TreasureBox.xml row whose treasureboxid the request names: takes the boxes and the
-        /// keys (diamonds for the keys missing), and drops the row's first lootcount loot items, one each per box.
+        /// keys (diamonds for the keys missing), and drops lootcount loot items drawn from the row's list, one each per box.
         /// </summary>
         private static ResponseBodyBase OpenTreasureBox(CommandContext context)
         {
@@ -110,11 +110,15 @@ namespace Stubs.GameServer
             Take(entity, request.TemplateId, request.Count);
 
             var response = new OpenTreasureBoxResponse { Result = GameErrorCode.Success };
-            foreach (var lootId in Split(box.Get("lootitemsstr")).Take(box.GetInt32("lootcount", 1)))
-            {
-                response.Items[lootId] = new TemplateWithCount { TemplateId = lootId, Count = request.Count };
-                entity.ItemInventory.AddItem(lootId, request.Count);
-            }
+            for (var i = 0; i < request.Count; i++)
+                foreach (var lootId in context.World.DrawDistinct(Split(box.Get("lootitemsstr")), box.GetInt32("lootcount", 1)))
+                {
+                    TemplateWithCount dropped;
+                    if (!response.Items.TryGetValue(lootId, out dropped))
+                        response.Items[lootId] = dropped = new TemplateWithCount { TemplateId = lootId, Count = 0 };
+                    dropped.Count++;
+                    entity.ItemInventory.AddItem(lootId, 1);
+                }
             return response;
         }
 
@@ -160,10 +164,9 @@ namespace Stubs.GameServer
             var entity = player.Entity;
             Take(entity, request.TemplateId, request.Count);
             var response = new OpenPokemonEggResponse { Result = GameErrorCode.Success };
-            var random = new Random();
             for (var i = 0; i < request.Count * Math.Max(1, egg.GetInt32("lootcount", 1)); i++)
             {
-                response.Pokemons.Add(context.World.AddNewPokemon(entity, loot[random.Next(loot.Length)], 1));
+                response.Pokemons.Add(context.World.AddNewPokemon(entity, loot[context.World.Random.Next(loot.Length)], 1));
             }
             return response;
         }

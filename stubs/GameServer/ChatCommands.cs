@@ -48,7 +48,7 @@ namespace Stubs.GameServer
 
         /// <summary>
         /// The messages sent since the player's last poll that reach the player: those of its server, on the
-        /// guild channel its guild's, on the private channel those to or from it (at most the last 50).
+        /// guild channel its guild's, on the private channel those to or from it, none from its blacklist (at most the last 50).
         /// </summary>
         private static ResponseBodyBase GetChatMessageList(CommandContext context)
         {
@@ -68,7 +68,8 @@ namespace Stubs.GameServer
         private static bool Reaches(World world, MessageEntity message, PlayerState player)
         {
             var sender = world.FindPlayer(message.Sender.Id);
-            if (sender != null && !string.Equals(sender.ServerPath, player.ServerPath, StringComparison.OrdinalIgnoreCase))
+            if (sender != null && !string.Equals(sender.ServerPath, player.ServerPath, StringComparison.OrdinalIgnoreCase)
+                || player.Entity.Blacklist.Contains(message.Sender.Id))
                 return false;
             if (message.Channel == ChatChannel.Private)
                 return message.ReceiverId == player.Id || message.Sender.Id == player.Id;

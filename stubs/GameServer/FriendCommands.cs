@@ -44,7 +44,7 @@ namespace Stubs.GameServer
             return response;
         }
 
-        /// <summary>Up to the requested count of the server's other players who are not yet friends.</summary>
+        /// <summary>Up to the requested count of the server's other players who are not yet friends, drawn (the last active first in line).</summary>
         private static ResponseBodyBase GetRecommendFriends(CommandContext context)
         {
             var self = Self(context);
@@ -52,10 +52,9 @@ namespace Stubs.GameServer
             if (self == null || request == null)
                 return Fail<GetRecommendFriendsResponse>(context);
             var response = new GetRecommendFriendsResponse { Result = GameErrorCode.Success };
-            foreach (var player in context.World.Players
+            foreach (var player in context.World.DrawDistinct(context.World.Players
                          .Where(p => p != self && SameServer(p, self) && !self.FriendList.Contains(p.Id))
-                         .OrderByDescending(p => p.Entity.LastActiveTime)
-                         .Take(request.Count))
+                         .OrderByDescending(p => p.Entity.LastActiveTime), request.Count))
                 response.Friends.Add(FriendEntity.FromIBasePlayerEntity(player.Entity, DateTime.Now));
             return response;
         }
@@ -67,7 +66,7 @@ namespace Stubs.GameServer
             if (self == null)
                 return Fail<GetApplyFriendsResponse>(context);
             var response = new GetApplyFriendsResponse { Result = GameErrorCode.Success };
-            foreach (var player in context.World.Players.Where(p => p.AppliedFriendList.Contains(self.Id) && !self.FriendList.Contains(p.Id)))
+            foreach (var player in Applicants(context.World, self))
             {
                 var friend = FriendEntity.FromIBasePlayerEntity(player.Entity, DateTime.Now);
                 response.BeAppliedFriends.Add(new ApplyFriendEntity { PlayerEntity = friend.PlayerEntity, Date = friend.Date, IsNew = true });
@@ -94,15 +93,16 @@ namespace Stubs.GameServer
             return response;
         }
 
-        /// <summary>Records the application; answers the applications left today.</summary>
+        /// <summary>Records the application (AlreadySendRequest if it is there); answers the applications left today.</summary>
         private static ResponseBodyBase ApplyFriend(CommandContext context)
         {
             var self = Self(context);
             var other = Other(context);
             if (self == null || other == null)
                 return Fail<SimpleCountResponse>(context);
-            if (!self.AppliedFriendList.Contains(other.Id))
-                self.AppliedFriendList.Add(other.Id);
+            if (self.AppliedFriendList.Contains(other.Id))
+                return CommandContext.Fail<SimpleCountResponse>(GameErrorCode.AlreadySendRequest);
+            self.AppliedFriendList.Add(other.Id);
             if (self.ApplyFriendCount > 0)
                 self.ApplyFriendCount--;
             return new SimpleCountResponse { Result = GameErrorCode.Success, Count = self.ApplyFriendCount };
@@ -203,7 +203,7 @@ namespace Stubs.GameServer
         }
 
         /// <summary>
-        /// The berries left on the player's tree (its FriendTree row's berries in turn) and the row's lower game money;
+        /// The berries left on the player's tree (its FriendTree row's berries in turn) and game money drawn within the row's limits;
         /// the player keeps them and the tree is planted anew.
         /// </summary>
         private static ResponseBodyBase GatherBerry(CommandContext context)
@@ -216,7 +216,9 @@ namespace Stubs.GameServer
             var berries = Berries(row);
             var count = tree.BeWateredHistory.Count * row.GetInt32("waterincreaseberrycount") + row.GetInt32("baseberrycount") -
                         tree.BeStolenHistory.Sum(r => r.Count);
-            var response = new GatherBerryResponse { Result = GameErrorCode.Success, IncreasedGameMoney = (ulong)Math.Max(0, row.GetInt64("gamemoneylowerlimit")) };
+            var lower = row.GetInt32("gamemoneylowerlimit");
+            var gameMoney = context.World.Random.Next(lower, Math.Max(lower, row.GetInt32("gamemoneyupperlimit")) + 1);
+            var response = new GatherBerryResponse { Result = GameErrorCode.Success, IncreasedGameMoney = (ulong)Math.Max(0, gameMoney) };
             for (var i = 0; i < count && berries.Length > 0; i++)
             {
                 short had;
@@ -228,7 +230,7 @@ namespace Stubs.GameServer
             return response;
         }
 
-        /// <summary>One berry (the first of the friend's FriendTree row) taken from the friend's tree, recorded on both trees.</summary>
+        /// <summary>One berry (drawn from the friend's FriendTree row's) taken from the friend's tree, recorded on both trees.</summary>
         private static ResponseBodyBase StealBerry(CommandContext context)
         {
             var self = Self(context);
@@ -253,7 +255,7 @@ namespace Stubs.GameServer
             var response = new StealBerryResponse { Result = GameErrorCode.Success, StealCount = count };
             var berries = Berries(TreeRow(context, other.Entity.Level));
             if (berries.Length > 0)
-                response.Berries[berries[0]] = count;
+                response.Berries[berries[context.World.Random.Next(berries.Length)]] = count;
             Keep(self, response.Berries, 0);
             return response;
         }
@@ -272,6 +274,12 @@ namespace Stubs.GameServer
         }
 
         #region Helpers
+
+        /// <summary>The players whose application to the player waits (the status poll counts them as new friend requests).</summary>
+        internal static IEnumerable<PlayerState> Applicants(World world, PlayerState self)
+        {
+            return world.Players.Where(p => p.AppliedFriendList.Contains(self.Id) && !self.FriendList.Contains(p.Id));
+        }
 
         private static PlayerState Self(CommandContext context)
         {

@@ -1,6 +1,7 @@
 // Part of the game server stand-in: the group match (UIMagnificentMatch): the PvE fight info, the summary, PvP for
 // medals, revenge, buying protection and resetting the PvP time. Each player's group is the player and the arena
-// robots; the stand-in runs no fight: the PvE turn begins at the first monster, and a PvP or revenge is won.
+// robots; the stand-in runs no fight: the PvE turn begins at the first monster, and a PvP or revenge is won; once
+// every PvP interval a robot takes medals from the player.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -43,6 +44,7 @@ namespace Stubs.GameServer
             if (context.Player == null)
                 return CommandContext.Fail<GroupPveFightInfoResponse>(GameErrorCode.PlayerNotInGroupCompetition);
             var match = context.World.GroupMatchOf(context.Player);
+            PlayRobotTurns(context.World, match, context.Player);
             var first = context.World.Templates.Rows("PokemonContestMob").OrderBy(r => r.GetInt32("serialnumber")).FirstOrDefault();
             return new GroupPveFightInfoResponse
             {
@@ -67,6 +69,7 @@ namespace Stubs.GameServer
             if (context.Player == null)
                 return CommandContext.Fail<ViewGroupCompetitionSummaryResponse>(GameErrorCode.PlayerNotInGroupCompetition);
             var match = context.World.GroupMatchOf(context.Player);
+            PlayRobotTurns(context.World, match, context.Player);
             var me = match.Members.First(m => m.MemberId == context.Player.Id);
             return new ViewGroupCompetitionSummaryResponse
             {
@@ -191,6 +194,25 @@ namespace Stubs.GameServer
             player.Entity.RealMoney -= cost;
             context.World.GroupMatchOf(player).LastPvpTime = DateTime.MinValue;
             return new ErrorCodeResponse { Result = GameErrorCode.Success };
+        }
+
+        /// <summary>
+        /// The robots' turns since the last asking, within the match's time: at the end of each PvP interval a robot drawn
+        /// from the group fights the player for medals as a PvP does (the player has some: a tenth, at least one) and wins.
+        /// </summary>
+        private static void PlayRobotTurns(World world, GroupMatch match, PlayerState player)
+        {
+            var turnSeconds = Math.Max((byte)1, world.NewCoreSetting(null).TurnInseonds);
+            var interval = Math.Max(1, (int)PvpInterval.TotalSeconds / turnSeconds);
+            var current = Math.Min(CurrentTurn(world, match), (int)MatchLength.TotalSeconds / turnSeconds);
+            var me = match.Members.First(m => m.MemberId == player.Id);
+            var robots = match.Members.Where(m => m != me).ToList();
+            while (match.RobotPvpTurn + interval <= current)
+            {
+                match.RobotPvpTurn += interval;
+                if (me.Point > 0 && robots.Count > 0)
+                    Move(match, me, robots[world.Random.Next(robots.Count)], Math.Max(1, me.Point / 10));
+            }
         }
 
         /// <summary>Moves medals from one member to another and keeps the count of what each took from the other.</summary>

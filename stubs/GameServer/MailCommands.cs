@@ -122,7 +122,7 @@ namespace Stubs.GameServer
         }
 
         /// <summary>
-        /// Marks the mail's attachments taken and puts them into the player: moneys, exp and items added, a pokemon
+        /// Marks the mail's attachments taken and puts them into the player: moneys, exp, arena honor and items added, a pokemon
         /// and an equipment made for each template id (added to POKEMONS and EQUIPMENTS, which the client adds).
         /// </summary>
         private static void Give(World world, PlayerState player, MailEntity mail,
@@ -135,6 +135,8 @@ namespace Stubs.GameServer
             entity.GameMoney += mail.GameMoney;
             entity.RealMoney += mail.RealMoney;
             entity.Exp += mail.Exp;
+            if (mail.Honor != 0)
+                world.ArenaPlaceOf(player).Arena.Honor += mail.Honor;
             foreach (var item in mail.Items.Values)
             {
                 TemplateWithCount held;

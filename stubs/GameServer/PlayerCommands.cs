@@ -1,5 +1,6 @@
 // Part of the game server stand-in: the account's players on a server (list, create, select) and the status poll.
 using System;
+using System.Linq;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
 using Dalnolio.Pokemon.ServerClientShared.Net;
@@ -82,7 +83,7 @@ namespace Stubs.GameServer
             return new ErrorCodeResponse { Result = GameErrorCode.Success };
         }
 
-        /// <summary>The 30 s status poll: nothing changed in the background (the stand-in runs nothing on its own).</summary>
+        /// <summary>The 30 s status poll: the new mails and the friend applications waiting (the stand-in runs nothing else on its own).</summary>
         private static ResponseBodyBase UpdatePlayerStatus(CommandContext context)
         {
             if (!context.RequireAccount())
@@ -91,10 +92,12 @@ namespace Stubs.GameServer
             if (player == null)
                 return CommandContext.Fail<StatusChangeResponse>(GameErrorCode.PlayerNotFound);
             player.Entity.LastActiveTime = DateTime.Now;
+            var status = MailCommands.WithNewMailCount(StatusEntity.CreateForNet(), player);
+            status.NewFriendRequestCount = (uint)FriendCommands.Applicants(context.World, player).Count();
             return new StatusChangeResponse
             {
                 Result = GameErrorCode.Success,
-                StatusEntity = MailCommands.WithNewMailCount(StatusEntity.CreateForNet(), player),
+                StatusEntity = status,
                 Record = new MutipleFightRecord(),
                 PlayerChangesAfterFight = new PlayerChangesAfterFight(),
                 ActivityBasicDataString = string.Empty,

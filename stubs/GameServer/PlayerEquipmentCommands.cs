@@ -273,7 +273,7 @@ namespace Stubs.GameServer
             };
         }
 
-        /// <summary>Refresh the plate: each random attribute not locked (the tag holds their type bits) moves one up within the template's limits, past the upper limit back to the lower.</summary>
+        /// <summary>Refresh the plate: each random attribute not locked (the tag holds their type bits) is drawn anew within the template's limits.</summary>
         private static ResponseBodyBase RefreshPlayerEquipment(CommandContext context)
         {
             var player = PlayerOf(context);
@@ -292,9 +292,8 @@ namespace Stubs.GameServer
                 if (item == null || !Enum.TryParse(item.GetAttribute("attributetype"), true, out type)
                     || !equipment.RandomAttributes.TryGetValue(type, out attribute) || ((byte)type & request.LockedAttributeTag) == (byte)type)
                     continue;
-                var value = attribute.BaseAttributeValue + 1;
-                if (value > int.Parse(item.GetAttribute("upperlimit"), CultureInfo.InvariantCulture))
-                    value = int.Parse(item.GetAttribute("lowerlimit"), CultureInfo.InvariantCulture);
+                var lower = int.Parse(item.GetAttribute("lowerlimit"), CultureInfo.InvariantCulture);
+                var value = context.World.Random.Next(lower, Math.Max(lower, int.Parse(item.GetAttribute("upperlimit"), CultureInfo.InvariantCulture)) + 1);
                 equipment.BaseFightPoint = (uint)(equipment.BaseFightPoint + value - attribute.BaseAttributeValue);
                 attribute.BaseAttributeValue = (ushort)value;
             }
@@ -511,7 +510,7 @@ namespace Stubs.GameServer
             return new FightPointResponse { Result = GameErrorCode.Success, FightPoint = player.Entity.FightPoint };
         }
 
-        /// <summary>Level up an inlaid jewel: it succeeds, the position holds the Jewel.xml row's leveluptargetitemid.</summary>
+        /// <summary>Level up an inlaid jewel: on success (JewelLevelUpSucceeds) the position holds the Jewel.xml row's leveluptargetitemid.</summary>
         private static ResponseBodyBase LevelUpEquippedJewel(CommandContext context)
         {
             var player = PlayerOf(context);
@@ -523,22 +522,46 @@ namespace Stubs.GameServer
                 return CommandContext.Fail<LevelUpEquippedJewelResponse>(GameErrorCode.CanNotFindPlayerEquipment);
             var item = context.World.Templates.Find("PokemonItem", jewel.JewelItemId);
             var row = item == null ? null : context.World.Templates.Find("Jewel", item.Get("jewelid"));
-            if (row != null && !string.IsNullOrEmpty(row.Get("leveluptargetitemid")))
+            var isSuccess = JewelLevelUpSucceeds(context.World, player.Entity, row);
+            if (isSuccess && !string.IsNullOrEmpty(row.Get("leveluptargetitemid")))
                 jewel.JewelItemId = row.Get("leveluptargetitemid");
             var equipment = FindEquipment(player.Entity, request.EquipmentId);
-            return new LevelUpEquippedJewelResponse { Result = GameErrorCode.Success, IsSuccess = true, GameMoney = player.Entity.GameMoney, EnhanceFightPoint = equipment.EnhanceFightPoint };
+            return new LevelUpEquippedJewelResponse { Result = GameErrorCode.Success, IsSuccess = isSuccess, GameMoney = player.Entity.GameMoney, EnhanceFightPoint = equipment.EnhanceFightPoint };
         }
 
-        /// <summary>Level up a jewel of the bag: it succeeds (the client's BackpackOperations changes the items).</summary>
+        /// <summary>Level up a jewel of the bag: on success (JewelLevelUpSucceeds) the jewel becomes one of the next level.</summary>
         private static ResponseBodyBase LevelUpJewel(CommandContext context)
         {
             var player = PlayerOf(context);
             if (player == null)
                 return context.Account == null ? null : CommandContext.Fail<LevelUpJewelResponse>(GameErrorCode.PlayerNotFound);
             var request = context.RequestAs<SimpleTemplateIdRequest>();
-            if (request == null || context.World.Templates.Find("PokemonItem", request.TemplateId) == null)
+            var item = request == null ? null : context.World.Templates.Find("PokemonItem", request.TemplateId);
+            if (item == null)
                 return CommandContext.Fail<LevelUpJewelResponse>(GameErrorCode.ArgumentInvalid);
-            return new LevelUpJewelResponse { Result = GameErrorCode.Success, IsSuccess = true, GameMoney = player.Entity.GameMoney };
+            var row = context.World.Templates.Find("Jewel", item.Get("jewelid"));
+            var isSuccess = JewelLevelUpSucceeds(context.World, player.Entity, row);
+            if (isSuccess && player.Entity.ItemInventory.GetItemCount(request.TemplateId) > 0 && !string.IsNullOrEmpty(row.Get("leveluptargetitemid")))
+            {
+                player.Entity.ItemInventory.ConsumeItem(request.TemplateId, 1, default);
+                player.Entity.ItemInventory.AddItem(row.Get("leveluptargetitemid"), 1);
+            }
+            return new LevelUpJewelResponse { Result = GameErrorCode.Success, IsSuccess = isSuccess, GameMoney = player.Entity.GameMoney };
+        }
+
+        /// <summary>
+        /// Draws a jewel level up of the Jewel.xml row: it succeeds by the row's baseleveluprate (percent), or surely once the
+        /// luck point has reached maxluckpoint; as the shared ItemOperator keeps it, success resets the luck point and
+        /// failure adds levelupfailureluckpoint. False for no row.
+        /// </summary>
+        private static bool JewelLevelUpSucceeds(World world, PlayerEntity entity, TemplateRow row)
+        {
+            if (row == null)
+                return false;
+            var inventory = entity.ItemInventory;
+            var isSuccess = inventory.LevelUpJewelLuckPoint >= row.GetInt64("maxluckpoint") || world.Random.Next(100) < row.GetInt32("baseleveluprate");
+            inventory.LevelUpJewelLuckPoint = isSuccess ? 0 : inventory.LevelUpJewelLuckPoint + (uint)row.GetInt64("levelupfailureluckpoint");
+            return isSuccess;
         }
 
         /// <summary>Disassemble jewels of the bag (the client's operations change the items).</summary>

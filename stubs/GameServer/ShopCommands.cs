@@ -130,8 +130,8 @@ namespace Stubs.GameServer
         }
 
         /// <summary>
-        /// A shop of the first Shop.xml rows whose level and VIP ranges hold the player's, in slots 0.., nothing sold;
-        /// the day's buy-game-money count carried over from the old shop.
+        /// A shop of Shop.xml rows drawn from those whose level and VIP ranges hold the player's, in slots 0.. in the
+        /// order drawn, nothing sold; the day's buy-game-money count carried over from the old shop.
         /// </summary>
         private static ShopEntity NewShop(World world, PlayerState player, ShopEntity old)
         {
@@ -145,13 +145,11 @@ namespace Stubs.GameServer
             var level = player.Entity.Level;
             var vip = player.Entity.VipLevel;
             byte slot = 0;
-            foreach (var row in world.Templates.Rows("Shop"))
+            var rows = world.Templates.Rows("Shop").Where(row =>
+                level >= row.GetInt64("playerlevellowerlimit") && level <= row.GetInt64("playerlevelupperlimit", long.MaxValue) &&
+                vip >= row.GetInt64("playerviplowerlimit") && vip <= row.GetInt64("playervipupperlimit", long.MaxValue));
+            foreach (var row in world.DrawDistinct(rows, ShopSlotCount))
             {
-                if (slot >= ShopSlotCount)
-                    break;
-                if (level < row.GetInt64("playerlevellowerlimit") || level > row.GetInt64("playerlevelupperlimit", long.MaxValue) ||
-                    vip < row.GetInt64("playerviplowerlimit") || vip > row.GetInt64("playervipupperlimit", long.MaxValue))
-                    continue;
                 shop.ShopItems.Add(slot, new ShopItemInfo { Slot = slot, TemplateId = row.Id, HaveBeenSold = false });
                 slot++;
             }

@@ -113,6 +113,7 @@ namespace Stubs.GameServer
         public World(TemplateData templates)
         {
             Templates = templates;
+            Random = new Random();
             Announcement = string.Empty;
             ReadSeed();
         }
@@ -149,6 +150,23 @@ namespace Stubs.GameServer
         public ulong NextMailId()
         {
             return ++_lastMailId;
+        }
+
+        /// <summary>The world's one source of draws (what the templates give weights, ranges or rates for).</summary>
+        public Random Random { get; set; }
+
+        /// <summary>Up to COUNT of the choices, each drawn from those left, in the order drawn.</summary>
+        public List<T> DrawDistinct<T>(IEnumerable<T> choices, int count)
+        {
+            var left = choices.ToList();
+            var drawn = new List<T>();
+            while (drawn.Count < count && left.Count > 0)
+            {
+                var index = Random.Next(left.Count);
+                drawn.Add(left[index]);
+                left.RemoveAt(index);
+            }
+            return drawn;
         }
 
         /// <summary>Where the server writes warnings (null: nowhere).</summary>
@@ -369,7 +387,7 @@ namespace Stubs.GameServer
             pokemon.Id = Guid.NewGuid();
             pokemon.TemplateId = templateId;
             pokemon.Level = level;
-            pokemon.IsMale = new Random().Next(2) == 0;
+            pokemon.IsMale = Random.Next(2) == 0;
             pokemon.CreateTime = DateTime.Now;
             var pokemonTemplate = Templates.Find("Pokemon", templateId);
             var skillCount = pokemonTemplate == null ? 0 : pokemonTemplate.GetByte("skillcount");

@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using Dalnolio.Pokemon.ServerClientShared.Core;
 using Stubs.GameServer;
 using UnityPlayer;
 using Xunit;
@@ -51,23 +53,49 @@ namespace Pokemon.Tests.Jobs
         }
 
         [Fact]
-        public void WinningAFightTakesTheOpponentsRankAndTheRecordShowsIt()
+        public void WinningAFightTakesTheOpponentsRankAndHonorForTheTimeSinceTheLastAndTheRecordShowsIt()
         {
             string name;
             using (var player = EnterArena(out name))
             {
-                var before = ArenaRank(ServerPlayer(name));
+                var state = ServerPlayer(name);
+                var before = ArenaRank(state);
                 var enemy = player.Lines(Challenge + "Item5/lblName").Single().Split('"')[1];
+                _game.Server.WithWorld(world => world.ArenaPlaceOf(state).Arena.LastFightTime = DateTime.Now.AddMinutes(-60));
 
                 player.Act(p => p.Click(Challenge + "Item5/FightWithPlayer/Fighting"));
                 Assert.NotEmpty(player.Lines("UI_Fight"));
-                Assert.Equal(before - 1, ArenaRank(ServerPlayer(name)));
+                Assert.Equal(before - 1, ArenaRank(state));
+                Assert.InRange(_game.Server.WithWorld(world => world.ArenaPlaceOf(state).Arena.Honor),
+                    600 + ArenaOperator.CalculateHonor(before - 1, 60), 600 + ArenaOperator.CalculateHonor(before - 1, 61));
 
                 player.Act(p => p.Click("ButtonArena"));
                 player.Act(p => p.Click("RecordTog"));
                 Assert.Contains("你挑战了" + enemy + "，胜利", player.Lines("RecordScrollView/Grid/Item0/lblRecord").Single());
                 Assert.Contains("排名 " + before + " → " + (before - 1), player.Lines("RecordScrollView/Grid/Item0/lblRank").Single());
                 Assert.Contains("今日剩余挑战次数：[f70200]4[-]次", player.Act(p => p.Click("ChallengeTog")).Lines("BGLabel/ResidueTimes").Single());
+            }
+        }
+
+        [Fact]
+        public void TheDailyRankAwardComesOnceByMailWithTheRanksDiamondsAndHonor()
+        {
+            string name;
+            using (var player = EnterArena(out name))
+            {
+                var diamonds = player.Lines("PersonalInformation/diamonCount").Single().Split('"')[1];
+                var honor = player.Lines("PersonalInformation/honorCount").Single().Split('"')[1];
+                player.Act(p => p.Click("CloseArena"));
+                var menu = player.Invoke(player.InvokeStatic("UnityEngine.GameObject", "Find", "UI_MainMenu"), "GetComponent", player.GameType("Assets.Scripts.UI.UIMainMenu"));
+                player.Act(p => p.Invoke(menu, "RequestRankRewards"));
+                player.Act(p => p.Invoke(menu, "RequestRankRewards"));
+
+                var state = ServerPlayer(name);
+                var award = state.Mails.Single(m => m.Title == "竞技场排名奖励");
+                Assert.Equal(diamonds + "/" + honor + "/1", award.RealMoney + "/" + award.Honor + "/" + award.Items.Count);
+                player.Act(p => p.Click("ButtonMail"));
+                player.Act(p => p.Click("BtnGetAllMail"));
+                Assert.Equal(600 + award.Honor, _game.Server.WithWorld(world => world.ArenaPlaceOf(state).Arena.Honor));
             }
         }
 

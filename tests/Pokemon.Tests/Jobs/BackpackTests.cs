@@ -139,6 +139,7 @@ namespace Pokemon.Tests.Jobs
         public void OpeningTreasureBoxesShowsTheDropsWhichLandInTheBackpack()
         {
             var name = AccountAndPlayerTests.NewPlayerName();
+            using (_game.Draws(false))
             using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
             {
                 player.Act(p => p.Click("ButtonBag"));
@@ -151,10 +152,11 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("\"0\"", player.Lines("UI_OpenTreasureBox/LblKeyNumCopper").Single());
                 Assert.Equal(4, ServerItemCount(name, "item0001"));
 
-                // the silver box without key: 50 diamonds, once confirmed
+                // the silver box without key: 50 diamonds, once confirmed; its three drawn from the last of its four
                 player.Act(p => p.Click("GrdTreasureBox/Box1/BtnOpenOne"));
                 Assert.Contains("可消耗50钻石开启1个银宝箱", player.Lines("MessageBox/Message").Single());
-                player.Act(p => p.Click("MessageBox/BtnOK"));
+                using (_game.Draws(true))
+                    player.Act(p => p.Click("MessageBox/BtnOK"));
                 Assert.Contains("\"50\"", player.Lines("UI_MainMenu/DiamondUILabel").Single());
                 Assert.Contains("数量：0个", player.Lines("GrdTreasureBox/Box1/LblBoxNum").Single());
 
@@ -165,7 +167,7 @@ namespace Pokemon.Tests.Jobs
 
                 player.Act(p => p.Click("UI_OpenTreasureBox/BtnExit"));
                 player.Act(p => p.Click("TglGoods"));
-                Assert.Contains("×5", player.Lines("WcieItemList/" + Cell(player, "金币袋") + "/lblNum").Single());
+                Assert.Contains("×4", player.Lines("WcieItemList/" + Cell(player, "金币袋") + "/lblNum").Single());
                 Assert.Contains("×6", player.Lines("WcieItemList/" + Cell(player, "红宝石(1级)") + "/lblNum").Single());
             }
         }

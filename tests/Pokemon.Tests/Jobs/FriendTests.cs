@@ -73,16 +73,17 @@ namespace Pokemon.Tests.Jobs
         }
 
         [Fact]
-        public void RecommendedPlayersAndASearchByNameLeadToAnApplication()
+        public void RecommendedPlayersAndASearchByNameLeadToAnApplicationWhichIsNotSentTwice()
         {
             var nameA = AccountAndPlayerTests.NewPlayerName();
             var nameB = AccountAndPlayerTests.NewPlayerName();
+            using (_game.Draws(false))
             using (var a = Enter(nameA))
             using (Enter(nameB))
             {
                 Do(a, p => p.Click("ButtonFriend"), "我的果树");
                 Do(a, p => p.Click("AddFriendTog"), "RecommendPage/Scroll View/Grid/AddFriendItemPrefab(Clone)#2/Name");
-                Assert.Contains(a.Lines("RecommendPage/Scroll View/Grid/"), l => l.EndsWith("/Name  label \"" + nameB + "\""));
+                Assert.Contains("\"" + nameB + "\"", a.Lines("RecommendPage/Scroll View/Grid/AddFriendItemPrefab(Clone)/Name").Single());
 
                 Assert.Contains("搜索内容不能为空", TipAfter(a, "SearchButton"));
                 Assert.Empty(a.Lines("SearchResultPage/"));
@@ -94,6 +95,14 @@ namespace Pokemon.Tests.Jobs
 
                 Assert.Contains("已申请", a.Lines("SearchResultPage/ItemPos/AddFriendItemPrefab(Clone)/ApplyButton/Label").Single());
                 Assert.Contains(Find(nameB).Id, Find(nameA).AppliedFriendList);
+
+                a.Act(p => p.Click("SearchBackButton"));
+                Assert.Contains("已向此人发送申请", TipAfter(a, "RecommendPage/Scroll View/Grid/AddFriendItemPrefab(Clone)/ApplyButton"));
+                Assert.Equal(19, Find(nameA).ApplyFriendCount);
+                // 换一批: drawn anew, here the last active first
+                using (_game.Draws(true))
+                    Do(a, p => p.Click("RecommendOtherButton"), "RecommendPage/Scroll View/Grid/AddFriendItemPrefab(Clone)/Name");
+                Assert.DoesNotContain("\"" + nameB + "\"", a.Lines("RecommendPage/Scroll View/Grid/AddFriendItemPrefab(Clone)/Name").Single());
             }
         }
 
@@ -116,9 +125,10 @@ namespace Pokemon.Tests.Jobs
                     Do(applicant, p => p.Click("SearchResultPage/ItemPos/AddFriendItemPrefab(Clone)/ApplyButton"), "已申请");
                 }
 
+                // the status poll counts the two requests: the friend page opens on them
+                a.Act(p => p.Invoke(p.Get(p.GameType("Dalnolio.Pokemon.ClientLibrary.Core.Managers.GameManager"), "Instance.PlayerLogic"), "UpdatePlayerStatus"));
                 Do(a, p => p.Click("ButtonFriend"), "我的果树");
-                a.Act(p => p.Click("AddFriendTog"));
-                Do(a, p => p.Click("RequestTog"), Requests + "AddFriendItemPrefab(Clone)#2/Name");
+                Do(a, p => p.Click("AddFriendTog"), Requests + "AddFriendItemPrefab(Clone)#2/Name");
                 Assert.Equal(new[] { nameB, nameC }, a.Lines(Requests).Where(l => l.Contains("/Name  ")).Select(l => l.Split('"')[1]));
                 Do(a, p => p.Click(Requests + "AddFriendItemPrefab(Clone)#1/AgreeButton"), Requests + "AddFriendItemPrefab(Clone)/Name");
                 a.Act(p => p.Click(Requests + "AddFriendItemPrefab(Clone)/DeleteButton"));
@@ -175,12 +185,13 @@ namespace Pokemon.Tests.Jobs
                 Do(player, p => p.Click("ButtonFriend"), "我的果树");
                 Assert.Contains("\"3/3\"", player.Lines("TreeContent/ProgressBar/Label").Single());
 
-                Do(player, p => p.Click("HarvestButton"), "HarvestFruitDetails/Scroll View/Content");
+                using (_game.Draws(true))
+                    Do(player, p => p.Click("HarvestButton"), "HarvestFruitDetails/Scroll View/Content");
                 var gathered = player.Lines("HarvestFruitDetails/Scroll View/Content").Single();
                 Assert.Contains("获得了2个樱桃果", gathered);
                 Assert.Contains("获得了1个橙橙果", gathered);
-                Assert.Contains("获得了金币： 500", gathered);
-                Assert.Equal(10500ul, Find(name).Entity.GameMoney);
+                Assert.Contains("获得了金币： 1000", gathered);
+                Assert.Equal(11000ul, Find(name).Entity.GameMoney);
                 Assert.Equal(2, Find(name).Entity.ItemInventory.GetItemCount("item0090"));
 
                 Do(player, p => p.Click("HarvestFruitDetails/EnterButton"), "0/5");

@@ -18,6 +18,49 @@ namespace Pokemon.Tests.Jobs
 
         public Stubs.GameServer.GameServer Server { get; private set; }
 
+        /// <summary>Until disposed, each draw of the server takes the first (or the last) of its choices.</summary>
+        public IDisposable Draws(bool last)
+        {
+            var old = Server.WithWorld(world => world.Random);
+            Server.WithWorld(world => world.Random = new FixedDraws(last));
+            return new Restore(() => Server.WithWorld(world => world.Random = old));
+        }
+
+        private sealed class FixedDraws : Random
+        {
+            private readonly bool _last;
+
+            public FixedDraws(bool last)
+            {
+                _last = last;
+            }
+
+            public override int Next(int maxValue)
+            {
+                return _last ? maxValue - 1 : 0;
+            }
+
+            public override int Next(int minValue, int maxValue)
+            {
+                return _last ? maxValue - 1 : minValue;
+            }
+        }
+
+        private sealed class Restore : IDisposable
+        {
+            private readonly Action _undo;
+
+            public Restore(Action undo)
+            {
+                _undo = undo;
+            }
+
+            public void Dispose()
+            {
+                _undo();
+            }
+        }
+
         public void Dispose()
         {
             Server.Stop();

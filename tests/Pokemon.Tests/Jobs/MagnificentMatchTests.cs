@@ -99,6 +99,28 @@ namespace Pokemon.Tests.Jobs
         }
 
         [Fact]
+        public void ARobotTakesMedalsFromThePlayerEachPvpIntervalAndTheyCanBeTakenBack()
+        {
+            string name;
+            using (_game.Draws(false))
+            using (var player = EnterMatch(out name))
+            {
+                var state = ServerPlayer(name);
+                _game.Server.WithWorld(world =>
+                {
+                    var match = world.GroupMatchOf(state);
+                    match.StartTime = match.StartTime.AddMinutes(-5);
+                    return match.Members[0].Point = 10;
+                });
+                player.Act(p => p.Click("BtnBattleLog"));
+                Assert.Contains("\"9\"", player.Lines("Statistics/Score/CurrentPointCountLabel").Single());
+                Assert.Contains("\"小茂\"", player.Lines("Record/recordItems/Item0/PlayerName").Single());
+                Assert.Contains("\"1\"", player.Lines("Record/recordItems/Item0/CanGrabCountNum").Single());
+                Assert.DoesNotContain("disabled", player.Lines("Record/recordItems/Item0/RevengeButton  ").Single());
+            }
+        }
+
+        [Fact]
         public void BuyingProtectionCountsItAndCostsDiamonds()
         {
             string name;

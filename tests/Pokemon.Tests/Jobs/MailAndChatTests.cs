@@ -171,7 +171,7 @@ namespace Pokemon.Tests.Jobs
         }
 
         [Fact]
-        public void ASendersDetailsPutHimOnTheBlacklistShowItAndRemoveHim()
+        public void ASendersDetailsPutHimOnTheBlacklistWhoseMessagesNoLongerReachThePlayerShowItAndRemoveHim()
         {
             var name = AccountAndPlayerTests.NewPlayerName();
             var other = OtherPlayerSays(ChatChannel.World, "hi all", Guid.Empty);
@@ -188,6 +188,14 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("MessageBox/BtnOK"));
                 Assert.Empty(player.Lines("UI_ViewPlayerDetails"));
                 Assert.Contains(other.Id, ServerPlayer(name).Entity.Blacklist);
+                _game.Server.WithWorld(world =>
+                {
+                    world.ChatMessages.Add(new MessageEntity { Sender = ChatCommands.BasePlayerOf(other.Entity), SendTime = DateTime.Now, Channel = ChatChannel.World, Message = "blocked" });
+                    return 0;
+                });
+                player.Act(p => p.Click("btnExit"));
+                player.Act(p => p.Click("ButtonChat"));
+                Assert.Empty(player.Lines("\"blocked\""));
 
                 player.Act(p => p.Click(cell + "Frame"));
                 Assert.Contains("\"已拉黑\"", player.Lines("MoveBlackButton/Label").Single());

@@ -190,11 +190,12 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("DetailPage(Clone)/BtnRefreshGameObject"));
                 Assert.Contains("生命加成 +10", player.Lines("RefreshPage(Clone)/grdPlayerEquipmentAttribute/Entry0/lblProperty").Single());
 
-                player.Act(p => p.Click("RefreshPage(Clone)/btnRefresh"));
+                using (_game.Draws(true))
+                    player.Act(p => p.Click("RefreshPage(Clone)/btnRefresh"));
 
-                Assert.Contains("生命加成 +11", player.Lines("RefreshPage(Clone)/grdPlayerEquipmentAttribute/Entry0/lblProperty").Single());
+                Assert.Contains("生命加成 +30", player.Lines("RefreshPage(Clone)/grdPlayerEquipmentAttribute/Entry0/lblProperty").Single());
                 Assert.Equal(9995UL, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
-                Assert.Equal(11, ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].RandomAttributes[FightAttributeTypes.Hp].BaseAttributeValue);
+                Assert.Equal(30, ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].RandomAttributes[FightAttributeTypes.Hp].BaseAttributeValue);
 
                 player.Act(p => p.Click("RefreshPage(Clone)/grdPlayerEquipmentAttribute/Entry0/chkSelect"));
                 player.Click("RefreshPage(Clone)/btnRefresh");
@@ -390,6 +391,7 @@ namespace Pokemon.Tests.Jobs
         public void LevellingUpAnInlaidJewelTurnsItIntoTheNextLevelUntilTheTopLevelIsRefused()
         {
             var name = AccountAndPlayerTests.NewPlayerName();
+            using (_game.Draws(false))
             using (var player = EnterAndDrillTheWeapon(name))
             {
                 player.Act(p => p.Click("JewelInlayPage(Clone)/grdJewels/Jewel0"));
@@ -399,10 +401,16 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("JewelInlayPage(Clone)/grdJewels/Jewel0/BtnLevelup"));
                 Assert.Contains("金币：1000（当前拥有：9980）", player.Lines("JewelLevelUpPage(Clone)/lblCost").Single());
 
+                // a draw above the 50% rate fails and adds the luck point; one below it succeeds
+                using (_game.Draws(true))
+                    player.Act(p => p.Click("JewelLevelUpPage(Clone)/btnLevelup"));
+                Assert.Contains("\"红宝石(1级)\"", player.Lines("JewelLevelUpPage(Clone)/PlayerEquJewelData/lblName").Single());
+                Assert.Equal(10u, ServerPlayer(name).Entity.ItemInventory.LevelUpJewelLuckPoint);
                 player.Act(p => p.Click("JewelLevelUpPage(Clone)/btnLevelup"));
 
                 Assert.Contains("\"红宝石(2级)\"", player.Lines("JewelLevelUpPage(Clone)/PlayerEquJewelData/lblName").Single());
-                Assert.Equal(17, ClientItemCount(player, "item0063"));
+                Assert.Equal(14, ClientItemCount(player, "item0063"));
+                Assert.Equal(0u, ServerPlayer(name).Entity.ItemInventory.LevelUpJewelLuckPoint);
                 Assert.Equal("item0061", ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].JewelList[0].JewelItemId);
                 player.Act(p => p.Click("JewelLevelUpPage(Clone)/btnLevelup"));
                 player.Click("JewelLevelUpPage(Clone)/btnLevelup");
@@ -426,12 +434,17 @@ namespace Pokemon.Tests.Jobs
         public void LevellingUpAJewelOfTheBagMakesOneOfTheNextLevelUntilNoneIsLeft()
         {
             var name = AccountAndPlayerTests.NewPlayerName();
+            using (_game.Draws(false))
             using (var player = EnterAndOpenTheBagsJewel(name, "红宝石(2级)"))
             {
                 player.Act(p => p.Click("UI_BackpackGoodsDetails/BtnLevelup"));
                 Assert.Contains("\"红宝石(2级)\"", player.Lines("JewelLevelUpPage(Clone)/PlayerEquJewelData/lblName").Single());
 
-                player.Act(p => p.Click("JewelLevelUpPage(Clone)/btnLevelup"));
+                // the luck point at its top: sure, whatever the draw
+                var inventory = ServerPlayer(name).Entity.ItemInventory;
+                _game.Server.WithWorld(world => inventory.LevelUpJewelLuckPoint = 100);
+                using (_game.Draws(true))
+                    player.Act(p => p.Click("JewelLevelUpPage(Clone)/btnLevelup"));
 
                 Assert.Equal(1, ClientItemCount(player, "item0061"));
                 Assert.Equal(1, ClientItemCount(player, "item0062"));

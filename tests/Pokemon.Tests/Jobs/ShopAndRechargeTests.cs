@@ -41,6 +41,7 @@ namespace Pokemon.Tests.Jobs
         [Fact]
         public void ShopShowsTheServersItemsBuysOneChecksMoneyBuysAllAndRefreshes()
         {
+            using (_game.Draws(false))
             using (var player = AccountAndPlayerTests.EnterWithNewPlayer(AccountAndPlayerTests.NewPlayerName()))
             {
                 player.Act(p => p.Click("ButtonShop"));
@@ -70,9 +71,13 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("无法刷新商店", TipAfterClick(player, "UI_Shop/BtnRefresh"));
                 player.Set(player.CurrentPlayer(), "VipLevel", (byte)1);
                 player.Act(p => p.Click("Item0/BtnBuy"));
-                player.Act(p => p.Click("UI_Shop/BtnRefresh"));
+                using (_game.Draws(true))
+                    player.Act(p => p.Click("UI_Shop/BtnRefresh"));
                 Assert.Contains("\"60\"", player.Lines("UI_Shop/LblRealMoney").Single());
                 Assert.DoesNotContain("(disabled)", player.Lines("Item0/BtnBuy ").Single());
+                // the six drawn from the eight rows of the level: the last ones first
+                Assert.Contains("\"宝石碎片\"", player.Lines("UI_Shop/GrdEntry/Item0/LblName").Single());
+                Assert.Contains("\"精灵球\"", player.Lines("UI_Shop/GrdEntry/Item1/LblName").Single());
             }
         }
 
