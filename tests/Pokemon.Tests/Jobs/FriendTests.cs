@@ -83,7 +83,8 @@ namespace Pokemon.Tests.Jobs
             {
                 Do(a, p => p.Click("ButtonFriend"), "我的果树");
                 Do(a, p => p.Click("AddFriendTog"), "RecommendPage/Scroll View/Grid/AddFriendItemPrefab(Clone)#2/Name");
-                Assert.Contains("\"" + nameB + "\"", a.Lines("RecommendPage/Scroll View/Grid/AddFriendItemPrefab(Clone)/Name").Single());
+                var first = a.Lines("RecommendPage/Scroll View/Grid/").First(l => l.Contains("/Name  "));
+                Assert.Contains("\"" + nameB + "\"", first);
 
                 Assert.Contains("搜索内容不能为空", TipAfter(a, "SearchButton"));
                 Assert.Empty(a.Lines("SearchResultPage/"));
@@ -97,12 +98,12 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains(Find(nameB).Id, Find(nameA).AppliedFriendList);
 
                 a.Act(p => p.Click("SearchBackButton"));
-                Assert.Contains("已向此人发送申请", TipAfter(a, "RecommendPage/Scroll View/Grid/AddFriendItemPrefab(Clone)/ApplyButton"));
+                Assert.Contains("已向此人发送申请", TipAfter(a, first.Substring(first.IndexOf("RecommendPage/", StringComparison.Ordinal)).Replace("/Name  label \"" + nameB + "\"", "/ApplyButton")));
                 Assert.Equal(19, Find(nameA).ApplyFriendCount);
                 // 换一批: drawn anew, here the last active first
                 using (_game.Draws(true))
-                    Do(a, p => p.Click("RecommendOtherButton"), "RecommendPage/Scroll View/Grid/AddFriendItemPrefab(Clone)/Name");
-                Assert.DoesNotContain("\"" + nameB + "\"", a.Lines("RecommendPage/Scroll View/Grid/AddFriendItemPrefab(Clone)/Name").Single());
+                    a.Act(p => p.Click("RecommendOtherButton"));
+                Assert.DoesNotContain("\"" + nameB + "\"", a.Lines("RecommendPage/Scroll View/Grid/").First(l => l.Contains("/Name  ")));
             }
         }
 

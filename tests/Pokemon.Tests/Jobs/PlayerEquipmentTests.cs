@@ -208,6 +208,7 @@ namespace Pokemon.Tests.Jobs
         public void ForgeShowsTheEquipmentToForgeRefreshesItAndForgesItForFusionPoints()
         {
             var name = AccountAndPlayerTests.NewPlayerName();
+            using (_game.Draws(false))
             using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
             {
                 player.Act(p => p.Click("ButtonShop"));
