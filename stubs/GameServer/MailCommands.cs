@@ -132,11 +132,11 @@ namespace Stubs.GameServer
             var now = DateTime.Now;
             mail.HasGetAttachment = true;
             mail.HasRead = true;
+            if (mail.Honor != 0)
+                world.ArenaPlaceOf(player).Arena.Honor += mail.Honor;
             entity.GameMoney += mail.GameMoney;
             entity.RealMoney += mail.RealMoney;
             entity.Exp += mail.Exp;
-            if (mail.Honor != 0)
-                world.ArenaPlaceOf(player).Arena.Honor += mail.Honor;
             foreach (var item in mail.Items.Values)
             {
                 TemplateWithCount held;

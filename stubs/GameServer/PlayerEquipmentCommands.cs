@@ -523,6 +523,7 @@ namespace Stubs.GameServer
             var item = context.World.Templates.Find("PokemonItem", jewel.JewelItemId);
             var row = item == null ? null : context.World.Templates.Find("Jewel", item.Get("jewelid"));
             var isSuccess = JewelLevelUpSucceeds(context.World, player.Entity, row);
+            KeepJewelLuckPoint(player.Entity, row, isSuccess);
             if (isSuccess && !string.IsNullOrEmpty(row.Get("leveluptargetitemid")))
                 jewel.JewelItemId = row.Get("leveluptargetitemid");
             var equipment = FindEquipment(player.Entity, request.EquipmentId);
@@ -541,6 +542,7 @@ namespace Stubs.GameServer
                 return CommandContext.Fail<LevelUpJewelResponse>(GameErrorCode.ArgumentInvalid);
             var row = context.World.Templates.Find("Jewel", item.Get("jewelid"));
             var isSuccess = JewelLevelUpSucceeds(context.World, player.Entity, row);
+            KeepJewelLuckPoint(player.Entity, row, isSuccess);
             if (isSuccess && player.Entity.ItemInventory.GetItemCount(request.TemplateId) > 0 && !string.IsNullOrEmpty(row.Get("leveluptargetitemid")))
             {
                 player.Entity.ItemInventory.ConsumeItem(request.TemplateId, 1, default);
@@ -551,17 +553,20 @@ namespace Stubs.GameServer
 
         /// <summary>
         /// Draws a jewel level up of the Jewel.xml row: it succeeds by the row's baseleveluprate (percent), or surely once the
-        /// luck point has reached maxluckpoint; as the shared ItemOperator keeps it, success resets the luck point and
-        /// failure adds levelupfailureluckpoint. False for no row.
+        /// player's luck point has reached maxluckpoint. False for no row.
         /// </summary>
         private static bool JewelLevelUpSucceeds(World world, PlayerEntity entity, TemplateRow row)
         {
-            if (row == null)
-                return false;
+            return row != null && (entity.ItemInventory.LevelUpJewelLuckPoint >= row.GetInt64("maxluckpoint") ||
+                                   world.Random.Next(100) < row.GetInt32("baseleveluprate"));
+        }
+
+        /// <summary>The luck point as the shared ItemOperator keeps it: reset by a success, levelupfailureluckpoint more after a failure.</summary>
+        private static void KeepJewelLuckPoint(PlayerEntity entity, TemplateRow row, bool isSuccess)
+        {
             var inventory = entity.ItemInventory;
-            var isSuccess = inventory.LevelUpJewelLuckPoint >= row.GetInt64("maxluckpoint") || world.Random.Next(100) < row.GetInt32("baseleveluprate");
-            inventory.LevelUpJewelLuckPoint = isSuccess ? 0 : inventory.LevelUpJewelLuckPoint + (uint)row.GetInt64("levelupfailureluckpoint");
-            return isSuccess;
+            if (row != null)
+                inventory.LevelUpJewelLuckPoint = isSuccess ? 0 : inventory.LevelUpJewelLuckPoint + (uint)row.GetInt64("levelupfailureluckpoint");
         }
 
         /// <summary>Disassemble jewels of the bag (the client's operations change the items).</summary>
