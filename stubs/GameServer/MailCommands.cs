@@ -122,7 +122,7 @@ namespace Stubs.GameServer
         }
 
         /// <summary>
-        /// Marks the mail's attachments taken and puts them into the player: moneys, exp and items added, a pokemon
+        /// Marks the mail's attachments taken and puts them into the player: moneys, exp, arena honor and items added, a pokemon
         /// and an equipment made for each template id (added to POKEMONS and EQUIPMENTS, which the client adds).
         /// </summary>
         private static void Give(World world, PlayerState player, MailEntity mail,
@@ -132,6 +132,8 @@ namespace Stubs.GameServer
             var now = DateTime.Now;
             mail.HasGetAttachment = true;
             mail.HasRead = true;
+            if (mail.Honor != 0)
+                world.ArenaPlaceOf(player).Arena.Honor += mail.Honor;
             entity.GameMoney += mail.GameMoney;
             entity.RealMoney += mail.RealMoney;
             world.GivePlayerExp(player, mail.Exp);

@@ -300,7 +300,7 @@ namespace Stubs.GameServer
             };
         }
 
-        /// <summary>Refresh the plate: each random attribute not locked (the tag holds their type bits) moves one up within the template's limits, past the upper limit back to the lower.</summary>
+        /// <summary>Refresh the plate: each random attribute not locked (the tag holds their type bits) is drawn anew within the template's limits.</summary>
         private static ResponseBodyBase RefreshPlayerEquipment(CommandContext context)
         {
             var player = PlayerOf(context);
@@ -325,9 +325,8 @@ namespace Stubs.GameServer
                 if (item == null || !Enum.TryParse(item.GetAttribute("attributetype"), true, out type)
                     || !equipment.RandomAttributes.TryGetValue(type, out attribute) || ((byte)type & request.LockedAttributeTag) == (byte)type)
                     continue;
-                var value = attribute.BaseAttributeValue + 1;
-                if (value > int.Parse(item.GetAttribute("upperlimit"), CultureInfo.InvariantCulture))
-                    value = int.Parse(item.GetAttribute("lowerlimit"), CultureInfo.InvariantCulture);
+                var lower = int.Parse(item.GetAttribute("lowerlimit"), CultureInfo.InvariantCulture);
+                var value = context.World.Random.Next(lower, Math.Max(lower, int.Parse(item.GetAttribute("upperlimit"), CultureInfo.InvariantCulture)) + 1);
                 equipment.BaseFightPoint = (uint)(equipment.BaseFightPoint + value - attribute.BaseAttributeValue);
                 attribute.BaseAttributeValue = (ushort)value;
             }
@@ -551,8 +550,8 @@ namespace Stubs.GameServer
         }
 
         /// <summary>
-        /// Level up an inlaid jewel: it succeeds, the position holds the Jewel.xml row's leveluptargetitemid; the shared
-        /// PlayerEquipmentOperator checks and charges it.
+        /// Level up an inlaid jewel: on success (JewelLevelUpSucceeds) the position holds the Jewel.xml row's
+        /// leveluptargetitemid; the shared PlayerEquipmentOperator checks and charges it.
         /// </summary>
         private static ResponseBodyBase LevelUpEquippedJewel(CommandContext context)
         {
@@ -569,27 +568,44 @@ namespace Stubs.GameServer
             var error = equipmentOperator.CheckCanLevelUpEquippedJewel(playerOperator, player.Entity.ItemInventory, request.Position);
             if (error != GameErrorCode.Success)
                 return CommandContext.Fail<LevelUpEquippedJewelResponse>(error);
-            equipmentOperator.LevelUpEquippedJewel(playerOperator, player.Entity.ItemInventory, request.Position, true);
+            var item = context.World.Templates.Find("PokemonItem", jewel.JewelItemId);
+            var isSuccess = JewelLevelUpSucceeds(context.World, player.Entity, item == null ? null : context.World.Templates.Find("Jewel", item.Get("jewelid")));
+            equipmentOperator.LevelUpEquippedJewel(playerOperator, player.Entity.ItemInventory, request.Position, isSuccess);
             context.World.Recount(player);
-            return new LevelUpEquippedJewelResponse { Result = GameErrorCode.Success, IsSuccess = true, GameMoney = player.Entity.GameMoney, EnhanceFightPoint = equipment.EnhanceFightPoint };
+            return new LevelUpEquippedJewelResponse { Result = GameErrorCode.Success, IsSuccess = isSuccess, GameMoney = player.Entity.GameMoney, EnhanceFightPoint = equipment.EnhanceFightPoint };
         }
 
-        /// <summary>Level up a jewel of the bag: it succeeds; the shared ItemOperator checks it, charges it and changes the items (as the client's BackpackOperations does).</summary>
+        /// <summary>
+        /// Level up a jewel of the bag: on success (JewelLevelUpSucceeds) the jewel becomes one of the next level; the
+        /// shared ItemOperator checks it, charges it and changes the items (as the client's BackpackOperations does).
+        /// </summary>
         private static ResponseBodyBase LevelUpJewel(CommandContext context)
         {
             var player = PlayerOf(context);
             if (player == null)
                 return context.Account == null ? null : CommandContext.Fail<LevelUpJewelResponse>(GameErrorCode.PlayerNotFound);
             var request = context.RequestAs<SimpleTemplateIdRequest>();
-            if (request == null || context.World.Templates.Find("PokemonItem", request.TemplateId) == null)
+            var item = request == null ? null : context.World.Templates.Find("PokemonItem", request.TemplateId);
+            if (item == null)
                 return CommandContext.Fail<LevelUpJewelResponse>(GameErrorCode.ArgumentInvalid);
             var playerOperator = context.World.PlayerOperator(player.Entity);
             var itemOperator = context.World.ItemOperator(player.Entity);
             var error = itemOperator.CheckCanLevelUpJewel(playerOperator, request.TemplateId);
             if (error != GameErrorCode.Success)
                 return CommandContext.Fail<LevelUpJewelResponse>(error);
-            itemOperator.LevelUpJewel(playerOperator, request.TemplateId, true);
-            return new LevelUpJewelResponse { Result = GameErrorCode.Success, IsSuccess = true, GameMoney = player.Entity.GameMoney };
+            var isSuccess = JewelLevelUpSucceeds(context.World, player.Entity, context.World.Templates.Find("Jewel", item.Get("jewelid")));
+            itemOperator.LevelUpJewel(playerOperator, request.TemplateId, isSuccess);
+            return new LevelUpJewelResponse { Result = GameErrorCode.Success, IsSuccess = isSuccess, GameMoney = player.Entity.GameMoney };
+        }
+
+        /// <summary>
+        /// Draws a jewel level up of the Jewel.xml row: it succeeds by the row's baseleveluprate (percent), or surely once the
+        /// player's luck point has reached maxluckpoint. False for no row.
+        /// </summary>
+        private static bool JewelLevelUpSucceeds(World world, PlayerEntity entity, TemplateRow row)
+        {
+            return row != null && (entity.ItemInventory.LevelUpJewelLuckPoint >= row.GetInt64("maxluckpoint") ||
+                                   world.Random.Next(100) < row.GetInt32("baseleveluprate"));
         }
 
         /// <summary>Disassemble jewels of the bag: the shared ItemOperator checks it, charges it and changes the items (as the client's operations do).</summary>
