@@ -44,8 +44,8 @@ namespace Stubs.GameServer
         }
 
         /// <summary>
-        /// A fight with one of the offered places (PlayerArenaNotFound otherwise). The stand-in runs no fight: the
-        /// attacker wins, and takes the enemy's rank where it is better. Both sides get a record. A fight beyond the
+        /// A fight with one of the offered places (PlayerArenaNotFound otherwise), fought out by FightRecords: the
+        /// attacker who wins takes the enemy's rank where it is better. Both sides get a record. A fight beyond the
         /// free ones of the day is one bought: it costs the BuyFightCountCost diamonds the client asked the player for.
         /// </summary>
         private static ResponseBodyBase FightWithPlayer(CommandContext context)
@@ -61,11 +61,12 @@ namespace Stubs.GameServer
             var enemy = Enemies(world, place).FirstOrDefault(p => p.Id == request.Id);
             if (enemy == null)
                 return CommandContext.Fail<FightWithPlayerResponse>(GameErrorCode.PlayerArenaNotFound);
+            var fight = FightRecords.Fight(world, player, BasePlayer(world, enemy).Name, 0, EnemyFightInfos(world, enemy));
 
             var now = DateTime.Now;
             var rank = world.ArenaRankOf(place);
             var enemyRank = world.ArenaRankOf(enemy);
-            if (enemyRank < rank)
+            if (fight.Win && enemyRank < rank)
             {
                 world.ArenaRanking[enemyRank - 1] = place;
                 world.ArenaRanking[rank - 1] = enemy;
@@ -82,10 +83,8 @@ namespace Stubs.GameServer
                 player.Entity.RealMoney -= Math.Min(player.Entity.RealMoney, setting.BuyFightCountCost);
             }
             var enemyEntity = BasePlayer(world, enemy);
-            place.Records.Add(new ArenaRecord { At = now, Entity = Record(enemyEntity, true, true, rank, world.ArenaRankOf(place)) });
-            enemy.Records.Add(new ArenaRecord { At = now, Entity = Record(BasePlayer(world, place), false, false, enemyRank, world.ArenaRankOf(enemy)) });
-
-            var fight = FightRecords.Won(world, player, enemyEntity.Name, 0, EnemyFightInfos(world, enemy));
+            place.Records.Add(new ArenaRecord { At = now, Entity = Record(enemyEntity, true, fight.Win, rank, world.ArenaRankOf(place)) });
+            enemy.Records.Add(new ArenaRecord { At = now, Entity = Record(BasePlayer(world, place), false, !fight.Win, enemyRank, world.ArenaRankOf(enemy)) });
 
             var response = new FightWithPlayerResponse
             {
@@ -301,7 +300,7 @@ namespace Stubs.GameServer
             return record;
         }
 
-        private static IEnumerable<FightPokemonInfo> EnemyFightInfos(World world, ArenaPlace enemy)
+        internal static IEnumerable<FightPokemonInfo> EnemyFightInfos(World world, ArenaPlace enemy)
         {
             if (enemy.Player == null)
                 return new[] { FightRecords.Info(world, Guid.NewGuid(), enemy.RobotPokemonId, enemy.RobotPokemonLevel, GroupTypes.Robot, false) };

@@ -10,9 +10,9 @@ using Dalnolio.Pokemon.ServerClientShared.Net.Response;
 namespace Stubs.GameServer
 {
     /// <summary>
-    /// The tower as the player's state holds it. A fight is not played here (the server's fight engine is not
-    /// rebuilt): the record names the player's fighting pokemons and the layer's boss (DestinyTower.xml), and the
-    /// player wins; the client shows it and climbs.
+    /// The tower as the player's state holds it. A fight is fought out by FightRecords between the player's fighting
+    /// pokemons and the layer's boss (DestinyTower.xml: its pokemon at its level); a won one climbs a layer and gives
+    /// the layer's drops, a lost one nothing.
     /// </summary>
     public static class DestinyTowerCommands
     {
@@ -50,12 +50,9 @@ namespace Stubs.GameServer
         private static Record Fight(CommandContext context, TemplateRow boss)
         {
             var name = boss.Get("bossname", string.Empty);
-            var enemy = new FightPokemonInfo
-            {
-                Id = Guid.NewGuid(), GroupType = GroupTypes.DestinyTowerAi, Name = name,
-                Level = byte.Parse(boss.Get("bosslevel", "1")), MaxHp = int.Parse(boss.Get("bosshp", "1"))
-            };
-            return FightRecords.Won(context.World, context.Player, name, byte.Parse(boss.Get("layer")), new[] { enemy });
+            var enemy = FightRecords.Info(context.World, Guid.NewGuid(), boss.Get("bossid", string.Empty), byte.Parse(boss.Get("bosslevel", "1")), GroupTypes.DestinyTowerAi, false);
+            enemy.Name = name;
+            return FightRecords.Fight(context.World, context.Player, name, byte.Parse(boss.Get("layer")), new[] { enemy });
         }
 
         private static List<string> Drops(TemplateRow boss)
@@ -71,9 +68,13 @@ namespace Stubs.GameServer
             var boss = LayerRow(context, Tower(player).Layer);
             if (boss == null)
                 return CommandContext.Fail<FightWithDestinyTowerBossResponse>(GameErrorCode.ArgumentInvalid);
-            var response = new FightWithDestinyTowerBossResponse { Result = GameErrorCode.Success, IsPass = true, FightRecord = Fight(context, boss) };
-            response.Items.AddRange(Drops(boss));
-            player.DestinyTowerLayer++;
+            var response = new FightWithDestinyTowerBossResponse { Result = GameErrorCode.Success, FightRecord = Fight(context, boss) };
+            response.IsPass = response.FightRecord.Win;
+            if (response.IsPass)
+            {
+                response.Items.AddRange(Drops(boss));
+                player.DestinyTowerLayer++;
+            }
             response.Layer = player.DestinyTowerLayer;
             return response;
         }
@@ -84,9 +85,13 @@ namespace Stubs.GameServer
                 return null;
             var player = context.Player;
             var response = new AutoFightWithDestinyTowerBossResponse { Result = GameErrorCode.Success, StartLayer = Tower(player).Layer };
+            // up to the first lost fight, which the client (counting a layer per record) is not given
             for (var boss = LayerRow(context, player.DestinyTowerLayer); boss != null; boss = LayerRow(context, player.DestinyTowerLayer))
             {
-                response.FightRecords[player.DestinyTowerLayer] = Fight(context, boss);
+                var record = Fight(context, boss);
+                if (!record.Win)
+                    break;
+                response.FightRecords[player.DestinyTowerLayer] = record;
                 response.Items[player.DestinyTowerLayer] = Drops(boss);
                 player.DestinyTowerLayer++;
             }

@@ -1,6 +1,6 @@
 // Part of the game server stand-in: the group match (UIMagnificentMatch): the PvE fight info, the summary, PvP for
 // medals, revenge, buying protection and resetting the PvP time. Each player's group is the player and the arena
-// robots; the stand-in runs no fight: the PvE turn begins at the first monster, and a PvP or revenge is won.
+// robots; the PvE turn begins at the first monster; a PvP or revenge is fought out by FightRecords.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -126,7 +126,7 @@ namespace Stubs.GameServer
 
         /// <summary>
         /// A fight for another member's medals (EnemyNotFoundOrNotInSameTeam, EnemyNotHavePoint; NotGetTheTurnTime
-        /// within the PvP interval of the last one): won, it takes a tenth of them, at least one.
+        /// within the PvP interval of the last one): won, it takes a tenth of them, at least one; lost, none.
         /// </summary>
         private static ResponseBodyBase Pvp(CommandContext context)
         {
@@ -143,14 +143,16 @@ namespace Stubs.GameServer
             if (DateTime.Now - match.LastPvpTime < PvpInterval)
                 return CommandContext.Fail<PvpInGroupCompetitionResponse>(GameErrorCode.NotGetTheTurnTime);
             match.LastPvpTime = DateTime.Now;
-            var taken = Math.Max(1, enemy.Point / 10);
-            Move(match, enemy, me, taken);
-            return Won(context.World, player, me, enemy, taken, 0);
+            var record = Fight(context.World, player, enemy);
+            var taken = record.Win ? Math.Max(1, enemy.Point / 10) : 0;
+            if (record.Win)
+                Move(match, enemy, me, taken);
+            return Won(context.World, player, me, enemy, taken, 0, record);
         }
 
         /// <summary>
         /// Takes back from a member the medals it took (YouDonnotHaveHatred if none, EnemyNotHavePoint) for
-        /// RevengeConsumeRealMoney diamonds (MoneyNotEnough).
+        /// RevengeConsumeRealMoney diamonds (MoneyNotEnough), if the fight is won.
         /// </summary>
         private static ResponseBodyBase Revenge(CommandContext context)
         {
@@ -172,9 +174,11 @@ namespace Stubs.GameServer
             if (player.Entity.RealMoney < cost)
                 return CommandContext.Fail<PvpInGroupCompetitionResponse>(GameErrorCode.MoneyNotEnough);
             player.Entity.RealMoney -= cost;
-            var taken = Math.Min(-hatred, enemy.Point);
-            Move(match, enemy, me, taken);
-            return Won(context.World, player, me, enemy, taken, cost);
+            var record = Fight(context.World, player, enemy);
+            var taken = record.Win ? Math.Min(-hatred, enemy.Point) : 0;
+            if (record.Win)
+                Move(match, enemy, me, taken);
+            return Won(context.World, player, me, enemy, taken, cost, record);
         }
 
         /// <summary>Ends the PvP interval now for ResetPvpTimeConsumeRealMoney diamonds (MoneyNotEnough).</summary>
@@ -206,13 +210,19 @@ namespace Stubs.GameServer
             match.Revenge[to.MemberId][from.MemberId] = took + count;
         }
 
-        /// <summary>A won fight's response: the record names the enemy (its player info first) and the medals.</summary>
+        /// <summary>The player's team against the enemy member's (a robot's pokemon, or a player's team), fought out.</summary>
+        private static Record Fight(World world, PlayerState player, GroupMemberMemoryData enemy)
+        {
+            var place = world.ArenaRanking.FirstOrDefault(p => (p.Player == null ? p.Robot.Id : p.Player.Id) == enemy.MemberId);
+            return FightRecords.Fight(world, player, enemy.Name, 0, place == null ? new FightPokemonInfo[0] : ArenaCommands.EnemyFightInfos(world, place));
+        }
+
+        /// <summary>A fight's response: the record names both members (their player infos first) and the medals taken.</summary>
         private static PvpInGroupCompetitionResponse Won(World world, PlayerState player, GroupMemberMemoryData me,
-            GroupMemberMemoryData enemy, int taken, uint cost)
+            GroupMemberMemoryData enemy, int taken, uint cost, Record record)
         {
             var robot = world.ArenaRanking.FirstOrDefault(p => p.Player == null && p.Robot.Id == enemy.MemberId);
-            var record = new Record { Win = true, EnemeyName = enemy.Name };
-            record.EnemyFightPokemonsInfos.Add(new FightPokemonInfo
+            record.EnemyFightPokemonsInfos.Insert(0, new FightPokemonInfo
             {
                 Id = enemy.MemberId,
                 GroupType = robot == null ? GroupTypes.Player : GroupTypes.Robot,
@@ -223,7 +233,7 @@ namespace Stubs.GameServer
                 AvatarId = enemy.AvatarIconId ?? string.Empty,
                 IsPlayer = true
             });
-            record.PlayerFightPokemonInfos.Add(new FightPokemonInfo
+            record.PlayerFightPokemonInfos.Insert(0, new FightPokemonInfo
             {
                 Id = me.MemberId,
                 GroupType = GroupTypes.Player,

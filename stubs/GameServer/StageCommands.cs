@@ -14,8 +14,8 @@ using Dalnolio.Pokemon.ServerClientShared.Net.Response;
 namespace Stubs.GameServer
 {
     /// <summary>
-    /// The stages of Stage.xml. A fight is not played here (FightRecords): the player wins against the stage's
-    /// minions (Minion row) or its boss (BossInfo row) and gets what the row gives for it. A boss fight beyond the
+    /// The stages of Stage.xml. A fight is fought out by FightRecords against the stage's minions (Minion row) or its
+    /// boss (BossInfo row); a won one gets what the row gives for it, a lost one nothing. A boss fight beyond the
     /// free ones of the day is one bought: it costs the RealMoneyForBuyFightWithBoss diamonds the client asked for.
     /// </summary>
     public static class StageCommands
@@ -73,6 +73,22 @@ namespace Stubs.GameServer
             return award;
         }
 
+        /// <summary>What losing COUNT fights gives: nothing; the stage's statistics count them.</summary>
+        private static PlayerChangesAfterFight Lost(PlayerState player, int count)
+        {
+            player.Entity.StageLossCount += count;
+            return new PlayerChangesAfterFight();
+        }
+
+        /// <summary>A fight of the player's team against the stage's minions (Minion row).</summary>
+        private static Record MinionFight(World world, PlayerState player, TemplateRow stage)
+        {
+            var level = stage.GetByte("Minion.levellowerlimit", 1);
+            var minions = stage.Get("Minion.minionsstr", string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(id => FightRecords.Info(world, Guid.NewGuid(), id, level, GroupTypes.Minion, false)).ToList();
+            return FightRecords.Fight(world, player, stage.Get("name", string.Empty), stage.GetByte("serialnum"), minions);
+        }
+
         /// <summary>
         /// The fights of the current stage the player fought while away (since its last activity, at most
         /// MaxOutlineTimeInSecond): won, given, and told in the response that selects it.
@@ -84,8 +100,10 @@ namespace Stubs.GameServer
             var fights = (int)(seconds / FightSeconds);
             if (stage == null || fights <= 0)
                 return;
-            response.Record = new MutipleFightRecord { WinCount = fights, TimeInSecond = seconds };
-            response.PlayerChangesAfterFight = Award(player, stage, "Minion", fights);
+            var wins = Enumerable.Range(0, fights).Count(i => MinionFight(world, player, stage).Win);
+            response.Record = new MutipleFightRecord { WinCount = wins, LossCount = fights - wins, TimeInSecond = seconds };
+            Lost(player, fights - wins);
+            response.PlayerChangesAfterFight = Award(player, stage, "Minion", wins);
         }
 
         private static ResponseBodyBase ChangeStage(CommandContext context)
@@ -108,14 +126,12 @@ namespace Stubs.GameServer
             var stage = Stage(context, player.Entity.CurrentStageNum);
             if (stage == null)
                 return CommandContext.Fail<FightInStageResponse>(GameErrorCode.ArgumentInvalid);
-            var level = stage.GetByte("Minion.levellowerlimit", 1);
-            var minions = stage.Get("Minion.minionsstr", string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
-                .Select(id => FightRecords.Info(context.World, Guid.NewGuid(), id, level, GroupTypes.Minion, false)).ToList();
+            var record = MinionFight(context.World, player, stage);
             return new FightInStageResponse
             {
                 Result = GameErrorCode.Success,
-                FightRecord = FightRecords.Won(context.World, player, stage.Get("name", string.Empty), stage.GetByte("serialnum"), minions),
-                PlayerChangesAfterFight = Award(player, stage, "Minion", 1),
+                FightRecord = record,
+                PlayerChangesAfterFight = record.Win ? Award(player, stage, "Minion", 1) : Lost(player, 1),
                 MaxStageNum = player.Entity.MaxStageNum,
                 GameMoney = player.Entity.GameMoney
             };
@@ -148,13 +164,14 @@ namespace Stubs.GameServer
             var boss = FightRecords.Info(context.World, Guid.NewGuid(), bossRow == null ? string.Empty : bossRow.Get("character"),
                 bossRow == null ? stage.GetByte("level", 1) : bossRow.GetByte("level", 1), GroupTypes.Boss, false);
             boss.Name = stage.Get("BossInfo.name", string.Empty);
+            var record = FightRecords.Fight(context.World, player, boss.Name, num, new[] { boss });
             var response = new FightInStageResponse
             {
                 Result = GameErrorCode.Success,
-                FightRecord = FightRecords.Won(context.World, player, boss.Name, num, new[] { boss }),
-                PlayerChangesAfterFight = Award(player, stage, "BossInfo", 1)
+                FightRecord = record,
+                PlayerChangesAfterFight = record.Win ? Award(player, stage, "BossInfo", 1) : Lost(player, 1)
             };
-            if (num == player.Entity.MaxStageNum && Stage(context, (byte)(num + 1)) != null)
+            if (record.Win && num == player.Entity.MaxStageNum && Stage(context, (byte)(num + 1)) != null)
                 player.Entity.MaxStageNum = (byte)(num + 1);
             response.MaxStageNum = player.Entity.MaxStageNum;
             response.GameMoney = player.Entity.GameMoney;
@@ -193,11 +210,13 @@ namespace Stubs.GameServer
             entity.UseQuickFightCount += 1;
             entity.LastUseQuickFightTime = now;
             var fights = QuickFightSeconds / FightSeconds;
+            var wins = Enumerable.Range(0, fights).Count(i => MinionFight(context.World, context.Player, stage).Win);
+            Lost(context.Player, fights - wins);
             return new QuickFightResponse
             {
                 Result = GameErrorCode.Success,
-                MutipleFightRecord = new MutipleFightRecord { WinCount = fights, TimeInSecond = QuickFightSeconds },
-                PlayerChangesAfterFight = Award(context.Player, stage, "Minion", fights),
+                MutipleFightRecord = new MutipleFightRecord { WinCount = wins, LossCount = fights - wins, TimeInSecond = QuickFightSeconds },
+                PlayerChangesAfterFight = Award(context.Player, stage, "Minion", wins),
                 UseRealMoney = cost,
                 RealMoney = entity.RealMoney,
                 UseQuickFightCount = entity.UseQuickFightCount,

@@ -120,6 +120,9 @@ namespace Stubs.GameServer
         public TemplateData Templates { get; private set; }
 
         public string Announcement { get; set; }
+
+        /// <summary>The draws of fights (who hits, critical hits).</summary>
+        public Random Random { get; private set; } = new Random();
         public ulong NewPlayerGameMoney { get; set; }
         public uint NewPlayerRealMoney { get; set; }
         public ushort NewPlayerPokemonBagCellCount { get; set; }

@@ -58,6 +58,7 @@ namespace Pokemon.Tests.Jobs
             {
                 var before = ArenaRank(ServerPlayer(name));
                 var enemy = player.Lines(Challenge + "Item5/lblName").Single().Split('"')[1];
+                _game.SetPokemonLevels(name, 100);
 
                 player.Act(p => p.Click(Challenge + "Item5/FightWithPlayer/Fighting"));
                 Assert.NotEmpty(player.Lines("UI_Fight"));

@@ -57,8 +57,22 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("常青森林", player.Lines("UI_Fight/EnemyName").Single());
                 Assert.Contains("小火龙", player.Lines("Pokemons/MyPokemon/pokemon0/NameLevel").Single());
                 Assert.Contains("鲤鱼王", player.Lines("Pokemons/EnemyPokemon/pokemon0/NameLevel").Single());
-                player.Frames(300);
-                Assert.True(player.Lines("FightRecordText/Table/Label").Single().Contains("战斗胜利"), player.Show());
+                // the rounds are played: the pokemons cast their skills and the struck one's hp bar drops
+                var enemy = player.GetComponent("Pokemons/EnemyPokemon/pokemon0", "FightPokemonItem");
+                var text = string.Empty;
+                for (var i = 0; i < 60 && !text.Contains("倒下"); i++)
+                {
+                    player.Frames(5);
+                    text = player.Lines("FightRecordText/Table/Label").Single();
+                }
+                Assert.Contains("[00ca18]小火龙[-] 使用 [8400ff]撞击[-] 攻击 [ff0000]鲤鱼王[-] 1次,命中1次,", text);
+                Assert.True((int)player.Get(enemy, "_currentHp") < (int)player.Get(enemy, "MaxHp"));
+                for (var i = 0; i < 60 && !text.Contains("战斗胜利"); i++)
+                {
+                    player.Frames(5);
+                    text = player.Lines("FightRecordText/Table/Label").Single();
+                }
+                Assert.Contains("战斗胜利", text);
 
                 player.Act(p => p.Click("ChangeMapButton"));
                 player.Act(p => p.Click("FightMapItemPrefab(Clone)#1/FightBossButton"));
@@ -80,6 +94,32 @@ namespace Pokemon.Tests.Jobs
                 Assert.Equal((byte)2, player.Get(player.CurrentPlayer(), "CurrentStageNum"));
                 var name = (string)player.Get(player.CurrentPlayer(), "Name");
                 Assert.Equal((byte)2, _game.Server.WithWorld(world => world.Players.Single(p => p.Entity.Name == name).Entity.CurrentStageNum));
+            }
+        }
+
+        [Fact]
+        public void AFightAgainstAMuchStrongerBossIsLostAndGivesNothing()
+        {
+            using (var player = Enter())
+            {
+                // a level-1 小火龙 against the first stage's 暴鲤龙 LV.3 (and its fights against the minions)
+                var name = (string)player.Get(player.CurrentPlayer(), "Name");
+                _game.SetPokemonLevels(name, 1);
+                OpenStageMap(player);
+                player.Act(p => p.Click("FightMapItemPrefab(Clone)#1/FightBossButton"));
+                var text = string.Empty;
+                for (var i = 0; i < 60 && text.IndexOf("战斗失败", Math.Max(0, text.IndexOf("正在准备挑战BOSS")), StringComparison.Ordinal) < 0; i++)
+                {
+                    player.Frames(20);
+                    text = player.Lines("FightRecordText/Table/Label").Single();
+                }
+                Assert.Matches("正在准备挑战BOSS[^！]*暴鲤龙[^！]*战斗失败！", text);
+                Assert.Equal((byte)1, player.Get(player.CurrentPlayer(), "MaxStageNum"));
+                var entity = _game.Server.WithWorld(world => world.Players.Single(p => p.Entity.Name == name).Entity);
+                Assert.Equal((byte)1, entity.MaxStageNum);
+                Assert.Equal(10000ul, entity.GameMoney);
+                Assert.Equal(0, entity.StageWinCount);
+                Assert.True(entity.StageLossCount > 0);
             }
         }
 

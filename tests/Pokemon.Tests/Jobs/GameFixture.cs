@@ -18,6 +18,17 @@ namespace Pokemon.Tests.Jobs
 
         public Stubs.GameServer.GameServer Server { get; private set; }
 
+        /// <summary>Sets the levels of the named player's pokemons on the server (what its fights are fought with).</summary>
+        public void SetPokemonLevels(string name, byte level)
+        {
+            Server.WithWorld(world =>
+            {
+                foreach (var pokemon in world.FindPlayerByName(Stubs.GameServer.GameServer.GamePath, name).Entity.PokemonInventoryEntity.Pokemons.Values)
+                    pokemon.Level = level;
+                return level;
+            });
+        }
+
         public void Dispose()
         {
             Server.Stop();

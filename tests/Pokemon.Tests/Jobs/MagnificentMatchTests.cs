@@ -16,10 +16,12 @@ namespace Pokemon.Tests.Jobs
             _game = game;
         }
 
-        private static GamePlayer EnterMatch(out string name)
+        /// <summary>A new player, its team at level 100 (beating the arena robots), in the group match.</summary>
+        private GamePlayer EnterMatch(out string name)
         {
             name = AccountAndPlayerTests.NewPlayerName();
             var player = AccountAndPlayerTests.EnterWithNewPlayer(name);
+            _game.SetPokemonLevels(name, 100);
             player.Act(p => p.Click("ButtonTower"));
             player.Act(p => p.Click("UI_MorePlay/Btn2"));
             return player;

@@ -28,6 +28,7 @@ namespace Dalnolio.Pokemon.ServerClientShared.Definations
         /// </summary>
         PassiveMove = 5,
 
-        Special = SpecialMove,
+        // the fight playback's skills on its own side (a SpecialMove attack takes the attack's way)
+        Special = StatusMove,
     }
 }
