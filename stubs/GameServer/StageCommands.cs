@@ -91,7 +91,7 @@ namespace Stubs.GameServer
 
         /// <summary>
         /// The fights of the current stage the player fought while away (since its last activity, at most
-        /// MaxOutlineTimeInSecond): won, given, and told in the response that selects it.
+        /// MaxOutlineTimeInSecond): fought out, the won ones given, and told in the response that selects it.
         /// </summary>
         internal static void FightOffLine(World world, PlayerState player, SelectPlayerResponse response)
         {

@@ -98,7 +98,7 @@ namespace Pokemon.Tests.Jobs
         }
 
         [Fact]
-        public void AFightAgainstAMuchStrongerBossIsLostAndGivesNothing()
+        public void FightsAgainstMuchStrongerEnemiesAreLostAndGiveNothing()
         {
             using (var player = Enter())
             {
@@ -115,6 +115,9 @@ namespace Pokemon.Tests.Jobs
                 }
                 Assert.Matches("正在准备挑战BOSS[^！]*暴鲤龙[^！]*战斗失败！", text);
                 Assert.Equal((byte)1, player.Get(player.CurrentPlayer(), "MaxStageNum"));
+                player.Act(p => p.Click("QucikFightButton"));
+                player.Act(p => p.Click("MessageBox/BtnOK"));
+                Assert.Contains("失败：720次", player.Lines("QuickFightResultPage/Scroll View/Table/Text").Single());
                 var entity = _game.Server.WithWorld(world => world.Players.Single(p => p.Entity.Name == name).Entity);
                 Assert.Equal((byte)1, entity.MaxStageNum);
                 Assert.Equal(10000ul, entity.GameMoney);
