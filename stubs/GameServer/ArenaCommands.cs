@@ -46,8 +46,8 @@ namespace Stubs.GameServer
         }
 
         /// <summary>
-        /// A fight with one of the offered places (PlayerArenaNotFound otherwise). The stand-in runs no fight: the
-        /// attacker wins, and takes the enemy's rank where it is better. Both sides get a record. A fight beyond the
+        /// A fight with one of the offered places (PlayerArenaNotFound otherwise), fought out by FightRecords: the
+        /// attacker who wins takes the enemy's rank where it is better. Both sides get a record. A fight beyond the
         /// free ones of the day is one bought: it costs the BuyFightCountCost diamonds the client asked the player for.
         /// A won fight gives the honor of the shared ArenaOperator.CalculateHonor for the enemy's rank and the minutes
         /// since the player's last fight (or its entering the arena).
@@ -65,11 +65,12 @@ namespace Stubs.GameServer
             var enemy = Enemies(world, place).FirstOrDefault(p => p.Id == request.Id);
             if (enemy == null)
                 return CommandContext.Fail<FightWithPlayerResponse>(GameErrorCode.PlayerArenaNotFound);
+            var fight = FightRecords.Fight(world, player, BasePlayer(world, enemy).Name, 0, EnemyFightInfos(world, enemy));
 
             var now = DateTime.Now;
             var rank = world.ArenaRankOf(place);
             var enemyRank = world.ArenaRankOf(enemy);
-            if (enemyRank < rank)
+            if (fight.Win && enemyRank < rank)
             {
                 world.ArenaRanking[enemyRank - 1] = place;
                 world.ArenaRanking[rank - 1] = enemy;
@@ -87,10 +88,8 @@ namespace Stubs.GameServer
                 player.Entity.RealMoney -= Math.Min(player.Entity.RealMoney, setting.BuyFightCountCost);
             }
             var enemyEntity = BasePlayer(world, enemy);
-            place.Records.Add(new ArenaRecord { At = now, Entity = Record(enemyEntity, true, true, rank, world.ArenaRankOf(place)) });
-            enemy.Records.Add(new ArenaRecord { At = now, Entity = Record(BasePlayer(world, place), false, false, enemyRank, world.ArenaRankOf(enemy)) });
-
-            var fight = FightRecords.Won(world, player, enemyEntity.Name, 0, EnemyFightInfos(world, enemy));
+            place.Records.Add(new ArenaRecord { At = now, Entity = Record(enemyEntity, true, fight.Win, rank, world.ArenaRankOf(place)) });
+            enemy.Records.Add(new ArenaRecord { At = now, Entity = Record(BasePlayer(world, place), false, !fight.Win, enemyRank, world.ArenaRankOf(enemy)) });
             if (fight.Win)
                 place.Arena.Honor += ArenaOperator.CalculateHonor(enemyRank, minutes);
 
@@ -341,7 +340,7 @@ namespace Stubs.GameServer
             return record;
         }
 
-        private static IEnumerable<FightPokemonInfo> EnemyFightInfos(World world, ArenaPlace enemy)
+        internal static IEnumerable<FightPokemonInfo> EnemyFightInfos(World world, ArenaPlace enemy)
         {
             if (enemy.Player == null)
                 return new[] { FightRecords.Info(world, Guid.NewGuid(), enemy.RobotPokemonId, enemy.RobotPokemonLevel, GroupTypes.Robot, false) };

@@ -127,6 +127,7 @@ namespace Stubs.GameServer
         public TemplateData Templates { get; private set; }
 
         public string Announcement { get; set; }
+
         public ulong NewPlayerGameMoney { get; set; }
         public uint NewPlayerRealMoney { get; set; }
         public ushort NewPlayerPokemonBagCellCount { get; set; }

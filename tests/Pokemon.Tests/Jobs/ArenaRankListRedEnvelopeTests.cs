@@ -62,6 +62,7 @@ namespace Pokemon.Tests.Jobs
                 var before = ArenaRank(state);
                 var enemy = player.Lines(Challenge + "Item5/lblName").Single().Split('"')[1];
                 _game.Server.WithWorld(world => world.ArenaPlaceOf(state).Arena.LastFightTime = DateTime.Now.AddMinutes(-60));
+                _game.SetPokemonLevels(name, 100);
 
                 player.Act(p => p.Click(Challenge + "Item5/FightWithPlayer/Fighting"));
                 Assert.NotEmpty(player.Lines("UI_Fight"));
