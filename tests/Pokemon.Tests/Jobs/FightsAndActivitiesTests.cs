@@ -62,6 +62,7 @@ namespace Pokemon.Tests.Jobs
                 var text = string.Empty;
                 for (var i = 0; i < 60 && !text.Contains("倒下"); i++)
                 {
+                    player.InvokeStatic("UnityEngine.Engine", "Idle", 1.0);
                     player.Frames(5);
                     text = player.Lines("FightRecordText/Table/Label").Single();
                 }
@@ -69,10 +70,11 @@ namespace Pokemon.Tests.Jobs
                 Assert.True((int)player.Get(enemy, "_currentHp") < (int)player.Get(enemy, "MaxHp"));
                 for (var i = 0; i < 60 && !text.Contains("战斗胜利"); i++)
                 {
+                    player.InvokeStatic("UnityEngine.Engine", "Idle", 1.0);
                     player.Frames(5);
                     text = player.Lines("FightRecordText/Table/Label").Single();
                 }
-                Assert.Contains("战斗胜利", text);
+                Assert.True(text.Contains("战斗胜利"), text);
 
                 player.Act(p => p.Click("ChangeMapButton"));
                 player.Act(p => p.Click("FightMapItemPrefab(Clone)#1/FightBossButton"));
@@ -111,6 +113,7 @@ namespace Pokemon.Tests.Jobs
                 var text = string.Empty;
                 for (var i = 0; i < 60 && text.IndexOf("战斗失败", Math.Max(0, text.IndexOf("正在准备挑战BOSS")), StringComparison.Ordinal) < 0; i++)
                 {
+                    player.InvokeStatic("UnityEngine.Engine", "Idle", 1.0);
                     player.Frames(20);
                     text = player.Lines("FightRecordText/Table/Label").Single();
                 }
