@@ -1,4 +1,4 @@
-// Part of the game server stand-in: Hello, login (register, guest, user name, channel SDK) and binding a user name.
+// Part of the game server stand-in: Hello, login (register, guest, user name, channel SDK), binding a user name and the client's assertion reports.
 using System;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Net;
@@ -14,6 +14,7 @@ namespace Stubs.GameServer
             table.Add(CommandCodes.Hello, Hello);
             table.Add(CommandCodes.LoginReq, Login);
             table.Add(CommandCodes.BindUserNameReq, BindUserName);
+            table.Add(CommandCodes.NotifyAssertionMessage, NotifyAssertionMessage);
         }
 
         /// <summary>The server's state: open, its time and open time, the announcement and the core setting.</summary>
@@ -111,6 +112,17 @@ namespace Stubs.GameServer
             if (owner != null && owner != context.Account)
                 return CommandContext.Fail<ErrorCodeResponse>(GameErrorCode.UserNameHasExist);
             context.World.BindUserName(context.Account, userName, request.Password ?? string.Empty);
+            return new ErrorCodeResponse { Result = GameErrorCode.Success };
+        }
+
+        /// <summary>An assertion that failed in the client's game logic: written to the server's log.</summary>
+        private static ResponseBodyBase NotifyAssertionMessage(CommandContext context)
+        {
+            var request = context.RequestAs<SimpleStringRequest>();
+            if (request == null)
+                return CommandContext.Fail<ErrorCodeResponse>(GameErrorCode.ArgumentInvalid);
+            context.World.Warn("client assertion failed ({0}): {1}",
+                context.Account == null ? "no session" : context.Account.User.UserName, request.Name);
             return new ErrorCodeResponse { Result = GameErrorCode.Success };
         }
     }

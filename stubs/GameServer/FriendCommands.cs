@@ -25,6 +25,8 @@ namespace Stubs.GameServer
             table.Add(CommandCodes.RejectFriend, RejectFriend);
             table.Add(CommandCodes.DeleteFriend, DeleteFriend);
             table.Add(CommandCodes.ViewPlayer, ViewPlayer);
+            table.Add(CommandCodes.ViewAttackOrDefensePokemons, ViewAttackOrDefensePokemons);
+            table.Add(CommandCodes.UpdatePlayerTitle, UpdatePlayerTitle);
             table.Add(CommandCodes.GetTreeInformation, GetTreeInformation);
             table.Add(CommandCodes.WaterTree, WaterTree);
             table.Add(CommandCodes.GatherBerry, GatherBerry);
@@ -158,15 +160,39 @@ namespace Stubs.GameServer
             if (other == null)
                 return Fail<ViewPlayerResponse>(context);
             var response = new ViewPlayerResponse { Result = GameErrorCode.Success, PlayerAttribute = other.Entity.PlayerAttribute };
-            foreach (var id in other.Entity.FightPokemons)
-            {
-                PokemonEntity pokemon;
-                if (other.Entity.PokemonInventoryEntity.Pokemons.TryGetValue(id, out pokemon))
-                    response.FightPokemonEntities.Add(pokemon);
-            }
+            response.FightPokemonEntities.AddRange(TeamPokemons(other));
             foreach (var equipment in other.Entity.PlayerEquipments)
                 response.EquippedEquipmentEntities.Add(equipment.Key, equipment.Value);
             return response;
+        }
+
+        /// <summary>
+        /// The pokemons the player the request names attacks or defends with: its team either way (a player keeps one
+        /// team, the one the arena's challenges fight against).
+        /// </summary>
+        private static ResponseBodyBase ViewAttackOrDefensePokemons(CommandContext context)
+        {
+            var request = context.RequestAs<ViewAttackOrDefensePokemonsRequest>();
+            var other = Self(context) == null || request == null ? null : context.World.FindPlayer(request.Id);
+            if (other == null)
+                return Fail<ViewAttackOrDefensePokemonsResponse>(context);
+            var response = new ViewAttackOrDefensePokemonsResponse { Result = GameErrorCode.Success };
+            response.Pokemons.AddRange(TeamPokemons(other));
+            return response;
+        }
+
+        /// <summary>The player's signature (its title), kept on the player; at most the core setting's PlayerTitleMaxLength characters.</summary>
+        private static ResponseBodyBase UpdatePlayerTitle(CommandContext context)
+        {
+            var self = Self(context);
+            var request = context.RequestAs<SimpleStringRequest>();
+            if (self == null || request == null)
+                return Fail<SimpleStringResponse>(context);
+            var title = request.Name ?? string.Empty;
+            if (title.Length > context.World.NewCoreSetting(null).PlayerTitleMaxLength)
+                return CommandContext.Fail<SimpleStringResponse>(GameErrorCode.PlayerTitleTooLong);
+            self.Entity.Title = title;
+            return new SimpleStringResponse { Result = GameErrorCode.Success, Message = title };
         }
 
         /// <summary>The trees of the players the request names (the player's own first).</summary>
@@ -288,6 +314,13 @@ namespace Stubs.GameServer
         private static IEnumerable<PlayerState> Players(CommandContext context, IEnumerable<Guid> ids)
         {
             return ids.Select(id => context.World.FindPlayer(id)).Where(p => p != null).ToList();
+        }
+
+        /// <summary>The player's team, in its order.</summary>
+        private static IEnumerable<PokemonEntity> TeamPokemons(PlayerState player)
+        {
+            var pokemons = player.Entity.PokemonInventoryEntity.Pokemons;
+            return player.Entity.FightPokemons.Where(pokemons.ContainsKey).Select(id => pokemons[id]).ToList();
         }
 
         private static bool SameServer(PlayerState a, PlayerState b)

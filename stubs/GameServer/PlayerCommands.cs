@@ -16,6 +16,7 @@ namespace Stubs.GameServer
             table.Add(CommandCodes.CreatePlayer, CreatePlayer);
             table.Add(CommandCodes.SelectPlayer, SelectPlayer);
             table.Add(CommandCodes.UpdatePlayerStatus, UpdatePlayerStatus);
+            table.Add(CommandCodes.FinishTutorial, FinishTutorial);
             table.Add(CommandCodes.FinishWelcome, FinishWelcome);
         }
 
@@ -79,6 +80,20 @@ namespace Stubs.GameServer
             if (!context.RequireAccount() || context.Player == null)
                 return null;
             context.Player.Entity.FinishAwardProcess = true;
+            return new ErrorCodeResponse { Result = GameErrorCode.Success };
+        }
+
+        /// <summary>A tutorial step is through: its serial number is set in the player's TutorialEntity, which SelectPlayer hands back.</summary>
+        private static ResponseBodyBase FinishTutorial(CommandContext context)
+        {
+            if (!context.RequireAccount())
+                return null;
+            var request = context.RequestAs<SimpleInt32Request>();
+            if (context.Player == null)
+                return CommandContext.Fail<ErrorCodeResponse>(GameErrorCode.PlayerNotFound);
+            if (request == null || request.SerialNumber < 0)
+                return CommandContext.Fail<ErrorCodeResponse>(GameErrorCode.ArgumentInvalid);
+            context.Player.Tutorial.SetFlag(request.SerialNumber);
             return new ErrorCodeResponse { Result = GameErrorCode.Success };
         }
 

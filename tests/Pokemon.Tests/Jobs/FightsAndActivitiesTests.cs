@@ -145,6 +145,7 @@ namespace Pokemon.Tests.Jobs
                 {
                     player.RunUntilStable();
                     player.Act(p => p.Click("btnEnterGame"));
+                    player.Act(p => p.Click("AnnounceGameObject/BtnAnnounceClose"));
                     var text = player.Lines("UI_OffLineFight/TextContent").Single();
                     Assert.Contains("1小时", text);
                     Assert.Contains("战斗了 [0cd5ed]360[-] 次", text);
@@ -157,6 +158,28 @@ namespace Pokemon.Tests.Jobs
             finally
             {
                 Directory.Delete(dataDir, true);
+            }
+        }
+
+        [Fact]
+        public void TheFightScreensIntroductionOnceClosedStaysClosedAfterANewLogin()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            var dataDir = GenerateRoomAndWonderTradeTests.CreatePlayerInDataDir(name, false);
+            using (var player = GenerateRoomAndWonderTradeTests.Enter(dataDir))
+            {
+                player.Act(p => p.Click("ButtonCircle"));
+                Assert.Contains("挂机介绍", player.Lines("TutorialInfo/Window/TitleBg/lblTitle").Single());
+                player.Act(p => p.Click("TutorialInfo/btnOK"));
+                Assert.Empty(player.Lines("UI_Fight/TutorialInfo"));
+            }
+            Assert.True(_game.Server.WithWorld(world => world.Players.Single(p => p.Entity.Name == name).Tutorial.HasFlag(2)));
+
+            using (var player = GenerateRoomAndWonderTradeTests.Enter(dataDir))
+            {
+                player.Act(p => p.Click("ButtonCircle"));
+                Assert.NotEmpty(player.Lines("UI_Fight/ChangeMapButton"));
+                Assert.Empty(player.Lines("UI_Fight/TutorialInfo"));
             }
         }
 

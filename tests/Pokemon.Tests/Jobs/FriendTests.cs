@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Linq.Expressions;
 using Dalnolio.Pokemon.ClientLibrary.Core.Entities;
 using Dalnolio.Pokemon.ServerClientShared.Core;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
@@ -163,6 +164,66 @@ namespace Pokemon.Tests.Jobs
                 Assert.Empty(a.Lines("MyFriendItem1/Name"));
                 Assert.Empty(Find(nameA).FriendList);
                 Assert.Empty(Find(nameB).FriendList);
+            }
+        }
+
+        [Fact]
+        public void ASignatureIsKeptForANewLoginAndShownOnAnotherPlayersViewOfTheDetails()
+        {
+            var nameA = AccountAndPlayerTests.NewPlayerName();
+            var dataDir = GenerateRoomAndWonderTradeTests.CreatePlayerInDataDir(nameA, false);
+            using (var a = GenerateRoomAndWonderTradeTests.Enter(dataDir))
+            {
+                a.Act(p => p.Click("AvatorUITexture"));
+                a.Act(p => p.Click("EditSignatureButton"));
+                a.Act(p => p.Type("SignitureContent/Input", new string('长', 31)));
+                Assert.Contains("签名信息过长", TipAfter(a, "SignitureContent/EnterButton"));
+                a.Set(a.Get(a.GameType("Dalnolio.Pokemon.ServerClientShared.Core.OperatorBase"), "CoreSetting"), "PlayerTitleMaxLength", (byte)31);
+                Assert.Contains("称号太长了", TipAfter(a, "SignitureContent/EnterButton"));
+                Assert.Equal(string.Empty, Find(nameA).Entity.Title);
+
+                a.Act(p => p.Type("SignitureContent/Input", "皮卡丘最棒"));
+                a.Act(p => p.Click("SignitureContent/EnterButton"));
+                Assert.Contains("\"　  皮卡丘最棒\"", a.Lines("UI_ViewPlayerDetails/Title").Single());
+            }
+            using (var again = GenerateRoomAndWonderTradeTests.Enter(dataDir))
+            {
+                again.Act(p => p.Click("AvatorUITexture"));
+                Assert.Contains("皮卡丘最棒", again.Lines("UI_ViewPlayerDetails/Title").Single());
+            }
+            var nameB = AccountAndPlayerTests.NewPlayerName();
+            using (var b = Enter(nameB))
+            {
+                MakeFriends(nameA, nameB);
+                Do(b, p => p.Click("ButtonFriend"), "我的果树");
+                Do(b, p => p.Click("MyFriendTog"), "MyFriendItem1/Name");
+                b.Act(p => p.Click("MyFriendItem1/ViewButton"));
+                Assert.Contains("皮卡丘最棒", b.Lines("UI_ViewPlayerDetails/Title").Single());
+            }
+        }
+
+        [Fact]
+        public void AnotherPlayersAttackOrDefensePokemonsAreItsTeamAndAnUnknownPlayerIsNotFound()
+        {
+            using (var player = Enter(AccountAndPlayerTests.NewPlayerName()))
+            {
+                var misty = Find("Misty");
+                var logic = player.Get(player.GameType("Dalnolio.Pokemon.ClientLibrary.Core.Managers.GameManager"), "Instance.FriendLogic");
+                object error = null;
+                Action<object> answered = e => error = e;
+                var code = Expression.Parameter(player.GameType("Dalnolio.Pokemon.ServerClientShared.Definations.GameErrorCode"));
+                var callback = Expression.Lambda(typeof(Action<>).MakeGenericType(code.Type),
+                    Expression.Invoke(Expression.Constant(answered), Expression.Convert(code, typeof(object))), code).Compile();
+                Action<Guid> view = id => player.Act(p => p.Invoke(logic, "StartCoroutine", p.Invoke(logic, "ViewPokemons", id, false, callback)));
+
+                view(misty.Id);
+                var shown = ((System.Collections.IList)player.Get(logic, "AttackOrDefensePokemonsInfo")).Cast<object>().ToList();
+                Assert.Equal(GameErrorCode.Success, (GameErrorCode)Convert.ToUInt32(error));
+                Assert.Equal(misty.Entity.FightPokemons, shown.Select(p => (Guid)player.Get(p, "Id")));
+                Assert.Equal("pm004", player.Get(shown[0], "TemplateId"));
+
+                view(Guid.NewGuid());
+                Assert.Equal(GameErrorCode.PlayerNotFound, (GameErrorCode)Convert.ToUInt32(error));
             }
         }
 

@@ -24,7 +24,7 @@ namespace Pokemon.Tests.Jobs
         }
 
         /// <summary>Creates a player in a data folder of its own and leaves; the next boot on it enters that player.</summary>
-        private static string CreatePlayerInDataDir(string name, bool female)
+        internal static string CreatePlayerInDataDir(string name, bool female)
         {
             var dataDir = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dataDir);
@@ -52,7 +52,7 @@ namespace Pokemon.Tests.Jobs
             return player;
         }
 
-        private static GamePlayer Enter(string dataDir)
+        internal static GamePlayer Enter(string dataDir)
         {
             var player = Boot(dataDir);
             player.Act(p => p.Click("btnEnterGame"));

@@ -772,8 +772,9 @@ namespace Assets.Scripts.UI
             _lbfightBtn = transform.Find("BottomArea/Bottom1/ButtonCircle/Label").GetComponent<UILabel>();
             _activityBanner = transform.Find("TopBg/AdvBg/Texture").GetComponent<UITexture>();
             _activityBanner.GetComponent<UIEventListener>().onClick += o => ButtonActivity_Click(ButtonActivity.gameObject);
-            // the handler the screen's prefab wired
+            // the handlers the screen's prefab wired
             UIEventListener.Get(BossAwardBtn).onClick = go => OnClickBtnBoss();
+            EventDelegate.Set(AnnounceGameObject.transform.Find("BtnAnnounceClose").GetComponent<UIButton>().onClick, OnClickBtnAnnounceClose);
 
             BindEvent();
         }
