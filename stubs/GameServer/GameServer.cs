@@ -63,6 +63,7 @@ namespace Stubs.GameServer
             PlatformCommands.Register(Commands);
             StageCommands.Register(Commands);
             ActivityCommands.Register(Commands);
+            GachaCommands.Register(Commands);
         }
 
         public TemplateData Templates { get; private set; }

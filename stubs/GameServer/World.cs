@@ -51,6 +51,7 @@ namespace Stubs.GameServer
             Tutorial = TutorialEntity.CreateEmptyTutorialEntity();
             Recharge = RechargeEntity.CreateForNet();
             Gacha = GachaEntity.CreateForNet();
+            Gacha.IsFirstRareGacha = true;
             CountdownGift = new CountdownGiftInfo();
             FriendList = new List<Guid>();
             AppliedFriendList = new List<Guid>();
@@ -475,7 +476,7 @@ namespace Stubs.GameServer
             }
         }
 
-        private static bool TryConvert(string text, Type type, out object value)
+        internal static bool TryConvert(string text, Type type, out object value)
         {
             value = null;
             var invariant = CultureInfo.InvariantCulture;

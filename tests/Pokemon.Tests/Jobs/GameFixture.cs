@@ -31,10 +31,10 @@ namespace Pokemon.Tests.Jobs
 
     internal static class GamePlayerExtensions
     {
-        /// <summary>Boots the game and runs it to its first screen.</summary>
-        public static GamePlayer BootToFirstScreen()
+        /// <summary>Boots the game (on the data folder, null: a fresh one) and runs it to its first screen.</summary>
+        public static GamePlayer BootToFirstScreen(string dataDir = null)
         {
-            var player = GamePlayer.Boot();
+            var player = GamePlayer.Boot(dataDir);
             player.RunUntilStable();
             // the boot waits for a thread-pool worker (ResourceUpdater's local file list), which frames can outrun
             for (var i = 0; i < 50 && player.Show().Length == 0; i++)
@@ -56,6 +56,16 @@ namespace Pokemon.Tests.Jobs
         public static object CurrentPlayer(this GamePlayer player)
         {
             return player.Get(player.GameType("Dalnolio.Pokemon.ClientLibrary.Core.ClientApplication"), "Instance.CurrentPlayer");
+        }
+
+        /// <summary>Clicks and runs a few frames: the text of the 2 s tip still up.</summary>
+        public static string TipAfterClick(this GamePlayer player, string path)
+        {
+            player.Click(path);
+            player.Frames(20);
+            var tip = player.Lines("TipBox/Label").Single();
+            player.RunUntilStable();
+            return tip;
         }
 
         /// <summary>The shown lines whose path contains <paramref name="part"/>.</summary>
