@@ -60,7 +60,7 @@ namespace Pokemon.Tests.Jobs
                     Assert.Contains("后免费", player.Lines("UI_ExtractCard/LblFreeTime").Single());
                     Assert.Empty(player.Lines("UI_ExtractCard/LblFirstRare"));
                     player.Act(p => p.Click("BtnRareTen"));
-                    Assert.Contains("★", player.Lines("UI_ExtractCard/LblResult").Single());
+                    Assert.Equal(10, player.Lines("UI_ExtractCard/LblResult").Single().Split(new[] { "\\n" }, StringSplitOptions.None).Length);
                     Assert.Contains("\"0\"", player.Lines("UI_MainMenu/DiamondUILabel").Single());
                     Assert.Contains("钻石不足", player.TipAfterClick("BtnRareOne"));
                 }
