@@ -2,8 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.ExceptionServices;
 using Dalnolio.Pokemon.ServerClientShared.Core;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Entities;
@@ -16,8 +14,6 @@ namespace Stubs.GameServer
 {
     public static class GachaCommands
     {
-        private static readonly Random Random = new Random();
-
         public static void Register(CommandTable table)
         {
             table.Add(CommandCodes.NormalGacha, context => Gacha(context, false));
@@ -55,15 +51,13 @@ namespace Stubs.GameServer
                 return CommandContext.Fail<GachaResponse>(GameErrorCode.ArgumentInvalid);
             var world = context.World;
             var entity = player.Entity;
-            OperatorBase.CoreSetting = world.NewCoreSetting(null);
-            OperatorBase.TemplateManager = new RowTemplates(world.Templates);
-            var items = ClientView<IItemInventoryEntity>.Of(entity.ItemInventory);
-            var playerOperator = new PlayerOperator(ClientView<IPlayerEntity>.Of(entity), ClientView<IBasePlayerEntity>.Of(entity));
+            var playerOperator = world.PlayerOperator(entity);
+            var items = SharedEntityView<IItemInventoryEntity>.Of(entity.ItemInventory);
             GachaOperator gacha;
             if (!rare)
                 gacha = request.Count == 1 ? (GachaOperator)new SingleNormalGachaOperator(items) : new MultiNormalGachaOperator(items, request.Count);
             else if (request.Count == 1)
-                gacha = new SingleRareGachaOperator(items, ClientView<IGachaEntity>.Of(player.Gacha), DateTime.Now);
+                gacha = new SingleRareGachaOperator(items, SharedEntityView<IGachaEntity>.Of(player.Gacha), DateTime.Now);
             else
                 gacha = new MultiRareGachaOperator(items, request.Count);
             bool needMoney;
@@ -75,32 +69,30 @@ namespace Stubs.GameServer
 
             var drawn = new List<string>();
             if (!rare)
-                drawn.AddRange(Enumerable.Range(0, request.Count).Select(i => Draw(world.Templates.Rows("NormalGacha"))));
+                drawn.AddRange(Enumerable.Range(0, request.Count).Select(i => Draw(world, world.Templates.Rows("NormalGacha"))));
             else if (request.Count == 1)
             {
                 var rows = world.Templates.Rows("RareGacha");
                 if (player.Gacha.IsFirstRareGacha && rows.Any(r => r.Get("isfirstgacha") == "1"))
                     rows = rows.Where(r => r.Get("isfirstgacha") == "1").ToList();
-                drawn.Add(Draw(rows));
+                drawn.Add(Draw(world, rows));
                 player.Gacha.IsFirstRareGacha = false;
             }
             else
             {
-                drawn.AddRange(Enumerable.Range(0, request.Count - 1).Select(i => Draw(world.Templates.Rows("RareGachaPartOne"))));
-                drawn.Add(Draw(world.Templates.Rows("RareGachaPartTwo")));
+                drawn.AddRange(Enumerable.Range(0, request.Count - 1).Select(i => Draw(world, world.Templates.Rows("RareGachaPartOne"))));
+                drawn.Add(Draw(world, world.Templates.Rows("RareGachaPartTwo")));
             }
             return Give(world, player, drawn.Where(id => !string.IsNullOrEmpty(id)));
         }
 
         /// <summary>The itemid of a row drawn by the rows' weights (null if they weigh nothing).</summary>
-        private static string Draw(IList<TemplateRow> rows)
+        private static string Draw(World world, IList<TemplateRow> rows)
         {
             var total = rows.Sum(r => Math.Max(0, r.GetInt64("weight")));
             if (total <= 0)
                 return null;
-            long pick;
-            lock (Random)
-                pick = (long)(Random.NextDouble() * total);
+            var pick = (long)(world.Random.NextDouble() * total);
             foreach (var row in rows)
             {
                 pick -= Math.Max(0, row.GetInt64("weight"));
@@ -138,69 +130,6 @@ namespace Stubs.GameServer
                 response.NeedGetPokemonFromMail = true;
             }
             return response;
-        }
-
-        /// <summary>
-        /// The templates the shared operators look up (OperatorBase.TemplateManager), made from the rows of the file
-        /// named after the type ("PokemonItemTemplate" -> PokemonItem.xml): each property set from the attribute of its
-        /// lower-case name where the row has one.
-        /// </summary>
-        private sealed class RowTemplates : ITemplateManager
-        {
-            private readonly TemplateData _templates;
-
-            public RowTemplates(TemplateData templates)
-            {
-                _templates = templates;
-            }
-
-            public T FindTemplateFromCache<T>(string templateId) where T : class, ITemplate
-            {
-                var name = typeof(T).Name;
-                var row = _templates.Find(name.EndsWith("Template") ? name.Substring(0, name.Length - "Template".Length) : name, templateId);
-                if (row == null)
-                    return null;
-                var template = (T)Activator.CreateInstance(typeof(T), true);
-                foreach (var property in typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance))
-                {
-                    var text = row.Get(property.Name.ToLowerInvariant());
-                    object value;
-                    if (text != null && property.CanWrite && World.TryConvert(text, property.PropertyType, out value))
-                        property.SetValue(template, value);
-                }
-                return template;
-            }
-        }
-    }
-
-    /// <summary>
-    /// The shared operators take only entities marked as the client's (IsClientEntity); this view of one of the
-    /// server's own entities lets them work on it: each member is the entity's, IsClientEntity is true.
-    /// </summary>
-    public class ClientView<T> : DispatchProxy where T : class
-    {
-        private object _entity;
-
-        public static T Of(object entity)
-        {
-            var view = DispatchProxy.Create<T, ClientView<T>>();
-            ((ClientView<T>)(object)view)._entity = entity;
-            return view;
-        }
-
-        protected override object Invoke(MethodInfo method, object[] args)
-        {
-            if (method.Name == "get_IsClientEntity")
-                return true;
-            try
-            {
-                return method.Invoke(_entity, args);
-            }
-            catch (TargetInvocationException e)
-            {
-                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-                throw;
-            }
         }
     }
 }

@@ -506,7 +506,7 @@ namespace Stubs.GameServer
             }
         }
 
-        internal static bool TryConvert(string text, Type type, out object value)
+        private static bool TryConvert(string text, Type type, out object value)
         {
             value = null;
             var invariant = CultureInfo.InvariantCulture;
