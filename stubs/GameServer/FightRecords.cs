@@ -16,8 +16,7 @@ namespace Stubs.GameServer
     /// PokemonSkill.xml power at its skill level; its accuracy and critical rate drawn from the world's random source)
     /// on the other side's first standing pokemon, or on all of them for an EnemyAll skill, until one side is out.
     /// The side left standing wins; after MaxRounds the enemy holds. A pokemon's attributes at its level are
-    /// PokemonOperator's (Pokemon.xml race, individual and grow values; the shared operator itself takes client
-    /// entities only).
+    /// PokemonOperator's (an enemy's of a new entity of its template and level).
     /// </summary>
     public static class FightRecords
     {
@@ -117,60 +116,47 @@ namespace Stubs.GameServer
             {
                 PokemonEntity pokemon;
                 if (player.Entity.PokemonInventoryEntity.Pokemons.TryGetValue(id, out pokemon))
-                    yield return Info(world, pokemon.Id, pokemon.TemplateId, pokemon.Level, GroupTypes.Player, isPlayer, pokemon.SkillLevels, pokemon.EffortAttributes);
+                    yield return Info(world, pokemon, GroupTypes.Player, isPlayer);
             }
         }
 
         /// <summary>A fighter of a Pokemon.xml row (name, little picture) at its level, its skills at level 1, full hp.</summary>
         public static FightPokemonInfo Info(World world, Guid id, string templateId, byte level, GroupTypes group, bool isPlayer)
         {
-            return Info(world, id, templateId, level, group, isPlayer, new List<byte>(), new PokemonAttribute());
+            var pokemon = PokemonEntity.CreateForNet();
+            pokemon.Id = id;
+            pokemon.TemplateId = templateId;
+            pokemon.Level = level;
+            return Info(world, pokemon, group, isPlayer);
         }
 
-        private static FightPokemonInfo Info(World world, Guid id, string templateId, byte level, GroupTypes group, bool isPlayer,
-            IList<byte> skillLevels, PokemonAttribute effort)
+        private static FightPokemonInfo Info(World world, PokemonEntity pokemon, GroupTypes group, bool isPlayer)
         {
-            var template = world.Templates.Find("Pokemon", templateId);
+            var template = world.Templates.Find("Pokemon", pokemon.TemplateId);
             var fighter = new Fighter { Attribute = new PokemonAttribute() };
             if (template != null)
             {
-                fighter.Attribute = new PokemonAttribute
-                {
-                    Hp = Attribute(template, "hp", effort.Hp, level, 170 + 17 * level),
-                    Attack = Attribute(template, "attack", effort.Attack, level, 85),
-                    Defense = Attribute(template, "defense", effort.Defense, level, 85),
-                    SpAtk = Attribute(template, "spatk", effort.SpAtk, level, 85),
-                    SpDef = Attribute(template, "spdef", effort.SpDef, level, 85),
-                    Speed = Attribute(template, "speed", effort.Speed, level, 85)
-                };
+                fighter.Attribute = world.PokemonOperator(pokemon).CalculatePokemonFightAttribute(pokemon.Level);
                 for (var slot = 0; slot < template.GetByte("skillcount"); slot++)
                 {
                     var skill = world.Templates.Find("PokemonSkill", template.Get("skill" + (slot + 1), string.Empty));
                     if (skill != null && skill.GetInt64("power") > 0 && skill.Get("targettype", string.Empty).StartsWith("Enemy", StringComparison.Ordinal))
-                        fighter.Skills.Add(new KeyValuePair<TemplateRow, byte>(skill, Math.Max((byte)1, slot < skillLevels.Count ? skillLevels[slot] : (byte)1)));
+                        fighter.Skills.Add(new KeyValuePair<TemplateRow, byte>(skill, Math.Max((byte)1, slot < pokemon.SkillLevels.Count ? pokemon.SkillLevels[slot] : (byte)1)));
                 }
             }
             var info = new FightPokemonInfo
             {
-                Id = id,
+                Id = pokemon.Id,
                 GroupType = group,
                 MaxHp = (int)fighter.Attribute.Hp,
                 Ismale = true,
-                Level = level,
+                Level = pokemon.Level,
                 Name = template == null ? string.Empty : template.Get("name", string.Empty),
                 AvatarId = template == null ? string.Empty : template.Get("picturelittle", string.Empty),
                 IsPlayer = isPlayer
             };
             Fighters.Add(info, fighter);
             return info;
-        }
-
-        /// <summary>PokemonOperator's attribute at a level: the row's race, individual and grow values and the effort.</summary>
-        private static uint Attribute(TemplateRow template, string name, uint effort, byte level, int basis)
-        {
-            var race = template.GetInt64(name);
-            var individual = template.GetInt64("individual" + name);
-            return (uint)(0.01 * template.GetInt64("grow" + name) * ((race * 2 + individual * 5 + effort * (level * 0.01 + 0.02)) * level * 0.17 + basis));
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityPlayer;
 using Xunit;
 
@@ -110,14 +111,15 @@ namespace Pokemon.Tests.Jobs
                 _game.SetPokemonLevels(name, 1);
                 OpenStageMap(player);
                 player.Act(p => p.Click("FightMapItemPrefab(Clone)#1/FightBossButton"));
+                const string lost = "正在准备挑战BOSS[^！]*暴鲤龙[^！]*战斗失败！";
                 var text = string.Empty;
-                for (var i = 0; i < 60 && text.IndexOf("战斗失败", Math.Max(0, text.IndexOf("正在准备挑战BOSS")), StringComparison.Ordinal) < 0; i++)
+                for (var i = 0; i < 60 && !Regex.IsMatch(text, lost); i++)
                 {
                     player.InvokeStatic("UnityEngine.Engine", "Idle", 1.0);
                     player.Frames(20);
                     text = player.Lines("FightRecordText/Table/Label").Single();
                 }
-                Assert.Matches("正在准备挑战BOSS[^！]*暴鲤龙[^！]*战斗失败！", text);
+                Assert.Matches(lost, text);
                 Assert.Equal((byte)1, player.Get(player.CurrentPlayer(), "MaxStageNum"));
                 player.Act(p => p.Click("QucikFightButton"));
                 player.Act(p => p.Click("MessageBox/BtnOK"));
@@ -156,7 +158,8 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("QucikFightButton"));
                 Assert.Contains("本次免费", player.Lines("MessageBox/Message").Single());
                 player.Act(p => p.Click("MessageBox/BtnOK"));
-                Assert.Contains("胜利：720次", player.Lines("QuickFightResultPage/Scroll View/Table/Text").Single());
+                // fought at the stage the beaten boss opened
+                Assert.Contains("在尼比道馆地图中战斗了720次", player.Lines("QuickFightResultPage/Scroll View/Table/Text").Single());
 
                 // the fight settings: sell green equipment found in fights
                 player.Act(p => p.Click("FightButton"));
@@ -265,6 +268,8 @@ namespace Pokemon.Tests.Jobs
             _game.PlayTwice(player =>
             {
                 player.Act(p => p.Click("UI_CountdwonGiftDetails/BtnExit"));
+                // a level-11 team beats the second stage's minions (杰尼龟 and 妙蛙种子 LV.5) even if each of their hits is critical
+                _game.SetPokemonLevels((string)player.Get(player.CurrentPlayer(), "Name"), 11);
                 OpenStageMap(player);
                 player.Act(p => p.Click("FightMapItemPrefab(Clone)#1/FightBossButton"));
                 player.Act(p => p.Click("QucikFightButton"));

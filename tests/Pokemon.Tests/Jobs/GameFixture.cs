@@ -65,13 +65,14 @@ namespace Pokemon.Tests.Jobs
             }
         }
 
-        /// <summary>Sets the levels of the named player's pokemons on the server (what its fights are fought with).</summary>
+        /// <summary>Sets the levels of the named player's team on the server (what its fights are fought with).</summary>
         public void SetPokemonLevels(string name, byte level)
         {
             Server.WithWorld(world =>
             {
-                foreach (var pokemon in world.FindPlayerByName(Stubs.GameServer.GameServer.GamePath, name).Entity.PokemonInventoryEntity.Pokemons.Values)
-                    pokemon.Level = level;
+                var entity = world.FindPlayerByName(Stubs.GameServer.GameServer.GamePath, name).Entity;
+                foreach (var id in entity.FightPokemons)
+                    entity.PokemonInventoryEntity.Pokemons[id].Level = level;
                 return level;
             });
         }

@@ -195,7 +195,9 @@ namespace Pokemon.Tests.Jobs
             string kept = null;
             _game.PlayTwice(player =>
             {
-                player.Act(p => p.Click("ButtonShop"));
+                // the shop drawn with the first draws: item0001 first
+                using (_game.Draws(false))
+                    player.Act(p => p.Click("ButtonShop"));
                 player.Act(p => p.Click("Item0/BtnBuy"));
                 kept = player.Kept();
                 Assert.Contains(" item0001:4 ", kept);
