@@ -479,7 +479,7 @@ namespace Stubs.GameServer
             };
         }
 
-        /// <summary>Relic inherit: the relic attributes of the one equipment move to the other.</summary>
+        /// <summary>Relic inherit: the relic attributes of the one equipment move to the other, as the shared PlayerEquipmentOperator allows and charges it.</summary>
         private static ResponseBodyBase InheritRelic(CommandContext context)
         {
             var player = PlayerOf(context);
@@ -490,9 +490,13 @@ namespace Stubs.GameServer
             var to = request == null ? null : FindEquipment(player.Entity, request.ToEquipmentId);
             if (from == null || to == null)
                 return CommandContext.Fail<InheritRelicResponse>(GameErrorCode.CanNotFindPlayerEquipment);
-            foreach (var relic in from.RelicAttributes.Values)
-                to.RelicAttributes[relic.TemplateId] = relic;
-            from.RelicAttributes.Clear();
+            var playerOperator = context.World.PlayerOperator(player.Entity);
+            var equipmentOperator = new PlayerEquipmentOperator(from);
+            var error = equipmentOperator.CheckCanInheritRelic(playerOperator, to);
+            if (error != GameErrorCode.Success)
+                return CommandContext.Fail<InheritRelicResponse>(error);
+            equipmentOperator.InheritRelic(playerOperator, to);
+            context.World.Recount(player);
             return new InheritRelicResponse { Result = GameErrorCode.Success, FromEquipment = from, ToEquipment = to, GameMoney = player.Entity.GameMoney };
         }
 

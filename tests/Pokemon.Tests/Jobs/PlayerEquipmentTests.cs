@@ -390,6 +390,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Single(all, e => e.TemplateId == "equip001" && e.RelicAttributes.Count == 1);
                 Assert.Empty(all.Single(e => e.TemplateId == "equip011").RelicAttributes);
                 Assert.Equal(9000UL, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
+                Assert.Equal(9000UL, entity.GameMoney);
             }
         }
 
