@@ -17,8 +17,6 @@ namespace Stubs.GameServer
         /// <summary>The game-money training result the player has not accepted yet, by pokemon.</summary>
         private static readonly Dictionary<Guid, PokemonAttributeChanges> PendingTrain = new Dictionary<Guid, PokemonAttributeChanges>();
 
-        private static readonly Random Random = new Random();
-
         public static void Register(CommandTable table)
         {
             table.Add(CommandCodes.ExpandBag, ExpandBag);
@@ -83,7 +81,7 @@ namespace Stubs.GameServer
             foreach (var id in request.Ids)
                 if (entity.PokemonInventoryEntity.Pokemons.Remove(id))
                     entity.PokemonCount--;
-            var pokemon = context.World.AddNewPokemon(entity, pokemons[Random.Next(pokemons.Length)].Trim(), 1);
+            var pokemon = context.World.AddNewPokemon(entity, pokemons[context.World.Random.Next(pokemons.Length)].Trim(), 1);
             return new WonderTradePokemonResponse { Result = GameErrorCode.Success, Pokemon = pokemon };
         }
 
@@ -109,15 +107,13 @@ namespace Stubs.GameServer
         }
 
         /// <summary>A training's effort changes: each attribute moves by -3..+5, staying within 0..max.</summary>
-        private static PokemonAttributeChanges NewChanges(PokemonEntity pokemon, int count, uint max)
+        private static PokemonAttributeChanges NewChanges(World world, PokemonEntity pokemon, int count, uint max)
         {
             var e = pokemon.EffortAttributes ?? new PokemonAttribute();
             var changes = new PokemonAttributeChanges();
             Func<uint, int, int> step = (value, delta) =>
             {
-                int move;
-                lock (Random) move = Random.Next(-3, 6);
-                return Math.Max(-(int)value, Math.Min((int)max - (int)value, delta + move));
+                return Math.Max(-(int)value, Math.Min((int)max - (int)value, delta + world.Random.Next(-3, 6)));
             };
             for (var i = 0; i < count; i++)
             {
@@ -152,7 +148,7 @@ namespace Stubs.GameServer
             var setting = context.World.NewCoreSetting(null);
             var cost = setting.GameMoneyForRefreshEffort;
             context.Player.Entity.GameMoney -= cost;
-            var changes = NewChanges(pokemon, 1, setting.MaxEffortAttribute);
+            var changes = NewChanges(context.World, pokemon, 1, setting.MaxEffortAttribute);
             lock (PendingTrain) PendingTrain[pokemon.Id] = changes;
             return new CRefreshEffortByGameMoneyResponse
             {
@@ -188,7 +184,7 @@ namespace Stubs.GameServer
             var setting = context.World.NewCoreSetting(null);
             var cost = setting.RealMoneyForRefreshEffort * (uint)request.RefreshCount;
             context.Player.Entity.RealMoney -= cost;
-            var changes = NewChanges(pokemon, request.RefreshCount, setting.MaxEffortAttribute);
+            var changes = NewChanges(context.World, pokemon, request.RefreshCount, setting.MaxEffortAttribute);
             ApplyChanges(pokemon, changes);
             context.World.Recount(context.Player);
             return new RefreshEffortByRealMoneyResponse
@@ -238,8 +234,7 @@ namespace Stubs.GameServer
             KeyValuePair<string, int> consumed;
             float successRate;
             pokemonOperator.LevelUpSkillConsume(request.SlotKey, items, playerOperator, out consumed, out successRate);
-            bool success;
-            lock (Random) success = Random.NextDouble() < successRate;
+            var success = context.World.Random.NextDouble() < successRate;
             byte levelUp;
             if (success) pokemonOperator.LevelUpSkillOnSuccess(request.SlotKey, out levelUp);
             context.World.Recount(context.Player);

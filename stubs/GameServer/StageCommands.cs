@@ -23,8 +23,6 @@ namespace Stubs.GameServer
         /// <summary>The seconds a quick fight stands for, and the seconds of one online fight.</summary>
         private const int QuickFightSeconds = 2 * 3600, FightSeconds = 10;
 
-        private static readonly Random Random = new Random();
-
         public static void Register(CommandTable table)
         {
             table.Add(CommandCodes.CMD_CHANGE_STAGE, ChangeStage);
@@ -84,15 +82,14 @@ namespace Stubs.GameServer
             award.PokemonIncreaseExp.FightPoint = player.Entity.FightPoint;
             var loot = stage.Get(part + ".lootitemsstr", string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             var drops = stage.Element.SelectNodes("TreasureDrop/Item").Cast<XmlElement>().ToList();
-            lock (Random)
-                for (var i = 0; i < count; i++)
-                {
-                    if (loot.Length > 0 && Random.NextDouble() < Rate(stage.Get(part + ".lootrate")))
-                        Loot(player, award, loot[Random.Next(loot.Length)].Trim(), stage.GetInt32(part + ".lootcount", 1));
-                    foreach (var drop in drops)
-                        if (Random.NextDouble() < Rate(drop.GetAttribute("treasurelootrate")))
-                            Loot(player, award, drop.GetAttribute("id"), int.Parse(drop.GetAttribute("treasurelootcount")));
-                }
+            for (var i = 0; i < count; i++)
+            {
+                if (loot.Length > 0 && world.Random.NextDouble() < Rate(stage.Get(part + ".lootrate")))
+                    Loot(player, award, loot[world.Random.Next(loot.Length)].Trim(), stage.GetInt32(part + ".lootcount", 1));
+                foreach (var drop in drops)
+                    if (world.Random.NextDouble() < Rate(drop.GetAttribute("treasurelootrate")))
+                        Loot(player, award, drop.GetAttribute("id"), int.Parse(drop.GetAttribute("treasurelootcount")));
+            }
             return award;
         }
 
