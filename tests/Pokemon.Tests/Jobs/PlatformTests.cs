@@ -22,15 +22,6 @@ namespace Pokemon.Tests.Jobs
         }
 
         /// <summary>Clicks and runs a few frames: the 2 s tip is still up.</summary>
-        private static string TipAfterClick(GamePlayer player, string path)
-        {
-            player.Click(path);
-            player.Frames(20);
-            var tip = player.Lines("TipBox/Label").Single();
-            player.RunUntilStable();
-            return tip;
-        }
-
         private static bool Logged(GamePlayer player, string text)
         {
             return player.Log.Any(line => line.Message.Contains(text));
@@ -71,18 +62,18 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("ButtonGift"));
                 Assert.Contains("\"礼包兑换\"", player.Lines("CdKeyPopup/Window/TitleBg/lblTitle").Single());
 
-                Assert.Contains("请先输入兑换码", TipAfterClick(player, "CdKeyPopup/Window/btnOk"));
+                Assert.Contains("请先输入兑换码", player.TipAfterClick("CdKeyPopup/Window/btnOk"));
                 player.Act(p => p.Type("iptCDKey", "PIKA2016"));
-                Assert.Contains("兑换码错误", TipAfterClick(player, "CdKeyPopup/Window/btnOk"));
+                Assert.Contains("兑换码错误", player.TipAfterClick("CdKeyPopup/Window/btnOk"));
                 Assert.Empty(player.Lines("CdKeyPopup"));
 
                 player.Act(p => p.Click("ButtonGift"));
                 player.Act(p => p.Type("iptCDKey", " PIKA2015 "));
-                Assert.Contains("兑换成功，请检查邮件领取", TipAfterClick(player, "CdKeyPopup/Window/btnOk"));
+                Assert.Contains("兑换成功，请检查邮件领取", player.TipAfterClick("CdKeyPopup/Window/btnOk"));
 
                 player.Act(p => p.Click("ButtonGift"));
                 player.Act(p => p.Type("iptCDKey", "pika2015"));
-                Assert.Contains("兑换码已被使用", TipAfterClick(player, "CdKeyPopup/Window/btnOk"));
+                Assert.Contains("兑换码已被使用", player.TipAfterClick("CdKeyPopup/Window/btnOk"));
                 player.Act(p => p.Click("ButtonGift"));
                 player.Act(p => p.Click("CdKeyPopup/Window/btnCancel"));
                 Assert.Empty(player.Lines("CdKeyPopup"));

@@ -29,15 +29,6 @@ namespace Pokemon.Tests.Jobs
         }
 
         /// <summary>Clicks and runs a few frames: the 2 s tip is still up.</summary>
-        private static string TipAfterClick(GamePlayer player, string path)
-        {
-            player.Click(path);
-            player.Frames(20);
-            var tip = player.Lines("TipBox/Label").Single();
-            player.RunUntilStable();
-            return tip;
-        }
-
         [Fact]
         public void ShopShowsTheServersItemsBuysOneChecksMoneyBuysAllAndRefreshes()
         {
@@ -76,7 +67,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("\"70\"", player.Lines("UI_Shop/LblRealMoney").Single());
                 Assert.DoesNotContain("(disabled)", player.Lines("Item0/BtnBuy ").Single());
 
-                Assert.Contains("无法刷新商店", TipAfterClick(player, "UI_Shop/BtnRefresh"));
+                Assert.Contains("无法刷新商店", player.TipAfterClick("UI_Shop/BtnRefresh"));
                 player.Set(player.CurrentPlayer(), "VipLevel", (byte)1);
                 player.Act(p => p.Click("Item0/BtnBuy"));
                 using (_game.Draws(true))
@@ -98,14 +89,14 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("今日剩余购买次数：3", player.Lines("UI_BuyGameMoney/LblLeftCount").Single());
                 Assert.Contains("\"15600\"", player.Lines("UI_BuyGameMoney/LblAmount").Single());
 
-                Assert.Contains("获得15600金币", TipAfterClick(player, "UI_BuyGameMoney/BtnBuy"));
+                Assert.Contains("获得15600金币", player.TipAfterClick("UI_BuyGameMoney/BtnBuy"));
                 player.Act(p => p.Click("UI_BuyGameMoney/BtnBuy"));
                 player.Act(p => p.Click("UI_BuyGameMoney/BtnBuy"));
                 Assert.Contains("\"56800\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
                 Assert.Contains("\"60\"", player.Lines("UI_MainMenu/DiamondUILabel").Single());
                 Assert.Contains("今日剩余购买次数：0", player.Lines("UI_BuyGameMoney/LblLeftCount").Single());
 
-                Assert.Contains("TodayBuyGameMoneyOverVipLevelLimit", TipAfterClick(player, "UI_BuyGameMoney/BtnBuy"));
+                Assert.Contains("TodayBuyGameMoneyOverVipLevelLimit", player.TipAfterClick("UI_BuyGameMoney/BtnBuy"));
                 Assert.Contains("\"56800\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
                 var onServer = _game.Server.WithWorld(world => world.Players.Single(p => p.Entity.Name == (string)player.Get(player.CurrentPlayer(), "Name")));
                 Assert.Equal(60u, onServer.Entity.RealMoney);
