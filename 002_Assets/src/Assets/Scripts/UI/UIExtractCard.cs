@@ -110,17 +110,11 @@ namespace Assets.Scripts.UI
             Manager.ShowTipBox(RefusalText(code));
         }
 
-        /// <summary>The tip for a refused draw (the gacha operators' codes have no text of their own).</summary>
+        /// <summary>The tip for a refused draw (the gacha level codes have no text of their own).</summary>
         private static string RefusalText(GameErrorCode code)
         {
             switch (code)
             {
-                case GameErrorCode.PlayerGameMoneyIsNotEnough:
-                case GameErrorCode.NotEnoughGameMoney:
-                    return GetGameErrorCodeString(GameErrorCode.GameMoneyIsNotEnough);
-                case GameErrorCode.PlayerRealMoneyIsNotEnough:
-                case GameErrorCode.NotEnoughRealMoney:
-                    return GetGameErrorCodeString(GameErrorCode.RealMoneyIsNotEnough);
                 case GameErrorCode.PlayerLevelNotReachedGachaLevelLimited:
                 case GameErrorCode.LevelLimited:
                     return string.Format(_("需要达到{0}级才能进入精灵乐园"), OperatorBase.CoreSetting.GachaLevelLimited);
