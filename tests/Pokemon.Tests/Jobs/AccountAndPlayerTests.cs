@@ -60,12 +60,12 @@ namespace Pokemon.Tests.Jobs
 
                 player.Act(p => p.Type("PlayerNameInput", "ab"));
                 player.Act(p => p.Click("CreatePlayerButton"));
-                Assert.Contains("PlayerNameErrorLengthShort", player.Lines("UI_CreatePlayer/ErrorMessageLabel").Single());
+                Assert.Contains("名字太短了", player.Lines("UI_CreatePlayer/ErrorMessageLabel").Single());
                 Assert.Single(player.Lines("UI_CreatePlayer/PlayerNameInput"));
 
                 player.Act(p => p.Type("PlayerNameInput", "Ash Ketchum"));
                 player.Act(p => p.Click("CreatePlayerButton"));
-                Assert.Contains("PlayerNameErrorInvalidCharacter", player.Lines("UI_CreatePlayer/ErrorMessageLabel").Single());
+                Assert.Contains("名字含有非法字符", player.Lines("UI_CreatePlayer/ErrorMessageLabel").Single());
                 Assert.Empty(player.Lines("UI_MainMenu"));
 
                 player.Act(p => p.Click("Role02"));

@@ -160,6 +160,15 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("MessageBox/BtnOK"));
                 // fought at the stage the beaten boss opened
                 Assert.Contains("在尼比道馆地图中战斗了720次", player.Lines("QuickFightResultPage/Scroll View/Table/Text").Single());
+                // VIP 0 has one a day; the VIP 1's second one without the diamonds: the recharge screen
+                player.Act(p => p.Click("QucikFightButton"));
+                Assert.Contains("快速战斗次数不足", ClickForTip(player, "MessageBox/BtnOK"));
+                player.Set(player.CurrentPlayer(), "VipLevel", (byte)1);
+                player.Set(player.CurrentPlayer(), "RealMoney", 0u);
+                player.Act(p => p.Click("QucikFightButton"));
+                Assert.Contains("钻石不足", ClickForTip(player, "MessageBox/BtnOK"));
+                Assert.NotEmpty(player.Lines("UI_RechargeVip/BtnRecharge"));
+                player.Act(p => p.Click("UI_RechargeVip/BtnClose"));
 
                 // the fight settings: sell green equipment found in fights
                 player.Act(p => p.Click("FightButton"));

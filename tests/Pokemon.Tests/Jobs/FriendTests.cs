@@ -280,7 +280,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("\"" + nameB + "\"", a.Lines("TreeContent/FriendList/Scroll View/Grid/Item0/Label").Single());
                 Do(a, p => p.Click("Grid/Item0"), "StealButton");
                 Assert.Contains("剩余偷取次数0/5", a.Lines("TreeContent/SurplusStealTimes").Single());
-                Assert.Contains("PlayerStealTreeOverMax", TipAfter(a, "StealButton"));
+                Assert.Contains("摘果次数已达上限", TipAfter(a, "StealButton"));
                 Assert.Empty(Find(nameB).Tree.BeStolenHistory);
 
                 _game.Server.WithWorld(world => Find(nameA).Tree.TodayStealCount = 0);

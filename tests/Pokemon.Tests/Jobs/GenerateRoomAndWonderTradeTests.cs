@@ -92,7 +92,7 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("ButtonTeam"));
                 player.Act(p => p.Click("PokemonInfo/ItemBg"));
                 player.Act(p => p.Click("BtnGenerate"));
-                Assert.Contains("精灵正在出战", string.Join("\n", player.ShownMeanwhile.Concat(player.Lines("TipBox/Label"))));
+                Assert.Contains("添加宠物失败，宠物已上阵", string.Join("\n", player.ShownMeanwhile.Concat(player.Lines("TipBox/Label"))));
                 Assert.Empty(player.Lines("GenerateRoomDetails/btnCreateRoom"));
                 player.Act(p => p.Click("UI_GenerateRoom/btnExit"));
                 player.Act(p => p.Click("UI_SpriteDetailInfo/Bg/BtnClose"));

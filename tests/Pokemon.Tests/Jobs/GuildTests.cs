@@ -72,7 +72,7 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("Footer/btnCreate"));
                 Assert.Contains("创建战团需要消耗100", player.Lines("UI_GuildRecommend/Popups/CreateGuild/Content/lblHint").Single());
                 player.Act(p => p.Type("txtName", "ab"));
-                Assert.Contains("GuildNameLengthTooShort", TipAfterClick(player, "Content/btnCreate"));
+                Assert.Contains("战团名太短了", TipAfterClick(player, "Content/btnCreate"));
                 Assert.Empty(player.Lines("UI_Guild/"));
 
                 var name = NewGuildName();
@@ -215,7 +215,7 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("btnCheckIn"));
                 Assert.Contains("经验10/", player.Lines("UI_Guild/MainPage/BasicInfo/lblExp").Single());
                 Assert.Empty(player.Lines("btnCheckIn/Sprite"));
-                Assert.Contains("CheckedInAlready", TipAfterClick(player, "btnCheckIn"));
+                Assert.Contains("今天已经签到了", TipAfterClick(player, "btnCheckIn"));
             }
         }
 
@@ -232,7 +232,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("今日剩余捐献次数:0", player.Lines("DonatePopup/Content/lblCountLeft").Single());
                 Assert.Contains("我的贡献:20", player.Lines("DonatePopup/Content/lblMyContribution").Single());
                 Assert.Contains("经验20/", player.Lines("UI_Guild/MainPage/BasicInfo/lblExp").Single());
-                Assert.Contains("TodayDonationLimitReached", TipAfterClick(player, "Content/btnDonate"));
+                Assert.Contains("今日捐献次数已用完", TipAfterClick(player, "Content/btnDonate"));
             }
         }
 
@@ -244,7 +244,7 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("btnShop"));
                 var row = RowOf(player, "UI_Guild/Shop/", "妙蛙种子").Replace("/btnEntry", string.Empty);
                 Assert.Contains("\"300\"", player.Lines(row + "/btnEntry/lblPrice").Single());
-                Assert.Contains("NotEnoughGuildContribution", TipAfterClick(player, row + "/btnBuy"));
+                Assert.Contains("战团贡献不足", TipAfterClick(player, row + "/btnBuy"));
                 Assert.NotEmpty(player.Lines("UI_Guild/DonatePopup/Content/btnDonate"));
                 player.Act(p => p.Click("DonatePopup/Window/btnClose"));
 
@@ -272,7 +272,7 @@ namespace Pokemon.Tests.Jobs
 
                 president.Act(p => p.Click("btnMember"));
                 president.Act(p => p.Click("btnQuit"));
-                Assert.Contains("GuildPresidentCantQuit", TipAfterClick(president, "MessageBox/BtnOK"));
+                Assert.Contains("团长不能退出战团", TipAfterClick(president, "MessageBox/BtnOK"));
 
                 member.Act(p => p.Click("btnMember"));
                 member.Act(p => p.Click("btnQuit"));
@@ -313,7 +313,7 @@ namespace Pokemon.Tests.Jobs
 
                 player.Act(p => p.Click("Footer/btnCreate"));
                 player.Act(p => p.Type("txtName", NewGuildName()));
-                Assert.Contains("NotEnoughRealMoney", TipAfterClick(player, "Content/btnCreate"));
+                Assert.Contains("钻石不足", TipAfterClick(player, "Content/btnCreate"));
                 Assert.Equal(10u, _game.Server.WithWorld(w => w.FindPlayerByName(Stubs.GameServer.GameServer.GamePath, name).Entity.RealMoney));
                 Assert.Single(_game.Server.WithWorld(w => w.Guilds.Where(g => g.MemberIds.Count > 0).Select(g => g.Entity.Name).ToList()), guildName);
             }

@@ -119,7 +119,7 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("ButtonMail"));
                 player.Act(p => p.Click("WcieMails/Item0"));
 
-                Assert.Contains("PokemonInventoryFull", TipAfterClick(player, "DetailBox/BtnGetAll"));
+                Assert.Contains("宠物包裹已满，请先清理宠物包裹再领取", TipAfterClick(player, "DetailBox/BtnGetAll"));
                 Assert.False(ServerPlayer(name).Mails[0].HasGetAttachment);
             }
         }
@@ -141,7 +141,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Equal(ChatChannel.Server, sent.Channel);
 
                 player.Act(p => p.Type("iptMessage", "   "));
-                Assert.Contains("MessageIsEmpty", TipAfterClick(player, "btnSendMessage"));
+                Assert.Contains("不能发送空消息", TipAfterClick(player, "btnSendMessage"));
                 Assert.Equal(1, _game.Server.WithWorld(world => world.ChatMessages.Count(m => m.Sender.Name == name)));
 
                 player.Act(p => p.Click("btnExit"));
@@ -180,13 +180,13 @@ namespace Pokemon.Tests.Jobs
             {
                 player.Act(p => p.Click("ButtonChat"));
                 player.Act(p => p.Type("iptMessage", new string('a', 101)));
-                Assert.Contains("MessageCountExceed", TipAfterClick(player, "btnSendMessage"));
+                Assert.Contains("字数太多了", TipAfterClick(player, "btnSendMessage"));
 
                 player.Act(p => p.Type("iptMessage", "first"));
                 player.Click("btnSendMessage");
                 player.Frames(30);
                 player.Type("iptMessage", "second");
-                Assert.Contains("MessageSendTooQuickly", TipAfterClick(player, "btnSendMessage"));
+                Assert.Contains("发送太频繁了", TipAfterClick(player, "btnSendMessage"));
                 Assert.Equal(new[] { "first" }, _game.Server.WithWorld(world =>
                     world.ChatMessages.Where(m => m.Sender.Name == name).Select(m => m.Message).ToArray()));
             }

@@ -121,6 +121,9 @@ namespace Pokemon.Tests.Jobs
                 player.Click("EnhancePage(Clone)/IntensifyButton");
                 player.Frames(5);
                 Assert.Contains("金币不足！", player.Show());
+                foreach (DictionaryEntry entry in (IDictionary)player.Get(ClientPlayer(player), "PlayerEquipments"))
+                    player.Set(entry.Value, "EnhanceLevel", (byte)10);
+                Assert.Contains("强化已达上限！", player.TipAfterClick("EnhancePage(Clone)/IntensifyButton"));
             }
         }
 
@@ -250,7 +253,7 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("RefreshPage(Clone)/grdPlayerEquipmentAttribute/Entry0/chkSelect"));
                 player.Click("RefreshPage(Clone)/btnRefresh");
                 player.Frames(5);
-                Assert.Contains("EquipmentAttributeIsLocked", player.Show());
+                Assert.Contains("不能锁定全部属性", player.Show());
             }
         }
 
@@ -285,6 +288,15 @@ namespace Pokemon.Tests.Jobs
                 player.Click("FusionPage(Clone)/Forge/ForgeButton");
                 player.Frames(5);
                 Assert.Contains("熔炼值不足！", player.Show());
+
+                // the free refreshes used, without the diamonds: the recharge screen
+                for (var i = 0; i < 4; i++)
+                    player.Act(p => p.Click("FusionPage(Clone)/Forge/RefreshButton"));
+                player.Set(ClientPlayer(player), "RealMoney", 0u);
+                player.Act(p => p.Click("FusionPage(Clone)/Forge/RefreshButton"));
+                Assert.Contains("免费刷新次数用尽", player.Lines("MessageBox/Message").Single());
+                Assert.Contains("钻石不足", player.TipAfterClick("MessageBox/BtnOK"));
+                Assert.NotEmpty(player.Lines("UI_RechargeVip/BtnRecharge"));
             }
         }
 
@@ -449,7 +461,7 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("JewelInlayPage(Clone)/grdJewels/Jewel1"));
                 player.Click("JewelInlayPage(Clone)/wcieContent/Item0");
                 player.Frames(5);
-                Assert.Contains("EquipmentAlreadyExistLessJewelType", player.Show());
+                Assert.Contains("已镶嵌同类宝石", player.Show());
             }
         }
 
@@ -502,7 +514,7 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("JewelLevelUpPage(Clone)/btnLevelup"));
                 player.Click("JewelLevelUpPage(Clone)/btnLevelup");
                 player.Frames(5);
-                Assert.Contains("EquipmentJewelIsTopLevel", player.Show());
+                Assert.Contains("宝石已达最高等级", player.Show());
             }
         }
 
@@ -553,7 +565,7 @@ namespace Pokemon.Tests.Jobs
             {
                 player.Click("UI_BackpackGoodsDetails/BtnSplit");
                 player.Frames(5);
-                Assert.Contains("ItemCantBeDisassemble", player.Show());
+                Assert.Contains("该宝石不能分解", player.Show());
                 player.Act(p => p.Click("UI_BackpackGoodsDetails/BtnExitDetails"));
                 var line = player.Lines("WcieItemList/").Single(l => l.Contains("/lblName") && l.Contains("\"红宝石(2级)\""));
                 player.Act(p => p.Click("WcieItemList/" + line.Substring(line.IndexOf("WcieItemList/", StringComparison.Ordinal)).Split('/')[1]));
@@ -584,7 +596,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Equal(50u, entity.RealMoney);
                 player.Click("UI_Backpack/BtnEnlarge");
                 player.Frames(5);
-                Assert.Contains("无法扩充背包", player.Show());
+                Assert.Contains("无法扩充背包，钻石不足", player.Show());
             }
         }
 

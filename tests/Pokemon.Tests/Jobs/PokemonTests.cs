@@ -57,7 +57,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Equal(60, ServerPlayer(name).Entity.PokemonInventoryEntity.PokemonBagCellCount);
 
                 player.Act(p => p.Click("btnEnlarge"));
-                Assert.Contains("NotEnoughRealMoneyConsume", TipAfterClick(player, "MessageBox/BtnOK"));
+                Assert.Contains("钻石不足", TipAfterClick(player, "MessageBox/BtnOK"));
                 Assert.Contains("\"3/60\"", player.Lines("UI_Depot/ShowEnlarge/itemCountLabel").Single());
                 Assert.Equal(50u, ServerPlayer(name).Entity.RealMoney);
             }
@@ -134,7 +134,7 @@ namespace Pokemon.Tests.Jobs
             using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
             {
                 OpenFirstPokemonDetail(player);
-                Assert.Contains("ReachMaxLevel", TipAfterClick(player, "BtnFeed"));
+                Assert.Contains("精灵已达当前最高等级", TipAfterClick(player, "BtnFeed"));
                 var server = ServerPlayer(name).Entity;
                 Assert.Equal(5, server.ItemInventory.GetItemCount("item0010"));
                 player.Set(player.CurrentPlayer(), "Level", (byte)10);
@@ -183,7 +183,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("\"" + pokemon.EffortAttributes.Hp + "\"", shownHp);
                 Assert.Contains("\"" + server.TotalFightPoint + "\"", player.Lines("UI_MainMenu/LblFightPoint").Single());
 
-                Assert.Contains("VipNotAllowRefreshPokemon", TipAfterClick(player, "BtnRare"));
+                Assert.Contains("VIP等级不足", TipAfterClick(player, "BtnRare"));
                 Assert.Equal(100u, server.RealMoney);
                 player.Set(player.CurrentPlayer(), "VipLevel", (byte)2);
                 player.Act(p => p.Click("BtnRare"));

@@ -96,7 +96,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("\"60\"", player.Lines("UI_MainMenu/DiamondUILabel").Single());
                 Assert.Contains("今日剩余购买次数：0", player.Lines("UI_BuyGameMoney/LblLeftCount").Single());
 
-                Assert.Contains("TodayBuyGameMoneyOverVipLevelLimit", player.TipAfterClick("UI_BuyGameMoney/BtnBuy"));
+                Assert.Contains("今日购买金币次数已用完", player.TipAfterClick("UI_BuyGameMoney/BtnBuy"));
                 Assert.Contains("\"56800\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
                 var onServer = _game.Server.WithWorld(world => world.Players.Single(p => p.Entity.Name == (string)player.Get(player.CurrentPlayer(), "Name")));
                 Assert.Equal(60u, onServer.Entity.RealMoney);
