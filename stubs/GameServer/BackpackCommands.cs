@@ -122,7 +122,10 @@ namespace Stubs.GameServer
             return response;
         }
 
-        /// <summary>Sells equipments of the bag by id for their PlayerEquipment.xml sellgamemoney; answers the money now held.</summary>
+        /// <summary>
+        /// Sells equipments of the bag by id for their PlayerEquipment.xml sellgamemoney, as the shared
+        /// PlayerEquipmentInventoryOperator allows and does it (their enhance material and jewels back to the bag); answers the money now held.
+        /// </summary>
         private static ResponseBodyBase BatchSellEquipments(CommandContext context)
         {
             if (!context.RequireAccount())
@@ -134,12 +137,13 @@ namespace Stubs.GameServer
             var equipments = player.Entity.PlayerEquipmentInventory.Equipments;
             if (request == null || request.EquipmentIds == null || request.EquipmentIds.Any(id => !equipments.ContainsKey(id)))
                 return CommandContext.Fail<SimpleGameMoneyResponse>(GameErrorCode.ArgumentInvalid);
-            foreach (var id in request.EquipmentIds)
-            {
-                var row = context.World.Templates.Find("PlayerEquipment", equipments[id].TemplateId);
-                player.Entity.GameMoney += row == null ? 0UL : (ulong)row.GetInt64("sellgamemoney");
-                equipments.Remove(id);
-            }
+            var sold = request.EquipmentIds.Select(id => equipments[id]).ToList();
+            var equipmentInventoryOperator = context.World.PlayerEquipmentInventoryOperator(player.Entity);
+            var error = equipmentInventoryOperator.CheckCanSellPlayerEquipments(sold);
+            if (error != GameErrorCode.Success)
+                return CommandContext.Fail<SimpleGameMoneyResponse>(error);
+            ulong gameMoney;
+            equipmentInventoryOperator.SellPlayerEquipments(context.World.PlayerOperator(player.Entity), sold, player.Entity.ItemInventory, out gameMoney);
             return new SimpleGameMoneyResponse { Result = GameErrorCode.Success, GameMoney = player.Entity.GameMoney };
         }
 

@@ -100,10 +100,7 @@ namespace Stubs.GameServer
             }
             for (byte position = 0; position < JewelPositionCount; position++)
                 equipment.JewelList[position] = new PlayerEquipmentJewelInfo { Position = position, IsOpened = false, JewelItemId = string.Empty };
-            foreach (var attribute in equipment.FixedAttributes.Values)
-                equipment.BaseFightPoint += attribute.BaseAttributeValue;
-            foreach (var attribute in equipment.RandomAttributes.Values)
-                equipment.BaseFightPoint += attribute.BaseAttributeValue;
+            equipment.BaseFightPoint = PlayerEquipmentUtility.CalculateBaseFightPoint(equipment);
             return equipment;
         }
 
@@ -276,7 +273,10 @@ namespace Stubs.GameServer
             return new LevelUpPlayerSkillResponse { Result = GameErrorCode.Success };
         }
 
-        /// <summary>Fusion: the bag's equipments of the request go; the fusion point grows by their templates' fusionpoint; no new equipment.</summary>
+        /// <summary>
+        /// Fusion: the bag's equipments of the request go, as the shared operators allow it and consume them (their enhance
+        /// material and jewels back to the bag); the fusion point grows by their templates' fusionpoint; no new equipment.
+        /// </summary>
         private static ResponseBodyBase FusionPlayerEquipment(CommandContext context)
         {
             var player = PlayerOf(context);
@@ -286,11 +286,14 @@ namespace Stubs.GameServer
             var bag = player.Entity.PlayerEquipmentInventory;
             if (request == null || request.ConsumeEquipmentIds.Count == 0 || !request.ConsumeEquipmentIds.TrueForAll(bag.Equipments.ContainsKey))
                 return CommandContext.Fail<FusionPlayerEquipmentResponse>(GameErrorCode.CanNotFindPlayerEquipment);
+            var error = context.World.PlayerEquipmentInventoryOperator(player.Entity).CheckCanFusionPlayerEquipment(request.ConsumeEquipmentIds.ConvertAll(id => bag.Equipments[id]));
+            if (error != GameErrorCode.Success)
+                return CommandContext.Fail<FusionPlayerEquipmentResponse>(error);
             foreach (var id in request.ConsumeEquipmentIds)
             {
                 var row = context.World.Templates.Find("PlayerEquipment", bag.Equipments[id].TemplateId);
                 bag.FusionPoint += (uint)(row == null ? 0 : row.GetInt64("fusionpoint"));
-                bag.Equipments.Remove(id);
+                PlayerEquipmentOperator.ConsumeEquipment(bag.Equipments[id], player.Entity.ItemInventory, bag);
             }
             return new FusionPlayerEquipmentResponse
             {
@@ -327,9 +330,9 @@ namespace Stubs.GameServer
                     continue;
                 var lower = int.Parse(item.GetAttribute("lowerlimit"), CultureInfo.InvariantCulture);
                 var value = context.World.Random.Next(lower, Math.Max(lower, int.Parse(item.GetAttribute("upperlimit"), CultureInfo.InvariantCulture)) + 1);
-                equipment.BaseFightPoint = (uint)(equipment.BaseFightPoint + value - attribute.BaseAttributeValue);
                 attribute.BaseAttributeValue = (ushort)value;
             }
+            equipment.BaseFightPoint = PlayerEquipmentUtility.CalculateBaseFightPoint(equipment);
             return new RefreshPlayerEquipmentResponse
             {
                 Result = GameErrorCode.Success,
@@ -376,11 +379,8 @@ namespace Stubs.GameServer
             bag.FusionPoint -= Math.Min(bag.FusionPoint, (uint)row.GetInt64("normalforgeconsumefusionpoint"));
             if (bag.ForgeRandomAttributes.Count > 0)
             {
-                foreach (var attribute in equipment.RandomAttributes.Values)
-                    equipment.BaseFightPoint -= attribute.BaseAttributeValue;
                 equipment.RandomAttributes = bag.ForgeRandomAttributes;
-                foreach (var attribute in equipment.RandomAttributes.Values)
-                    equipment.BaseFightPoint += attribute.BaseAttributeValue;
+                equipment.BaseFightPoint = PlayerEquipmentUtility.CalculateBaseFightPoint(equipment);
             }
             bag.Equipments[equipment.Id] = equipment;
             NextForgeTemplate(context.World, player.Entity);
@@ -520,7 +520,7 @@ namespace Stubs.GameServer
             return new SimpleGameMoneyResponse { Result = GameErrorCode.Success, GameMoney = player.Entity.GameMoney };
         }
 
-        /// <summary>Inlay: the jewel of the request set in its position.</summary>
+        /// <summary>Inlay: the bag's jewel of the request set in its position, as the shared PlayerEquipmentOperator allows and does it; answers the equipment's enhance fight point.</summary>
         private static ResponseBodyBase InlayJewel(CommandContext context)
         {
             var player = PlayerOf(context);
@@ -528,13 +528,20 @@ namespace Stubs.GameServer
                 return context.Account == null ? null : CommandContext.Fail<FightPointResponse>(GameErrorCode.PlayerNotFound);
             var request = context.RequestAs<InlayJewelRequest>();
             var jewel = request == null ? null : JewelAt(player.Entity, request.EquipmentId, request.Position);
-            if (jewel == null || string.IsNullOrEmpty(request.JewelId))
+            if (jewel == null || context.World.Templates.Find("PokemonItem", request.JewelId) == null)
                 return CommandContext.Fail<FightPointResponse>(GameErrorCode.CanNotFindPlayerEquipment);
-            jewel.JewelItemId = request.JewelId;
-            return new FightPointResponse { Result = GameErrorCode.Success, FightPoint = player.Entity.FightPoint };
+            var equipment = FindEquipment(player.Entity, request.EquipmentId);
+            var playerOperator = context.World.PlayerOperator(player.Entity);
+            var equipmentOperator = new PlayerEquipmentOperator(equipment);
+            var error = equipmentOperator.CheckCanInlayJewel(request.JewelId, request.Position, player.Entity.ItemInventory);
+            if (error != GameErrorCode.Success)
+                return CommandContext.Fail<FightPointResponse>(error);
+            equipmentOperator.InlayJewel(playerOperator, request.JewelId, request.Position, player.Entity.ItemInventory);
+            context.World.Recount(player);
+            return new FightPointResponse { Result = GameErrorCode.Success, FightPoint = equipment.EnhanceFightPoint };
         }
 
-        /// <summary>Dig out: the jewels of the request's positions taken out.</summary>
+        /// <summary>Dig out: the jewels of the request's positions back to the bag, as the shared PlayerEquipmentOperator allows and does it.</summary>
         private static ResponseBodyBase DigoutJewel(CommandContext context)
         {
             var player = PlayerOf(context);
@@ -542,15 +549,16 @@ namespace Stubs.GameServer
                 return context.Account == null ? null : CommandContext.Fail<FightPointResponse>(GameErrorCode.PlayerNotFound);
             var request = context.RequestAs<DigoutJewelRequest>();
             var equipment = request == null ? null : FindEquipment(player.Entity, request.EquipmentId);
-            if (equipment == null || request.Positions == null)
+            if (equipment == null || request.Positions == null || !request.Positions.TrueForAll(equipment.JewelList.ContainsKey))
                 return CommandContext.Fail<FightPointResponse>(GameErrorCode.CanNotFindPlayerEquipment);
-            foreach (var position in request.Positions)
-            {
-                PlayerEquipmentJewelInfo jewel;
-                if (equipment.JewelList.TryGetValue(position, out jewel))
-                    jewel.JewelItemId = string.Empty;
-            }
-            return new FightPointResponse { Result = GameErrorCode.Success, FightPoint = player.Entity.FightPoint };
+            var playerOperator = context.World.PlayerOperator(player.Entity);
+            var equipmentOperator = new PlayerEquipmentOperator(equipment);
+            var error = equipmentOperator.CheckCanDigoutJewel(request.Positions);
+            if (error != GameErrorCode.Success)
+                return CommandContext.Fail<FightPointResponse>(error);
+            equipmentOperator.DigoutJewel(playerOperator, request.Positions, player.Entity.ItemInventory);
+            context.World.Recount(player);
+            return new FightPointResponse { Result = GameErrorCode.Success, FightPoint = equipment.EnhanceFightPoint };
         }
 
         /// <summary>

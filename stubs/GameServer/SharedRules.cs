@@ -114,6 +114,13 @@ namespace Stubs.GameServer
             return new ItemOperator(SharedEntityView<IItemInventoryEntity>.Of(entity.ItemInventory));
         }
 
+        public PlayerEquipmentInventoryOperator<PlayerEquipmentEntity> PlayerEquipmentInventoryOperator(PlayerEntity entity)
+        {
+            UseSharedRules();
+            return new PlayerEquipmentInventoryOperator<PlayerEquipmentEntity>(
+                SharedEntityView<IPlayerEquipmentInventoryEntity<PlayerEquipmentEntity>>.Of(entity.PlayerEquipmentInventory));
+        }
+
         public PokemonOperator PokemonOperator(PokemonEntity pokemon)
         {
             UseSharedRules();

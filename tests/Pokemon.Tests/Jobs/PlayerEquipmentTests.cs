@@ -274,6 +274,7 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("FusionPage(Clone)/Forge/RefreshButton"));
                 Assert.Contains("\"LV1 布衣\"", player.Lines("FusionPage(Clone)/Forge/EquipName").Single());
                 Assert.Contains("今日免费刷新次数：4", player.Lines("FusionPage(Clone)/Forge/FreeRefreshCount").Single());
+                var preview = player.Lines("FusionPage(Clone)/Forge/AttributeTable/FightPoint").Single();
 
                 player.Act(p => p.Click("FusionPage(Clone)/Forge/ForgeButton"));
                 Assert.Contains("\"LV1 布帽\"", player.Lines("FusionPage(Clone)/Forge/EquipName").Single());
@@ -281,6 +282,8 @@ namespace Pokemon.Tests.Jobs
                 var bag = ServerPlayer(name).Entity.PlayerEquipmentInventory;
                 Assert.Equal(new[] { "equip002" }, bag.Equipments.Values.Select(e => e.TemplateId));
                 Assert.Equal(0u, bag.FusionPoint);
+                // the forged one's base fight point is the one its preview showed (the shared rules' own)
+                Assert.Contains("基础战斗力 " + bag.Equipments.Values.Single().BaseFightPoint + "[", preview);
 
                 player.Click("FusionPage(Clone)/Forge/ForgeButton");
                 player.Frames(5);
@@ -454,6 +457,24 @@ namespace Pokemon.Tests.Jobs
         }
 
         [Fact]
+        public void TheInlaidJewelLeavesTheBagAndTheFightPointItGivesIsKeptAtTheNextLogin()
+        {
+            string kept = null;
+            _game.PlayTwice(player =>
+            {
+                player.Act(p => p.Click("ButtonTeam"));
+                player.Act(p => p.Click("Equipments/Item9/ItemBg"));
+                player.Act(p => p.Click("DetailPage(Clone)/BtnJewelInlayGameObject"));
+                player.Act(p => p.Click("JewelInlayPage(Clone)/grdJewels/Jewel0"));
+                player.Act(p => p.Click("MessageBox/BtnOK"));
+                player.Act(p => p.Click("JewelInlayPage(Clone)/grdJewels/Jewel0"));
+                player.Act(p => p.Click("JewelInlayPage(Clone)/wcieContent/Item1"));
+                kept = player.Kept();
+                Assert.Contains(" item0060:4 ", kept);
+            }, player => Assert.Equal(kept, player.Kept()));
+        }
+
+        [Fact]
         public void DiggingOutPutsTheInlaidJewelsBackInTheBagAndNothingToDigOutIsRefused()
         {
             var name = AccountAndPlayerTests.NewPlayerName();
@@ -466,6 +487,7 @@ namespace Pokemon.Tests.Jobs
 
                 Assert.Contains("\"\"", player.Lines("JewelInlayPage(Clone)/grdJewels/Jewel0/lblName").Single());
                 Assert.Equal(5, ClientItemCount(player, "item0060"));
+                Assert.Equal(5, ServerPlayer(name).Entity.ItemInventory.GetItemCount("item0060"));
                 Assert.Equal(string.Empty, ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].JewelList[0].JewelItemId);
                 player.Click("JewelInlayPage(Clone)/btnUnload");
                 player.Frames(5);
@@ -586,6 +608,50 @@ namespace Pokemon.Tests.Jobs
                 player.Frames(5);
                 Assert.Contains("无法扩充背包", player.Show());
             }
+        }
+
+        [Fact]
+        public void SellingTheEnhancedWeaponWithItsJewelGivesBackItsEssenceAndItsJewel()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = EnterAndDrillTheWeapon(name))
+            {
+                player.Act(p => p.Click("JewelInlayPage(Clone)/grdJewels/Jewel0"));
+                player.Act(p => p.Click("JewelInlayPage(Clone)/wcieContent/Item1"));
+                player.Act(p => p.Click("JewelInlayPage(Clone)/btnExit"));
+                player.Act(p => p.Click("DetailPage(Clone)/BtnEnhanceGameObject"));
+                player.Act(p => p.Click("EnhancePage(Clone)/IntensifyButton"));
+                player.Act(p => p.Click("EnhancePage(Clone)/CloseButton"));
+                player.Act(p => p.Click("DetailPage(Clone)/BtnUnloadGameObject"));
+                Assert.Equal(new[] { 29, 4 }, new[] { ClientItemCount(player, "item0076"), ClientItemCount(player, "item0060") });
+
+                player.Act(p => p.Click("ButtonBag"));
+                player.Act(p => p.Click("BtnPatchSellEqu"));
+                player.Act(p => p.Click("BpBatchSell/btnWhiteSell"));
+
+                Assert.Equal(new[] { 30, 5 }, new[] { ClientItemCount(player, "item0076"), ClientItemCount(player, "item0060") });
+                var items = ServerPlayer(name).Entity.ItemInventory;
+                Assert.Equal(new[] { 30, 5 }, new[] { items.GetItemCount("item0076"), items.GetItemCount("item0060") });
+            }
+        }
+
+        [Fact]
+        public void FusingAnEnhancedEquipmentGivesBackItsEssenceAndTheNextLoginKeepsIt()
+        {
+            string kept = null;
+            _game.PlayTwice(player =>
+            {
+                player.Act(p => p.Click("ButtonBag"));
+                player.Act(p => p.Click("WcieItemList/Item0"));
+                player.Act(p => p.Click("DetailPage(Clone)/BtnEnhanceGameObject"));
+                player.Act(p => p.Click("EnhancePage(Clone)/IntensifyButton"));
+                Assert.Contains(" item0076:29 ", player.Kept());
+                player.Act(p => p.Click("EnhancePage(Clone)/CloseButton"));
+                player.Act(p => p.Click("DetailPage(Clone)/BtnFusionGameObject"));
+                player.Act(p => p.Click("FusionPage(Clone)/EquipFusion/FusionButton"));
+                kept = player.Kept();
+                Assert.Contains(" item0076:30 ", kept);
+            }, player => Assert.Equal(kept, player.Kept()));
         }
 
         [Fact]
