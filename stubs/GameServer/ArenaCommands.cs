@@ -308,24 +308,12 @@ namespace Stubs.GameServer
         /// <summary>A player's base entity (as rank lists and the arena show it).</summary>
         internal static BasePlayerEntity BasePlayer(PlayerState player)
         {
-            var source = player.Entity;
-            var entity = BasePlayerEntity.CreateForNet();
-            entity.Id = source.Id;
-            entity.IsMale = source.IsMale;
-            entity.TemplateId = source.TemplateId ?? string.Empty;
-            entity.Name = source.Name ?? string.Empty;
-            entity.Level = source.Level;
-            entity.Exp = source.Exp;
-            entity.VipLevel = source.VipLevel;
-            entity.AvatarIconId = source.AvatarIconId ?? string.Empty;
-            entity.UploadAvatarTime = source.UploadAvatarTime;
-            entity.Title = source.Title ?? string.Empty;
-            entity.FightPoint = source.FightPoint;
-            entity.GalleryPokemonCount = source.GalleryPokemonCount;
-            entity.PokemonCount = source.PokemonCount;
-            entity.ArenaRank = source.ArenaRank;
-            entity.LastActiveTime = source.LastActiveTime;
-            entity.GuildName = source.GuildName ?? string.Empty;
+            var entity = GuildCommands.ToBasePlayer(player.Entity);
+            entity.TemplateId = entity.TemplateId ?? string.Empty;
+            entity.Name = entity.Name ?? string.Empty;
+            entity.AvatarIconId = entity.AvatarIconId ?? string.Empty;
+            entity.Title = entity.Title ?? string.Empty;
+            entity.GuildName = entity.GuildName ?? string.Empty;
             return entity;
         }
 

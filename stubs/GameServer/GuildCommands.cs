@@ -352,7 +352,7 @@ namespace Stubs.GameServer
         }
 
         /// <summary>The player's public info (what a member list shows).</summary>
-        private static BasePlayerEntity ToBasePlayer(PlayerEntity player)
+        internal static BasePlayerEntity ToBasePlayer(PlayerEntity player)
         {
             var entity = BasePlayerEntity.CreateForNet();
             foreach (var property in typeof(BasePlayerEntity).GetProperties(BindingFlags.Public | BindingFlags.Instance))

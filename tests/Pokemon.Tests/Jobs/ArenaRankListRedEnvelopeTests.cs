@@ -53,6 +53,23 @@ namespace Pokemon.Tests.Jobs
         }
 
         [Fact]
+        public void TheOpponentAboveShowsTheFightPointOfItsMainMenuInTheListAndItsDetails()
+        {
+            string above;
+            string fightPoint;
+            using (var player = EnterArena(out above))
+                fightPoint = player.Lines("UI_MainMenu/LblFightPoint").Single().Split('"')[1];
+            string name;
+            using (var player = EnterArena(out name))
+            {
+                Assert.Contains("\"" + above + "\"", player.Lines(Challenge + "Item5/lblName").Single());
+                Assert.Contains("\"战斗力：" + fightPoint + "\"", player.Lines(Challenge + "Item5/lblFightPoint").Single());
+                player.Act(p => p.Click(Challenge + "Item5"));
+                Assert.Contains("\"" + fightPoint + "\"", player.Lines("UI_ViewPlayerDetails/FightPointValue").Single());
+            }
+        }
+
+        [Fact]
         public void WinningAFightTakesTheOpponentsRankAndHonorForTheTimeSinceTheLastAndTheRecordShowsIt()
         {
             string name;
