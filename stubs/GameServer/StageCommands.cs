@@ -62,8 +62,9 @@ namespace Stubs.GameServer
 
         /// <summary>
         /// What winning COUNT fights of the row's part (Minion or BossInfo) gives, given to the player: its player exp
-        /// (levelled up), game money, its exp to each pokemon of the team, and per fight its loot (one of lootitemsstr at
-        /// lootrate) and the stage's TreasureDrop items (each at its treasurelootrate).
+        /// (levelled up), game money, its exp to each pokemon of the team, per fight its loot (one of lootitemsstr at
+        /// lootrate), an equipment at the same lootrate (LootEquipment) and the stage's TreasureDrop items (each at its
+        /// treasurelootrate), and the boss's enhancematerialid (enhancematerialcount per fight).
         /// </summary>
         private static PlayerChangesAfterFight Award(World world, PlayerState player, TemplateRow stage, string part, int count)
         {
@@ -86,11 +87,30 @@ namespace Stubs.GameServer
             {
                 if (loot.Length > 0 && world.Random.NextDouble() < Rate(stage.Get(part + ".lootrate")))
                     Loot(player, award, loot[world.Random.Next(loot.Length)].Trim(), stage.GetInt32(part + ".lootcount", 1));
+                if (world.Random.NextDouble() < Rate(stage.Get(part + ".lootrate")))
+                    LootEquipment(world, player, award, stage);
                 foreach (var drop in drops)
                     if (world.Random.NextDouble() < Rate(drop.GetAttribute("treasurelootrate")))
                         Loot(player, award, drop.GetAttribute("id"), int.Parse(drop.GetAttribute("treasurelootcount")));
             }
+            var material = stage.Get(part + ".enhancematerialid", string.Empty);
+            if (material.Length > 0 && count > 0)
+                Loot(player, award, material, stage.GetInt32(part + ".enhancematerialcount") * count);
             return award;
+        }
+
+        /// <summary>
+        /// One equipment drawn from the PlayerEquipment.xml rows whose level is within the stage's
+        /// lootequipmentlevellowerlimit..upperlimit and whose rarity is at most its lootequipmentmaxrarity, into the bag
+        /// while the bag holds one more.
+        /// </summary>
+        private static void LootEquipment(World world, PlayerState player, PlayerChangesAfterFight award, TemplateRow stage)
+        {
+            var rows = world.Templates.Rows("PlayerEquipment").Where(row => row.GetInt32("level") >= stage.GetInt32("lootequipmentlevellowerlimit")
+                && row.GetInt32("level") <= stage.GetInt32("lootequipmentlevelupperlimit") && row.GetInt32("rarity") <= stage.GetInt32("lootequipmentmaxrarity")).ToList();
+            var equipment = rows.Count == 0 ? null : PlayerEquipmentCommands.NewEquipment(world, rows[world.Random.Next(rows.Count)].Id);
+            if (equipment != null && player.Entity.PlayerEquipmentInventory.AddEquipment(equipment.Id, equipment, default) == GameErrorCode.Success)
+                award.AddPlayerEquipments.PlayerEquipmentEntities.Add(equipment);
         }
 
         private static double Rate(string rate)

@@ -102,6 +102,28 @@ namespace Pokemon.Tests.Jobs
         }
 
         [Fact]
+        public void AWonStageFightLootsAnEquipmentIntoTheBag()
+        {
+            using (_game.Draws(false))
+            using (var player = Enter())
+            {
+                player.Act(p => p.Click("ButtonCircle"));
+                player.Act(p => p.Click("TutorialInfo/btnOK"));
+                var text = string.Empty;
+                for (var i = 0; i < 60 && !text.Contains("战斗胜利"); i++)
+                {
+                    player.InvokeStatic("UnityEngine.Engine", "Idle", 1.0);
+                    player.Frames(5);
+                    text = player.Lines("FightRecordText/Table/Label").Single();
+                }
+                Assert.Contains("获得训练师装备：1件", text);
+                var name = (string)player.Get(player.CurrentPlayer(), "Name");
+                Assert.True(_game.Server.WithWorld(world => world.Players.Single(p => p.Entity.Name == name).Entity.PlayerEquipmentInventory.Equipments.Count) > 4);
+                Assert.True(((System.Collections.IDictionary)player.Get(player.CurrentPlayer(), "PlayerEquipmentInventory.Equipments")).Count > 4);
+            }
+        }
+
+        [Fact]
         public void FightsAgainstMuchStrongerEnemiesAreLostAndGiveNothing()
         {
             using (var player = Enter())
@@ -139,12 +161,20 @@ namespace Pokemon.Tests.Jobs
             {
                 OpenStageMap(player);
                 player.Act(p => p.Click("FightMapItemPrefab(Clone)#1/FightBossButton"));
-                for (var i = 0; i < 5; i++)
-                {
-                    player.Act(p => p.Click("ChangeMapButton"));
-                    player.Act(p => p.Click("FightMapItemPrefab(Clone)#1/FightBossButton"));
-                    Assert.Contains("获得金币：500", player.Lines("TutorialInfo/Scroll View/Text").Single());
-                }
+                var name = (string)player.Get(player.CurrentPlayer(), "Name");
+                Func<int> essences = () => _game.Server.WithWorld(world => world.Players.Single(p => p.Entity.Name == name).Entity.ItemInventory.GetItemCount("item0076"));
+                var before = essences();
+                // no draw looting: a sweep's one item is the boss's enhance material
+                using (_game.Draws(true))
+                    for (var i = 0; i < 5; i++)
+                    {
+                        player.Act(p => p.Click("ChangeMapButton"));
+                        player.Act(p => p.Click("FightMapItemPrefab(Clone)#1/FightBossButton"));
+                        Assert.Contains("获得金币：500", player.Lines("TutorialInfo/Scroll View/Text").Single());
+                        Assert.Contains("获得强化石：1件", player.Lines("TutorialInfo/Scroll View/Text").Single());
+                    }
+                Assert.Equal(before + 5, essences());
+                Assert.Equal(before + 5, Convert.ToInt32(player.Invoke(player.Get(player.CurrentPlayer(), "ItemInventory"), "GetItemCount", "item0076")));
                 Assert.Contains("免费挑战BOSS次数:0", player.Lines("ChangeMap/FightWithBossTimes").Single());
 
                 player.Act(p => p.Click("ChangeMapButton"));
@@ -152,7 +182,6 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("是否花费10钻石进行BOSS挑战", player.Lines("MessageBox/Message").Single());
                 player.Act(p => p.Click("MessageBox/BtnOK"));
                 Assert.Equal(90u, player.Get(player.CurrentPlayer(), "RealMoney"));
-                var name = (string)player.Get(player.CurrentPlayer(), "Name");
                 Assert.Equal(90u, _game.Server.WithWorld(world => world.Players.Single(p => p.Entity.Name == name).Entity.RealMoney));
 
                 player.Act(p => p.Click("QucikFightButton"));
@@ -179,6 +208,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("1小时", text);
                 Assert.Contains("战斗了 [0cd5ed]360[-] 次", text);
                 Assert.Contains("获得金币： [0cd5ed]7200[-]", text);
+                Assert.Contains("获得训练师装备：", text);
                 Assert.Contains("\"17200\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
                 player.Act(p => p.Click("UI_OffLineFight/EnterButton"));
                 Assert.Empty(player.Lines("UI_OffLineFight"));
@@ -298,6 +328,7 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("QucikFightButton"));
                 player.Act(p => p.Click("MessageBox/BtnOK"));
                 Assert.Contains("级升到了12级", player.Lines("QuickFightResultPage/Scroll View/Table/Text").Single());
+                Assert.Contains("获得装备：", player.Lines("QuickFightResultPage/Scroll View/Table/Text").Single());
                 kept = player.Kept();
                 Assert.Contains("Level=12 ", kept);
                 Assert.Contains("CurrentStageNum=2 ", kept);

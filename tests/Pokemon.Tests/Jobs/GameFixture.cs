@@ -48,6 +48,12 @@ namespace Pokemon.Tests.Jobs
             {
                 return _last ? maxValue - 1 : minValue;
             }
+
+            /// <summary>A rate's draw (NextDouble): the first always under it, the last never.</summary>
+            protected override double Sample()
+            {
+                return _last ? 1 - 1e-9 : 0;
+            }
         }
 
         private sealed class Restore : IDisposable
@@ -158,7 +164,7 @@ namespace Pokemon.Tests.Jobs
 
         /// <summary>
         /// What the client's player holds, as one text to compare across logins: level, exp, moneys, stages, fight
-        /// points, items (id:count) and pokemons (template:level).
+        /// points, items (id:count), pokemons (template:level) and the bag's equipments (template).
         /// </summary>
         public static string Kept(this GamePlayer player)
         {
@@ -168,7 +174,8 @@ namespace Pokemon.Tests.Jobs
                 .Select(member => member + "=" + player.Get(current, member));
             var items = values("ItemInventory.Items").Select(item => player.Get(item, "TemplateId") + ":" + player.Get(item, "Count"));
             var pokemons = values("PokemonInventory.Pokemons").Select(pokemon => player.Get(pokemon, "TemplateId") + ":" + player.Get(pokemon, "Level"));
-            return string.Join(" ", members.Concat(items.OrderBy(s => s)).Concat(pokemons.OrderBy(s => s)));
+            var equipments = values("PlayerEquipmentInventory.Equipments").Select(equipment => (string)player.Get(equipment, "TemplateId"));
+            return string.Join(" ", members.Concat(items.OrderBy(s => s)).Concat(pokemons.OrderBy(s => s)).Concat(equipments.OrderBy(s => s)));
         }
 
         /// <summary>Clicks and runs a few frames: the text of the 2 s tip still up.</summary>
