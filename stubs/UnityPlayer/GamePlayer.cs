@@ -138,6 +138,18 @@ namespace UnityPlayer
             get { return (int)Within(() => _api.FrameCount()); }
         }
 
+        /// <summary>Engine.FrameStep: the game time one frame adds.</summary>
+        public float FrameStep
+        {
+            get { CheckAlive(); return _api.FrameStep; }
+        }
+
+        /// <summary>The game's real clock (Time.realtimeSinceStartup, in seconds; Engine.Idle skips it ahead).</summary>
+        public double RealTime
+        {
+            get { return (double)Get(GameType("UnityEngine.Engine"), "RealTime"); }
+        }
+
         /// <summary>Every log line written so far (since the last ClearLog).</summary>
         public IReadOnlyList<LogLine> Log
         {

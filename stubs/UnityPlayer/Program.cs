@@ -2,6 +2,7 @@
 using System;
 using System.Globalization;
 using System.Text;
+using System.Threading.Tasks;
 
 namespace UnityPlayer
 {
@@ -11,9 +12,10 @@ namespace UnityPlayer
     /// Boots the game (GamePlayer.Boot: the data folder is DIR, or a fresh temp folder deleted at exit), then
     /// runs frames until the first screen is stable: in batches of 10 until the screen (Show) is non-empty and
     /// unchanged for 90 frames (3 s of game time), at most 1800 frames (60 s); then prints the screen.
-    /// Game time stands still between commands (frames run only as a command says); real time goes on.
     ///
-    /// Then reads commands from standard input, one a line (blank lines and lines starting with '#' skipped):
+    /// Then reads commands from standard input, one a line (blank lines and lines starting with '#' skipped).
+    /// While it waits for one, the game's frames run on at the frame rate (RunFramesUntil), as the Unity
+    /// player's do: the chat's poll, the status poll and a fight go on; nothing is printed meanwhile.
     ///   show               prints the screen (GamePlayer.Show)
     ///   show all           prints every active object, widgets or not
     ///   click PATH         GamePlayer.Click(PATH), then frames until stable (as above, at most 900 frames),
@@ -78,7 +80,7 @@ namespace UnityPlayer
                 player.RunUntilStable(StartMaxFrames, QuietFrames);
                 PrintScreen(player, false);
                 string line;
-                while ((line = Console.ReadLine()) != null)
+                while ((line = ReadLineRunningFrames(player)) != null)
                 {
                     line = line.Trim();
                     if (line.Length == 0 || line.StartsWith("#", StringComparison.Ordinal)) continue;
@@ -98,6 +100,35 @@ namespace UnityPlayer
                 }
             }
             return 0;
+        }
+
+        /// <summary>The next line of standard input (null at its end), read on another thread while this one runs the frames.</summary>
+        private static string ReadLineRunningFrames(GamePlayer player)
+        {
+            var reading = Task.Run(() => Console.ReadLine());
+            RunFramesUntil(player, reading.Wait);
+            return reading.Result;
+        }
+
+        /// <summary>
+        /// How the host waits for input: on this thread (the game's only one) it runs a frame each FrameStep of the
+        /// game's real clock, until inputCame, which waits up to the time it is given, says the input came.
+        /// Frames left behind (a slow frame) run one after the other.
+        /// </summary>
+        public static void RunFramesUntil(GamePlayer player, Func<TimeSpan, bool> inputCame)
+        {
+            var start = player.RealTime;
+            var ran = 0;
+            while (true)
+            {
+                var untilNextFrame = (ran + 1) * (double)player.FrameStep - (player.RealTime - start);
+                if (untilNextFrame <= 0)
+                {
+                    player.Frames(1);
+                    ran++;
+                }
+                if (inputCame(TimeSpan.FromSeconds(Math.Max(0, untilNextFrame)))) return;
+            }
         }
 
         private static void Run(GamePlayer player, string command, string rest)

@@ -173,6 +173,34 @@ namespace Pokemon.Tests.Jobs
         }
 
         [Fact]
+        public void AMessageSentWhileTheReceiversHostWaitsForACommandShowsInItsOpenChat()
+        {
+            using (var receiver = AccountAndPlayerTests.EnterWithNewPlayer(AccountAndPlayerTests.NewPlayerName()))
+            {
+                receiver.Act(p => p.Click("ButtonChat"));
+                receiver.Act(p => p.Click("tglServer"));
+                var text = "hello from " + AccountAndPlayerTests.NewPlayerName();
+                var waited = TimeSpan.Zero;
+                // the host waits 20 s for a command (its real clock skipped ahead as far as each wait asks); the other host sends meanwhile
+                UnityPlayer.Program.RunFramesUntil(receiver, wait =>
+                {
+                    if (waited == TimeSpan.Zero)
+                        using (var sender = AccountAndPlayerTests.EnterWithNewPlayer(AccountAndPlayerTests.NewPlayerName()))
+                        {
+                            sender.Act(p => p.Click("ButtonChat"));
+                            sender.Act(p => p.Click("tglServer"));
+                            sender.Act(p => p.Type("iptMessage", text));
+                            sender.Act(p => p.Click("btnSendMessage"));
+                        }
+                    receiver.InvokeStatic("UnityEngine.Engine", "Idle", wait.TotalSeconds);
+                    waited += wait;
+                    return waited.TotalSeconds >= 20;
+                });
+                Assert.True(receiver.Lines("/_messageLabel").Any(l => l.Contains("\"" + text + "\"")), receiver.Show());
+            }
+        }
+
+        [Fact]
         public void ATooLongMessageAndOneSentTooSoonAfterTheLastAreRefused()
         {
             var name = AccountAndPlayerTests.NewPlayerName();
