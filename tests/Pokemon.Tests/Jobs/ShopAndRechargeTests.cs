@@ -112,6 +112,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("\"60\"", player.Lines("UwciExt/Item0/FixDiamondUILabel").Single());
                 Assert.Contains("\"30\"", player.Lines("UwciExt/Item4/MonthDayUILabel").Single());
                 Assert.Contains("再充值 [ffe50f]60[-] 钻石", player.Lines("UI_RechargeVip/VipTipUILabel").Single());
+                Assert.Empty(player.Lines("BtnBuyBoxUIButton")); // the VIP page is not open
 
                 player.Act(p => p.Click("UwciExt/Item0"));
                 Assert.Contains("充值失败", player.Lines("TipBox/Label").Single());
