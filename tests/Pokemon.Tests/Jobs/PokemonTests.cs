@@ -158,6 +158,8 @@ namespace Pokemon.Tests.Jobs
 
                 Assert.Contains("火恐龙", player.Lines("OldPokemonInfo/LblLevelName").Single());
                 Assert.Contains("\"火恐龙\"", player.Lines("UI_SpriteDetailInfo/Bg/lblName").Single());
+                Assert.Contains("火恐龙", player.Lines("UI_EquipTeam/PokemonInfo/NameUILabel").Single());
+                Assert.Contains("texture big_pm002", player.Lines("UI_EquipTeam/PokemonInfo/Icon").Single());
                 Assert.Equal("pm002", server.PokemonInventoryEntity.Pokemons[pokemonId].TemplateId);
                 Assert.Equal(2, server.PokemonInventoryEntity.Pokemons.Count);
                 Assert.Contains("\"8000\"", player.Lines("UI_MainMenu/GoldUILabel").Single());

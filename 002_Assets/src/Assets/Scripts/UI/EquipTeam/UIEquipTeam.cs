@@ -120,9 +120,10 @@ namespace Assets.Scripts.UI.EquipTeam
 
             EventCenter.LogicEvents.PlayerEquipmentChanged += OnPlayerEquipmentChanged;
             EventCenter.LogicEvents.PlayerEquipmentBattlePointChanged += OnPlayerEquipmentBattlePointChanged;
-            EventCenter.LogicEvents.PokemonLevelChanged += OnPokemonLevelChanged;
+            EventCenter.LogicEvents.PokemonLevelChanged += OnPokemonChanged;
             EventCenter.LogicEvents.PokemonSkillChanged += UpdateSkills;
             EventCenter.UiEvents.SelectPokemonFinished += OnSelectPokemonFinished;
+            EventCenter.UiEvents.EvolvedSuccess += OnPokemonChanged;
         }
 
         protected override void OnEnableInternal()
@@ -139,13 +140,14 @@ namespace Assets.Scripts.UI.EquipTeam
             {
                 EventCenter.LogicEvents.PlayerEquipmentChanged -= OnPlayerEquipmentChanged;
                 EventCenter.LogicEvents.PlayerEquipmentBattlePointChanged -= OnPlayerEquipmentBattlePointChanged;
-                EventCenter.LogicEvents.PokemonLevelChanged -= OnPokemonLevelChanged;
+                EventCenter.LogicEvents.PokemonLevelChanged -= OnPokemonChanged;
                 EventCenter.LogicEvents.PokemonSkillChanged -= UpdateSkills;
             }
             if (EventCenter.UiEvents != null)
             {
                 EventCenter.UiEvents.SelectPlayerEquipFinished -= OnSelectPlayerEquipFinished;
                 EventCenter.UiEvents.SelectPokemonFinished -= OnSelectPokemonFinished;
+                EventCenter.UiEvents.EvolvedSuccess -= OnPokemonChanged;
             }
 
             if (_instance == this)
@@ -343,9 +345,9 @@ namespace Assets.Scripts.UI.EquipTeam
         }
 
         /// <summary>
-        ///     a pokemon levelled up (an experience potion): the team cells and the selected one show the new level
+        ///     a pokemon levelled up (an experience potion) or evolved: the team cells and the selected one show its new level, name and icon
         /// </summary>
-        private void OnPokemonLevelChanged(GuidEventArgs e)
+        private void OnPokemonChanged(GuidEventArgs e)
         {
             UpdateTeam();
             SelectPokemon(_selectedPokemonIndex);
