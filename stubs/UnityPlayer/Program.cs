@@ -22,6 +22,8 @@ namespace UnityPlayer
     ///   type PATH TEXT     GamePlayer.Type(PATH, TEXT), then as click. PATH may be quoted ("UI Root/Name");
     ///                      unquoted, the longest leading words naming exactly one active input are the path
     ///                      and the rest of the line is the text (may be empty)
+    ///   drag PATH DY       GamePlayer.Drag(PATH, DY): a finger drags the scroll view PATH lies in by DY upwards
+    ///                      (local position units; DY > 0 brings a list's later items up), then as click
     ///   frames N           runs N frames, prints "frames: N run, frame F"
     ///   log                prints the game's error and exception lines so far
     ///   help               lists the commands
@@ -129,6 +131,15 @@ namespace UnityPlayer
                     player.RunUntilStable(CommandMaxFrames, QuietFrames);
                     PrintScreen(player, false);
                     break;
+                case "drag":
+                    var space = rest.LastIndexOf(' ');
+                    float dy;
+                    if (space < 0 || !float.TryParse(rest.Substring(space + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out dy))
+                        throw new ArgumentException("drag PATH DY: DY is how far the content moves up (down when negative)");
+                    player.Drag(Unquote(rest.Substring(0, space).Trim()), dy);
+                    player.RunUntilStable(CommandMaxFrames, QuietFrames);
+                    PrintScreen(player, false);
+                    break;
                 case "frames":
                     int n;
                     if (!int.TryParse(rest, NumberStyles.Integer, CultureInfo.InvariantCulture, out n) || n < 0)
@@ -140,7 +151,7 @@ namespace UnityPlayer
                     foreach (var l in player.Errors) Console.WriteLine(l);
                     break;
                 case "help":
-                    Console.WriteLine("show | show all | click PATH | hold PATH SECONDS | type PATH TEXT | frames N | log | quit");
+                    Console.WriteLine("show | show all | click PATH | hold PATH SECONDS | type PATH TEXT | drag PATH DY | frames N | log | quit");
                     break;
                 default:
                     throw new ArgumentException("unknown command '" + command + "' (help lists them)");

@@ -1,9 +1,16 @@
 // Stand-in for NGUI's UIPanel, UIRoot, UIScrollView and SpringPanel: depth, alpha, clipping values and scroll positions, nothing drawn.
 using UnityEngine;
 
-/// <summary>A panel: depth, alpha and its clip region (offset and base rectangle: x, y, width z, height w).</summary>
+/// <summary>
+/// A panel: depth, alpha and its clip region (offset and base rectangle: x, y, width z, height w);
+/// onClipMove is called whenever the clip offset is set (what scrolling moves).
+/// </summary>
 public class UIPanel : UIRect
 {
+    public delegate void OnClippingMoved(UIPanel panel);
+
+    public OnClippingMoved onClipMove;
+
     [SerializeField] private float mAlpha = 1f;
     [SerializeField] private int mDepth;
     [SerializeField] private Vector2 mClipOffset = Vector2.zero;
@@ -24,7 +31,11 @@ public class UIPanel : UIRect
     public Vector2 clipOffset
     {
         get { return mClipOffset; }
-        set { mClipOffset = value; }
+        set
+        {
+            mClipOffset = value;
+            if (onClipMove != null) onClipMove(this);
+        }
     }
 
     public Vector4 baseClipRegion
@@ -97,6 +108,17 @@ public class UIScrollView : MonoBehaviour
         if (spring != null) spring.enabled = false;
         transform.localPosition = mStartPosition;
         panel.clipOffset = mStartClipOffset;
+    }
+
+    /// <summary>Moves the content by the offset: the object, and its panel's clip offset the other way.</summary>
+    public void MoveRelative(Vector3 relative)
+    {
+        transform.localPosition += relative;
+        var offset = panel.clipOffset;
+        offset.x -= relative.x;
+        offset.y -= relative.y;
+        panel.clipOffset = offset;
+        UpdateScrollbars(false);
     }
 
     /// <summary>Brings the scroll bars in line with the content in NGUI; there are none here.</summary>

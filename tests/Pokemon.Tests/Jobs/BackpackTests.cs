@@ -29,10 +29,10 @@ namespace Pokemon.Tests.Jobs
             return player;
         }
 
-        /// <summary>The backpack cell (UI_Backpack/WcieItemList/ItemN) whose name label shows NAME.</summary>
+        /// <summary>The backpack cell (UI_Backpack/ScrollView/WcieItemList/ItemN) whose name label shows NAME.</summary>
         private static string Cell(GamePlayer player, string name)
         {
-            var line = player.Lines("UI_Backpack/WcieItemList/").Single(l => l.Contains("/lblName") && l.Contains("\"" + name + "\""));
+            var line = player.Lines("UI_Backpack/ScrollView/WcieItemList/").Single(l => l.Contains("/lblName") && l.Contains("\"" + name + "\""));
             return line.Substring(line.IndexOf("WcieItemList/", StringComparison.Ordinal)).Split('/')[1];
         }
 
@@ -58,17 +58,39 @@ namespace Pokemon.Tests.Jobs
             using (var player = AccountAndPlayerTests.EnterWithNewPlayer(AccountAndPlayerTests.NewPlayerName()))
             {
                 player.Act(p => p.Click("ButtonBag"));
-                Assert.Equal(4, player.Lines("UI_Backpack/WcieItemList/").Count(l => l.Contains("lblEquipmentLevel  label \"LV1\"")));
+                Assert.Equal(4, player.Lines("UI_Backpack/ScrollView/WcieItemList/").Count(l => l.Contains("lblEquipmentLevel  label \"LV1\"")));
                 Assert.Contains("\"4/50\"", player.Lines("UI_Backpack/LblCapacity").Single());
 
                 player.Act(p => p.Click("TglGoods"));
                 Assert.Contains("toggle off", player.Lines("UI_Backpack/TglEqu ").Single());
-                var names = player.Lines("UI_Backpack/WcieItemList/").Where(l => l.Contains("/lblName")).ToArray();
+                var names = player.Lines("UI_Backpack/ScrollView/WcieItemList/").Where(l => l.Contains("/lblName")).ToArray();
                 Assert.Equal(17, names.Length);
                 Assert.Contains("\"精灵球\"", names[0]);
-                Assert.Contains("×10", player.Lines("UI_Backpack/WcieItemList/" + Cell(player, "精灵球") + "/lblNum").Single());
+                Assert.Contains("×10", player.Lines("UI_Backpack/ScrollView/WcieItemList/" + Cell(player, "精灵球") + "/lblNum").Single());
                 Assert.Contains("\"精灵蛋\"", names[15]);
             }
+        }
+
+        [Fact]
+        public void ABagOfMoreEquipmentsThanItsCellsShowsTheLaterOnesWhenDragged()
+        {
+            _game.PlayTwice(player => { }, player =>
+            {
+                player.Act(p => p.Click("ButtonBag"));
+                Func<string, int> shown = icon => player.Lines("UI_Backpack/ScrollView/WcieItemList/").Count(l => l.EndsWith("/texIcon  texture " + icon));
+                Assert.Equal(20, shown("icon_equip013"));
+
+                player.Act(p => p.Drag("WcieItemList", 400));
+                Assert.Equal(16, shown("icon_equip013"));
+                Assert.Equal(1, shown("icon_equip001"));
+                player.Act(p => p.Drag("WcieItemList", -400));
+                Assert.Equal(20, shown("icon_equip013"));
+            }, entity =>
+            {
+                // 20 strong swords ahead of the 4 weak seed equipments (the bag lists by fight points)
+                entity.LastActiveTime = DateTime.Now.AddHours(1);
+                _game.Server.WithWorld(world => Enumerable.Range(0, 20).Select(i => world.AddNewEquipment(entity, "equip013")).ToList());
+            });
         }
 
         [Fact]
@@ -99,7 +121,7 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("WcieItemList/" + Cell(player, "精灵球")));
                 player.Act(p => p.Click("UI_BackpackGoodsDetails/BtnSell"));
                 Assert.Contains("\"10200\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
-                Assert.DoesNotContain(player.Lines("UI_Backpack/WcieItemList/"), l => l.Contains("\"精灵球\""));
+                Assert.DoesNotContain(player.Lines("UI_Backpack/ScrollView/WcieItemList/"), l => l.Contains("\"精灵球\""));
 
                 player.Act(p => p.Click("BtnPatchSellGoods"));
                 var box = Cell(player, "铜宝箱");

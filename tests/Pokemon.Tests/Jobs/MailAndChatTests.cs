@@ -173,6 +173,19 @@ namespace Pokemon.Tests.Jobs
         }
 
         [Fact]
+        public void AChatOfMoreMessagesThanItsEightCellsShowsTheNewest()
+        {
+            var texts = Enumerable.Range(1, 10).Select(i => "line " + i + " " + AccountAndPlayerTests.NewPlayerName()).ToArray();
+            foreach (var text in texts)
+                OtherPlayerSays(ChatChannel.World, text, Guid.Empty);
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(AccountAndPlayerTests.NewPlayerName()))
+            {
+                player.Act(p => p.Click("ButtonChat"));
+                Assert.Equal(texts.Skip(2), texts.Where(text => player.Lines("\"" + text + "\"").Any()));
+            }
+        }
+
+        [Fact]
         public void ATooLongMessageAndOneSentTooSoonAfterTheLastAreRefused()
         {
             var name = AccountAndPlayerTests.NewPlayerName();
