@@ -150,7 +150,7 @@ namespace Stubs.GameServer
             var taken = record.Win ? Math.Max(1, enemy.Point / 10) : 0;
             if (record.Win)
                 Move(match, enemy, me, taken);
-            return Won(context.World, player, me, enemy, taken, 0, record);
+            return FightResponse(context.World, player, me, enemy, taken, 0, record);
         }
 
         /// <summary>
@@ -181,7 +181,7 @@ namespace Stubs.GameServer
             var taken = record.Win ? Math.Min(-hatred, enemy.Point) : 0;
             if (record.Win)
                 Move(match, enemy, me, taken);
-            return Won(context.World, player, me, enemy, taken, cost, record);
+            return FightResponse(context.World, player, me, enemy, taken, cost, record);
         }
 
         /// <summary>Ends the PvP interval now for ResetPvpTimeConsumeRealMoney diamonds (MoneyNotEnough).</summary>
@@ -240,7 +240,7 @@ namespace Stubs.GameServer
         }
 
         /// <summary>A fight's response: the record names both members (their player infos first) and the medals taken.</summary>
-        private static PvpInGroupCompetitionResponse Won(World world, PlayerState player, GroupMemberMemoryData me,
+        private static PvpInGroupCompetitionResponse FightResponse(World world, PlayerState player, GroupMemberMemoryData me,
             GroupMemberMemoryData enemy, int taken, uint cost, Record record)
         {
             var robot = world.ArenaRanking.FirstOrDefault(p => p.Player == null && p.Robot.Id == enemy.MemberId);

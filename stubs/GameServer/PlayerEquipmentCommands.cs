@@ -315,10 +315,11 @@ namespace Stubs.GameServer
                 return CommandContext.Fail<RefreshPlayerEquipmentResponse>(GameErrorCode.CanNotFindPlayerEquipment);
             var playerOperator = context.World.PlayerOperator(player.Entity);
             int lockedCount;
-            var error = new PlayerEquipmentOperator(equipment).CheckCanRefreshPlayerEquipment(playerOperator, request.LockedAttributeTag, out lockedCount);
+            var equipmentOperator = new PlayerEquipmentOperator(equipment);
+            var error = equipmentOperator.CheckCanRefreshPlayerEquipment(playerOperator, request.LockedAttributeTag, out lockedCount);
             if (error != GameErrorCode.Success)
                 return CommandContext.Fail<RefreshPlayerEquipmentResponse>(error);
-            new PlayerEquipmentOperator(equipment).RefreshPlayerEquipment(playerOperator, lockedCount);
+            equipmentOperator.RefreshPlayerEquipment(playerOperator, lockedCount);
             var randomAttributes = EquipmentElement(context.World, equipment.TemplateId)["RandomAttributes"];
             foreach (XmlNode node in randomAttributes == null ? (IEnumerable)new XmlNode[0] : randomAttributes.ChildNodes)
             {

@@ -83,12 +83,14 @@ namespace Stubs.GameServer
             award.PokemonIncreaseExp.FightPoint = player.Entity.FightPoint;
             var loot = stage.Get(part + ".lootitemsstr", string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             var drops = stage.Element.SelectNodes("TreasureDrop/Item").Cast<XmlElement>().ToList();
+            var lootRate = Rate(stage.Get(part + ".lootrate"));
+            var equipments = LootEquipmentRows(world, stage);
             for (var i = 0; i < count; i++)
             {
-                if (loot.Length > 0 && world.Random.NextDouble() < Rate(stage.Get(part + ".lootrate")))
+                if (loot.Length > 0 && world.Random.NextDouble() < lootRate)
                     Loot(player, award, loot[world.Random.Next(loot.Length)].Trim(), stage.GetInt32(part + ".lootcount", 1));
-                if (world.Random.NextDouble() < Rate(stage.Get(part + ".lootrate")))
-                    LootEquipment(world, player, award, stage);
+                if (world.Random.NextDouble() < lootRate)
+                    LootEquipment(world, player, award, equipments);
                 foreach (var drop in drops)
                     if (world.Random.NextDouble() < Rate(drop.GetAttribute("treasurelootrate")))
                         Loot(player, award, drop.GetAttribute("id"), int.Parse(drop.GetAttribute("treasurelootcount")));
@@ -100,14 +102,18 @@ namespace Stubs.GameServer
         }
 
         /// <summary>
-        /// One equipment drawn from the PlayerEquipment.xml rows whose level is within the stage's
-        /// lootequipmentlevellowerlimit..upperlimit and whose rarity is at most its lootequipmentmaxrarity, into the bag
-        /// while the bag holds one more.
+        /// The PlayerEquipment.xml rows a stage loots: their level within its lootequipmentlevellowerlimit..upperlimit,
+        /// their rarity at most its lootequipmentmaxrarity.
         /// </summary>
-        private static void LootEquipment(World world, PlayerState player, PlayerChangesAfterFight award, TemplateRow stage)
+        private static List<TemplateRow> LootEquipmentRows(World world, TemplateRow stage)
         {
-            var rows = world.Templates.Rows("PlayerEquipment").Where(row => row.GetInt32("level") >= stage.GetInt32("lootequipmentlevellowerlimit")
+            return world.Templates.Rows("PlayerEquipment").Where(row => row.GetInt32("level") >= stage.GetInt32("lootequipmentlevellowerlimit")
                 && row.GetInt32("level") <= stage.GetInt32("lootequipmentlevelupperlimit") && row.GetInt32("rarity") <= stage.GetInt32("lootequipmentmaxrarity")).ToList();
+        }
+
+        /// <summary>One equipment drawn from the rows the stage loots, into the bag while the bag holds one more.</summary>
+        private static void LootEquipment(World world, PlayerState player, PlayerChangesAfterFight award, List<TemplateRow> rows)
+        {
             var equipment = rows.Count == 0 ? null : PlayerEquipmentCommands.NewEquipment(world, rows[world.Random.Next(rows.Count)].Id);
             if (equipment != null && player.Entity.PlayerEquipmentInventory.AddEquipment(equipment.Id, equipment, default) == GameErrorCode.Success)
                 award.AddPlayerEquipments.PlayerEquipmentEntities.Add(equipment);

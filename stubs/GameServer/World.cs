@@ -404,8 +404,9 @@ namespace Stubs.GameServer
                 pokemon.SkillLevels.Add(0);
             entity.PokemonInventoryEntity.Pokemons.Add(pokemon.Id, pokemon);
             entity.PokemonCount++;
-            if (FindPlayer(entity.Id) != null)
-                Recount(FindPlayer(entity.Id));
+            var owner = FindPlayer(entity.Id);
+            if (owner != null)
+                Recount(owner);
             return pokemon;
         }
 

@@ -147,11 +147,11 @@ namespace UnityPlayer
                     PrintScreen(player, false);
                     break;
                 case "hold":
-                    var last = rest.LastIndexOf(' ');
                     float seconds;
-                    if (last < 0 || !float.TryParse(rest.Substring(last + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) || seconds < 0)
+                    var held = SplitPathAndNumber(rest, out seconds);
+                    if (held == null || seconds < 0)
                         throw new ArgumentException("hold PATH SECONDS: SECONDS is how long the press is held");
-                    player.Hold(Unquote(rest.Substring(0, last).Trim()), seconds);
+                    player.Hold(held, seconds);
                     player.RunUntilStable(CommandMaxFrames, QuietFrames);
                     PrintScreen(player, false);
                     break;
@@ -163,11 +163,11 @@ namespace UnityPlayer
                     PrintScreen(player, false);
                     break;
                 case "drag":
-                    var space = rest.LastIndexOf(' ');
                     float dy;
-                    if (space < 0 || !float.TryParse(rest.Substring(space + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out dy))
+                    var dragged = SplitPathAndNumber(rest, out dy);
+                    if (dragged == null)
                         throw new ArgumentException("drag PATH DY: DY is how far the content moves up (down when negative)");
-                    player.Drag(Unquote(rest.Substring(0, space).Trim()), dy);
+                    player.Drag(dragged, dy);
                     player.RunUntilStable(CommandMaxFrames, QuietFrames);
                     PrintScreen(player, false);
                     break;
@@ -230,6 +230,16 @@ namespace UnityPlayer
         private static bool NamesOneInput(GamePlayer player, string path)
         {
             return player.NamesInput(path);
+        }
+
+        /// <summary>"PATH NUMBER" (hold, drag): the path, unquoted, and the number after the last space; null where there is no number.</summary>
+        private static string SplitPathAndNumber(string rest, out float number)
+        {
+            var last = rest.LastIndexOf(' ');
+            number = 0;
+            if (last < 0 || !float.TryParse(rest.Substring(last + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out number))
+                return null;
+            return Unquote(rest.Substring(0, last).Trim());
         }
 
         private static string Unquote(string s)
