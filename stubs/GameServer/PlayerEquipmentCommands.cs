@@ -183,7 +183,10 @@ namespace Stubs.GameServer
             return new ErrorCodeResponse { Result = GameErrorCode.Success };
         }
 
-        /// <summary>Auto dress (and a single replace): each new equipment worn at its part, the jewels moved over where asked.</summary>
+        /// <summary>
+        /// Auto dress (and a single replace): each new equipment worn at its part, the jewels moved over where asked (its
+        /// holes drilled for hammers, gold or diamonds), as the shared FastChangePlayerEquipmentOperator allows and does it.
+        /// </summary>
         private static ResponseBodyBase FastChangePlayerEquipment(CommandContext context)
         {
             var player = PlayerOf(context);
@@ -192,20 +195,22 @@ namespace Stubs.GameServer
             var request = context.RequestAs<FastChangePlayerEquipmentRequest>();
             if (request == null || request.PlayerEquipmentInfos == null)
                 return CommandContext.Fail<ErrorCodeResponse>(GameErrorCode.ArgumentInvalid);
+            var infos = new List<FastChangePlayerEquipmentInfo<PlayerEquipmentEntity>>();
             foreach (var info in request.PlayerEquipmentInfos)
             {
                 var equipment = FindEquipment(player.Entity, info.NewPlayerEquipment);
                 if (equipment == null)
                     return CommandContext.Fail<ErrorCodeResponse>(GameErrorCode.CanNotFindPlayerEquipment);
                 var old = info.OldPlayerEquipment == Guid.Empty ? null : FindEquipment(player.Entity, info.OldPlayerEquipment);
-                if (old != null && info.IsSwapJewel)
-                {
-                    var jewels = equipment.JewelList;
-                    equipment.JewelList = old.JewelList;
-                    old.JewelList = jewels;
-                }
-                Wear(player.Entity, Part(context.World, equipment.TemplateId), equipment);
+                // an empty part comes flagged IsSwapJewel; the client's own list holds false for it
+                infos.Add(new FastChangePlayerEquipmentInfo<PlayerEquipmentEntity>(equipment, old, old != null && info.IsSwapJewel));
             }
+            var changeOperator = new FastChangePlayerEquipmentOperator<PlayerEquipmentEntity>(context.World.PlayerOperator(player.Entity), infos);
+            var error = changeOperator.CheckCanChangeEquipment(player.Entity.ItemInventory);
+            if (error != GameErrorCode.Success)
+                return CommandContext.Fail<ErrorCodeResponse>(error);
+            int deltaFightPoint;
+            changeOperator.ChangeEquipment(player.Entity.PlayerEquipmentInventory, player.Entity.ItemInventory, out deltaFightPoint);
             context.World.Recount(player);
             return new ErrorCodeResponse { Result = GameErrorCode.Success };
         }
@@ -458,7 +463,10 @@ namespace Stubs.GameServer
             };
         }
 
-        /// <summary>Relic level up: the bag's equipments of the request are eaten (the client's operator levels the relic up).</summary>
+        /// <summary>
+        /// Relic level up: the bag's equipments of the request are eaten (their enhance material and jewels back to the
+        /// bag) and the relic levelled up for their relic exp, as the shared PlayerEquipmentOperator allows and charges it.
+        /// </summary>
         private static ResponseBodyBase LevelUpRelic(CommandContext context)
         {
             var player = PlayerOf(context);
@@ -469,8 +477,15 @@ namespace Stubs.GameServer
             var bag = player.Entity.PlayerEquipmentInventory;
             if (equipment == null || request.ConsumeEquipmentIds == null || !request.ConsumeEquipmentIds.TrueForAll(bag.Equipments.ContainsKey))
                 return CommandContext.Fail<LevelUpRelicResponse>(GameErrorCode.CanNotFindPlayerEquipment);
-            foreach (var id in request.ConsumeEquipmentIds)
-                bag.Equipments.Remove(id);
+            var consumed = request.ConsumeEquipmentIds.ConvertAll(id => bag.Equipments[id]);
+            var playerOperator = context.World.PlayerOperator(player.Entity);
+            var equipmentOperator = new PlayerEquipmentOperator(equipment);
+            uint consumeGameMoney;
+            var error = equipmentOperator.CheckCanLevelUpRelic(playerOperator, consumed, out consumeGameMoney);
+            if (error != GameErrorCode.Success)
+                return CommandContext.Fail<LevelUpRelicResponse>(error);
+            equipmentOperator.LevelUpRelic(playerOperator, consumed, bag, player.Entity.ItemInventory, consumeGameMoney);
+            context.World.Recount(player);
             return new LevelUpRelicResponse
             {
                 Result = GameErrorCode.Success,

@@ -379,7 +379,10 @@ namespace Pokemon.Tests.Jobs
 
                 Assert.Contains("\"经验： 1/4\"", player.Lines("DivineLevelUpPage(Clone)/ExpUILabel").Single());
                 Assert.Equal(9000UL, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
-                Assert.Single(ServerPlayer(name).Entity.PlayerEquipmentInventory.Equipments.Values, e => e.TemplateId == "equip011");
+                var entity = ServerPlayer(name).Entity;
+                var relic = Assert.Single(entity.PlayerEquipmentInventory.Equipments.Values, e => e.TemplateId == "equip011");
+                Assert.Equal(new[] { 1u, 1u }, new uint[] { relic.RelicExp, relic.RelicAttributes.Values.Single().Level });
+                Assert.Equal(9000UL, entity.GameMoney);
             }
         }
 
@@ -442,6 +445,30 @@ namespace Pokemon.Tests.Jobs
                 Assert.Equal(9980UL, ServerPlayer(name).Entity.GameMoney);
                 var jewels = ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].JewelList;
                 Assert.Equal(new[] { true, true, false, false }, jewels.Values.OrderBy(j => j.Position).Select(j => j.IsOpened));
+            }
+        }
+
+        [Fact]
+        public void ReplacingTheWeaponWithItsJewelDrillsTheNewOneForGoldAndMovesTheJewel()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = EnterAndDrillTheWeapon(name))
+            {
+                player.Act(p => p.Click("JewelInlayPage(Clone)/grdJewels/Jewel0"));
+                player.Act(p => p.Click("JewelInlayPage(Clone)/wcieContent/Item1"));
+                player.Act(p => p.Click("JewelInlayPage(Clone)/btnExit"));
+                player.Act(p => p.Click("DetailPage(Clone)/BtnReplaceGameObject"));
+                player.Act(p => p.Click("SelectForEquipPage(Clone)/uiwc/Item0"));
+                Assert.Contains("宝石传承", player.Show());
+                player.Act(p => p.Click("MessageBox/BtnOK"));
+
+                Assert.Equal(9960UL, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
+                var entity = ServerPlayer(name).Entity;
+                Assert.Equal(9960UL, entity.GameMoney);
+                var worn = entity.PlayerEquipments[PlayerEquipmentPart.Weapon].JewelList;
+                Assert.Equal(new[] { true, false, false, false }, worn.Values.OrderBy(j => j.Position).Select(j => j.IsOpened));
+                Assert.Equal("item0060", worn[0].JewelItemId);
+                Assert.Empty(entity.PlayerEquipmentInventory.Equipments.Values.Single(e => e.TemplateId == "equip001").JewelList[0].JewelItemId);
             }
         }
 
