@@ -62,7 +62,7 @@ namespace Stubs.GameServer
             }
         }
 
-        /// <summary>A new equipment of the PlayerEquipment.xml row: its fixed attributes, the first random one at its lower limit, closed jewel positions.</summary>
+        /// <summary>A new equipment of the PlayerEquipment.xml row: its fixed attributes, the first random ones drawn within their limits, closed jewel positions.</summary>
         internal static PlayerEquipmentEntity NewEquipment(World world, string templateId)
         {
             var element = EquipmentElement(world, templateId);
@@ -95,7 +95,7 @@ namespace Stubs.GameServer
                     FightAttributeTypes type;
                     if (item == null || equipment.RandomAttributes.Count >= count || !Enum.TryParse(item.GetAttribute("attributetype"), true, out type))
                         continue;
-                    equipment.RandomAttributes[type] = new PlayerEquipmentAttribute { Type = type, BaseAttributeValue = ushort.Parse(item.GetAttribute("lowerlimit"), CultureInfo.InvariantCulture) };
+                    equipment.RandomAttributes[type] = new PlayerEquipmentAttribute { Type = type, BaseAttributeValue = DrawAttribute(world, item) };
                 }
             }
             for (byte position = 0; position < JewelPositionCount; position++)
@@ -329,9 +329,7 @@ namespace Stubs.GameServer
                 if (item == null || !Enum.TryParse(item.GetAttribute("attributetype"), true, out type)
                     || !equipment.RandomAttributes.TryGetValue(type, out attribute) || ((byte)type & request.LockedAttributeTag) == (byte)type)
                     continue;
-                var lower = int.Parse(item.GetAttribute("lowerlimit"), CultureInfo.InvariantCulture);
-                var value = context.World.Random.Next(lower, Math.Max(lower, int.Parse(item.GetAttribute("upperlimit"), CultureInfo.InvariantCulture)) + 1);
-                attribute.BaseAttributeValue = (ushort)value;
+                attribute.BaseAttributeValue = DrawAttribute(context.World, item);
             }
             equipment.BaseFightPoint = PlayerEquipmentUtility.CalculateBaseFightPoint(equipment);
             return new RefreshPlayerEquipmentResponse
@@ -343,6 +341,13 @@ namespace Stubs.GameServer
                 BaseFightPoint = equipment.BaseFightPoint,
                 EnhanceFightPoint = equipment.EnhanceFightPoint
             };
+        }
+
+        /// <summary>A random attribute's value drawn within its RandomAttributes item's lowerlimit..upperlimit.</summary>
+        private static ushort DrawAttribute(World world, XmlElement item)
+        {
+            var lower = int.Parse(item.GetAttribute("lowerlimit"), CultureInfo.InvariantCulture);
+            return (ushort)world.Random.Next(lower, Math.Max(lower, int.Parse(item.GetAttribute("upperlimit"), CultureInfo.InvariantCulture)) + 1);
         }
 
         /// <summary>The equipment the player may forge now: the bag's forge template (World.xml NewPlayer forgetemplateid), its random attributes made once.</summary>

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Xml;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
 using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
 using Dalnolio.Pokemon.ServerClientShared.Net;
@@ -89,7 +90,7 @@ namespace Stubs.GameServer
 
         /// <summary>
         /// Buys game money the request's number of times: each the diamonds of BuyGameMoney.xml's row of that buy of
-        /// the day, for the amount the client shows (by the player's level), without critical.
+        /// the day, for the amount the client shows (by the player's level) times the multiplier drawn from the row's CriticalInfos.
         /// </summary>
         private static ResponseBodyBase BuyGameMoney(CommandContext context)
         {
@@ -113,14 +114,32 @@ namespace Stubs.GameServer
                 var row = context.World.Templates.Find("BuyGameMoney",
                     "BuyGameMoney" + shop.BuyGameMoneyCount.ToString(CultureInfo.InvariantCulture));
                 var cost = (uint)Math.Min(player.Entity.RealMoney, row == null ? 0 : row.GetInt64("realmoneycost"));
-                var amount = AmountOfBuyGameMoney(player.Entity.Level);
+                var critical = Critical(context.World, row);
+                var amount = AmountOfBuyGameMoney(player.Entity.Level) * critical;
                 player.Entity.RealMoney -= cost;
                 player.Entity.GameMoney += amount;
-                response.BuyGameMoneyRecords.Add(new BuyGameMoneyRecord { CriticalCount = 1, GameMoneyIncrease = amount, RealMoneyDecrease = cost });
+                response.BuyGameMoneyRecords.Add(new BuyGameMoneyRecord { CriticalCount = critical, GameMoneyIncrease = amount, RealMoneyDecrease = cost });
             }
             response.GameMoney = player.Entity.GameMoney;
             response.RealMoney = player.Entity.RealMoney;
             return response;
+        }
+
+        /// <summary>A buy's multiplier: an item of the row's CriticalInfos drawn by its weight, within its multilowerlimit..multiupperlimit (1 without).</summary>
+        private static byte Critical(World world, TemplateRow row)
+        {
+            var items = row == null ? new List<XmlElement>() : row.Element.SelectNodes("CriticalInfos/Item").Cast<XmlElement>().ToList();
+            var pick = world.Random.Next(Math.Max(1, items.Sum(item => int.Parse(item.GetAttribute("weight"), CultureInfo.InvariantCulture))));
+            foreach (var item in items)
+            {
+                pick -= int.Parse(item.GetAttribute("weight"), CultureInfo.InvariantCulture);
+                if (pick < 0)
+                {
+                    var lower = int.Parse(item.GetAttribute("multilowerlimit"), CultureInfo.InvariantCulture);
+                    return (byte)world.Random.Next(lower, Math.Max(lower, int.Parse(item.GetAttribute("multiupperlimit"), CultureInfo.InvariantCulture)) + 1);
+                }
+            }
+            return 1;
         }
 
         /// <summary>The game money one buy gives at a level (ShopOperations.AmountOfBuyGameMoney).</summary>

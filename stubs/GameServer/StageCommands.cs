@@ -72,7 +72,6 @@ namespace Stubs.GameServer
             award.PlayerAddExp = world.GivePlayerExp(player, (uint)(stage.GetInt64(part + ".playerexp") * count));
             award.PlayerIncreaseGameMoney.AddGameMoney = (ulong)(stage.GetInt64(part + ".gamemoney") * count);
             player.Entity.GameMoney += award.PlayerIncreaseGameMoney.AddGameMoney;
-            award.PlayerIncreaseGameMoney.GameMoney = player.Entity.GameMoney;
             player.Entity.StageWinCount += count;
             foreach (var id in player.Entity.FightPokemons)
             {
@@ -95,6 +94,8 @@ namespace Stubs.GameServer
                     if (world.Random.NextDouble() < Rate(drop.GetAttribute("treasurelootrate")))
                         Loot(player, award, drop.GetAttribute("id"), int.Parse(drop.GetAttribute("treasurelootcount")));
             }
+            award.PlayerIncreaseGameMoney.AddGameMoney += award.GameMoneyIncreasement;
+            award.PlayerIncreaseGameMoney.GameMoney = player.Entity.GameMoney;
             var material = stage.Get(part + ".enhancematerialid", string.Empty);
             if (material.Length > 0 && count > 0)
                 Loot(player, award, material, stage.GetInt32(part + ".enhancematerialcount") * count);
@@ -111,11 +112,26 @@ namespace Stubs.GameServer
                 && row.GetInt32("level") <= stage.GetInt32("lootequipmentlevelupperlimit") && row.GetInt32("rarity") <= stage.GetInt32("lootequipmentmaxrarity")).ToList();
         }
 
-        /// <summary>One equipment drawn from the rows the stage loots, into the bag while the bag holds one more.</summary>
+        /// <summary>
+        /// One equipment drawn from the rows the stage loots: sold by the shared PlayerEquipmentInventoryOperator if its
+        /// rarity's bit (白 1: bit 0 .. 紫 4: bit 3) is set in the fight setting (counted in SellCount and GameMoneyIncreasement),
+        /// else into the bag while the bag holds one more.
+        /// </summary>
         private static void LootEquipment(World world, PlayerState player, PlayerChangesAfterFight award, List<TemplateRow> rows)
         {
-            var equipment = rows.Count == 0 ? null : PlayerEquipmentCommands.NewEquipment(world, rows[world.Random.Next(rows.Count)].Id);
-            if (equipment != null && player.Entity.PlayerEquipmentInventory.AddEquipment(equipment.Id, equipment, default) == GameErrorCode.Success)
+            var row = rows.Count == 0 ? null : rows[world.Random.Next(rows.Count)];
+            var equipment = row == null ? null : PlayerEquipmentCommands.NewEquipment(world, row.Id);
+            var rarity = row == null ? (byte)0 : row.GetByte("rarity");
+            if (equipment != null && rarity > 0 && (player.Entity.OnlineFightSellEquipmentSettings & (1 << (rarity - 1))) != 0)
+            {
+                ulong gameMoney;
+                world.PlayerEquipmentInventoryOperator(player.Entity).SellPlayerEquipments(world.PlayerOperator(player.Entity), new[] { equipment }, player.Entity.ItemInventory, out gameMoney);
+                award.GameMoneyIncreasement += gameMoney;
+                int sold;
+                award.SellCount.TryGetValue(rarity, out sold);
+                award.SellCount[rarity] = sold + 1;
+            }
+            else if (equipment != null && player.Entity.PlayerEquipmentInventory.AddEquipment(equipment.Id, equipment, default) == GameErrorCode.Success)
                 award.AddPlayerEquipments.PlayerEquipmentEntities.Add(equipment);
         }
 

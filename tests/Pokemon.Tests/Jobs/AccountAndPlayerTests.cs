@@ -38,7 +38,7 @@ namespace Pokemon.Tests.Jobs
             {
                 Assert.Contains("\"" + name + "\"", player.Lines("UI_MainMenu/NameUILabel").Single());
                 Assert.Contains("\"等级: 1\"", player.Lines("UI_MainMenu/LevelUILabel").Single());
-                Assert.Contains("\"10000\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
+                Assert.Contains("\"100000\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
                 Assert.Contains("\"100\"", player.Lines("UI_MainMenu/DiamondUILabel").Single());
 
                 var created = _game.Server.WithWorld(world => world.FindPlayerByName(GameServer_GamePath, name));

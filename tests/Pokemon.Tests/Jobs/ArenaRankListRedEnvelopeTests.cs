@@ -235,7 +235,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("发红包啦！", player.Lines("UI_GrabRedEnvelope/Root/LblCongratulations").Single());
 
                 player.Act(p => p.Click("TexGrabRedEnvelope"));
-                Assert.Contains("\"10500\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
+                Assert.Contains("\"100500\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
                 Assert.Contains("\"120\"", player.Lines("UI_MainMenu/DiamondUILabel").Single());
                 Assert.Empty(player.Lines("TexGrabRedEnvelope"));
 

@@ -9,7 +9,7 @@ namespace Pokemon.Tests.Jobs
     /// The backpack, treasure boxes and pokemon eggs. A new player's bag (World.xml NewPlayer): equip001..003, equip005 (white),
     /// item0001 金币袋 x3, item0010 初级经验药水 x5, item0053 精灵球 x10, item0057 铜宝箱 x2, item0054 铜钥匙 x1,
     /// item0058 银宝箱 x1, item0059 金宝箱 x1, item0030 精灵蛋 x2, item0060 红宝石(1级) x5 and eight more kinds
-    /// (17 kinds); 10000 gold, 100 diamonds.
+    /// (17 kinds); 100000 gold, 100 diamonds.
     /// </summary>
     [Collection("game")]
     public class BackpackTests
@@ -105,7 +105,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Empty(player.Lines("UI_BackpackGoodsDetails/BtnSell"));
 
                 Assert.Contains("获得1000金币", ClickForTip(player, "UI_BackpackGoodsDetails/BtnUse"));
-                Assert.Contains("\"11000\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
+                Assert.Contains("\"101000\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
                 Assert.Contains("×2", player.Lines("WcieItemList/" + cell + "/lblNum").Single());
                 Assert.Empty(player.Lines("UI_BackpackGoodsDetails"));
                 Assert.Equal(2, ServerItemCount(name, "item0001"));
@@ -120,7 +120,7 @@ namespace Pokemon.Tests.Jobs
             {
                 player.Act(p => p.Click("WcieItemList/" + Cell(player, "精灵球")));
                 player.Act(p => p.Click("UI_BackpackGoodsDetails/BtnSell"));
-                Assert.Contains("\"10200\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
+                Assert.Contains("\"100200\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
                 Assert.DoesNotContain(player.Lines("UI_Backpack/ScrollView/WcieItemList/"), l => l.Contains("\"精灵球\""));
 
                 player.Act(p => p.Click("BtnPatchSellGoods"));
@@ -131,9 +131,9 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("已选择5件道具，出售后可获得250金币", player.Lines("UI_Backpack/LblSelectNum").Single());
 
                 player.Act(p => p.Click("UI_Backpack/BtnSell"));
-                Assert.Contains("\"10450\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
+                Assert.Contains("\"100450\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
                 Assert.Equal(0, ServerItemCount(name, "item0010"));
-                Assert.Equal(10450ul, _game.Server.WithWorld(w => w.FindPlayerByName(Stubs.GameServer.GameServer.GamePath, name).Entity.GameMoney));
+                Assert.Equal(100450ul, _game.Server.WithWorld(w => w.FindPlayerByName(Stubs.GameServer.GameServer.GamePath, name).Entity.GameMoney));
             }
         }
 
@@ -151,7 +151,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("出售成功，获得400金币", ClickForTip(player, "BpBatchSell/btnWhiteSell"));
                 Assert.Contains("\"白色装备*0\"", player.Lines("BpBatchSell/lblWhiteNum").Single());
                 Assert.Contains("\"0/50\"", player.Lines("UI_Backpack/LblCapacity").Single());
-                Assert.Contains("\"10400\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
+                Assert.Contains("\"100400\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
                 Assert.Equal(0, _game.Server.WithWorld(w =>
                     w.FindPlayerByName(Stubs.GameServer.GameServer.GamePath, name).Entity.PlayerEquipmentInventory.Equipments.Count));
             }

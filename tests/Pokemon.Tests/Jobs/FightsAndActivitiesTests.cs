@@ -148,7 +148,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("失败：720次", player.Lines("QuickFightResultPage/Scroll View/Table/Text").Single());
                 var entity = _game.Server.WithWorld(world => world.Players.Single(p => p.Entity.Name == name).Entity);
                 Assert.Equal((byte)1, entity.MaxStageNum);
-                Assert.Equal(10000ul, entity.GameMoney);
+                Assert.Equal(100000ul, entity.GameMoney);
                 Assert.Equal(0, entity.StageWinCount);
                 Assert.True(entity.StageLossCount > 0);
             }
@@ -208,6 +208,29 @@ namespace Pokemon.Tests.Jobs
         }
 
         [Fact]
+        public void AQuickFightSellsTheWhiteLootTheFightSettingChoseAndTheGoldIsKeptAtTheNextLogin()
+        {
+            string kept = null;
+            _game.PlayTwice(player =>
+            {
+                player.Act(p => p.Click("UI_CountdwonGiftDetails/BtnExit"));
+                player.Act(p => p.Click("ButtonCircle"));
+                player.Act(p => p.Click("TutorialInfo/btnOK"));
+                player.Act(p => p.Click("FightButton"));
+                player.Act(p => p.Click("UI_Fight/SetItemToggles0"));
+                player.Act(p => p.Click("SaveFightSettingButton"));
+                player.Act(p => p.Click("QucikFightButton"));
+                player.Act(p => p.Click("MessageBox/BtnOK"));
+                // the first stage loots white equipment only: each sold for its 100 gold
+                var sold = Regex.Match(player.Lines("QuickFightResultPage/Scroll View/Table/Text").Single(), "自动售出装备(\\d+)件，获得金币：(\\d+)");
+                Assert.True(sold.Success);
+                Assert.Equal(int.Parse(sold.Groups[1].Value) * 100, int.Parse(sold.Groups[2].Value));
+                Assert.DoesNotContain("获得装备：", player.Lines("QuickFightResultPage/Scroll View/Table/Text").Single());
+                kept = player.Kept();
+            }, player => Assert.Equal(kept, player.Kept()));
+        }
+
+        [Fact]
         public void APlayerBackAfterAnHourSeesTheFightsOfTheTimeAway()
         {
             _game.PlayTwice(player => { }, player =>
@@ -218,7 +241,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("战斗了 [0cd5ed]360[-] 次", text);
                 Assert.Contains("获得金币： [0cd5ed]7200[-]", text);
                 Assert.Contains("获得训练师装备：", text);
-                Assert.Contains("\"17200\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
+                Assert.Contains("\"107200\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
                 player.Act(p => p.Click("UI_OffLineFight/EnterButton"));
                 Assert.Empty(player.Lines("UI_OffLineFight"));
             }, entity =>

@@ -253,7 +253,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("获得了2个樱桃果", gathered);
                 Assert.Contains("获得了1个橙橙果", gathered);
                 Assert.Contains("获得了金币： 1000", gathered);
-                Assert.Equal(11000ul, Find(name).Entity.GameMoney);
+                Assert.Equal(101000ul, Find(name).Entity.GameMoney);
                 Assert.Equal(2, Find(name).Entity.ItemInventory.GetItemCount("item0090"));
 
                 Do(player, p => p.Click("HarvestFruitDetails/EnterButton"), "0/5");

@@ -85,7 +85,7 @@ namespace Pokemon.Tests.Jobs
 
                 player.Act(p => p.Click("WcieMails/Item0"));
                 player.Act(p => p.Click("DetailBox/BtnGetAll"));
-                Assert.Contains("\"15000\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
+                Assert.Contains("\"105000\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
                 Assert.Equal(2, player.Lines("GrdAttarchment/").Count(l => l.Contains("/SprGot")));
                 Assert.Contains("button (disabled)", player.Lines("DetailBox/BtnGetAll").First());
                 Assert.Equal(3 + 2, ServerPlayer(name).Entity.ItemInventory.Items["item0001"].Count);

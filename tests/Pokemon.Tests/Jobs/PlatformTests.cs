@@ -197,7 +197,7 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click(line.Substring(0, line.IndexOf("/LblName", StringComparison.Ordinal))));
                 player.Act(p => p.Click("DetailBox/BtnGetAll"));
                 kept = player.Kept();
-                Assert.Contains("GameMoney=12000 ", kept);
+                Assert.Contains("GameMoney=102000 ", kept);
             }, player => Assert.Equal(kept, player.Kept()));
         }
     }

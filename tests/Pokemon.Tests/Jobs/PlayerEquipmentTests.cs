@@ -162,14 +162,14 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("PlayerSkillEntry(Clone)#1/BtnLearn"));
                 Assert.Contains("\"金币不足，是否前往购买金币？\"", player.Lines("MessageBox/Message").Single());
                 player.Act(p => p.Click("MessageBox/BtnCancel"));
-                player.Set(ClientPlayer(player), "GameMoney", 10000UL);
+                player.Set(ClientPlayer(player), "GameMoney", 100000UL);
 
                 player.Act(p => p.Click("PlayerSkillEntry(Clone)#1/BtnLearn"));
 
                 Assert.Contains("\"训练师之怒 LV.1\"", player.Lines("PlayerSkillEntry(Clone)#1/LblName").Single());
-                Assert.Equal(9000UL, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
+                Assert.Equal(99000UL, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
                 Assert.Equal(1, ServerPlayer(name).Entity.PlayerSkills["skill101"]);
-                Assert.Equal(9000UL, ServerPlayer(name).Entity.GameMoney);
+                Assert.Equal(99000UL, ServerPlayer(name).Entity.GameMoney);
             }
         }
 
@@ -194,7 +194,7 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Hold(entry + "BtnLevelup", 3f));
                 Assert.Contains("\"训练师之怒 LV.5\"", player.Lines(entry + "LblName").Single());
                 Assert.Contains("\"6级解锁\"", player.Lines(entry + "LblLock").Single());
-                Assert.Equal(9000UL - 100 - 200 - 300 - 400, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
+                Assert.Equal(99000UL - 100 - 200 - 300 - 400, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
                 Assert.Equal(5, ServerPlayer(name).Entity.PlayerSkills["skill101"]);
             }
         }
@@ -240,14 +240,15 @@ namespace Pokemon.Tests.Jobs
             using (var player = EnterAndOpenSlot(name, 9))
             {
                 player.Act(p => p.Click("DetailPage(Clone)/BtnRefreshGameObject"));
-                Assert.Contains("生命加成 +10", player.Lines("RefreshPage(Clone)/grdPlayerEquipmentAttribute/Entry0/lblProperty").Single());
+                var drawn = ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].RandomAttributes[FightAttributeTypes.Hp].BaseAttributeValue;
+                Assert.Contains("生命加成 +" + drawn, player.Lines("RefreshPage(Clone)/grdPlayerEquipmentAttribute/Entry0/lblProperty").Single());
 
                 using (_game.Draws(true))
                     player.Act(p => p.Click("RefreshPage(Clone)/btnRefresh"));
 
                 Assert.Contains("生命加成 +30", player.Lines("RefreshPage(Clone)/grdPlayerEquipmentAttribute/Entry0/lblProperty").Single());
-                Assert.Equal(9995UL, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
-                Assert.Equal(9995UL, ServerPlayer(name).Entity.GameMoney);
+                Assert.Equal(99995UL, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
+                Assert.Equal(99995UL, ServerPlayer(name).Entity.GameMoney);
                 Assert.Equal(30, ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].RandomAttributes[FightAttributeTypes.Hp].BaseAttributeValue);
 
                 player.Act(p => p.Click("RefreshPage(Clone)/grdPlayerEquipmentAttribute/Entry0/chkSelect"));
@@ -274,8 +275,11 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("(当前拥有：50)", player.Lines("FusionPage(Clone)/Forge/NeedFusionPoint").Single());
                 Assert.Contains("物攻 +10", player.Lines("FusionPage(Clone)/Forge/AttributeTable/FixedAttribute").Single());
 
-                player.Act(p => p.Click("FusionPage(Clone)/Forge/RefreshButton"));
+                // the next one's random attribute drawn at its upper limit
+                using (_game.Draws(true))
+                    player.Act(p => p.Click("FusionPage(Clone)/Forge/RefreshButton"));
                 Assert.Contains("\"LV1 布衣\"", player.Lines("FusionPage(Clone)/Forge/EquipName").Single());
+                Assert.Contains("生命 +30", player.Lines("FusionPage(Clone)/Forge/AttributeTable/ChangeAttribute").Single());
                 Assert.Contains("今日免费刷新次数：4", player.Lines("FusionPage(Clone)/Forge/FreeRefreshCount").Single());
                 var preview = player.Lines("FusionPage(Clone)/Forge/AttributeTable/FightPoint").Single();
 
@@ -287,6 +291,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Equal(0u, bag.FusionPoint);
                 // the forged one's base fight point is the one its preview showed (the shared rules' own)
                 Assert.Contains("基础战斗力 " + bag.Equipments.Values.Single().BaseFightPoint + "[", preview);
+                Assert.Equal(30, bag.Equipments.Values.Single().RandomAttributes[FightAttributeTypes.Hp].BaseAttributeValue);
 
                 player.Click("FusionPage(Clone)/Forge/ForgeButton");
                 player.Frames(5);
@@ -378,7 +383,7 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("DivineLevelUpPage(Clone)/BtnEat"));
 
                 Assert.Contains("\"经验： 1/4\"", player.Lines("DivineLevelUpPage(Clone)/ExpUILabel").Single());
-                Assert.Equal(9000UL, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
+                Assert.Equal(99000UL, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
                 Assert.Single(ServerPlayer(name).Entity.PlayerEquipmentInventory.Equipments.Values, e => e.TemplateId == "equip011");
             }
         }
@@ -404,8 +409,8 @@ namespace Pokemon.Tests.Jobs
                 var all = entity.PlayerEquipmentInventory.Equipments.Values.Concat(entity.PlayerEquipments.Values).ToList();
                 Assert.Single(all, e => e.TemplateId == "equip001" && e.RelicAttributes.Count == 1);
                 Assert.Empty(all.Single(e => e.TemplateId == "equip011").RelicAttributes);
-                Assert.Equal(9000UL, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
-                Assert.Equal(9000UL, entity.GameMoney);
+                Assert.Equal(99000UL, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
+                Assert.Equal(99000UL, entity.GameMoney);
             }
         }
 
@@ -430,7 +435,7 @@ namespace Pokemon.Tests.Jobs
             var name = AccountAndPlayerTests.NewPlayerName();
             using (var player = EnterAndDrillTheWeapon(name))
             {
-                Assert.Equal(9980UL, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
+                Assert.Equal(99980UL, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
                 player.Act(p => p.Click("JewelInlayPage(Clone)/grdJewels/Jewel1"));
                 Assert.Contains("确认使用[ff0000]铜钻头[-]打孔？", player.Lines("MessageBox/Message").Single());
                 player.Act(p => p.Click("MessageBox/BtnOK"));
@@ -439,7 +444,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("\"点击钻孔\"", player.Lines("JewelInlayPage(Clone)/grdJewels/Jewel2/lblName").Single());
                 Assert.Equal(4, ClientItemCount(player, "item0157"));
                 Assert.Equal(4, ServerPlayer(name).Entity.ItemInventory.GetItemCount("item0157"));
-                Assert.Equal(9980UL, ServerPlayer(name).Entity.GameMoney);
+                Assert.Equal(99980UL, ServerPlayer(name).Entity.GameMoney);
                 var jewels = ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].JewelList;
                 Assert.Equal(new[] { true, true, false, false }, jewels.Values.OrderBy(j => j.Position).Select(j => j.IsOpened));
             }
@@ -519,7 +524,7 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("JewelInlayPage(Clone)/btnExit"));
                 player.Act(p => p.Click("DetailPage(Clone)/BtnJewelUpGameObject"));
                 player.Act(p => p.Click("JewelInlayPage(Clone)/grdJewels/Jewel0/BtnLevelup"));
-                Assert.Contains("金币：1000（当前拥有：9980）", player.Lines("JewelLevelUpPage(Clone)/lblCost").Single());
+                Assert.Contains("金币：1000（当前拥有：99980）", player.Lines("JewelLevelUpPage(Clone)/lblCost").Single());
 
                 // a draw above the 50% rate fails and adds the luck point; one below it succeeds
                 using (_game.Draws(true))
@@ -681,7 +686,7 @@ namespace Pokemon.Tests.Jobs
                 openEnhancePage(player);
                 player.Act(p => p.Click("EnhancePage(Clone)/IntensifyButton"));
                 kept = player.Kept();
-                Assert.Contains("GameMoney=9800 ", kept);
+                Assert.Contains("GameMoney=99800 ", kept);
             }, player =>
             {
                 Assert.Equal(kept, player.Kept());

@@ -162,7 +162,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("texture big_pm002", player.Lines("UI_EquipTeam/PokemonInfo/Icon").Single());
                 Assert.Equal("pm002", server.PokemonInventoryEntity.Pokemons[pokemonId].TemplateId);
                 Assert.Equal(2, server.PokemonInventoryEntity.Pokemons.Count);
-                Assert.Contains("\"8000\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
+                Assert.Contains("\"98000\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
             }
         }
 
@@ -179,7 +179,7 @@ namespace Pokemon.Tests.Jobs
 
                 player.Act(p => p.Click("BtnNormal"));
                 Assert.Single(player.Lines("NormalTrainResultButtons/BtnSave/Label"));
-                Assert.Contains("\"9900\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
+                Assert.Contains("\"99900\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
                 player.Act(p => p.Click("NormalTrainResultButtons/BtnSave"));
                 var shownHp = player.Lines("UI_PokemonTrain/Bg/Item1/Label1").Single();
                 Assert.Contains("\"" + pokemon.EffortAttributes.Hp + "\"", shownHp);
@@ -211,10 +211,10 @@ namespace Pokemon.Tests.Jobs
 
                 player.Act(p => p.Click("UI_SkillLevelUp/BtnLevelUp"));
                 Assert.Contains("\"LV:2\"", player.Lines("UI_SkillLevelUp/CurrentSkill/lblLevel").Single());
-                Assert.Contains("\"9000\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
+                Assert.Contains("\"99000\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
                 var server = ServerPlayer(name).Entity;
                 Assert.Equal(2, server.PokemonInventoryEntity.Pokemons[server.FightPokemons[0]].SkillLevels[0]);
-                Assert.Equal(9000UL, server.GameMoney);
+                Assert.Equal(99000UL, server.GameMoney);
 
                 Assert.Contains("0/2", player.Lines("UI_SkillLevelUp/Material/countbg/lblCount").Single());
                 Assert.NotEmpty(TipAfterClick(player, "UI_SkillLevelUp/BtnLevelUp"));

@@ -35,6 +35,10 @@ namespace Pokemon.Tests.Jobs
             using (_game.Draws(false))
             using (var player = AccountAndPlayerTests.EnterWithNewPlayer(AccountAndPlayerTests.NewPlayerName()))
             {
+                // 10000 gold: the price of Item3 more than is left after Item0
+                var name = (string)player.Get(player.CurrentPlayer(), "Name");
+                _game.Server.WithWorld(w => w.FindPlayerByName(Stubs.GameServer.GameServer.GamePath, name).Entity.GameMoney = 10000);
+                player.Set(player.CurrentPlayer(), "GameMoney", 10000UL);
                 player.Act(p => p.Click("ButtonShop"));
                 Assert.Contains("\"金币袋\"", player.Lines("UI_Shop/GrdEntry/Item0/LblName").Single());
                 Assert.Contains("\"10000\"", player.Lines("UI_Shop/GrdEntry/Item3/LblPrice").Single());
@@ -89,17 +93,22 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("今日剩余购买次数：3", player.Lines("UI_BuyGameMoney/LblLeftCount").Single());
                 Assert.Contains("\"15600\"", player.Lines("UI_BuyGameMoney/LblAmount").Single());
 
-                Assert.Contains("获得15600金币", player.TipAfterClick("UI_BuyGameMoney/BtnBuy"));
-                player.Act(p => p.Click("UI_BuyGameMoney/BtnBuy"));
-                player.Act(p => p.Click("UI_BuyGameMoney/BtnBuy"));
-                Assert.Contains("\"56800\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
+                // the first critical info (weight 80, ×1), then the last (weight 5, ×5)
+                using (_game.Draws(false))
+                    Assert.Contains("获得15600金币", player.TipAfterClick("UI_BuyGameMoney/BtnBuy"));
+                using (_game.Draws(true))
+                    Assert.Contains("暴击×5！获得78000金币", player.TipAfterClick("UI_BuyGameMoney/BtnBuy"));
+                using (_game.Draws(false))
+                    player.Act(p => p.Click("UI_BuyGameMoney/BtnBuy"));
+                Assert.Contains("\"209200\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
                 Assert.Contains("\"60\"", player.Lines("UI_MainMenu/DiamondUILabel").Single());
                 Assert.Contains("今日剩余购买次数：0", player.Lines("UI_BuyGameMoney/LblLeftCount").Single());
 
                 Assert.Contains("今日购买金币次数已用完", player.TipAfterClick("UI_BuyGameMoney/BtnBuy"));
-                Assert.Contains("\"56800\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
+                Assert.Contains("\"209200\"", player.Lines("UI_MainMenu/GoldUILabel").Single());
                 var onServer = _game.Server.WithWorld(world => world.Players.Single(p => p.Entity.Name == (string)player.Get(player.CurrentPlayer(), "Name")));
                 Assert.Equal(60u, onServer.Entity.RealMoney);
+                Assert.Equal(209200ul, onServer.Entity.GameMoney);
             }
         }
 

@@ -73,7 +73,8 @@ namespace Assets.Scripts.UI
 
         private void BuyGameMoneyCallback(List<BuyGameMoneyRecord> records)
         {
-            Manager.ShowTipBox(string.Format(_("获得{0}金币"), records.Sum(r => (long)r.GameMoneyIncrease)));
+            var critical = records.Max(r => r.CriticalCount);
+            Manager.ShowTipBox(string.Format(_(critical > 1 ? "暴击×{1}！获得{0}金币" : "获得{0}金币"), records.Sum(r => (long)r.GameMoneyIncrease), critical));
         }
 
         protected override void OnEnableInternal()
