@@ -168,6 +168,13 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("UI_Backpack/BtnOpenTreasureBox"));
                 Assert.Contains("\"1\"", player.Lines("UI_OpenTreasureBox/LblKeyNumCopper").Single());
 
+                // a box tapped shows the boxes' details in place of the main panel, 关闭 brings it back
+                player.Act(p => p.Click("GrdTreasureBox/Box2"));
+                Assert.Empty(player.Lines("GrdTreasureBox/"));
+                Assert.Contains("需要铜钥匙打开", player.Lines("GrdTreasureBoxIntro/Box2/LblBoxDescription").Single());
+                player.Act(p => p.Click("UI_OpenTreasureBox/BtnClose"));
+                Assert.Empty(player.Lines("GrdTreasureBoxIntro/"));
+
                 // the copper box with its key
                 Assert.Contains("金币袋、初级经验药水", ClickForTip(player, "GrdTreasureBox/Box2/BtnOpenOne"));
                 Assert.Contains("数量：1个", player.Lines("GrdTreasureBox/Box2/LblBoxNum").Single());

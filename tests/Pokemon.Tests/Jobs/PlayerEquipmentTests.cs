@@ -374,6 +374,17 @@ namespace Pokemon.Tests.Jobs
                 player.Frames(5);
                 Assert.Contains("请选择被吞噬神器!", player.Show());
 
+                // an empty cell opens the chooser of the other relics: its close comes back, a relic chosen fills the cell, a tap empties it
+                player.Act(p => p.Click("DivineLevelUpPage(Clone)/Item1"));
+                Assert.Contains("\"1星神器\\n", player.Lines("SelectForEquipExtPage(Clone)/uiwc/Item0/RelicInfo").Single());
+                player.Act(p => p.Click("SelectForEquipExtPage(Clone)/BtnClose"));
+                player.Act(p => p.Click("DivineLevelUpPage(Clone)/Item1"));
+                player.Act(p => p.Click("SelectForEquipExtPage(Clone)/uiwc/Item0"));
+                Assert.Contains("texture icon_equip011", player.Lines("DivineLevelUpPage(Clone)/Item1/Icon  ").Single());
+                Assert.Contains("\"金币1000 ", player.Lines("DivineLevelUpPage(Clone)/CostUILabel").Single());
+                player.Act(p => p.Click("DivineLevelUpPage(Clone)/Item1"));
+                Assert.Contains("\"金币0 ", player.Lines("DivineLevelUpPage(Clone)/CostUILabel").Single());
+
                 player.Act(p => p.Click("DivineLevelUpPage(Clone)/BtnFilter"));
                 player.Act(p => p.Click("DivineLevelUpPage(Clone)/BtnEat"));
 
@@ -391,6 +402,9 @@ namespace Pokemon.Tests.Jobs
             {
                 ForgeRelicsAndOpenTheFirst(player, name, 1);
                 player.Act(p => p.Click("DetailPage(Clone)/BtnInheritGameObject"));
+                Assert.DoesNotContain(player.Errors, line => line.Type == "Exception");
+                Assert.Contains("\"LV10\"", player.Lines("DivineInheritPage(Clone)/ItemSrcLevelUILabel").Single());
+                Assert.Empty(player.Lines("DetailPage(Clone)"));
                 player.Click("DivineInheritPage(Clone)/BtnInherit");
                 player.Frames(5);
                 Assert.Contains("请选择神器传承对象!", player.Show());

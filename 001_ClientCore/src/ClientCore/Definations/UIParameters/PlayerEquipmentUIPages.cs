@@ -8,9 +8,6 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters
         Main,
         Backpack_BatchSell,
         DivineList,
-        EquipSelect,
-        DivineLevelUp,
-        CanCombine,
         EquipPool,
         PlayerEquipmentDetail,
         PlayerEquipmentEnhance,
@@ -60,5 +57,9 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Definations.UIParameters
         SelfPokemonDetail = PlayerEquipmentSelectForEquipExt,
         CanSmelt = PlayerEquipmentFusion,
         ListOptional = PlayerEquipmentFusion,
+        // the relic level up page and its chooser (UIDivineLevelUp, UIEquipSelectExt)
+        EquipSelect = PlayerEquipmentSelectForEquipExt,
+        DivineLevelUp = PlayerEquipmentDivineLevelup,
+        CanCombine = PlayerEquipmentDivineLevelup,
     }
 }
