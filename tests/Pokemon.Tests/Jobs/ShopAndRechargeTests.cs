@@ -120,6 +120,7 @@ namespace Pokemon.Tests.Jobs
 
                 player.Act(p => p.Click("BtnViewVip"));
                 Assert.Contains("\"0\"", player.Lines("_uiVip/VipUILabel").Single());
+                Assert.Empty(player.Lines("UwciExt")); // the recharge cells stay on the recharge page
                 // an OK-only box (the VIP 0 box refused for want of diamonds) leaves later boxes whole
                 player.Set(player.CurrentPlayer(), "RealMoney", 5u);
                 player.Act(p => p.Click("BtnBuyBoxUIButton"));
@@ -134,6 +135,7 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("BtnArrowRight"));
                 Assert.Contains("\"1\"", player.Lines("_uiVip/VipUILabel").Single());
                 Assert.Empty(player.Lines("BtnBuyBoxUIButton"));
+                Assert.Empty(player.Lines("BtnBuyMoneyUILabel")); // nor its price
                 Assert.Equal(2 + 3, player.Invoke(player.Get(player.CurrentPlayer(), "ItemInventory"), "GetItemCount", "item0001"));
                 var name = (string)player.Get(player.CurrentPlayer(), "Name");
                 Assert.Equal(2 + 3, _game.Server.WithWorld(w => w.FindPlayerByName(Stubs.GameServer.GameServer.GamePath, name).Entity.ItemInventory.GetItemCount("item0001")));
