@@ -116,14 +116,22 @@ namespace Pokemon.Tests.Jobs
                 var kept = fight[0];
                 player.Act(p => p.Click("UI_EquipTeam/BackButton"));
                 player.Act(p => p.Click("ButtonPet"));
-                var squirtle = player.Lines("UI_Depot/ItemListBG/ScrollView/WrapContent/Item").Single(l => l.Contains("/Name ") && l.Contains("杰尼龟"));
-                player.Act(p => p.Click(squirtle.Substring(0, squirtle.IndexOf("/Name ", StringComparison.Ordinal)) + "/Texture"));
+                Func<string> squirtleCell = () =>
+                {
+                    var line = player.Lines("UI_Depot/ItemListBG/ScrollView/WrapContent/Item").Single(l => l.Contains("/Name ") && l.Contains("杰尼龟"));
+                    return line.Substring(0, line.IndexOf("/Name ", StringComparison.Ordinal));
+                };
+                Assert.Contains("已上阵", player.Lines(squirtleCell() + "/Tag/Label").Single());
+                player.Act(p => p.Click(squirtleCell() + "/Texture"));
                 player.Act(p => p.Click("ChangeButton"));
                 player.Act(p => p.Click("UI_Depot#2/ItemListBG/ScrollView/WrapContent/Item0/Texture"));
                 var changed = ServerPlayer(name).Entity.FightPokemons;
                 Assert.Equal(kept, changed[0]);
                 Assert.Equal("pm001", inventory[changed[1]].TemplateId);
                 Assert.Contains("\"火\"", player.Lines("Team/Item2/AttribName").Single());
+                // the depot below follows the change: "已上阵" left 杰尼龟 for the new 小火龙
+                Assert.DoesNotContain(player.Lines(squirtleCell() + "/Tag/Label"), l => l.Contains("已上阵"));
+                Assert.Equal(2, player.Lines("UI_Depot/ItemListBG/ScrollView/WrapContent/Item").Count(l => l.Contains("已上阵")));
             }
         }
 

@@ -275,6 +275,7 @@ namespace Assets.Scripts.UI.EquipTeam
             _pokemons.AddRange(GetTeamPokemons());
             UpdateTeam();
             SelectPokemon(Math.Max(0, _selectedPokemonIndex));
+            EventSenders.UIEventHolder.OnUpdateDepotAllItem();
         }
 
         private void UpdateTeam()
