@@ -283,6 +283,11 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("可领取", player.Lines("UI_CountdwonGiftDetails/LblCountdownTime").Single());
                 player.Act(p => p.Click("BtnGetCountdownGift"));
                 Assert.Contains("初级经验药水 x5", player.Lines("UI_CountdwonGiftDetails/LblCountdownGift").Single());
+                var left = player.Lines("UI_CountdwonGiftDetails/LblCountdownTime").Single();
+                Assert.Contains("后可领取", left);
+                player.InvokeStatic("UnityEngine.Engine", "Idle", 2.0);
+                player.Frames(5);
+                Assert.NotEqual(left, player.Lines("UI_CountdwonGiftDetails/LblCountdownTime").Single()); // it counts down while shown
                 var name = (string)player.Get(player.CurrentPlayer(), "Name");
                 Assert.Equal(1, _game.Server.WithWorld(world => world.Players.Single(p => p.Entity.Name == name).Entity.ItemInventory.GetItemCount("item0001")) - 3);
 

@@ -57,7 +57,11 @@ namespace Pokemon.Tests.Jobs
                     Assert.Contains("首次珍稀抽卡", player.Lines("UI_ExtractCard/LblFirstRare").Single());
                     player.Act(p => p.Click("BtnRareOne"));
                     Assert.Contains("\"火恐龙\"", player.Lines("UI_ExtractCard/LblResult").Single());
-                    Assert.Contains("后免费", player.Lines("UI_ExtractCard/LblFreeTime").Single());
+                    var free = player.Lines("UI_ExtractCard/LblFreeTime").Single();
+                    Assert.Contains("后免费", free);
+                    player.InvokeStatic("UnityEngine.Engine", "Idle", 2.0);
+                    player.Frames(5);
+                    Assert.NotEqual(free, player.Lines("UI_ExtractCard/LblFreeTime").Single()); // it counts down while shown
                     Assert.Empty(player.Lines("UI_ExtractCard/LblFirstRare"));
                     player.Act(p => p.Click("BtnRareTen"));
                     Assert.Equal(10, player.Lines("UI_ExtractCard/LblResult").Single().Split(new[] { "\\n" }, StringSplitOptions.None).Length);

@@ -28,6 +28,7 @@ namespace Assets.Scripts.UI
         public UIButton BtnRareOne;
         public UIButton BtnRareTen;
         public UIButton BtnExit;
+        private System.Guid _perSecond;
 
         private static GachaOperations GachaLogic
         {
@@ -52,6 +53,7 @@ namespace Assets.Scripts.UI
         protected override void OnStartInternal(IUIParameter param)
         {
             UpdateData();
+            _perSecond = ServerTimerLogic.RegisterServerTimerEvent(ServerTimerLogic.GetCaculatedServerTime(), new System.TimeSpan(0, 0, 0, 1), UpdateData);
         }
 
         private void UpdateData()
@@ -133,6 +135,7 @@ namespace Assets.Scripts.UI
 
         protected override void OnDestroyInternal()
         {
+            ServerTimerLogic.CancelEvent(_perSecond);
         }
     }
 }

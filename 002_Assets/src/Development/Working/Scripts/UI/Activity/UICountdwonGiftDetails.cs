@@ -22,6 +22,7 @@ namespace Assets.Scripts.UI
         public UILabel LblLoginTime;
         public UIButton BtnGetLoginGift;
         public UIButton BtnExit;
+        private Guid _perSecond;
 
         public override IEnumerator CoOnLoad(IUIParameter paramter)
         {
@@ -38,6 +39,7 @@ namespace Assets.Scripts.UI
         protected override void OnStartInternal(IUIParameter param)
         {
             UpdateData();
+            _perSecond = ServerTimerLogic.RegisterServerTimerEvent(ServerTimerLogic.GetCaculatedServerTime(), new TimeSpan(0, 0, 0, 1), UpdateData);
         }
 
         private void UpdateData()
@@ -105,6 +107,7 @@ namespace Assets.Scripts.UI
 
         protected override void OnDestroyInternal()
         {
+            ServerTimerLogic.CancelEvent(_perSecond);
         }
     }
 }
