@@ -242,8 +242,7 @@ namespace Stubs.GameServer
             var berries = Berries(row);
             var count = tree.BeWateredHistory.Count * row.GetInt32("waterincreaseberrycount") + row.GetInt32("baseberrycount") -
                         tree.BeStolenHistory.Sum(r => r.Count);
-            var lower = row.GetInt32("gamemoneylowerlimit");
-            var gameMoney = context.World.Random.Next(lower, Math.Max(lower, row.GetInt32("gamemoneyupperlimit")) + 1);
+            var gameMoney = context.World.DrawWithin(row.GetInt32("gamemoneylowerlimit"), row.GetInt32("gamemoneyupperlimit"));
             var response = new GatherBerryResponse { Result = GameErrorCode.Success, IncreasedGameMoney = (ulong)Math.Max(0, gameMoney) };
             for (var i = 0; i < count && berries.Length > 0; i++)
             {

@@ -89,17 +89,8 @@ namespace Stubs.GameServer
         /// <summary>The itemid of a row drawn by the rows' weights (null if they weigh nothing).</summary>
         private static string Draw(World world, IList<TemplateRow> rows)
         {
-            var total = rows.Sum(r => Math.Max(0, r.GetInt64("weight")));
-            if (total <= 0)
-                return null;
-            var pick = (long)(world.Random.NextDouble() * total);
-            foreach (var row in rows)
-            {
-                pick -= Math.Max(0, row.GetInt64("weight"));
-                if (pick < 0)
-                    return row.Get("itemid");
-            }
-            return null;
+            var row = world.DrawByWeight(rows, r => r.GetInt64("weight"));
+            return row == null ? null : row.Get("itemid");
         }
 
         /// <summary>Puts the drawn pokemons into the depot (a mail once it is full) and the drawn items into the bag.</summary>

@@ -351,8 +351,8 @@ namespace Stubs.GameServer
         /// <summary>A random attribute's value drawn within its RandomAttributes item's lowerlimit..upperlimit.</summary>
         private static ushort DrawAttribute(World world, XmlElement item)
         {
-            var lower = int.Parse(item.GetAttribute("lowerlimit"), CultureInfo.InvariantCulture);
-            return (ushort)world.Random.Next(lower, Math.Max(lower, int.Parse(item.GetAttribute("upperlimit"), CultureInfo.InvariantCulture)) + 1);
+            return (ushort)world.DrawWithin(int.Parse(item.GetAttribute("lowerlimit"), CultureInfo.InvariantCulture),
+                int.Parse(item.GetAttribute("upperlimit"), CultureInfo.InvariantCulture));
         }
 
         /// <summary>The equipment the player may forge now: the bag's forge template (World.xml NewPlayer forgetemplateid), its random attributes made once.</summary>

@@ -129,17 +129,9 @@ namespace Stubs.GameServer
         private static byte Critical(World world, TemplateRow row)
         {
             var items = row == null ? new List<XmlElement>() : row.Element.SelectNodes("CriticalInfos/Item").Cast<XmlElement>().ToList();
-            var pick = world.Random.Next(Math.Max(1, items.Sum(item => int.Parse(item.GetAttribute("weight"), CultureInfo.InvariantCulture))));
-            foreach (var item in items)
-            {
-                pick -= int.Parse(item.GetAttribute("weight"), CultureInfo.InvariantCulture);
-                if (pick < 0)
-                {
-                    var lower = int.Parse(item.GetAttribute("multilowerlimit"), CultureInfo.InvariantCulture);
-                    return (byte)world.Random.Next(lower, Math.Max(lower, int.Parse(item.GetAttribute("multiupperlimit"), CultureInfo.InvariantCulture)) + 1);
-                }
-            }
-            return 1;
+            var item = world.DrawByWeight(items, i => long.Parse(i.GetAttribute("weight"), CultureInfo.InvariantCulture));
+            return item == null ? (byte)1 : (byte)world.DrawWithin(int.Parse(item.GetAttribute("multilowerlimit"), CultureInfo.InvariantCulture),
+                int.Parse(item.GetAttribute("multiupperlimit"), CultureInfo.InvariantCulture));
         }
 
         /// <summary>The game money one buy gives at a level (ShopOperations.AmountOfBuyGameMoney).</summary>

@@ -84,15 +84,22 @@ namespace Stubs.GameServer
             var drops = stage.Element.SelectNodes("TreasureDrop/Item").Cast<XmlElement>().ToList();
             var lootRate = Rate(stage.Get(part + ".lootrate"));
             var equipments = LootEquipmentRows(world, stage);
+            var sold = new List<PlayerEquipmentEntity>();
             for (var i = 0; i < count; i++)
             {
                 if (loot.Length > 0 && world.Random.NextDouble() < lootRate)
                     Loot(player, award, loot[world.Random.Next(loot.Length)].Trim(), stage.GetInt32(part + ".lootcount", 1));
                 if (world.Random.NextDouble() < lootRate)
-                    LootEquipment(world, player, award, equipments);
+                    LootEquipment(world, player, award, equipments, sold);
                 foreach (var drop in drops)
                     if (world.Random.NextDouble() < Rate(drop.GetAttribute("treasurelootrate")))
                         Loot(player, award, drop.GetAttribute("id"), int.Parse(drop.GetAttribute("treasurelootcount")));
+            }
+            if (sold.Count > 0)
+            {
+                ulong gameMoney;
+                world.PlayerEquipmentInventoryOperator(player.Entity).SellPlayerEquipments(world.PlayerOperator(player.Entity), sold, player.Entity.ItemInventory, out gameMoney);
+                award.GameMoneyIncreasement += gameMoney;
             }
             award.PlayerIncreaseGameMoney.AddGameMoney += award.GameMoneyIncreasement;
             award.PlayerIncreaseGameMoney.GameMoney = player.Entity.GameMoney;
@@ -113,23 +120,21 @@ namespace Stubs.GameServer
         }
 
         /// <summary>
-        /// One equipment drawn from the rows the stage loots: sold by the shared PlayerEquipmentInventoryOperator if its
-        /// rarity's bit (白 1: bit 0 .. 紫 4: bit 3) is set in the fight setting (counted in SellCount and GameMoneyIncreasement),
-        /// else into the bag while the bag holds one more.
+        /// One equipment drawn from the rows the stage loots: put with those SOLD (counted in SellCount; the award sells
+        /// them together through the shared PlayerEquipmentInventoryOperator) if its rarity's bit (白 1: bit 0 .. 紫 4: bit 3)
+        /// is set in the fight setting, else into the bag while the bag holds one more.
         /// </summary>
-        private static void LootEquipment(World world, PlayerState player, PlayerChangesAfterFight award, List<TemplateRow> rows)
+        private static void LootEquipment(World world, PlayerState player, PlayerChangesAfterFight award, List<TemplateRow> rows, List<PlayerEquipmentEntity> sold)
         {
             var row = rows.Count == 0 ? null : rows[world.Random.Next(rows.Count)];
             var equipment = row == null ? null : PlayerEquipmentCommands.NewEquipment(world, row.Id);
             var rarity = row == null ? (byte)0 : row.GetByte("rarity");
             if (equipment != null && rarity > 0 && (player.Entity.OnlineFightSellEquipmentSettings & (1 << (rarity - 1))) != 0)
             {
-                ulong gameMoney;
-                world.PlayerEquipmentInventoryOperator(player.Entity).SellPlayerEquipments(world.PlayerOperator(player.Entity), new[] { equipment }, player.Entity.ItemInventory, out gameMoney);
-                award.GameMoneyIncreasement += gameMoney;
-                int sold;
-                award.SellCount.TryGetValue(rarity, out sold);
-                award.SellCount[rarity] = sold + 1;
+                sold.Add(equipment);
+                int count;
+                award.SellCount.TryGetValue(rarity, out count);
+                award.SellCount[rarity] = count + 1;
             }
             else if (equipment != null && player.Entity.PlayerEquipmentInventory.AddEquipment(equipment.Id, equipment, default) == GameErrorCode.Success)
                 award.AddPlayerEquipments.PlayerEquipmentEntities.Add(equipment);

@@ -163,6 +163,28 @@ namespace Stubs.GameServer
         /// <summary>The world's one source of draws (what the templates give weights, ranges or rates for).</summary>
         public Random Random { get; set; }
 
+        /// <summary>A whole number within lower..upper (lower where upper is below it).</summary>
+        public int DrawWithin(int lower, int upper)
+        {
+            return Random.Next(lower, Math.Max(lower, upper) + 1);
+        }
+
+        /// <summary>One of the choices drawn by its weight (negative weighs nothing); the default where they weigh nothing.</summary>
+        public T DrawByWeight<T>(IList<T> choices, Func<T, long> weight)
+        {
+            var total = choices.Sum(choice => Math.Max(0, weight(choice)));
+            if (total <= 0)
+                return default(T);
+            var pick = (long)(Random.NextDouble() * total);
+            foreach (var choice in choices)
+            {
+                pick -= Math.Max(0, weight(choice));
+                if (pick < 0)
+                    return choice;
+            }
+            return default(T);
+        }
+
         /// <summary>Up to COUNT of the choices, each drawn from those left, in the order drawn.</summary>
         public List<T> DrawDistinct<T>(IEnumerable<T> choices, int count)
         {
