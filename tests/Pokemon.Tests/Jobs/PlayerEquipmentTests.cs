@@ -131,6 +131,8 @@ namespace Pokemon.Tests.Jobs
         public void AutoDressWearsTheBagsEquipmentForTheEmptyParts()
         {
             var name = AccountAndPlayerTests.NewPlayerName();
+            // no online fight's loot (a 布鞋 would be a fourth piece) reaches the bag meanwhile
+            using (_game.Draws(true))
             using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
             {
                 player.Act(p => p.Click("ButtonTeam"));
