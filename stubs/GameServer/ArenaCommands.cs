@@ -48,7 +48,8 @@ namespace Stubs.GameServer
         /// <summary>
         /// A fight with one of the offered places (PlayerArenaNotFound otherwise), fought out by FightRecords: the
         /// attacker who wins takes the enemy's rank where it is better. Both sides get a record. A fight beyond the
-        /// free ones of the day is one bought: it costs the BuyFightCountCost diamonds the client asked the player for.
+        /// free ones of the day is one bought: it costs the BuyFightCountCost diamonds the client asked the player for
+        /// (MoneyNotEnough if short).
         /// A won fight gives the honor of the shared ArenaOperator.CalculateHonor for the enemy's rank and the minutes
         /// since the player's last fight (or its entering the arena).
         /// </summary>
@@ -65,6 +66,10 @@ namespace Stubs.GameServer
             var enemy = Enemies(world, place).FirstOrDefault(p => p.Id == request.Id);
             if (enemy == null)
                 return CommandContext.Fail<FightWithPlayerResponse>(GameErrorCode.PlayerArenaNotFound);
+            var setting = world.NewCoreSetting(null);
+            var paid = place.Arena.FightCountOfToday >= setting.MaxFreeFightWithPlayerCount;
+            if (paid && player.Entity.RealMoney < setting.BuyFightCountCost)
+                return CommandContext.Fail<FightWithPlayerResponse>(GameErrorCode.MoneyNotEnough);
             var fight = FightRecords.Fight(world, player, BasePlayer(world, enemy).Name, 0, EnemyFightInfos(world, enemy));
 
             var now = DateTime.Now;
@@ -79,13 +84,12 @@ namespace Stubs.GameServer
             }
             var minutes = (now - place.Arena.LastFightTime).TotalMinutes;
             place.Arena.LastFightTime = now;
-            var setting = world.NewCoreSetting(null);
-            if (place.Arena.FightCountOfToday < setting.MaxFreeFightWithPlayerCount)
+            if (!paid)
                 place.Arena.FightCountOfToday += 1;
             else
             {
                 place.Arena.BuyFightCountOfToday += 1;
-                player.Entity.RealMoney -= Math.Min(player.Entity.RealMoney, setting.BuyFightCountCost);
+                player.Entity.RealMoney -= setting.BuyFightCountCost;
             }
             var enemyEntity = BasePlayer(world, enemy);
             place.Records.Add(new ArenaRecord { At = now, Entity = Record(enemyEntity, true, fight.Win, rank, world.ArenaRankOf(place)) });

@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Xml;
 using Dalnolio.Pokemon.ServerClientShared.Core;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
@@ -62,7 +63,7 @@ namespace Stubs.GameServer
             }
         }
 
-        /// <summary>A new equipment of the PlayerEquipment.xml row: its fixed attributes, the first random ones drawn within their limits, closed jewel positions.</summary>
+        /// <summary>A new equipment of the PlayerEquipment.xml row: its fixed attributes, randomattributecount of its random ones drawn, each within its limits, closed jewel positions.</summary>
         internal static PlayerEquipmentEntity NewEquipment(World world, string templateId)
         {
             var element = EquipmentElement(world, templateId);
@@ -89,13 +90,11 @@ namespace Stubs.GameServer
             var count = int.Parse(element.GetAttribute("randomattributecount") == string.Empty ? "0" : element.GetAttribute("randomattributecount"), CultureInfo.InvariantCulture);
             if (randomAttributes != null)
             {
-                foreach (XmlNode node in randomAttributes.ChildNodes)
+                foreach (var item in world.DrawDistinct(randomAttributes.ChildNodes.OfType<XmlElement>(), count))
                 {
-                    var item = node as XmlElement;
                     FightAttributeTypes type;
-                    if (item == null || equipment.RandomAttributes.Count >= count || !Enum.TryParse(item.GetAttribute("attributetype"), true, out type))
-                        continue;
-                    equipment.RandomAttributes[type] = new PlayerEquipmentAttribute { Type = type, BaseAttributeValue = DrawAttribute(world, item) };
+                    if (Enum.TryParse(item.GetAttribute("attributetype"), true, out type))
+                        equipment.RandomAttributes[type] = new PlayerEquipmentAttribute { Type = type, BaseAttributeValue = DrawAttribute(world, item) };
                 }
             }
             for (byte position = 0; position < JewelPositionCount; position++)
@@ -440,7 +439,11 @@ namespace Stubs.GameServer
             return new GetArenaInfoResponse { Result = GameErrorCode.Success, ArenaInfo = place.Arena };
         }
 
-        /// <summary>Honor forge: the request's equipment into the bag with the first relic attribute of its relicattributeliststr at level 1, its honorforgeconsumefusionpoint and honorforgeconsumehonorpoint taken.</summary>
+        /// <summary>
+        /// Honor forge: the request's equipment into the bag with relic attributes of its relicattributeliststr at level 1,
+        /// drawn: two at the honorforgedoublerelicrate of the player's level's PlayerEquipmentForge row (the one the page
+        /// lists), else one; its honorforgeconsumefusionpoint and honorforgeconsumehonorpoint taken.
+        /// </summary>
         private static ResponseBodyBase HonorForgePlayerEquipment(CommandContext context)
         {
             var player = PlayerOf(context);
@@ -455,10 +458,15 @@ namespace Stubs.GameServer
             bag.FusionPoint -= Math.Min(bag.FusionPoint, (uint)row.GetInt64("honorforgeconsumefusionpoint"));
             arena.Honor -= Math.Min(arena.Honor, (uint)row.GetInt64("honorforgeconsumehonorpoint"));
             var equipment = context.World.AddNewEquipment(player.Entity, request.TemplateId);
-            var relicId = (row.Get("relicattributeliststr") ?? string.Empty).Split(',')[0];
-            var relicRow = context.World.Templates.Find("RelicAttribute", relicId);
-            if (relicRow != null)
-                equipment.RelicAttributes[relicId] = new RelicAttribute { TemplateId = relicId, Level = 1, AttributeValue = (ushort)relicRow.GetInt32("value") };
+            var forge = context.World.Templates.Rows("PlayerEquipmentForgeTemplate").FirstOrDefault(r => r.GetInt64("levelupperlimit") >= player.Entity.Level);
+            var doubleRate = double.Parse(forge == null ? "0" : forge.Get("honorforgedoublerelicrate", "0"), CultureInfo.InvariantCulture);
+            var relicIds = (row.Get("relicattributeliststr") ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            foreach (var relicId in context.World.DrawDistinct(relicIds, context.World.Random.NextDouble() < doubleRate ? 2 : 1))
+            {
+                var relicRow = context.World.Templates.Find("RelicAttribute", relicId);
+                if (relicRow != null)
+                    equipment.RelicAttributes[relicId] = new RelicAttribute { TemplateId = relicId, Level = 1, AttributeValue = (ushort)relicRow.GetInt32("value") };
+            }
             return new HonorForgePlayerEquipmentResponse
             {
                 Result = GameErrorCode.Success,

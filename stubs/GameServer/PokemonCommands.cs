@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dalnolio.Pokemon.ServerClientShared.Definations;
+using Dalnolio.Pokemon.ServerClientShared.Entities;
 using Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
 using Dalnolio.Pokemon.ServerClientShared.Net;
 using Dalnolio.Pokemon.ServerClientShared.Net.Request;
@@ -195,7 +196,10 @@ namespace Stubs.GameServer
             };
         }
 
-        /// <summary>The pokemon becomes its template's evolveid; the consumed pokemons, money and items go.</summary>
+        /// <summary>
+        /// The pokemon becomes its template's evolveid, as the shared PokemonOperator allows and charges it: the
+        /// consumed pokemons, money and the template's EvolveItems go.
+        /// </summary>
         private static ResponseBodyBase Evolve(CommandContext context)
         {
             var request = context.RequestAs<EvolvePokemonRequest>();
@@ -205,9 +209,17 @@ namespace Stubs.GameServer
                 return CommandContext.Fail<EvolveResponse>(GameErrorCode.PokemonNoEvolve);
             var entity = context.Player.Entity;
             context.World.Recount(context.Player);
-            foreach (var id in request.ConsumePokemonIds ?? new List<Guid>())
-                entity.PokemonInventoryEntity.Pokemons.Remove(id);
-            entity.GameMoney -= (ulong)template.GetInt64("evolvegamemoney");
+            var consumed = (request.ConsumePokemonIds ?? new List<Guid>()).ConvertAll(id => FindPokemon(context.Player, id));
+            if (consumed.Contains(null))
+                return CommandContext.Fail<EvolveResponse>(GameErrorCode.PokemonNotFound);
+            var pokemonOperator = context.World.PokemonOperator(pokemon);
+            var playerOperator = context.World.PlayerOperator(entity);
+            var items = SharedEntityView<IItemInventoryEntity>.Of(entity.ItemInventory);
+            var inventory = SharedEntityView<IPokemonInventoryEntity<PokemonEntity>>.Of(entity.PokemonInventoryEntity);
+            var error = pokemonOperator.CanEvolve(playerOperator, consumed, items, inventory, DateTime.Now);
+            if (error != GameErrorCode.Success)
+                return CommandContext.Fail<EvolveResponse>(error);
+            pokemonOperator.EvolveUseResource(playerOperator, consumed, items, inventory);
             pokemon.TemplateId = template.Get("evolveid");
             context.World.Recount(context.Player);
             return new EvolveResponse

@@ -123,20 +123,27 @@ namespace Pokemon.Tests.Jobs
         }
 
         [Fact]
-        public void AFightBeyondTheDaysFreeAndBoughtOnesIsRefused()
+        public void APaidFightWithoutTheDiamondsAndAFightBeyondTheDaysFreeAndBoughtOnesAreRefused()
         {
             string name;
             using (var player = EnterArena(out name))
             {
                 var state = ServerPlayer(name);
                 var before = ArenaRank(state);
-                _game.Server.WithWorld(world =>
-                {
-                    var arena = world.ArenaPlaceOf(state).Arena;
-                    arena.FightCountOfToday = 5;
-                    arena.BuyFightCountOfToday = 2;
-                    return arena;
-                });
+                var arena = _game.Server.WithWorld(world => world.ArenaPlaceOf(state).Arena);
+                // the free fights made; the server holds fewer diamonds than the client's 100 (as a guild donation leaves them)
+                _game.Server.WithWorld(world => arena.FightCountOfToday = 5);
+                _game.Server.WithWorld(world => state.Entity.RealMoney = 5);
+                player.Act(p => p.Click("CloseArena"));
+                player.Act(p => p.Click("ButtonArena"));
+                player.Act(p => p.Click(Challenge + "Item5/FightWithPlayer/Fighting"));
+                Assert.Contains("是否消耗10钻石继续挑战？", player.Lines("MessageBox/Message").Single());
+                Assert.Contains("钻石不足", player.TipAfterClick("MessageBox/BtnOK"));
+                Assert.Empty(player.Lines("UI_Fight"));
+                Assert.Equal(5u, state.Entity.RealMoney);
+                Assert.Equal(0, arena.BuyFightCountOfToday);
+
+                _game.Server.WithWorld(world => arena.BuyFightCountOfToday = 2);
                 player.Act(p => p.Click("CloseArena"));
                 player.Act(p => p.Click("ButtonArena"));
 

@@ -239,19 +239,21 @@ namespace Pokemon.Tests.Jobs
         public void RefreshingThePlateRerollsTheUnlockedAttributeAndLockingEveryOneIsRefused()
         {
             var name = AccountAndPlayerTests.NewPlayerName();
+            // the new weapon's one attribute drawn from its template's rows: the last (速度, not the first, 生命) at its upper limit
+            using (_game.Draws(true))
             using (var player = EnterAndOpenSlot(name, 9))
             {
                 player.Act(p => p.Click("DetailPage(Clone)/BtnRefreshGameObject"));
-                var drawn = ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].RandomAttributes[FightAttributeTypes.Hp].BaseAttributeValue;
-                Assert.Contains("生命加成 +" + drawn, player.Lines("RefreshPage(Clone)/grdPlayerEquipmentAttribute/Entry0/lblProperty").Single());
+                Assert.Equal(new[] { FightAttributeTypes.Speed }, ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].RandomAttributes.Keys);
+                Assert.Contains("速度加成 +4", player.Lines("RefreshPage(Clone)/grdPlayerEquipmentAttribute/Entry0/lblProperty").Single());
 
-                using (_game.Draws(true))
+                using (_game.Draws(false))
                     player.Act(p => p.Click("RefreshPage(Clone)/btnRefresh"));
 
-                Assert.Contains("生命加成 +30", player.Lines("RefreshPage(Clone)/grdPlayerEquipmentAttribute/Entry0/lblProperty").Single());
+                Assert.Contains("速度加成 +1", player.Lines("RefreshPage(Clone)/grdPlayerEquipmentAttribute/Entry0/lblProperty").Single());
                 Assert.Equal(99995UL, (ulong)player.Get(ClientPlayer(player), "GameMoney"));
                 Assert.Equal(99995UL, ServerPlayer(name).Entity.GameMoney);
-                Assert.Equal(30, ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].RandomAttributes[FightAttributeTypes.Hp].BaseAttributeValue);
+                Assert.Equal(1, ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].RandomAttributes[FightAttributeTypes.Speed].BaseAttributeValue);
 
                 player.Act(p => p.Click("RefreshPage(Clone)/grdPlayerEquipmentAttribute/Entry0/chkSelect"));
                 player.Click("RefreshPage(Clone)/btnRefresh");
@@ -276,12 +278,14 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("\"LV1 木剑\"", player.Lines("FusionPage(Clone)/Forge/EquipName").Single());
                 Assert.Contains("(当前拥有：50)", player.Lines("FusionPage(Clone)/Forge/NeedFusionPoint").Single());
                 Assert.Contains("物攻 +10", player.Lines("FusionPage(Clone)/Forge/AttributeTable/FixedAttribute").Single());
+                // drawn first: its first row (a 木剑 drawn last carries 速度: the plate refresh's test)
+                Assert.Contains("生命 +10", player.Lines("FusionPage(Clone)/Forge/AttributeTable/ChangeAttribute").Single());
 
-                // the next one's random attribute drawn at its upper limit
+                // the next one's random attribute drawn: its last row at its upper limit
                 using (_game.Draws(true))
                     player.Act(p => p.Click("FusionPage(Clone)/Forge/RefreshButton"));
                 Assert.Contains("\"LV1 布衣\"", player.Lines("FusionPage(Clone)/Forge/EquipName").Single());
-                Assert.Contains("生命 +30", player.Lines("FusionPage(Clone)/Forge/AttributeTable/ChangeAttribute").Single());
+                Assert.Contains("速度 +4", player.Lines("FusionPage(Clone)/Forge/AttributeTable/ChangeAttribute").Single());
                 Assert.Contains("今日免费刷新次数：4", player.Lines("FusionPage(Clone)/Forge/FreeRefreshCount").Single());
                 var preview = player.Lines("FusionPage(Clone)/Forge/AttributeTable/FightPoint").Single();
 
@@ -293,7 +297,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Equal(0u, bag.FusionPoint);
                 // the forged one's base fight point is the one its preview showed (the shared rules' own)
                 Assert.Contains("基础战斗力 " + bag.Equipments.Values.Single().BaseFightPoint + "[", preview);
-                Assert.Equal(30, bag.Equipments.Values.Single().RandomAttributes[FightAttributeTypes.Hp].BaseAttributeValue);
+                Assert.Equal(4, bag.Equipments.Values.Single().RandomAttributes[FightAttributeTypes.Speed].BaseAttributeValue);
 
                 player.Click("FusionPage(Clone)/Forge/ForgeButton");
                 player.Frames(5);
@@ -335,6 +339,25 @@ namespace Pokemon.Tests.Jobs
                 Assert.Equal(0u, entity.PlayerEquipmentInventory.FusionPoint);
                 Assert.Contains(entity.PlayerEquipmentInventory.Equipments.Values, e => e.TemplateId == "equip011");
                 Assert.Equal(100u, _game.Server.WithWorld(world => world.ArenaPlaceOf(world.FindPlayerByName(GamePath, name)).Arena.Honor));
+
+                // from level 31 the list holds 传说之剑 (relic001,relic002): two relics at its row's double rate (met), else one
+                player.Act(p => p.Click("FusionPage(Clone)/HonorForgeDetail/DetailCloseButton"));
+                player.Act(p => p.Click("FusionPage(Clone)/HonorForge/CloseHonorForgeButton"));
+                player.Set(ClientPlayer(player), "Level", (byte)31);
+                entity.Level = 31;
+                GivePoints(player, name, 800, 4000);
+                player.Act(p => p.Click("FusionPage(Clone)/EquipFusion/HonorForgeButton"));
+                foreach (var last in new[] { false, true })
+                    using (_game.Draws(last))
+                    {
+                        player.Act(p => p.Click("HonorForgeItem(Clone)#3/ForgeButton"));
+                        player.Act(p => p.Click("MessageBox/BtnOK"));
+                        var relics = player.Lines("HonorForgeDetail/DetailAttributeTable/DetailArtifactAttribute").Single();
+                        Assert.Equal(!last, relics.Contains("技能暴击率提升"));
+                        Assert.Contains("战斗经验提升", relics);
+                        Assert.Equal(last ? 1 : 2, entity.PlayerEquipmentInventory.Equipments.Values.Last(e => e.TemplateId == "equip013").RelicAttributes.Count);
+                        player.Act(p => p.Click("FusionPage(Clone)/HonorForgeDetail/DetailCloseButton"));
+                    }
             }
         }
 

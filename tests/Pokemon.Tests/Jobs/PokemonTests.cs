@@ -283,7 +283,7 @@ namespace Pokemon.Tests.Jobs
         }
 
         [Fact]
-        public void APotionsLevelAndTheGalleryOfAnEvolvedPokemonAreKeptAtTheNextLogin()
+        public void APotionsLevelAndTheGalleryOfAnEvolvedPokemonAreKeptAtTheNextLoginAndEvolvingAgainTakesItsItems()
         {
             Func<GamePlayer, string> fed = player => string.Join(" ", player.Kept().Split(' ').Where(s => s.StartsWith("pm") || s.StartsWith("item0010")));
             string kept = null;
@@ -302,10 +302,30 @@ namespace Pokemon.Tests.Jobs
                 Assert.Equal("item0010:2 pm002:6 pm004:5", kept);
             }, player =>
             {
-                Assert.Equal(kept, fed(player));
+                Assert.Equal(kept + " pm005:5", fed(player));
+                // 火恐龙 -> 喷火龙 takes a rarity 3 pokemon and 2 item0028: refused by the server while it holds none
+                var server = ServerPlayer((string)player.Get(player.CurrentPlayer(), "Name")).Entity;
+                server.ItemInventory.Items.Remove("item0028");
+                OpenFirstPokemonDetail(player);
+                player.Act(p => p.Click("BtnEvolve"));
+                Assert.Contains("\"2/2\"", player.Lines("GridEvolutionItems/Item0/lblNumNeed").Single());
+                player.Act(p => p.Click("GridEvolutionBGs/Item1"));
+                player.Act(p => p.Click("WrapContent/Item0/Texture"));
+                Assert.Contains("道具不足", TipAfterClick(player, "btnEnvole"));
+                server.ItemInventory.AddItem("item0028", 2);
+                player.Act(p => p.Click("btnEnvole"));
+                Assert.Contains("\"喷火龙\"", player.Lines("UI_SpriteDetailInfo/Bg/lblName").Single());
+                Assert.Equal(0, player.Invoke(player.Get(player.CurrentPlayer(), "ItemInventory"), "GetItemCount", "item0028"));
+                Assert.Equal(0, server.ItemInventory.GetItemCount("item0028"));
+                Assert.Equal("item0010:2 pm003:6 pm004:5", fed(player));
                 player.Act(p => p.Click("ButtonGallery"));
                 Assert.Contains("\"小火龙\"", player.Lines("Container/Item0/Name/lblName").Single());
                 Assert.Contains("\"火恐龙\"", player.Lines("Container/Item1/Name/lblName").Single());
+            }, entity =>
+            {
+                entity.LastActiveTime = DateTime.Now.AddHours(1);
+                entity.ItemInventory.AddItem("item0028", 2);
+                _game.Server.WithWorld(world => world.AddNewPokemon(entity, "pm005", 5));
             });
         }
     }
