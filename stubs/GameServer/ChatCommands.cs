@@ -78,7 +78,7 @@ namespace Stubs.GameServer
             return true;
         }
 
-        /// <summary>Puts the player of the id on the session player's blacklist (and off its friend list).</summary>
+        /// <summary>Puts the player of the id on the session player's blacklist (and ends their friendship, as DeleteFriend).</summary>
         private static ResponseBodyBase DragToBlacklist(CommandContext context)
         {
             var player = Player(context);
@@ -89,8 +89,7 @@ namespace Stubs.GameServer
                 return CommandContext.Fail<ErrorCodeResponse>(GameErrorCode.PlayerNotFound);
             if (!player.Entity.Blacklist.Contains(request.Id))
                 player.Entity.AddBlacklistPlayerId(request.Id);
-            player.FriendList.Remove(request.Id);
-            return new ErrorCodeResponse { Result = GameErrorCode.Success };
+            return FriendCommands.DeleteFriend(context);
         }
 
         /// <summary>Takes the players of the ids off the session player's blacklist.</summary>

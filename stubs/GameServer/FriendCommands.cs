@@ -95,7 +95,7 @@ namespace Stubs.GameServer
             return response;
         }
 
-        /// <summary>Records the application (AlreadySendRequest if it is there); answers the applications left today.</summary>
+        /// <summary>Records the application (AlreadySendRequest if it is there, AlreadyInBlackList if either blacklists the other); answers the applications left today.</summary>
         private static ResponseBodyBase ApplyFriend(CommandContext context)
         {
             var self = Self(context);
@@ -104,6 +104,8 @@ namespace Stubs.GameServer
                 return Fail<SimpleCountResponse>(context);
             if (self.AppliedFriendList.Contains(other.Id))
                 return CommandContext.Fail<SimpleCountResponse>(GameErrorCode.AlreadySendRequest);
+            if (self.Entity.Blacklist.Contains(other.Id) || other.Entity.Blacklist.Contains(self.Id))
+                return CommandContext.Fail<SimpleCountResponse>(GameErrorCode.AlreadyInBlackList);
             self.AppliedFriendList.Add(other.Id);
             if (self.ApplyFriendCount > 0)
                 self.ApplyFriendCount--;
@@ -140,7 +142,7 @@ namespace Stubs.GameServer
         }
 
         /// <summary>The two are friends no more.</summary>
-        private static ResponseBodyBase DeleteFriend(CommandContext context)
+        internal static ResponseBodyBase DeleteFriend(CommandContext context)
         {
             var self = Self(context);
             var other = Other(context);

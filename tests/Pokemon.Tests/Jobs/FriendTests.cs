@@ -37,6 +37,7 @@ namespace Pokemon.Tests.Jobs
             {
                 one.FriendList.Add(other.Id);
                 other.FriendList.Add(one.Id);
+                one.Entity.FriendCount = other.Entity.FriendCount = 1;
                 return 0;
             });
         }
@@ -175,6 +176,46 @@ namespace Pokemon.Tests.Jobs
                 Assert.Empty(a.Lines("MyFriendItem1/Name"));
                 Assert.Empty(Find(nameA).FriendList);
                 Assert.Empty(Find(nameB).FriendList);
+            }
+        }
+
+        [Fact]
+        public void BlacklistingAFriendEndsTheFriendshipOfBothRefusesApplicationsAndOnceLiftedAnApplicationReachesTheOther()
+        {
+            const string found = "SearchResultPage/ItemPos/AddFriendItemPrefab(Clone)/ApplyButton";
+            var nameA = AccountAndPlayerTests.NewPlayerName();
+            var nameB = AccountAndPlayerTests.NewPlayerName();
+            using (var a = Enter(nameA))
+            using (var b = Enter(nameB))
+            {
+                MakeFriends(nameA, nameB);
+                Do(a, p => p.Click("ButtonFriend"), "我的果树");
+                Do(a, p => p.Click("MyFriendTog"), "MyFriendItem1/Name");
+                a.Act(p => p.Click("MyFriendItem1/ViewButton"));
+                a.Act(p => p.Click("MoveBlackButton"));
+                a.Act(p => p.Click("MessageBox/BtnOK"));
+                Assert.Empty(a.Lines("MyFriendItem1/Name"));
+                Assert.Empty(Find(nameA).FriendList);
+                Assert.Empty(Find(nameB).FriendList);
+                Assert.Equal(0, Find(nameB).Entity.FriendCount);
+
+                Do(b, p => p.Click("ButtonFriend"), "我的果树");
+                b.Act(p => p.Click("MyFriendTog"));
+                Assert.Empty(b.Lines("MyFriendItem1/Name"));
+                b.Act(p => p.Click("AddFriendTog"));
+                b.Act(p => p.Type("SearchInput", nameA));
+                Do(b, p => p.Click("SearchButton"), found);
+                Assert.Contains("此人已在黑名单中", TipAfter(b, found));
+                Assert.Empty(Find(nameB).AppliedFriendList);
+
+                Do(a, p => p.Click("BlacklistTog"), "BlacklistContent/Scroll View/Grid/AddFriendItemPrefab(Clone)/CancelButton");
+                a.Act(p => p.Click("BlacklistContent/Scroll View/Grid/AddFriendItemPrefab(Clone)/CancelButton"));
+                a.Act(p => p.Click("AddFriendTog"));
+                a.Act(p => p.Type("SearchInput", nameB));
+                Do(a, p => p.Click("SearchButton"), found);
+                Do(a, p => p.Click(found), "已申请");
+                Do(b, p => p.Click("RequestTog"), Requests + "AddFriendItemPrefab(Clone)/Name");
+                Assert.Contains("\"" + nameA + "\"", b.Lines(Requests + "AddFriendItemPrefab(Clone)/Name").Single());
             }
         }
 
