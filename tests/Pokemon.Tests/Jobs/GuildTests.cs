@@ -73,6 +73,8 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("创建战团需要消耗100", player.Lines("UI_GuildRecommend/Popups/CreateGuild/Content/lblHint").Single());
                 player.Act(p => p.Type("txtName", "ab"));
                 Assert.Contains("战团名太短了", TipAfterClick(player, "Content/btnCreate"));
+                player.Act(p => p.Type("txtName", "ab_cd!"));
+                Assert.Contains("战团名不可用", TipAfterClick(player, "Content/btnCreate"));
                 Assert.Empty(player.Lines("UI_Guild/"));
 
                 var name = NewGuildName();

@@ -489,6 +489,7 @@ namespace Pokemon.Tests.Jobs
                 var worn = entity.PlayerEquipments[PlayerEquipmentPart.Weapon].JewelList;
                 Assert.Equal(new[] { true, false, false, false }, worn.Values.OrderBy(j => j.Position).Select(j => j.IsOpened));
                 Assert.Equal("item0060", worn[0].JewelItemId);
+                Assert.Contains("sprite Icon_DMRed", player.Lines("UI_EquipTeam/Equipments/Item9/Diamond/Diamond0").Single());
                 Assert.Empty(entity.PlayerEquipmentInventory.Equipments.Values.Single(e => e.TemplateId == "equip001").JewelList[0].JewelItemId);
             }
         }

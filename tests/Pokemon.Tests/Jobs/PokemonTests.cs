@@ -100,6 +100,7 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("Team/Item2/TeamItem"));
                 player.Act(p => p.Click("WrapContent/Item1/Texture"));
                 Assert.Contains("\"水\"", player.Lines("Team/Item2/AttribName").Single());
+                Assert.Contains("texture icon_pm004", player.Lines("Team/Item2/Icon").Single());
                 Assert.Equal(2, ServerPlayer(name).Entity.FightPokemons.Count);
 
                 var first = ServerPlayer(name).Entity.FightPokemons[0];
@@ -129,6 +130,7 @@ namespace Pokemon.Tests.Jobs
                 Assert.Equal(kept, changed[0]);
                 Assert.Equal("pm001", inventory[changed[1]].TemplateId);
                 Assert.Contains("\"火\"", player.Lines("Team/Item2/AttribName").Single());
+                Assert.Contains("texture icon_pm001", player.Lines("Team/Item2/Icon").Single());
                 // the depot below follows the change: "已上阵" left 杰尼龟 for the new 小火龙
                 Assert.DoesNotContain(player.Lines(squirtleCell() + "/Tag/Label"), l => l.Contains("已上阵"));
                 Assert.Equal(2, player.Lines("UI_Depot/ItemListBG/ScrollView/WrapContent/Item").Count(l => l.Contains("已上阵")));

@@ -347,7 +347,6 @@ namespace Dalnolio.Pokemon.ServerClientShared.Definations
         PlayerTryToChangeLockedPokemon,
         ErrorNumber,
         PokemonEggTemplateNotFound,
-        GuildNameContainSpecialSymbols,
         CanNotFindPlayerEquipment,
         PlayerInventoryItemNotExisted,
         NotEnoughRealMoneyConsume = 0x80002001, // the value UIShopItem compares its error code with for lack of diamonds
@@ -396,6 +395,7 @@ namespace Dalnolio.Pokemon.ServerClientShared.Definations
         NotEnoughGuildContribution = GuildContributionNotEnough,
         GuildNameLengthTooShort = GuildNameTooShort,
         GuildNameError = GuildNameIsEmpty,
+        GuildNameContainSpecialSymbols = GuildNameNotAvailable,
         AlreadyInAGuild = PlayerAlreadyHaveGuild,
         GuildPresidentCantQuit = PresidentCannotLeave,
         GuildVicePresidentCountReachesLimit = ViceCountIsFull,

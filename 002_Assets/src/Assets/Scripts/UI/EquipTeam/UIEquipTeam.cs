@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Dalnolio.Pokemon.ClientLibrary.Core.Definations;
@@ -120,6 +121,7 @@ namespace Assets.Scripts.UI.EquipTeam
 
             EventCenter.LogicEvents.PlayerEquipmentChanged += OnPlayerEquipmentChanged;
             EventCenter.LogicEvents.PlayerEquipmentBattlePointChanged += OnPlayerEquipmentBattlePointChanged;
+            EventCenter.UiEvents.UpdatePlayerEquipFinished += OnUpdatePlayerEquipFinished;
             EventCenter.LogicEvents.PokemonLevelChanged += OnPokemonChanged;
             EventCenter.LogicEvents.PokemonSkillChanged += UpdateSkills;
             EventCenter.UiEvents.SelectPokemonFinished += OnSelectPokemonFinished;
@@ -146,6 +148,7 @@ namespace Assets.Scripts.UI.EquipTeam
             if (EventCenter.UiEvents != null)
             {
                 EventCenter.UiEvents.SelectPlayerEquipFinished -= OnSelectPlayerEquipFinished;
+                EventCenter.UiEvents.UpdatePlayerEquipFinished -= OnUpdatePlayerEquipFinished;
                 EventCenter.UiEvents.SelectPokemonFinished -= OnSelectPokemonFinished;
                 EventCenter.UiEvents.EvolvedSuccess -= OnPokemonChanged;
             }
@@ -281,7 +284,21 @@ namespace Assets.Scripts.UI.EquipTeam
         private void UpdateTeam()
         {
             for (var i = 0; i < _teamItems.Count; i++)
-                _teamItems[i].UpdateItemData(GetPokemonByIndex(i), (byte)i);
+            {
+                var pokemon = GetPokemonByIndex(i);
+                _teamItems[i].UpdateItemData(pokemon, (byte)i);
+                if (pokemon != null)
+                    StartCoroutine(CoLoadIcon(pokemon.Temeplate.PictureLittle, _teamItems[i].Icon));
+                else
+                    _teamItems[i].Icon.mainTexture = null;
+            }
+        }
+
+        private IEnumerator CoLoadIcon(string assetId, UITexture icon)
+        {
+            Texture2D tex = null;
+            yield return StartCoroutine(ResourceManager.CoLoadResource<Texture2D, string>(assetId, (id, o, v, result, data) => { tex = o; }));
+            icon.mainTexture = tex;
         }
 
         private void UpdateSkills()
@@ -328,6 +345,15 @@ namespace Assets.Scripts.UI.EquipTeam
                 int deltaFightPoint;
                 PlayerEquipmentLogic.AddPlayerEquipment(CurrentPlayer.PlayerEquipmentInventory, e.PlayerEquipment, part, out deltaFightPoint);
             }));
+        }
+
+        /// <summary>
+        ///     a replace that moved jewels, an auto dress, a level up, a drill or a relic inherit done: the slots show the jewels and holes now worn
+        /// </summary>
+        private void OnUpdatePlayerEquipFinished(object sender, EquipPartEventArgs e)
+        {
+            if (!_viewMode)
+                UpdateEquipments();
         }
 
         private void OnPlayerEquipmentChanged(PlayerEquipmentPart part)
