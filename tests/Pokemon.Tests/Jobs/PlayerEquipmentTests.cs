@@ -461,6 +461,7 @@ namespace Pokemon.Tests.Jobs
 
                 Assert.Contains("\"\"", player.Lines("JewelInlayPage(Clone)/grdJewels/Jewel1/lblName").Single());
                 Assert.Contains("\"点击钻孔\"", player.Lines("JewelInlayPage(Clone)/grdJewels/Jewel2/lblName").Single());
+                Assert.Contains("sprite Icon_DMBlackBg", player.Lines("UI_EquipTeam/Equipments/Item9/Diamond/Diamond1").Single());
                 Assert.Equal(4, ClientItemCount(player, "item0157"));
                 Assert.Equal(4, ServerPlayer(name).Entity.ItemInventory.GetItemCount("item0157"));
                 Assert.Equal(99980UL, ServerPlayer(name).Entity.GameMoney);

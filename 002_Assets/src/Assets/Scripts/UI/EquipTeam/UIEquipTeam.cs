@@ -122,6 +122,7 @@ namespace Assets.Scripts.UI.EquipTeam
             EventCenter.LogicEvents.PlayerEquipmentChanged += OnPlayerEquipmentChanged;
             EventCenter.LogicEvents.PlayerEquipmentBattlePointChanged += OnPlayerEquipmentBattlePointChanged;
             EventCenter.UiEvents.UpdatePlayerEquipFinished += OnUpdatePlayerEquipFinished;
+            EventCenter.UiEvents.EquipJewelInfoUpdate += OnUpdatePlayerEquipFinished;
             EventCenter.LogicEvents.PokemonLevelChanged += OnPokemonChanged;
             EventCenter.LogicEvents.PokemonSkillChanged += UpdateSkills;
             EventCenter.UiEvents.SelectPokemonFinished += OnSelectPokemonFinished;
@@ -149,6 +150,7 @@ namespace Assets.Scripts.UI.EquipTeam
             {
                 EventCenter.UiEvents.SelectPlayerEquipFinished -= OnSelectPlayerEquipFinished;
                 EventCenter.UiEvents.UpdatePlayerEquipFinished -= OnUpdatePlayerEquipFinished;
+                EventCenter.UiEvents.EquipJewelInfoUpdate -= OnUpdatePlayerEquipFinished;
                 EventCenter.UiEvents.SelectPokemonFinished -= OnSelectPokemonFinished;
                 EventCenter.UiEvents.EvolvedSuccess -= OnPokemonChanged;
             }
@@ -348,9 +350,9 @@ namespace Assets.Scripts.UI.EquipTeam
         }
 
         /// <summary>
-        ///     a replace that moved jewels, an auto dress, a level up, a drill or a relic inherit done: the slots show the jewels and holes now worn
+        ///     a replace that moved jewels, an auto dress, a relic inherit, a drill or a jewel change done: the slots show the jewels and holes now worn
         /// </summary>
-        private void OnUpdatePlayerEquipFinished(object sender, EquipPartEventArgs e)
+        private void OnUpdatePlayerEquipFinished(object sender, System.EventArgs e)
         {
             if (!_viewMode)
                 UpdateEquipments();
