@@ -484,6 +484,7 @@ namespace Pokemon.Tests.Jobs
 
                 Assert.Contains("\"\"", player.Lines("JewelInlayPage(Clone)/grdJewels/Jewel1/lblName").Single());
                 Assert.Contains("\"点击钻孔\"", player.Lines("JewelInlayPage(Clone)/grdJewels/Jewel2/lblName").Single());
+                Assert.Contains("sprite Icon_DMBlackBg", player.Lines("UI_EquipTeam/Equipments/Item9/Diamond/Diamond1").Single());
                 Assert.Equal(4, ClientItemCount(player, "item0157"));
                 Assert.Equal(4, ServerPlayer(name).Entity.ItemInventory.GetItemCount("item0157"));
                 Assert.Equal(99980UL, ServerPlayer(name).Entity.GameMoney);
@@ -512,6 +513,7 @@ namespace Pokemon.Tests.Jobs
                 var worn = entity.PlayerEquipments[PlayerEquipmentPart.Weapon].JewelList;
                 Assert.Equal(new[] { true, false, false, false }, worn.Values.OrderBy(j => j.Position).Select(j => j.IsOpened));
                 Assert.Equal("item0060", worn[0].JewelItemId);
+                Assert.Contains("sprite Icon_DMRed", player.Lines("UI_EquipTeam/Equipments/Item9/Diamond/Diamond0").Single());
                 Assert.Empty(entity.PlayerEquipmentInventory.Equipments.Values.Single(e => e.TemplateId == "equip001").JewelList[0].JewelItemId);
             }
         }
