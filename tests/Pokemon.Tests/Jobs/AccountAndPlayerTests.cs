@@ -20,10 +20,11 @@ namespace Pokemon.Tests.Jobs
             return "Ash" + new Random().Next(100000, 999999);
         }
 
-        /// <summary>Boots, enters the game (the SDK logs in a new account) and creates a player.</summary>
-        internal static GamePlayer EnterWithNewPlayer(string name)
+        /// <summary>Boots, enters the game (the SDK logs in a new account) and creates a player (BEFORE runs on the first screen).</summary>
+        internal static GamePlayer EnterWithNewPlayer(string name, Action<GamePlayer> before = null)
         {
             var player = GamePlayerExtensions.BootToFirstScreen();
+            if (before != null) before(player);
             player.Act(p => p.Click("btnEnterGame"));
             player.Act(p => p.Type("PlayerNameInput", name));
             player.Act(p => p.Click("CreatePlayerButton"));

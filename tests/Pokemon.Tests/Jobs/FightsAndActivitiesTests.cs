@@ -321,16 +321,22 @@ namespace Pokemon.Tests.Jobs
         }
 
         [Fact]
-        public void TheActivityScreenFetchesTheActivitiesData()
+        public void TheActivityScreenFetchesTheActivitiesDataAndRunsTheUpdatesScript()
         {
-            using (var player = Enter())
+            // the update's main.lua in the game's Lua folder, there before the main menu loads it
+            Action<GamePlayer> placeScript = p => System.IO.File.WriteAllText(p.Get(p.GameType("Dalnolio.Pokemon.ClientLibrary.Core.Utilities.GamePath"), "GameLuaPath")
+                + "/main.lua", "function Start() started = (started or 0) + 1 end");
+            using (var player = AccountAndPlayerTests.EnterWithNewPlayer(AccountAndPlayerTests.NewPlayerName(), placeScript))
             {
+                player.Act(p => p.Click("UI_CountdwonGiftDetails/BtnExit"));
                 var activity = player.Get(player.GameType("Dalnolio.Pokemon.ClientLibrary.Core.Managers.GameManager"), "Instance.ActivityLogic");
                 Assert.Equal(string.Empty, player.Get(activity, "StrJson"));
                 player.Act(p => p.Click("ButtonActivity"));
                 Assert.Equal("{}", player.Get(activity, "StrJson"));
                 var manager = player.Get(player.GameType("Dalnolio.Pokemon.ClientLibrary.Core.Managers.UIManager"), "Instance");
                 Assert.Equal(true, player.Invoke(manager, "IsUIExistByName", "UIActivity"));
+                var lua = player.Invoke(player.InvokeStatic("UnityEngine.GameObject", "Find", "UIManager/UIRoot/UI_MainMenu"), "GetComponent", player.GameType("Assets.Scripts.UI.LuaActivity"));
+                Assert.Equal(1.0, player.Get(player.Invoke(player.Get(lua, "_script.Globals"), "Get", "started"), "Number")); // its Start ran on the showing
             }
         }
 

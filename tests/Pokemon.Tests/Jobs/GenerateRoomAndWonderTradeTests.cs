@@ -99,14 +99,21 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("UI_EquipTeam/BackButton"));
 
                 OpenGenerateRoomFromADepotPokemon(player);
-                Assert.Contains("孵化次数不足，是否花费0钻石购买并使用1次孵化次数？", player.Lines("GenerateRoomHint/lblHint").Single());
+                Assert.Contains("孵化次数不足，是否花费0钻石购买并使用1次孵化次数？", player.Lines("GenerateHint/lblHint").Single());
                 player.Act(p => p.Click("btnEnsureGenerateHint"));
                 Assert.Contains("\"" + name + "\"", player.Lines("GenerateRoomDetails/pdlPokemoInfo/lblPlayerName").Single());
+                player.Act(p => p.Click("btnRoomSignature")); // the hint shows the signature's part only
+                Assert.Contains("最多输入30个字符。", player.Lines("RoomSignature/lblInputLimit").Single());
+                Assert.NotEmpty(player.Lines("RoomSignature/btnEnsureRoomSignature"));
+                Assert.Empty(player.Lines("GenerateRoomHint/").Where(l => l.Contains("btnSearch") || l.Contains("GenerateHint/")));
+                player.Act(p => p.Type("iptRoomSignature", new string('签', 35)));
+                player.Act(p => p.Click("btnEnsureRoomSignature"));
                 player.Act(p => p.Click("btnCreateRoom"));
 
                 var room = _game.Server.WithWorld(world => world.GenerateRooms.Values.Single(r => r.Creator.Entity.Name == name));
                 Assert.Contains("\"" + room.Id + "\"", player.Lines("GenerateRoomDetails/lblRoomNo").Single());
                 Assert.True(room.Pokemon.IsLock);
+                Assert.Equal(new string('签', 30), room.Title);
                 Assert.Contains("\"退房\"", player.Lines("GenerateRoomDetails/btnCheckOut/Label").Single());
                 Assert.DoesNotContain("(disabled)", player.Lines("UI_GenerateRoom/btnMyRoom ").Single());
             }
@@ -175,7 +182,7 @@ namespace Pokemon.Tests.Jobs
             {
                 EnterTheRoomOf(player, creator);
                 AddRequestedPokemon(player);
-                Assert.Contains("雄性精灵孵化需要提供1个孵化道具", player.Lines("GenerateRoomHint/lblHint").Single());
+                Assert.Contains("雄性精灵孵化需要提供1个孵化道具", player.Lines("GenerateHint/lblHint").Single());
                 player.Act(p => p.Click("btnEnsureGenerateHint"));
 
                 var room = _game.Server.WithWorld(world => world.GenerateRooms.Values.Single(r => r.Creator.Entity.Name == creator));

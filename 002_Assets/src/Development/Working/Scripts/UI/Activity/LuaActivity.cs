@@ -18,6 +18,7 @@ namespace Assets.Scripts.UI
 
         public void InitAsstes()
         {
+            if (_script != null) return; // made once: a later call (the activity screen's) keeps what LoadFile ran
             _script = new Script();
             _script.Globals["getXml"] = (System.Func<string, string>)(name => TemplateManager.Instance.GetXmlStringForLua(name));
         }
