@@ -397,21 +397,22 @@ namespace Stubs.GameServer
             return ForgeResponse(context.World, bag, new ForgePlayerEquipmentResponse { FusionPoint = bag.FusionPoint, Equipment = equipment });
         }
 
-        /// <summary>The next id of the normalforgestr of the first PlayerEquipmentForge row whose levelupperlimit reaches the player's level (after the current one), with new random attributes.</summary>
+        /// <summary>The player's level's PlayerEquipmentForge row: the first whose levelupperlimit reaches it (null past them all).</summary>
+        private static TemplateRow ForgeRow(World world, PlayerEntity entity)
+        {
+            return world.Templates.Rows("PlayerEquipmentForgeTemplate").FirstOrDefault(r => r.GetInt64("levelupperlimit") >= entity.Level);
+        }
+
+        /// <summary>The next id of the normalforgestr of the player's level's ForgeRow (after the current one), with new random attributes.</summary>
         private static void NextForgeTemplate(World world, PlayerEntity entity)
         {
             var bag = entity.PlayerEquipmentInventory;
-            foreach (var row in world.Templates.Rows("PlayerEquipmentForgeTemplate"))
-            {
-                if (row.GetInt64("levelupperlimit") < entity.Level)
-                    continue;
-                var ids = (row.Get("normalforgestr") ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                if (ids.Length == 0)
-                    break;
-                bag.ForgeTemplateId = ids[(Array.IndexOf(ids, bag.ForgeTemplateId) + 1) % ids.Length];
-                bag.ForgeRandomAttributes = new Dictionary<FightAttributeTypes, PlayerEquipmentAttribute>();
-                break;
-            }
+            var row = ForgeRow(world, entity);
+            var ids = (row == null ? string.Empty : row.Get("normalforgestr") ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            if (ids.Length == 0)
+                return;
+            bag.ForgeTemplateId = ids[(Array.IndexOf(ids, bag.ForgeTemplateId) + 1) % ids.Length];
+            bag.ForgeRandomAttributes = new Dictionary<FightAttributeTypes, PlayerEquipmentAttribute>();
         }
 
         private static T ForgeResponse<T>(World world, PlayerEquipmentInventoryEntity bag, T response) where T : GetForgePlayerEquipmentTemplateResponse
@@ -458,7 +459,7 @@ namespace Stubs.GameServer
             bag.FusionPoint -= Math.Min(bag.FusionPoint, (uint)row.GetInt64("honorforgeconsumefusionpoint"));
             arena.Honor -= Math.Min(arena.Honor, (uint)row.GetInt64("honorforgeconsumehonorpoint"));
             var equipment = context.World.AddNewEquipment(player.Entity, request.TemplateId);
-            var forge = context.World.Templates.Rows("PlayerEquipmentForgeTemplate").FirstOrDefault(r => r.GetInt64("levelupperlimit") >= player.Entity.Level);
+            var forge = ForgeRow(context.World, player.Entity);
             var doubleRate = double.Parse(forge == null ? "0" : forge.Get("honorforgedoublerelicrate", "0"), CultureInfo.InvariantCulture);
             var relicIds = (row.Get("relicattributeliststr") ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var relicId in context.World.DrawDistinct(relicIds, context.World.Random.NextDouble() < doubleRate ? 2 : 1))
