@@ -314,7 +314,7 @@ namespace Pokemon.Tests.Jobs
                 var name = (string)player.Get(player.CurrentPlayer(), "Name");
                 Assert.Equal(1, _game.Server.WithWorld(world => world.Players.Single(p => p.Entity.Name == name).Entity.ItemInventory.GetItemCount("item0001")) - 3);
 
-                Assert.Contains("EzActivityCountdownGiftInvalidTime", ClickForTip(player, "BtnGetCountdownGift"));
+                Assert.Contains("还没到领奖时间", ClickForTip(player, "BtnGetCountdownGift"));
                 Assert.Contains("还没到领奖时间", ClickForTip(player, "BtnGetLoginGift"));
                 Assert.Contains("皮卡丘 x1", player.Lines("UI_CountdwonGiftDetails/LblLoginGift").Single());
             }

@@ -116,6 +116,9 @@ namespace Pokemon.Tests.Jobs
                 Assert.Equal(new string('签', 30), room.Title);
                 Assert.Contains("\"退房\"", player.Lines("GenerateRoomDetails/btnCheckOut/Label").Single());
                 Assert.DoesNotContain("(disabled)", player.Lines("UI_GenerateRoom/btnMyRoom ").Single());
+
+                player.Act(p => p.Click("UI_GenerateRoom/btnExit"));
+                Assert.Contains("你已进入或创建了繁育房间", player.TipAfterClick("BtnGenerate"));
             }
         }
 

@@ -75,8 +75,11 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("新手礼包", titles[0]);
                 Assert.Contains("游戏公告", titles[2]);
 
+                player.Act(p => p.Click("WcieMails/Item0"));
+                player.Act(p => p.Click("DetailBox/BtnClose"));
                 player.Act(p => p.Click("WcieMails/Item2"));
                 Assert.Contains("每日21点竞技场结算。", player.Lines("DetailBox/LblContent").Single());
+                Assert.Empty(player.Lines("GrdAttarchment/")); // not the previous mail's attachments
                 Assert.True(ServerPlayer(name).Mails.Single(m => m.Title == "游戏公告").HasRead);
 
                 player.Act(p => p.Click("DetailBox/BtnDelete"));

@@ -93,6 +93,11 @@ namespace Pokemon.Tests.Jobs
                 var bagWeapon = entity.PlayerEquipmentInventory.Equipments.Values.Single(e => e.TemplateId == "equip001").Id;
 
                 player.Act(p => p.Click("DetailPage(Clone)/BtnReplaceGameObject"));
+                player.Act(p => p.Click("SelectForEquipPage(Clone)/BtnClose")); // back to the properties page
+                Assert.Empty(player.Lines("SelectForEquipPage(Clone)/"));
+                Assert.Contains("\"LV1 木剑 +0\"", player.Lines("DetailPage(Clone)/TipName").Single());
+
+                player.Act(p => p.Click("DetailPage(Clone)/BtnReplaceGameObject"));
                 Assert.Contains("\"LV1 木剑 +0\"", player.Lines("SelectForEquipPage(Clone)/uiwc/Item0/Name").Single());
                 player.Act(p => p.Click("SelectForEquipPage(Clone)/uiwc/Item0"));
 
@@ -100,6 +105,21 @@ namespace Pokemon.Tests.Jobs
                 var clientWorn = ((IDictionary)player.Get(ClientPlayer(player), "PlayerEquipments")).Values.Cast<object>()
                     .Select(e => (Guid)player.Get(e, "Id"));
                 Assert.Contains(bagWeapon, clientWorn);
+            }
+        }
+
+        [Fact]
+        public void ReplacingWithAPieceTheServerNoLongerHoldsIsRefused()
+        {
+            var name = AccountAndPlayerTests.NewPlayerName();
+            using (var player = EnterAndOpenSlot(name, 9))
+            {
+                var worn = ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].Id;
+                _game.Server.WithWorld(world => { world.FindPlayerByName(GamePath, name).Entity.PlayerEquipmentInventory.Equipments.Clear(); return 0; });
+
+                player.Act(p => p.Click("DetailPage(Clone)/BtnReplaceGameObject"));
+                Assert.Contains("找不到该装备", player.TipAfterClick("SelectForEquipPage(Clone)/uiwc/Item0"));
+                Assert.Equal(worn, ServerPlayer(name).Entity.PlayerEquipments[PlayerEquipmentPart.Weapon].Id);
             }
         }
 

@@ -91,7 +91,7 @@ namespace Pokemon.Tests.Jobs
             using (var player = AccountAndPlayerTests.EnterWithNewPlayer(name))
             {
                 player.Act(p => p.Click("ButtonTeam"));
-                Assert.Contains("CanNotAddPokemonsInFightQueue", TipAfterClick(player, "Team/Item2/TeamItem"));
+                Assert.Contains("等级不足，无法开启此位置", TipAfterClick(player, "Team/Item2/TeamItem"));
                 Assert.Empty(player.Lines("UI_Depot"));
 
                 player.Act(p => p.Click("UI_EquipTeam/BackButton"));
@@ -248,6 +248,11 @@ namespace Pokemon.Tests.Jobs
                 player.Act(p => p.Click("Container/Item0"));
                 Assert.Contains("\"小火龙\"", player.Lines("Popup/BackgroundAndTitle/lblTitle").Single());
                 Assert.Contains("big_pm002", player.Lines("Popup/LowerPanel/UpgradeRoute1/Icon").Single());
+
+                // 耿鬼's Darkness is the attribute the type icon reads as Dark
+                player.Act(p => p.Drag("Container/Item0", 1300));
+                var darkRow = player.Lines("TypeIcon/lblType").Single(l => l.Contains("\"暗\"")).Split(' ')[0].Replace("/lblType", "  ");
+                Assert.Contains("sprite dark", player.Lines(darkRow).Single());
             }
         }
 

@@ -12,6 +12,6 @@ namespace Dalnolio.Pokemon.ServerClientShared.Definations
         Electric,
         Dark,
         Light,
-        Darkness,
+        Darkness = Dark, // the templates' name (CommonUtility) for the attribute GalleryHelper and FightOperations read as Dark
     }
 }

@@ -601,6 +601,8 @@ namespace Assets.Scripts.UI.UIPlayerEquipment
 
         protected override void InitializeComponents()
         {
+            // the handler the page's prefab wired
+            UIEventListener.Get(transform.Find("BtnClose").gameObject).onClick = go => OnClickBtnClose();
         }
 
         public override System.Collections.IEnumerator CoOnLoad(Dalnolio.Pokemon.ClientLibrary.Core.Definations.IUIParameter paramter)
