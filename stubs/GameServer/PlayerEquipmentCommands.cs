@@ -460,7 +460,7 @@ namespace Stubs.GameServer
             arena.Honor -= Math.Min(arena.Honor, (uint)row.GetInt64("honorforgeconsumehonorpoint"));
             var equipment = context.World.AddNewEquipment(player.Entity, request.TemplateId);
             var forge = ForgeRow(context.World, player.Entity);
-            var doubleRate = double.Parse(forge == null ? "0" : forge.Get("honorforgedoublerelicrate", "0"), CultureInfo.InvariantCulture);
+            var doubleRate = StageCommands.Rate(forge == null ? null : forge.Get("honorforgedoublerelicrate"));
             var relicIds = (row.Get("relicattributeliststr") ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var relicId in context.World.DrawDistinct(relicIds, context.World.Random.NextDouble() < doubleRate ? 2 : 1))
             {

@@ -140,7 +140,8 @@ namespace Stubs.GameServer
                 award.AddPlayerEquipments.PlayerEquipmentEntities.Add(equipment);
         }
 
-        private static double Rate(string rate)
+        /// <summary>A template's rate attribute (0 when missing or empty).</summary>
+        internal static double Rate(string rate)
         {
             return double.Parse(string.IsNullOrEmpty(rate) ? "0" : rate, System.Globalization.CultureInfo.InvariantCulture);
         }
