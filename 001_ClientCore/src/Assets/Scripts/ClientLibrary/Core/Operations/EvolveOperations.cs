@@ -44,6 +44,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
             if (coroutine.ReturnValue == GameErrorCode.Success)
             {
                 var newTemplateId = pokemon.Temeplate.Id;
+                Evolved = !string.IsNullOrEmpty(PokeTemplateId) && PokeTemplateId != newTemplateId;
                 if (Evolved)
                 {
                     var op1 = new PokemonOperator(pokemon);
