@@ -102,6 +102,9 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
             if (status != NetworkRequestStatus.Ok)
                 return;
 
+            if (response.Result != GameErrorCode.Success || response.User == null)
+                return;
+
             var user = Entities.User.Create(response.User);
             Client.CurrentUser = user;
         }
