@@ -53,6 +53,8 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         {
             var coroutine = StartCoroutine<GameErrorCode>(Network.Activity.CoGetActivitiesInfoMation());
             yield return coroutine.ActualCoroutine;
+
+            callback(coroutine.ReturnValue);
             yield break;
         }
 
