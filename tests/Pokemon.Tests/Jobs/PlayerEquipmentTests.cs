@@ -620,6 +620,8 @@ namespace Pokemon.Tests.Jobs
                 Assert.Contains("\"红宝石(1级)\"", player.Lines("JewelLevelUpPage(Clone)/PlayerEquJewelData/lblName").Single());
                 Assert.Equal(10u, ServerPlayer(name).Entity.ItemInventory.LevelUpJewelLuckPoint);
                 player.Act(p => p.Click("JewelLevelUpPage(Clone)/btnLevelup"));
+                // the tip shows what the level added (attack 20 -> 50), not the new level's whole value
+                Assert.Contains("物攻+30", string.Join("\n", player.ShownMeanwhile));
 
                 Assert.Contains("\"红宝石(2级)\"", player.Lines("JewelLevelUpPage(Clone)/PlayerEquJewelData/lblName").Single());
                 Assert.Equal(14, ClientItemCount(player, "item0063"));

@@ -817,11 +817,11 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
                     {
                         if ((int)attrTemplate.Key == 128 || attrTemplate.Key == FightAttributeTypes.CriticalStrikesPoint) //抗暴
                         {
-                            tips.Add(string.Format("{0}+{1}", GetAttrNameByEquipmentAttributeType(attrTemplate.Key), (float)attrTemplate.Value * 0.1f));
+                            tips.Add(string.Format("{0}+{1}", GetAttrNameByEquipmentAttributeType(attrTemplate.Key), (float)diff * 0.1f));
                         }
                         else
                         {
-                            tips.Add(string.Format("{0}+{1}", GetAttrNameByEquipmentAttributeType(attrTemplate.Key), attrTemplate.Value));
+                            tips.Add(string.Format("{0}+{1}", GetAttrNameByEquipmentAttributeType(attrTemplate.Key), diff));
                         }
                     }
                 }
