@@ -201,8 +201,12 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations {
             _eventsByTime.Clear();
 
             foreach (var eventList in events){
-                float key = eventList[0].DueTimeToLocalUpTime;
-                _eventsByTime.Add(key, eventList);
+                foreach (var ev in eventList){
+                    float key = ev.DueTimeToLocalUpTime;
+                    if (!_eventsByTime.ContainsKey(key))
+                        _eventsByTime.Add(key, new List<TimerEventInfo>());
+                    _eventsByTime[key].Add(ev);
+                }
             }
         }
 
