@@ -30,7 +30,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Resource {
         }
         public bool CacheResource(string id, Object o)
         {
-            if (_idToIndex.ContainsKey(id))
+            if (_idToIndex.ContainsKey(id) || _hashToIndex.ContainsKey(o.GetHashCode()))
             {
                 return false;
             }
