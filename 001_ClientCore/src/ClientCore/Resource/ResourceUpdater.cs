@@ -497,6 +497,8 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Resource
                 }
             }
 
+            _updating = false;
+
             if (_error != UpdateErrors.Ok)
             {
                 DebugLog.LogDebug("[DEBUG] 更新失败 {0}", _error);
