@@ -198,6 +198,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
 		{
 			var co = StartCoroutine<GameErrorCode>(Network.Guild.CoChangePresident(id));
 			yield return co.ActualCoroutine;
+			if (co.ReturnValue != GameErrorCode.Success) _positionChangingMembers.RemoveAll(kv => kv.Key == id || kv.Key == Client.CurrentPlayer.Id);
 			callback(co.ReturnValue);
 		}
 
@@ -261,6 +262,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
 		{
 			var co = StartCoroutine<GameErrorCode>(Network.Guild.CoManagePrivilege(id, op));
 			yield return co.ActualCoroutine;
+			if (co.ReturnValue != GameErrorCode.Success) _positionChangingMembers.RemoveAll(kv => kv.Key == id);
 			callback(co.ReturnValue);
 		}
 
