@@ -103,10 +103,11 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Managers
                     }
                 }
 
-                if (iTemplateType != null)
+                if (iTemplateType == null)
                 {
-                    _templatesByType[iTemplateType] = list.ToList();
+                    iTemplateType = templateType;
                 }
+                _templatesByType[iTemplateType] = list.ToList();
 
                 DebugLog.LogDebug("[DEBUG] 已加载{0}模版{1}个 ...", templateType, list.Count);
             }
