@@ -178,7 +178,14 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
                     {
                         MonsterInfo formerMonster = CurrentMonsterInfo;
 
-                        CurrentMonsterInfo = GetNextMonsterByCurrentMonster(CurrentMonsterInfo);
+                        MonsterInfo nextMonster = GetNextMonsterByCurrentMonster(CurrentMonsterInfo);
+                        if (nextMonster == null)
+                        {
+                            damageLeft = 0;
+                            break;
+                        }
+
+                        CurrentMonsterInfo = nextMonster;
 
                         attackInfo = new AttackInfo(AttackActionType.KillMonster, id, formerMonster.Hp, CurrentMonsterInfo);
 
@@ -436,7 +443,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
         {
             get
             {
-                _lastPvpTime = DateTime.Parse(PlayerPrefs.GetString(LastPvpTimeStr, _resetPvpTimeValue.ToString(CultureInfo.InvariantCulture)));
+                _lastPvpTime = DateTime.Parse(PlayerPrefs.GetString(LastPvpTimeStr, _resetPvpTimeValue.ToString(CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
                 return _lastPvpTime;
             }
             set
