@@ -50,8 +50,6 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Networking
 
             if ( ! NetworkManager.Instance.IsCurrentServerAllowConnect )
                 return;
-            if ( ! NetworkManager.Instance.IsCurrentServerAllowNewUserConnect )
-                return;
 
             OperatorBase.CoreSetting = response.CoreSetting ;
 
