@@ -129,9 +129,17 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Managers
                     ResourceManager.Instance.CoLoadResource(uiName,
                         (string id, GameObject go, string assetName, ResourceLoadResult result, string data) =>
                         {
+                            if (go == null)
+                                return;
                             go.name = uiName;
                             newUiObject = go;
                         }, true));
+            if (newUiObject == null)
+            {
+                HideWaitLoading();
+                yield return Guid.Empty;
+                yield break;
+            }
             IUI newUiComponent = GetUIComponent(newUiObject);
             if (CanShowMoreUIOfThisType(newUiComponent) || uiName == "UI_Depot")
             {
