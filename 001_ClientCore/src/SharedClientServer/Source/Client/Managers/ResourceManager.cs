@@ -31,6 +31,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Managers
         private Queue<string> _loadFromResourceQueue = new Queue<string>();
         private Queue<string> _bundleQueue = new Queue<string>();
         private Dictionary<string, Queue<string>> _bundleAssetQueue = new Dictionary<string, Queue<string>>();
+        private readonly HashSet<string> _loadingBundles = new HashSet<string>();
 
         #endregion
 
@@ -205,9 +206,14 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Managers
 
             yield return CoWaitForQueue(_bundleQueue, path);
 
-            if (counter.ReferenceCounter == 1 && (!counter.Loaded || counter.LoadFailed))
+            while (_loadingBundles.Contains(path))
+                yield return null;
+
+            if (!counter.Loaded || counter.LoadFailed)
             {
+                _loadingBundles.Add(path);
                 yield return StartCoroutine(CoLoadBundle(path, counter));
+                _loadingBundles.Remove(path);
             }
 
             Object loadedAsset = null;
@@ -222,9 +228,13 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Managers
                 yield return request;
 
                 loadedAsset = request.asset;
-                counter.Release();
-                StartCoroutine(CoDelayedUnload(counter));
+                _bundleAssetQueue[path].Dequeue();
+                if (_bundleAssetQueue[path].Count == 0)
+                    _bundleQueue.Dequeue();
             }
+
+            counter.Release();
+            StartCoroutine(CoDelayedUnload(counter));
 
             callback(loadedAsset);
 
