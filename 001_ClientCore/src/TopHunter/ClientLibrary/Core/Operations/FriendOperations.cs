@@ -466,7 +466,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
                 StealHistoryCount = AllFriendsTreeInfo[SingletonMonoBehaviourBase<ClientApplication>.Instance.CurrentPlayer.Id].TodayStealCount;
             }
 
-            var now = AllFriendsTreeInfo[Client.CurrentPlayer.Id].RemainRipeTime;
+            var now = AllFriendsTreeInfo.ContainsKey(Client.CurrentPlayer.Id) ? AllFriendsTreeInfo[Client.CurrentPlayer.Id].RemainRipeTime : TimeSpan.Zero;
             if (now > TimeSpan.Zero)
             {
                 DateTime time = DateTime.Now.Add(now);
@@ -504,7 +504,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
                         GetFriendTreeTempByTemplateId(response.Trees[_currentFriendId].PlayerLevel),
                         Entities.Tree.FromServer(response.Trees[_currentFriendId]));//获取公共树操作属性
 
-                if (AllFriendsTreeInfo.ContainsKey(_currentFriendId))
+                if (AllFriendsTreeInfo != null)
                 {
                     // 好友树的信息集更新该项
                     AllFriendsTreeInfo[_currentFriendId] = Entities.Tree.FromServer(response.Trees[_currentFriendId]);
