@@ -104,7 +104,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Entities
                 return GameErrorCode.PokemonNotFound;
             }
 
-            if (IsCreator(basePlayerEntity.Id))
+            if (IsCreator(basePlayerEntity.Id) || basePlayerEntity.Id == SingletonMonoBehaviourBase<ClientApplication>.Instance.CurrentPlayer.Id)
             {
                 if (SelfPokemons == null)
                 {
