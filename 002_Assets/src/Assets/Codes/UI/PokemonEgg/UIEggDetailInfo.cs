@@ -65,7 +65,7 @@ namespace Assets.Scripts.UI.PokemonEgg
             PkSpAtk.text = _("魔攻：") + pokemon.MAtk;
             PkCharactor.text = _("性格：") + pokemon.Charactor;
             PkSpDef.text = _("魔防：") + pokemon.MDef;
-            PkEvolveNum.text = _("可进化次数：2") + pokemon.EvolveCount;
+            PkEvolveNum.text = _("可进化次数：") + pokemon.EvolveCount;
             PkSpeed.text = _("速度：") + pokemon.Spd;
             CommonUtility.SetSpriteListEnable(_uiStarUISprites, pokemon.StarLevel);
 
