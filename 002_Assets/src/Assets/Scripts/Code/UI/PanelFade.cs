@@ -38,7 +38,15 @@ namespace Assets.Scripts.UI
 
         private UIPanel Panel
         {
-            get { return _panel ?? (_panel = GetComponent<UIPanel>() ?? gameObject.AddComponent<UIPanel>()); }
+            get
+            {
+                if (_panel == null)
+                {
+                    _panel = GetComponent<UIPanel>();
+                    if (_panel == null) _panel = gameObject.AddComponent<UIPanel>();
+                }
+                return _panel;
+            }
         }
 
         private void Update()
