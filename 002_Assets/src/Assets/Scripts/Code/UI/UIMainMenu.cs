@@ -733,6 +733,7 @@ namespace Assets.Scripts.UI
                 GameLogic.MagnificentMatchLogic.CheckMorePlayRedPointActin -= ShowHideMorePlayRedPoint;
             }
             UIEventHolder.Instance.ShowHideDestinyTowerTip -= ShowHideMoreRedPoint;
+            UIEventHolder.Instance.CloseAllPanelAndOpenOne -= CloseAllPanelAndOpenOne;
             if (!GameLogic.MagnificentMatchLogic.IsReachMagnificentMatchLevelLimit())
             {
                 LogicEventHolder.Instance.PlayerLevelChanged -= ShowHideMorePlayRedPoint;
