@@ -248,7 +248,10 @@ namespace Assets.Scripts.Platform
                                                                        tex = o;
                                                                    }, true, false, false, null));
 
-            callback(tex,true);
+            if (callback != null)
+            {
+                callback(tex,true);
+            }
         }
 
         /// <summary>
