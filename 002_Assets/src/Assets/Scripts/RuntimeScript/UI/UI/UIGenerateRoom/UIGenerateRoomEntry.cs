@@ -10,6 +10,7 @@ namespace Assets.Scripts.UI.UIGenerateRoom
     internal class UIGenerateRoomEntry : ExtendedMonoBehaviour
     {
         private GenerateRoomInfoEntity _generateRoomInfo;
+        private static UIGenerateRoomEntry _enteringEntry;
         public UITexture texIcon;
         public UILabel lblName;
         public UISprite sprGender;
@@ -53,6 +54,7 @@ namespace Assets.Scripts.UI.UIGenerateRoom
 
         private void OnClick()
         {
+            _enteringEntry = this;
             StartCoroutine(CoClickGenerateRoomEntry());
         }
 
@@ -74,6 +76,10 @@ namespace Assets.Scripts.UI.UIGenerateRoom
 
         private void NotFoundRoomCallback()
         {
+            if (_enteringEntry != this)
+            {
+                return;
+            }
             UIManager.Instance.ShowTipBox(string.Format(@_("未找到房间{0}"), _generateRoomInfo.RoomId),2);
             GameManager.Instance.GenerateRoomLogic.GenerateRoomInfoList.Remove(_generateRoomInfo);
             UIGenerateRoom.Instance.GenerateRoomCallback();
@@ -81,6 +87,10 @@ namespace Assets.Scripts.UI.UIGenerateRoom
 
         private void RoomFullCallback()
         {
+            if (_enteringEntry != this)
+            {
+                return;
+            }
             UIManager.Instance.ShowTipBox(string.Format(@_("房间{0}已满"), _generateRoomInfo.RoomId),2);
         }
 
