@@ -61,7 +61,7 @@ namespace Assets.Scripts.UI.DestinyTower
             _cacheIcon.Add(tex);
         }
 
-        public void OnDestory()
+        public void OnDestroy()
         {
             if (_cacheIcon != null)
             {
