@@ -883,6 +883,7 @@ namespace Assets.Scripts.UI.Login
             if (!success || (string.IsNullOrEmpty(userId) && string.IsNullOrEmpty(accessToken)))
             {
                 Manager.ShowTipBox(("登录失败，请重试")._(), 2f);
+                _state = LoginUIState.Normal;
                 return;
             }
             SDKLoginCallback(SDKConfigHelper.GetConfig().SdkType, userId, accessToken);
@@ -896,6 +897,10 @@ namespace Assets.Scripts.UI.Login
 
             if (_state.HasFlag(LoginUIState.WaitingResponse))
             {
+                if (_state.HasFlag(LoginUIState.EnterGame))
+                {
+                    _userOperations.SDKLogin(uid, accessToken, sdkType, LoginCallback);
+                }
                 return;
             }
 
