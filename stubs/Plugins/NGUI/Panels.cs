@@ -125,6 +125,11 @@ public class UIScrollView : MonoBehaviour
     public void UpdateScrollbars(bool recalculateBounds)
     {
     }
+
+    /// <summary>Has NGUI measure the content again; nothing is measured here.</summary>
+    public void InvalidateBounds()
+    {
+    }
 }
 
 /// <summary>Moves a scroll view's panel towards a target position over the frames, shifting its clip offset with it.</summary>

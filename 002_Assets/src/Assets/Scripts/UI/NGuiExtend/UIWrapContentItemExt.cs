@@ -59,10 +59,14 @@ namespace Assets.Scripts.UI.NGuiExtend
             {
                 var itemIndex = GetItemIndexByCell(cellIndex);
                 var shown = itemIndex >= 0;
+                var cell = GetChildItem(cellIndex).transform;
+                if (shown)
+                    cell.localPosition = new Vector3(cell.localPosition.x, -itemIndex * itemHSize, cell.localPosition.z);
                 GetChildItem(cellIndex).SetActive(shown);
                 if (shown && ItemUpdateEvent != null)
                     ItemUpdateEvent(cellIndex, itemIndex);
             }
+            if (ScrollView != null) ScrollView.InvalidateBounds();
         }
 
         /// <summary>The item at the top of the panel's clip region, as far as the cells reach down the list.</summary>
