@@ -458,7 +458,7 @@ namespace Assets.Scripts.UI.UIBackpack
             if (_item.Template.LootStages != null && _item.Template.LootStages.Count > 0)
             {
 
-                for (int index = _item.Template.LootStages.Count - 1; index > 0; index--)
+                for (int index = _item.Template.LootStages.Count - 1; index >= 0; index--)
                 {
                     if (_item.Template.LootStages[index].Contains("stage"))
                     {
