@@ -167,6 +167,7 @@ namespace Assets.Scripts.UI.UIChat
             else if (ClientApplication.Instance.CurrentPlayer.Level < CoreSetting.GuildChatLevelLimited)
             {
                 Manager.ShowTipBox(string.Format(@_("训练师等级需要达到{0}级才可以进入{1}聊天频道"), CoreSetting.GuildChatLevelLimited ,GetChannelName(ChatChannel.Battlegroup)), 2f);
+                _lastToggle.value = true;
                 return;
             }
             _currentChannel = ChatChannel.Battlegroup;
@@ -277,8 +278,6 @@ namespace Assets.Scripts.UI.UIChat
         protected override void OnDestroyInternal()
         {
             _chatOperations.ChatUIClosed();
-            foreach (var keyValuePair in _playerIcons)
-                ResourceManager.Instance.DestroyResource(keyValuePair.Value);
             _playerIcons.Clear();
 
             //遍历缓存列表
@@ -529,10 +528,10 @@ namespace Assets.Scripts.UI.UIChat
 
             if (_currentChannel != ChatChannel.Private)
                 sprHint.gameObject.SetActive(_chatOperations.HaveUnreadMessage(ChatChannel.Private));
-            else if (_currentChannel != ChatChannel.Battlegroup)
-                sprGuildHint.gameObject.SetActive(_chatOperations.HaveUnreadMessage(ChatChannel.Battlegroup));
             else
                 UpdatePrivateMessagePopupItems();
+            if (_currentChannel != ChatChannel.Battlegroup)
+                sprGuildHint.gameObject.SetActive(_chatOperations.HaveUnreadMessage(ChatChannel.Battlegroup));
 
             if (messages.Count == 0) return;
 
