@@ -104,12 +104,12 @@ namespace Assets.Scripts.UI.UIFirstBlood
                     UIFirstBloodEntry.MoneyFlag.RealMoney);
             }
 
-            if (bossTemplate.FristAwardPokemon != string.Empty)
+            if (!string.IsNullOrEmpty(bossTemplate.FristAwardPokemon))
             {
                 UITools.Instance.ShowGameObject(_firstBloodEntries[2].gameObject);
                 var template =
                     TemplateManager.Instance.FindTemplateFromCache<PokemonTemplate>(
-                        bossTemplate.FristAwardPokemon);
+                        bossTemplate.FristAwardPokemon.Split(',')[0]);
                 _firstBloodEntries[2].UpdateData(template);
             }
 
