@@ -194,7 +194,7 @@ namespace Assets.Scripts.UI.UIMagnificentMatch
 
         private void AoePlayerCallback()
         {
-            if (SprDead != null && SprDead.gameObject.activeInHierarchy)
+            if (SprDead != null && !SprDead.gameObject.activeInHierarchy)
             {
                 PlayBeAttacked();
                 // 无敌
