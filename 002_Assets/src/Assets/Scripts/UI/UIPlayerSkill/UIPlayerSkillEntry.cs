@@ -176,7 +176,7 @@ namespace Assets.Scripts.UI.UIPlayerSkill
                     UIManager.Instance.ShowTipBox(
                            GameManager.Instance.GetGameErrorCodeString(co.ReturnValue), 2);
                 }
-                UpdateData(_pokemonSkillTemplate.Id, _unlockPlayerLevel, _skillLevel);
+                UpdateData(_pokemonSkillTemplate.Id, _unlockPlayerLevel, _currentSkillLevel);
             }
             else
             {
