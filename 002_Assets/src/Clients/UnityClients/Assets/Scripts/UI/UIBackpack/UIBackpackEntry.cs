@@ -151,6 +151,13 @@ namespace Assets.Scripts.UI.UIBackpack
                     }
                 }
             }
+            else
+            {
+                for (byte i = 0; i < this._blackDiamondList.Count; i++)
+                {
+                    UITools.Instance.HideGameObject(this._blackDiamondList[i].gameObject, this._colorDiamondList[i].gameObject);
+                }
+            }
 
             this.grdDiamond.enabled = true;
 
