@@ -41,6 +41,10 @@ namespace Assets.Scripts.UI.UIPlayerEquipment
         {
             base.SetName(jewelName);
             UITools.Instance.HideGameObject(SprSelect.gameObject, SprPunch.gameObject, LblNotInlay.gameObject, BtnLevelup.gameObject);
+            if (_playerEquipmentJewel == null)
+            {
+                return;
+            }
 
             if (_playerEquipmentJewel.IsOpened)
             {
