@@ -86,6 +86,10 @@ namespace Assets.Scripts.UI.UIPlayerEquipment
 			{
 				_enmLevelupJewelFlag = PlayerEquipmentUIParameter.LevelupJewelFlag.Backpack;
 			}
+			else
+			{
+				_enmLevelupJewelFlag = PlayerEquipmentUIParameter.LevelupJewelFlag.PlayerEquipment;
+			}
 
 			if (_enmLevelupJewelFlag == PlayerEquipmentUIParameter.LevelupJewelFlag.Backpack)
 			{
