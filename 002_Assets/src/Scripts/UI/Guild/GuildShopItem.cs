@@ -67,7 +67,7 @@ namespace Assets.Scripts.UI.Guild
             var grid = transform.Find("Stars").GetComponent<UIGrid>();
             grid.hideInactive = true;
 
-            var stars = grid.GetComponentsInChildren<UISprite>();
+            var stars = grid.GetComponentsInChildren<UISprite>(true);
             var index = 0;
 
             foreach (var star in stars)
