@@ -650,6 +650,7 @@ namespace Assets.Scripts.UI.Arena
         {
             _exchangeNoticeUILabel.text = string.Format("下次刷新时间：{0}点".@_(), _nextRefreshTime.Hour);
             _wcieExchangeGrid.Init(_serverArenaShop.Count);
+            SingletonMonoBehaviourBase<GameManager>.Instance.ServerTimerLogic.CancelEvent(_autoRefreshEventId);
             _autoRefreshEventId = SingletonMonoBehaviourBase<GameManager>.Instance.ServerTimerLogic.RegisterServerTimerEvent(_nextRefreshTime, new TimeSpan(1, 0, 0, 0), AutoRefreshShop);
         }
 
@@ -665,6 +666,7 @@ namespace Assets.Scripts.UI.Arena
             yield return co.ActualCoroutine;
             if (co.ReturnValue == GameErrorCode.Success)
             {
+                SetArenaShopData();
                 InitArenaShopPage();
             }
             else
