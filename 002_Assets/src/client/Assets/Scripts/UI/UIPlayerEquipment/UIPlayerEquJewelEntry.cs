@@ -21,6 +21,8 @@ namespace Assets.Scripts.UI.UIPlayerEquipment
         /// </summary>
         private Item _item;
 
+        private int _iconLoadVersion;
+
         /// <summary>
         /// 图标
         /// </summary>
@@ -71,9 +73,15 @@ namespace Assets.Scripts.UI.UIPlayerEquipment
         /// <returns>IEnumerator</returns>
         private IEnumerator CoLoadIcon(string assetId)
         {
+            var version = ++_iconLoadVersion;
             DestroyIcon();
             yield return StartCoroutine(SingletonMonoBehaviourBase<ResourceManager>.Instance.CoLoadResource<Texture2D, string>(assetId, delegate(string id, Texture2D o, string v, ResourceLoadResult result, string data)
             {
+                if (version != _iconLoadVersion)
+                {
+                    SingletonMonoBehaviourBase<ResourceManager>.Instance.DestroyCachedResource(o);
+                    return;
+                }
                 texIcon.mainTexture = o;
             }, true, false, false, null));
         }
