@@ -25,9 +25,14 @@ namespace Dalnolio.Pokemon.ServerClientShared.Core
         public GameErrorCode CheckCanSellItems(IEnumerable<TemplateWithCount> items)
         {
             var result = GameErrorCode.Ok;
+            var totals = new Dictionary<string, Int64>();
             foreach (var item in items)
             {
-                result = _itemInventory.HasEnoughItem(item.TemplateId, item.Count);
+                Int64 total;
+                totals.TryGetValue(item.TemplateId, out total);
+                total += item.Count;
+                totals[item.TemplateId] = total;
+                result = _itemInventory.HasEnoughItem(item.TemplateId, (Int32)Math.Min(total, Int32.MaxValue));
 
                 if (result != GameErrorCode.Ok)
                 {
