@@ -128,6 +128,10 @@ namespace Dalnolio.Pokemon.ServerClientShared.Core
                 {
                     return GameErrorCode.PokemonNotFound;
                 }
+                if (cp.Id.Equals(_pokemonEntity.Id) || consumenPokemons.FindAll(p => p.Id.Equals(cp.Id)).Count > 1)
+                {
+                    return GameErrorCode.PokemonNotFound;
+                }
                 var consumenTemplate = TemplateManager.FindTemplateFromCache<PokemonTemplate>(cp.TemplateId);
                 if(consumenTemplate.Rarity!=_pokemonTemplate.EvolveConsumePokemonRarity)
                 {
@@ -243,6 +247,7 @@ namespace Dalnolio.Pokemon.ServerClientShared.Core
             var totalExpWithStarExp = totalExp;
             totalExp = totalExp + _pokemonEntity.Exp;
             byte oldLevel = _pokemonEntity.Level;
+            byte levelLimited = (byte)Math.Min(playerOperator.Level, _pokemonTemplate.MaxLevel);
             while (totalExp!=0)
             {
                 var levelUpExp = PokemonConfig.GetPokemonLevelUpExperice(_pokemonEntity.Level);
@@ -252,9 +257,14 @@ namespace Dalnolio.Pokemon.ServerClientShared.Core
                     totalExp = 0;
                     break;
                 }
+                totalExp -= levelUpExp;
+                if (_pokemonEntity.Level >= levelLimited)
+                {
+                    _pokemonEntity.Exp = levelUpExp;
+                    break;
+                }
                 _pokemonEntity.Level = (byte)(_pokemonEntity.Level + 1);
                 _pokemonEntity.Exp = 0;
-                totalExp -= levelUpExp;
             }
             if(_pokemonEntity.Level>oldLevel)
             {
