@@ -180,6 +180,11 @@ namespace Pokemon.Tests.Jobs
                 Assert.Equal(40u, player.Invoke(shop, "CostRealMoneyOfBuyGameMoney", (byte)3));
                 Assert.Equal(GameErrorCode.Success, Code(player.Invoke(shop, "CheckCanBuyGameMoney", (byte)3)));
                 Assert.Equal(GameErrorCode.TodayBuyGameMoneyOverVipLevelLimit, Code(player.Invoke(shop, "CheckCanBuyGameMoney", (byte)4)));
+                // yesterday's buys, up to the limit, count no more on a new day
+                var shopInfo = player.Get(shop, "ShopInfo");
+                player.Set(shopInfo, "BuyGameMoneyCount", (byte)3);
+                player.Set(shopInfo, "LastBuyGameMoneyTime", DateTime.Now.AddDays(-1));
+                Assert.Equal(GameErrorCode.Success, Code(player.Invoke(shop, "CheckCanBuyGameMoney", (byte)3)));
 
                 var recharge = Logic(player, "RechargeLogic");
                 Assert.Equal(GameErrorCode.Success, Code(player.Invoke(recharge, "CheckBuyVipBox", "vipbox00")));

@@ -174,6 +174,7 @@ namespace Dalnolio.Pokemon.ServerClientShared.Core
         {
             ulong buyGameMoneyCost = 0;
             uint buyRealMoneyCost = 0;
+            byte equipmentCount = 0;
 
             foreach (byte position in _entity.ShopItems.Keys)
             {
@@ -193,7 +194,8 @@ namespace Dalnolio.Pokemon.ServerClientShared.Core
                     TemplateManager.FindTemplateFromCache<PlayerEquipmentTemplate>(shopTemplate.ItemId);
                 if (playerEquipmentTemplate != null)
                 {
-                    if (equipmentInventoryEntity.IsFull(1))
+                    equipmentCount++;
+                    if (equipmentInventoryEntity.IsFull(equipmentCount))
                         return GameErrorCode.PlayerEquipmentInventoryIsFull;
                 }
 
@@ -281,16 +283,16 @@ namespace Dalnolio.Pokemon.ServerClientShared.Core
         public GameErrorCode CheckCanBuyGameMoney(PlayerOperator playerOperator, byte count, 
             VipTemplate vipTemplate, DateTime serverTime)
         {
-            // 判断 今天是否 购买完成
-            if (_entity.BuyGameMoneyCount + count > vipTemplate.BuyGameMoneyCount)
-                return GameErrorCode.TodayBuyGameMoneyOverVipLevelLimit;
-
             // 判断 是否 需要 更换购买游戏币的 次数
             if (_entity.LastBuyGameMoneyTime.Date != serverTime.Date)
             {
                 _entity.BuyGameMoneyCount = default(byte);
                 _entity.LastBuyGameMoneyTime = serverTime;
             }
+
+            // 判断 今天是否 购买完成
+            if (_entity.BuyGameMoneyCount + count > vipTemplate.BuyGameMoneyCount)
+                return GameErrorCode.TodayBuyGameMoneyOverVipLevelLimit;
 
             // 判断 是否足够 钻石 可以购买
             uint cost = CostRealMoneyOfBuyGameMoney(count);
