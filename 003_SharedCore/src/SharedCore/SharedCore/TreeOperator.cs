@@ -170,7 +170,7 @@ namespace Dalnolio.Pokemon.ServerClientShared.Core
                 return GameErrorCode.CanNotGatherImmaturePlant;
 
             // 超过 最大 被偷数量
-            if (_targetEntity.BeStolenHistory.Count > CoreSetting.MaxBeStolenTreeCount)
+            if (_targetEntity.BeStolenHistory.Count >= CoreSetting.MaxBeStolenTreeCount)
                 return GameErrorCode.PlayerStealTreeOverMax;
 
             // 检查 自己今天偷取数是否超过 最大值
