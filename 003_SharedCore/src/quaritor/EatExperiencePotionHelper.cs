@@ -52,7 +52,7 @@ namespace Dalnolio.Pokemon.ServerClientShared.Core
             uint totalIncreaseExp = (uint)(experiencePotionItemTemplate.IncreaseExp * itemCount);
             totalIncreaseExp += Exp;
 
-            while (totalIncreaseExp != 0)
+            while (totalIncreaseExp != 0 && Level < _limitedLevel)
             {
                 uint requiredExp = PokemonConfig.GetPokemonLevelUpExperice(Level);
                 if (totalIncreaseExp <= requiredExp)
