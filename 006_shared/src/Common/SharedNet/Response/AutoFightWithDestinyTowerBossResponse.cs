@@ -70,7 +70,7 @@ namespace Dalnolio.Pokemon.ServerClientShared.Net.Response
             for (var i = StartLayer; i < EndLayer; i++)
             {
                 writer.Write(i);
-                var record = FightRecords[i] ?? new Record();
+                var record = (FightRecords.ContainsKey(i) ? FightRecords[i] : null) ?? new Record();
                 PacketUnity.Write(writer, record);
             }
         }
