@@ -14,7 +14,7 @@ namespace Dalnolio.Pokemon.ServerClientShared.Net.Response
         {
             Changes = PacketUnity.ReadPokemonAttributeChanges(reader);
             GameMoney = reader.ReadUInt64();
-            DetaGameMoney = reader.ReadInt32();
+            DetaGameMoney = reader.ReadInt64();
         }
         protected override void PackResponseBody(IByteStreamSerializer writer)
         {
