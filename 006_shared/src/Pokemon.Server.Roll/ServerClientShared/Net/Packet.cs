@@ -210,19 +210,21 @@ namespace Dalnolio.Pokemon.ServerClientShared.Net
 
         private static byte[] Inflate(byte[] content, int rawLength)
         {
-            var raw = new byte[rawLength];
+            var raw = new MemoryStream();
+            var chunk = new byte[4096];
             using (var inflate = new DeflateStream(new MemoryStream(content), CompressionMode.Decompress))
             {
                 var read = 0;
                 while (read < rawLength)
                 {
-                    var count = inflate.Read(raw, read, rawLength - read);
+                    var count = inflate.Read(chunk, 0, Math.Min(chunk.Length, rawLength - read));
                     if (count == 0)
                         throw new PacketSerializationException("Compressed body ends early");
+                    raw.Write(chunk, 0, count);
                     read += count;
                 }
             }
-            return raw;
+            return raw.ToArray();
         }
     }
 }
