@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Pokemon.Tests.Jobs
 {
-    /// <summary>Issue 12: the generate rooms (from a pokemon's details) and the wonder trade, through the game.</summary>
+    /// <summary>The generate rooms (from a pokemon's details) and the wonder trade, through the game.</summary>
     [Collection("game")]
     public class GenerateRoomAndWonderTradeTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Pokemon.Tests.Jobs
 {
-    /// <summary>The guild (issue 10): from the main menu's 战团 button, with a second player where a job needs one.</summary>
+    /// <summary>The guild: from the main menu's 战团 button, with a second player where a job needs one.</summary>
     [Collection("game")]
     public class GuildTests
     {

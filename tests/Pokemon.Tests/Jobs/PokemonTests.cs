@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Pokemon.Tests.Jobs
 {
-    /// <summary>Issue 13: the pokemon depot, team, evolution, training, skills and gallery, through the game.</summary>
+    /// <summary>The pokemon depot, team, evolution, training, skills and gallery, through the game.</summary>
     [Collection("game")]
     public class PokemonTests
     {
