@@ -625,7 +625,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
                 {
                     if (abilities.Value != 0)
                     {
-                        if ((int)abilities.Key == 128 || abilities.Key == FightAttributeTypes.CriticalStrikesPoint) //抗暴
+                        if (abilities.Key == FightAttributeTypes.AvoidCritical || abilities.Key == FightAttributeTypes.CriticalStrikesPoint) //抗暴
                         {
                             tipslist.Add(string.Format("{0}+{1}", GetAttrNameByEquipmentAttributeType(abilities.Key), (float)abilities.Value * 0.1f));
                         }
@@ -721,7 +721,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
                 {
                     if (keyValue.Value != 0)
                     {
-                        if ((int)keyValue.Key == 128 || keyValue.Key == FightAttributeTypes.CriticalStrikesPoint) //抗暴
+                        if (keyValue.Key == FightAttributeTypes.AvoidCritical || keyValue.Key == FightAttributeTypes.CriticalStrikesPoint) //抗暴
                         {
                             tipslist.Add(string.Format("{0}-{1}", GetAttrNameByEquipmentAttributeType(keyValue.Key), (float)keyValue.Value * 0.1f));
                         }
@@ -815,7 +815,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
                     var diff = attrTemplate.Value - oldJewelTemplate.AttributeDictionary[attrTemplate.Key];
                     if (diff != 0)
                     {
-                        if ((int)attrTemplate.Key == 128 || attrTemplate.Key == FightAttributeTypes.CriticalStrikesPoint) //抗暴
+                        if (attrTemplate.Key == FightAttributeTypes.AvoidCritical || attrTemplate.Key == FightAttributeTypes.CriticalStrikesPoint) //抗暴
                         {
                             tips.Add(string.Format("{0}+{1}", GetAttrNameByEquipmentAttributeType(attrTemplate.Key), (float)diff * 0.1f));
                         }
