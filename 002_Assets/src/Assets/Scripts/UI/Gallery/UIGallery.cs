@@ -278,12 +278,12 @@ namespace Assets.Scripts.UI.Gallery
             _mrValueLabel.text = galleryTemplate.Gallery.SpDef.ToString();
             _spdValueLabel.text = galleryTemplate.Gallery.Speed.ToString();
 
-            _hpSlider.value = (float)(galleryTemplate.Gallery.Hp / GalleryTemplateMaxAptitude);
-            _atkSlider.value = (float)(galleryTemplate.Gallery.Attack / GalleryTemplateMaxAptitude);
-            _defSlider.value = (float)(galleryTemplate.Gallery.Defense / GalleryTemplateMaxAptitude);
-            _magSlider.value = (float)(galleryTemplate.Gallery.SpAtk / GalleryTemplateMaxAptitude);
-            _mrSlider.value = (float)(galleryTemplate.Gallery.SpDef / GalleryTemplateMaxAptitude);
-            _spdSlider.value = (float)(galleryTemplate.Gallery.Speed / GalleryTemplateMaxAptitude);
+            _hpSlider.value = galleryTemplate.Gallery.Hp / GalleryTemplateMaxAptitude;
+            _atkSlider.value = galleryTemplate.Gallery.Attack / GalleryTemplateMaxAptitude;
+            _defSlider.value = galleryTemplate.Gallery.Defense / GalleryTemplateMaxAptitude;
+            _magSlider.value = galleryTemplate.Gallery.SpAtk / GalleryTemplateMaxAptitude;
+            _mrSlider.value = galleryTemplate.Gallery.SpDef / GalleryTemplateMaxAptitude;
+            _spdSlider.value = galleryTemplate.Gallery.Speed / GalleryTemplateMaxAptitude;
         }
 
         private void CleanupPopupResource()
