@@ -55,9 +55,9 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Managers
         public void MountListenerTo(Transform position, Vector3 offset, Vector3 eulerAngles)
         {
             _audioListenerObject.transform.parent = position;
+            _audioListenerObject.transform.localEulerAngles = Vector3.zero;
             _audioListenerObject.transform.eulerAngles = eulerAngles;
             _audioListenerObject.transform.localPosition = offset;
-            _audioListenerObject.transform.localEulerAngles = Vector3.zero;
         }
 
         /// <summary>
