@@ -92,13 +92,16 @@ namespace Stubs.GameServer
                 return null;
             var player = context.Player;
             var response = new AutoFightWithDestinyTowerBossResponse { Result = GameErrorCode.Success, StartLayer = Tower(player).Layer };
-            // up to the first lost fight, which the client (counting a layer per record) is not given
+            // up to the first lost fight, whose record ends the list (its layer stays the player's)
             for (var boss = LayerRow(context, player.DestinyTowerLayer); boss != null; boss = LayerRow(context, player.DestinyTowerLayer))
             {
                 var record = Fight(context, boss);
-                if (!record.Win)
-                    break;
                 response.FightRecords[player.DestinyTowerLayer] = record;
+                if (!record.Win)
+                {
+                    response.EndLayer = (byte)(player.DestinyTowerLayer + 1);
+                    return response;
+                }
                 response.Items[player.DestinyTowerLayer] = Drops(boss);
                 foreach (var item in response.Items[player.DestinyTowerLayer])
                     player.Entity.ItemInventory.AddItem(item, 1);

@@ -21,6 +21,7 @@ namespace Pokemon.Tests.Jobs
             using (var player = AccountAndPlayerTests.EnterWithNewPlayer(AccountAndPlayerTests.NewPlayerName()))
             {
                 player.Act(p => p.Click("ButtonTower"));
+                Assert.Contains("\"命运之塔\"", player.Lines("UI_MorePlay/Item1TitleUILabel").Single());
                 player.Act(p => p.Click("UI_MorePlay/Btn1"));
                 Assert.Contains("第1层", player.Lines("UI_Tower/TittleTowerLayer").Single());
                 Assert.Contains("\"第5层\"", player.Lines("TowerLayers/Layer5/LayerLabel").Single());
@@ -39,6 +40,16 @@ namespace Pokemon.Tests.Jobs
 
                 player.Act(p => p.Click("UI_Tower/AutoFight"));
                 Assert.Contains("VIP等级达到1后开启自动挑战", player.Lines("MessageBox/Message").Single());
+
+                // at VIP 1 it climbs until a lost fight, whose layer stays the one to fight
+                player.Act(p => p.Click("MessageBox/BtnOK"));
+                player.Set(player.CurrentPlayer(), "VipLevel", (byte)1);
+                player.Act(p => p.Click("UI_Tower/AutoFight"));
+                var climbed = _game.Server.WithWorld(w => w.FindPlayerByName(Stubs.GameServer.GameServer.GamePath, name).DestinyTowerLayer);
+                Assert.True(climbed > 2);
+                Assert.Equal(climbed, player.Get(player.CurrentPlayer(), "DestinyTowerLayer"));
+                fights = (System.Collections.IList)player.Get(player.CurrentPlayer(), "FightResultInfos");
+                Assert.False((bool)player.Get(fights[fights.Count - 1], "FightRecord.Win"));
             }
         }
 

@@ -236,7 +236,8 @@ using Entity = Dalnolio.Pokemon.ServerClientShared.Entities.Entity;
                     }
                 }
                 if (fightResultInfo.FightRecord.EnemyFightPokemonsInfos[0].GroupType == Entity.GroupTypes.DestinyTowerAi) {
-                    fightResultInfo.NextFightPlayerName = string.Format(_("命运之塔 第{0}层"), Client.CurrentPlayer.DestinyTowerLayer++);
+                    fightResultInfo.NextFightPlayerName = string.Format(_("命运之塔 第{0}层"), record.Key);
+                    if (record.Value.Win) _towerInfo.Layer = ++Client.CurrentPlayer.DestinyTowerLayer;
                 }
                 Client.CurrentPlayer.FightResultInfos.Add(fightResultInfo);
             }
