@@ -105,12 +105,13 @@ namespace Assets.Scripts.UI.UIGenerateRoom
                 UIManager.Instance.ShowTipBox(@_("房间号不能为0"), 2);
                 return;
             }
-            StartCoroutine(GameManager.Instance.GenerateRoomLogic.CoQueryGenerateRoom(tmpRoomNo, SearchRoomCallback,SearchRoomCallbackFailed));
+            StartCoroutine(GameManager.Instance.GenerateRoomLogic.CoQueryGenerateRoom(tmpRoomNo, pgrie => StartCoroutine(SearchRoomCallback(pgrie)),SearchRoomCallbackFailed));
         }
 
-        private void SearchRoomCallback(GenerateRoomInfoEntity pgrie)
+        private System.Collections.IEnumerator SearchRoomCallback(GenerateRoomInfoEntity pgrie)
         {
             var cc = StartCoroutine<GameErrorCode>(GameManager.Instance.GenerateRoomLogic.CoEnterRoom(pgrie, EnterRoomCallback));
+            yield return cc.ActualCoroutine;
             if (cc.ReturnValue != GameErrorCode.None)
             {
                 UIManager.Instance.ShowTipBox(GameManager.Instance.GetGameErrorCodeString(cc.ReturnValue), 2);

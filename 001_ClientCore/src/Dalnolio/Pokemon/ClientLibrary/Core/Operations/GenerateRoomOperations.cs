@@ -213,6 +213,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Operations
             {
                 DebugLog.LogDebug("[DEBUG] {0}", coroutine.ReturnValue);
             }
+            yield return coroutine.ReturnValue;
         }
 
         internal void EnterRoomCallback(EnterGenerateRoomResponse response)
