@@ -60,7 +60,7 @@ namespace Assets.Scripts.UI.MorePlay
       }
     }
 
-    protected override void OnStartInternal(IUIParameter param)
+    protected override void OnDestroyInternal()
     {
     }
 
@@ -74,7 +74,7 @@ namespace Assets.Scripts.UI.MorePlay
       
     }
 
-    protected override void OnDestroyInternal()
+    protected override void OnStartInternal(IUIParameter param)
     {   
       Item1TitleUILabel.text = ExtendedMonoBehaviour._("命运之塔");
       Item1TipUILabel.text = ExtendedMonoBehaviour._("勇敢的训练师，登上古老的命运之塔，向未知的领域前进吧！\n可获得[fded6b]技能升级道具、宝石、觉醒石[-]");
