@@ -87,6 +87,13 @@ namespace Pokemon.Tests.Jobs
         {
             var name = AccountAndPlayerTests.NewPlayerName();
             var dataDir = CreatePlayerInDataDir(name, true);
+            // above the level (5) that buying the first generate count asks for
+            _game.Server.WithWorld(world =>
+            {
+                foreach (var pokemon in world.FindPlayerByName(Stubs.GameServer.GameServer.GamePath, name).Entity.PokemonInventoryEntity.Pokemons.Values)
+                    pokemon.Level = 6;
+                return name;
+            });
             using (var player = Enter(dataDir))
             {
                 player.Act(p => p.Click("ButtonTeam"));

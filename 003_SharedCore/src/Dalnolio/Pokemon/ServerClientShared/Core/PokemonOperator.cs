@@ -639,7 +639,7 @@ namespace Dalnolio.Pokemon.ServerClientShared.Core
             var currentCanLevel = GenerateCountConfig.GetGenerateCountTemplate(currentCanCount);
             if(currentCanLevel==null)
                 return GameErrorCode.ReachMaxGenerateCount;
-            if(currentCanLevel.LevelLimited<_pokemonEntity.Level)
+            if(currentCanLevel.LevelLimited>_pokemonEntity.Level)
             {
                 return GameErrorCode.GenerateCountLevelLimited;
             }
