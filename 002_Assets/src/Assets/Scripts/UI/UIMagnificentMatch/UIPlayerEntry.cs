@@ -4,6 +4,7 @@ using System.Globalization;
 using Assets.Scripts.Platform;
 using Assets.Scripts.UI.Fight;
 using Assets.Scripts.UI.Tools;
+using Dalnolio.Pokemon.ClientLibrary.Core;
 using Dalnolio.Pokemon.ClientLibrary.Core.Events;
 using Dalnolio.Pokemon.ClientLibrary.Core.Events.EventArgs;
 using Dalnolio.Pokemon.ClientLibrary.Core.Extensions;
@@ -91,6 +92,7 @@ namespace Assets.Scripts.UI.UIMagnificentMatch
 
         private void SetPlayerIcon(UpLoadFileArgs tex)
         {
+            if (_player.MemberId != ClientApplication.Instance.CurrentPlayer.Id) return;
             TexIcon.mainTexture = tex.Picture;
             _isCachePlayerIcon = false;
         }
