@@ -488,7 +488,7 @@ namespace Dalnolio.Pokemon.ClientLibrary.Core.Resource
 
                 try
                 {
-                    DebugLog.LogDebug("[DEBUG] Update status: {0}", _error);
+                    DebugLog.LogDebug("[DEBUG] Update status: {0} {1}", _error, coroutine.ReturnValue);
                 }
                 catch (Exception e)
                 {
