@@ -98,16 +98,13 @@ namespace Stubs.GameServer
                 var record = Fight(context, boss);
                 response.FightRecords[player.DestinyTowerLayer] = record;
                 if (!record.Win)
-                {
-                    response.EndLayer = (byte)(player.DestinyTowerLayer + 1);
-                    return response;
-                }
+                    break;
                 response.Items[player.DestinyTowerLayer] = Drops(boss);
                 foreach (var item in response.Items[player.DestinyTowerLayer])
                     player.Entity.ItemInventory.AddItem(item, 1);
                 player.DestinyTowerLayer++;
             }
-            response.EndLayer = player.DestinyTowerLayer;
+            response.EndLayer = (byte)(response.StartLayer + response.FightRecords.Count);
             return response;
         }
 
